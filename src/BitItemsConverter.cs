@@ -1,0 +1,94 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+/// <summary>
+/// Builds eight indicators per byte, most significant bit first. Label line n belongs to bit n
+/// overall.
+/// </summary>
+public class BitItemsConverter : System.Windows.Data.IMultiValueConverter
+{
+    #region Convert
+    public object Convert(object[] value,
+        Type targetType,
+        object parameter,
+        System.Globalization.CultureInfo culture)
+    {
+        var strForamt = "";
+        try
+        {
+            if (value[3] == System.Windows.DependencyProperty.UnsetValue)
+            {
+                return null;
+            }
+
+            strForamt = (string)value[3];
+        }
+        catch
+        {
+            return null;
+        }
+
+        if (null == value[0])
+        {
+            return null;
+        }
+
+        var buff = (byte[])value[0];
+        var isBuff = (bool)value[1];
+        var isSep = (bool)value[2];
+
+        var resultList = new List<BitItem>();
+        String[] foramtList = strForamt.Split(new[]
+        {
+            Environment.NewLine
+        }, StringSplitOptions.None);
+        int idx = 0; // byte index
+
+        // Same reversal rule as the per-byte list.
+        if (isBuff == true && isSep == false)
+        {
+            buff = buff.Reverse().ToArray();
+        }
+
+        while (true)
+        {
+            if (idx >= buff.Length)
+                break;
+
+            int idxa = 0;
+            while (true)
+            {
+                if (idxa >= 8)
+                    break;
+
+                // For example, at byte 1, bit 2 the mask is 0x80>>2 = 0x20 and the label is line
+                // 1*8+2 = 10. Separate is set on bit 7 of every byte except the last, so no gap
+                // follows the final byte.
+                resultList.Add(new BitItem
+                {
+                    Show = (buff[idx] & (byte)(0x80 >> idxa)) != 0,
+                    Separate = idxa == 7 && idx != buff.Length - 1,
+                    Text = idx * 8 + idxa < foramtList.Length ? foramtList[idx * 8 + idxa].Trim() : ""
+                });
+
+                idxa++;
+            }
+
+            idx++;
+        }
+
+        return resultList;
+    }
+    #endregion
+
+    #region ConvertBack
+    public object[] ConvertBack(object value,
+        Type[] targetType,
+        object parameter,
+        System.Globalization.CultureInfo culture)
+    {
+        return new object[] { System.Windows.Data.Binding.DoNothing, System.Windows.Data.Binding.DoNothing };
+    }
+    #endregion
+}

@@ -1,0 +1,421 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Management;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
+using System.Windows.Data;
+using Newtonsoft.Json;
+using NCalc;
+
+#region 컨버터
+/// <summary>
+/// Multi-binding converter that turns one received byte array into display text. Value slots: 0
+/// data, 1 conversion type, 2 byte count, 3 little flag, 4 sign flag, 5 formula. Any other input
+/// shape yields an empty string.
+/// </summary>
+public class BytesToValueConverter : System.Windows.Data.IMultiValueConverter
+{
+    /// <summary>
+    /// IMultiValueConverter
+    /// 멀티바인딩 값을 한개로 변환
+    /// </summary>
+    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+    public object Convert(object[] value, Type targetType, object parameter, CultureInfo culture)
+    {
+        if (value[0] is byte[] data)
+        {
+            // The type binding may not be resolved yet, so show nothing instead of failing the
+            // cast below.
+            if (value[1] == System.Windows.DependencyProperty.UnsetValue)
+            {
+                return String.Empty;
+            }
+
+            publicType.RecvDataConvertTypeDef convertTypeDef = (publicType.RecvDataConvertTypeDef)value[1];
+            int byte_count = (int)value[2];
+            bool little = (bool)value[3];
+            bool sign = (bool)value[4];
+
+            double common_value = 0.0;
+
+            // BCD takes every byte of the data and ignores the byte count.
+            if (convertTypeDef == publicType.RecvDataConvertTypeDef.BCD)
+            {
+                // 낮은 바이트부터 보여준다
+                if (little && !sign)
+                {
+                    // For BCD the array is reversed only when little is set and sign is clear.
+                    // This is a different condition from the numeric path below.
+                    data = data.Reverse().ToArray();
+                }
+
+                int index = 0;
+                while (true)
+                {
+                    if (index >= data.Length) break;
+
+                    byte digits = data[index];
+                    // Together with the next line, each byte shifts the total two decimal places.
+                    // For example, 0x12 0x34 gives 1234.
+                    common_value *= 10.0;
+
+                    byte high = (byte)(digits >> 4);
+                    // A nibble above 9 is not a valid BCD digit and is clamped to 9. For example,
+                    // 0x1A reads as 19.
+                    if (high > 9) high = 9;
+
+                    byte low = (byte)(digits & 0x0F);
+                    if (low > 9) low = 9;
+
+                    common_value = 10.0 * (common_value + high) + low;
+
+                    index++;
+                }
+            }
+            else
+            {
+                // Int and UInt accept only byte counts 1, 2, 3, 4 and 8. Any other count shows an
+                // empty string. Float and Double do not check the count here.
+                ValueKind bit_calc = ValueKind.SByte;
+                switch (convertTypeDef)
+                {
+                    case publicType.RecvDataConvertTypeDef.None:
+                        return String.Empty;
+
+                    case publicType.RecvDataConvertTypeDef.Int:
+                        switch (byte_count)
+                        {
+                            case 1: bit_calc = ValueKind.SByte; break;
+                            case 2: bit_calc = ValueKind.Int16; break;
+                            // A 3-byte value is read as a 32-bit value after it is padded to four
+                            // bytes below.
+                            case 3: bit_calc = ValueKind.Int32; break;
+                            case 4: bit_calc = ValueKind.Int32; break;
+                            case 8: bit_calc = ValueKind.Int64; break;
+                            default: return String.Empty;
+                        }
+                        break;
+
+                    case publicType.RecvDataConvertTypeDef.UInt:
+                        switch (byte_count)
+                        {
+                            case 1: bit_calc = ValueKind.Byte; break;
+                            case 2: bit_calc = ValueKind.UInt16; break;
+                            case 3: bit_calc = ValueKind.UInt32; break;
+                            case 4: bit_calc = ValueKind.UInt32; break;
+                            case 8: bit_calc = ValueKind.UInt64; break;
+                            default: return String.Empty;
+                        }
+                        break;
+
+                    case publicType.RecvDataConvertTypeDef.Float:
+                        bit_calc = ValueKind.Float; break;
+
+                    case publicType.RecvDataConvertTypeDef.Double:
+                        bit_calc = ValueKind.Double; break;
+
+                    default:
+                        return String.Empty;
+                }
+
+                // 낮은 바이트부터 보여준다
+                if (little & sign)
+                {
+                    // Numeric types are reversed only when both little and sign are set, so the
+                    // bytes reach BitConverter in the order this code expects.
+                    data = data.Reverse().ToArray();
+                }
+
+                // BitConverter needs four bytes for a 32-bit read, so a 3-byte value gets a fourth
+                // byte appended after data[2].
+                if (byte_count == 3)
+                {
+                    if (convertTypeDef == publicType.RecvDataConvertTypeDef.UInt)
+                    {
+                        // Unsigned values get zero padding. For example, 00 00 80 becomes
+                        // 0x00800000, which is 8388608.
+                        data = data.Concat(new byte[1]).ToArray();
+                    }
+                    else if (convertTypeDef == publicType.RecvDataConvertTypeDef.Int)
+                    {
+                        byte[] extend = new byte[1];
+                        // Signed values copy the top bit of data[2] into the pad byte. For
+                        // example, 00 00 80 becomes FF at the end, giving -8388608.
+                        if ((data[2] & 0x80) != 0)
+                        {
+                            extend[0] = 0xFF;
+                        }
+                        data = data.Concat(extend).ToArray();
+                    }
+                }
+
+                switch (bit_calc)
+                {
+                    case ValueKind.SByte:
+                        common_value = (sbyte)data[0];
+                        break;
+                    case ValueKind.Byte:
+                        common_value = (byte)data[0];
+                        break;
+                    case ValueKind.Int16:
+                        common_value = (Int16)BitConverter.ToInt16(data, 0);
+                        break;
+                    case ValueKind.UInt16:
+                        common_value = (UInt16)BitConverter.ToUInt16(data, 0);
+                        break;
+                    case ValueKind.Int32:
+                        common_value = (Int32)BitConverter.ToInt32(data, 0);
+                        break;
+                    case ValueKind.UInt32:
+                        common_value = (UInt32)BitConverter.ToUInt32(data, 0);
+                        break;
+                    case ValueKind.Int64:
+                        common_value = (Int64)BitConverter.ToInt64(data, 0);
+                        break;
+                    case ValueKind.UInt64:
+                        common_value = (UInt64)BitConverter.ToUInt64(data, 0);
+                        break;
+                    case ValueKind.Float:
+                        common_value = (float)BitConverter.ToSingle(data, 0);
+                        break;
+                    case ValueKind.Double:
+                        common_value = (double)BitConverter.ToDouble(data, 0);
+                        break;
+                }
+            }
+
+            // An empty formula shows the raw value. Otherwise the formula sees the value as
+            // parameter x.
+            string formula = (string)value[5];
+
+            if (formula == "")
+            {
+                // This pattern shows up to ten decimals with no group separators and no trailing
+                // zeros. For example, 2.5 shows as "2.5". The decimal mark follows the current
+                // culture.
+                return common_value.ToString("#########0.##########");
+            }
+
+            try
+            {
+                NCalc.Expression exp = new NCalc.Expression(formula, EvaluateOptions.IgnoreCase);
+
+                exp.Parameters["x"] = common_value;
+
+                // A formula that does not parse, returns a non-numeric result, or throws falls
+                // back to the unconverted value, so a bad formula never blanks the display.
+                if (exp.HasErrors() == true)
+                {
+                    return common_value.ToString("#########0.##########");
+                }
+
+                object obj = exp.Evaluate();
+
+                if (!AppHelper.IsNumeric(obj))
+                {
+                    return common_value.ToString("#########0.##########");
+                }
+
+                double result = System.Convert.ToDouble(obj);
+
+                // Infinite or NaN results, such as a division by zero, are shown as 0.
+                if (double.IsInfinity(result)) result = 0.0;
+                if (double.IsNaN(result)) result = 0.0;
+
+                return result.ToString("#########0.##########");
+            }
+            catch
+            {
+                return common_value.ToString("#########0.##########");
+            }
+        }
+        else
+        {
+            return String.Empty;
+        }
+    }
+
+    /// <summary>
+    /// IMultiValueConverter
+    /// 멀티바인딩 값을 배열로 변환
+    /// </summary>
+    public object[] ConvertBack(object value, Type[] targetType, object parameter, System.Globalization.CultureInfo culture)
+    {
+        // These bindings are display-only. Nothing is written back to the sources.
+        return new object[] { Binding.DoNothing, Binding.DoNothing };
+    }
+}
+
+/// <summary>
+/// Builds one labelled item per byte. Slot 0 is data, slots 1 and 2 are the little and sign flags,
+/// and slot 3 holds the label text with one line per byte.
+/// </summary>
+public class LinesToItemsConverter : System.Windows.Data.IMultiValueConverter
+{
+    /// <summary>
+    /// IMultiValueConverter
+    /// 멀티바인딩 값을 한개로 변환
+    /// </summary>
+    public object Convert(object[] value, Type targetType, object parameter, CultureInfo culture)
+    {
+        string text;
+
+        try
+        {
+            // The label text may not be bound yet, or may not be a string. In either case no list
+            // is produced.
+            if (value[3] == System.Windows.DependencyProperty.UnsetValue)
+            {
+                return null;
+            }
+
+            text = (string)value[3];
+        }
+        catch
+        {
+            return null;
+        }
+
+        if (value[0] is byte[] data)
+        {
+            bool little = (bool)value[1];
+            bool sign = (bool)value[2];
+
+            // 낮은 바이트부터 보여준다
+            if (little && !sign)
+            {
+                // The order here uses the same little-and-not-sign rule as the BCD path.
+                data = data.Reverse().ToArray();
+            }
+
+            // Lines are split on Environment.NewLine only. Text that uses bare "\n" line breaks
+            // stays a single line.
+            string[] buffer = text.Split(new string[] { Environment.NewLine }, StringSplitOptions.None);
+
+            List<TextItem> data_list = new List<TextItem>();
+
+            int end = 0;
+            while (true)
+            {
+                // There is one item per byte, whatever the number of label lines. Bytes with no
+                // matching line get an empty label, and extra lines are ignored.
+                if (end >= data.Length) break;
+
+                data_list.Add(new TextItem()
+                {
+                    Show = data[end] != 0,
+                    Text = end < buffer.Length ? buffer[end].Trim() : ""
+                });
+
+                end++;
+            }
+
+            return data_list;
+        }
+        else
+        {
+            return null;
+        }
+    }
+
+    /// <summary>
+    /// IMultiValueConverter
+    /// 멀티바인딩 값을 배열로 변환
+    /// </summary>
+    public object[] ConvertBack(object value, Type[] targetType, object parameter, System.Globalization.CultureInfo culture)
+    {
+        return new object[] { Binding.DoNothing, Binding.DoNothing };
+    }
+}
+
+/// <summary>
+/// Builds eight labelled items per byte, one per bit. Label line n belongs to bit n of the whole
+/// sequence.
+/// </summary>
+public class BitsToItemsConverter : System.Windows.Data.IMultiValueConverter
+{
+    /// <summary>
+    /// IMultiValueConverter
+    /// 멀티바인딩 값을 한개로 변환
+    /// </summary>
+    public object Convert(object[] value, Type targetType, object parameter, CultureInfo culture)
+    {
+        string text;
+
+        try
+        {
+            if (value[3] == System.Windows.DependencyProperty.UnsetValue)
+            {
+                return null;
+            }
+
+            text = (string)value[3];
+        }
+        catch
+        {
+            return null;
+        }
+
+        if (value[0] is byte[] data)
+        {
+            bool little = (bool)value[1];
+            bool sign = (bool)value[2];
+
+            // 낮은 바이트부터 보여준다
+            if (little && !sign)
+            {
+                data = data.Reverse().ToArray();
+            }
+
+            string[] buffer = text.Split(new string[] { Environment.NewLine }, StringSplitOptions.None);
+
+            List<BitItem> data_list = new List<BitItem>();
+
+            int end = 0;
+            while (true)
+            {
+                if (end >= data.Length) break;
+
+                int byte_index = 0;
+                // Bits are taken most significant first. In byte 0, line 0 labels mask 0x80 and
+                // line 7 labels mask 0x01.
+                while (true)
+                {
+                    if (byte_index >= 8) break;
+
+                    // Separate marks the last bit of every byte except the final byte. The view
+                    // can use it to draw a divider between bytes.
+                    data_list.Add(new BitItem()
+                    {
+                        Show = (data[end] & (byte)(0x80 >> byte_index)) != 0,
+                        Separate = byte_index == 7 && end != data.Length - 1,
+                        Text = end * 8 + byte_index < buffer.Length ? buffer[end * 8 + byte_index].Trim() : ""
+                    });
+
+                    byte_index++;
+                }
+
+                end++;
+            }
+
+            return data_list;
+        }
+        else
+        {
+            return null;
+        }
+    }
+
+    /// <summary>
+    /// IMultiValueConverter
+    /// 멀티바인딩 값을 배열로 변환
+    /// </summary>
+    public object[] ConvertBack(object value, Type[] targetType, object parameter, System.Globalization.CultureInfo culture)
+    {
+        return new object[] { Binding.DoNothing, Binding.DoNothing };
+    }
+}
+#endregion

@@ -1,0 +1,425 @@
+using System;
+using System.IO;
+using System.IO.Ports;
+using System.Threading;
+using System.Windows;
+using System.Windows.Controls;
+using Microsoft.Win32;
+
+public partial class MainWindow2 : Window
+{
+	private void SaveTextLogClick(object sender, RoutedEventArgs e)
+	{
+        SaveFileDialog dialog = new SaveFileDialog();
+        dialog.FileName = "기록파일";
+        dialog.Filter = "Text (*.txt)|*.txt";
+		bool? flag = dialog.ShowDialog();
+		if (flag == true)
+		{
+			using (StreamWriter streamWriter = File.CreateText(dialog.FileName))
+			{
+				streamWriter.Write(this.LogEditor.Text);
+				streamWriter.Flush();
+			}
+		}
+	}
+
+	private void ToggleTextLog(object sender, RoutedEventArgs e)
+	{
+		this.Session.RTLogSave = !this.Session.RTLogSave;
+		if (this.Session.RTLogSave)
+		{
+			// One-shot timer: a period of 0 means CloseTextLog re-arms it each time while logging
+			// stays on.
+			this.pollTimer.Change(5000, 0);
+			DateTime now = DateTime.Now;
+			string text = now.ToString("yyMMdd_HHmmss");
+			string folder = Directory.GetCurrentDirectory() + "\\Log";
+			if (!Directory.Exists(folder))
+			{
+				Directory.CreateDirectory(folder);
+			}
+			string text2 = folder + "\\RT_LOG_" + text + ".txt";
+			this.logWriter = File.AppendText(text2);
+			this.logWriter.AutoFlush = true;
+			return;
+		}
+		// The timer is stopped before the final flush so no timed flush runs after the writer is
+		// closed.
+		this.pollTimer.Change(-1, 0);
+		this.CloseTextLog(null);
+		bool flag = this.logWriter != null;
+		if (flag)
+		{
+			this.logWriter.Close();
+			this.logWriter = null;
+		}
+	}
+
+	private void CloseTextLog(object state)
+	{
+		bool flag = this.logWriter != null;
+		if (flag)
+		{
+			object syncLogWriter = this.queueLock;
+			lock (syncLogWriter)
+			{
+				// The shared log text is written and cleared under the same lock that guards it,
+				// so no text is written twice or dropped between the two steps.
+				bool flag3 = this.logText.Length != 0;
+				if (flag3)
+				{
+					this.logWriter.Write(this.logText.ToString());
+					this.logText.Clear();
+				}
+			}
+		}
+		bool rtlogSave = this.Session.RTLogSave;
+		if (rtlogSave)
+		{
+			this.pollTimer.Change(5000, 0);
+		}
+	}
+
+	private void ToggleBinLog(object sender, RoutedEventArgs e)
+	{
+		this.Session.RTLogBinSave = !this.Session.RTLogBinSave;
+		bool rtlogBinSave = this.Session.RTLogBinSave;
+		if (rtlogBinSave)
+		{
+			DateTime now = DateTime.Now;
+			string text = now.ToString("yyMMdd_HHmmss");
+			string folder = Directory.GetCurrentDirectory() + "\\Log";
+			if (!Directory.Exists(folder))
+			{
+				Directory.CreateDirectory(folder);
+			}
+			string text2 = folder + "\\RT_Packet_LOG_" + text + ".dat";
+			// FileShare.Read lets other programs read the log while it is being written; Append
+			// adds to a file if one with the same second-resolution name exists.
+			FileStream file = File.Open(text2, FileMode.Append, FileAccess.Write, FileShare.Read);
+			this.binLogWriter = new BinaryWriter(file);
+			this.binLogTimer.Change(5000, 0);
+		}
+		else
+		{
+			this.binLogTimer.Change(-1, 0);
+			this.CloseBinLog(null);
+			bool flag = this.binLogWriter != null;
+			if (flag)
+			{
+				this.binLogWriter.Close();
+				this.binLogWriter = null;
+			}
+		}
+	}
+
+	private void CloseBinLog(object state)
+	{
+		bool flag = this.binLogWriter != null;
+		if (flag)
+		{
+			object syncLogBinWriter = this.binLogLock;
+			lock (syncLogBinWriter)
+			{
+				bool flag3 = this.binLogBuffer.Count != 0;
+				if (flag3)
+				{
+					this.binLogWriter.Write(this.binLogBuffer.ToArray());
+					this.binLogBuffer.Clear();
+				}
+			}
+			// BinaryWriter has no AutoFlush, so each timed pass flushes explicitly.
+			this.binLogWriter.Flush();
+		}
+		bool rtlogBinSave = this.Session.RTLogBinSave;
+		if (rtlogBinSave)
+		{
+			this.binLogTimer.Change(5000, 0);
+		}
+	}
+
+	public bool ShowMessage(string title, string msg)
+	{
+		MessageDialog messageOkWindow = new MessageDialog(title, msg, true);
+		messageOkWindow.Owner = this;
+		bool? flag = messageOkWindow.ShowDialog();
+		// True only when the dialog returned true; null or false both give false.
+		bool flag2 = flag.GetValueOrDefault() == true & flag != null;
+		return flag2;
+	}
+
+	private void ShowPortSettings(object sender, RoutedEventArgs e)
+	{
+		SerialPortSettingsWindow serialPortSettingsWindow = new SerialPortSettingsWindow(this.Session);
+		serialPortSettingsWindow.Owner = this;
+		bool? flag = serialPortSettingsWindow.ShowDialog();
+		bool flag2 = flag.GetValueOrDefault() == true & flag != null && this.Session.OpenStatus;
+		if (flag2)
+		{
+			try
+			{
+				this.Port.DataBits = this.Session.Data;
+				// Values outside 1..3 fall back to StopBits.One; this also stores the corrected
+				// value back into the session.
+				bool flag3 = (int)this.Session.Stop < 1;
+				if (flag3)
+				{
+					this.Session.Stop = StopBits.One;
+				}
+				else
+				{
+					bool flag4 = (int)this.Session.Stop > 3;
+					if (flag4)
+					{
+						this.Session.Stop = StopBits.One;
+					}
+				}
+				this.Port.StopBits = this.Session.Stop;
+				this.Port.Parity = this.Session.Parity;
+				this.Port.RtsEnable = this.Session.RtsEnabled;
+				this.Port.DtrEnable = this.Session.DtrEnabled;
+				this.AppendLog("포트 설정을 변경했어요.");
+			}
+			catch (Exception ex)
+			{
+				this.ShowMessage("에러메시지", ex.Message.Trim());
+			}
+		}
+	}
+
+	private void BaudRateChanged(object sender, SelectionChangedEventArgs e)
+	{
+		bool openStatus = this.Session.OpenStatus;
+		if (openStatus)
+		{
+			try
+			{
+				this.Port.BaudRate = (int)this.BaudComboBox.SelectedValue;
+				this.AppendLog("보레이트를 변경했어요.");
+			}
+			catch (Exception ex)
+			{
+				this.ShowMessage("에러메시지", ex.Message.Trim());
+				// Restores the combo box to the rate the port still has and keeps the session
+				// index in step with it.
+				this.BaudComboBox.SelectedValue = this.Port.BaudRate;
+				this.Session.Baud = this.BaudComboBox.SelectedIndex;
+			}
+		}
+	}
+
+	private void OpenPort(object sender, RoutedEventArgs e)
+	{
+		bool flag = this.PortComboBox.SelectedIndex == -1;
+		if (flag)
+		{
+			this.AppendLog("포트가 선택되지 않았어요.");
+			this.Session.OpenStatus = false;
+		}
+		else
+		{
+			bool flag2 = this.BaudComboBox.SelectedIndex == -1;
+			if (flag2)
+			{
+				this.AppendLog("보레이트가 선택되지 않았어요.");
+				this.Session.OpenStatus = false;
+			}
+			else
+			{
+				try
+				{
+					this.Port.PortName = this.ExtractFirstMatch((string)this.PortComboBox.SelectedValue);
+				}
+				catch (Exception)
+				{
+					this.Session.OpenStatus = false;
+					return;
+				}
+				this.Port.BaudRate = int.Parse(this.BaudComboBox.Text);
+				this.Port.DataBits = this.Session.Data;
+				bool flag3 = (int)this.Session.Stop < 1;
+				if (flag3)
+				{
+					this.Session.Stop = StopBits.One;
+				}
+				else
+				{
+					bool flag4 = (int)this.Session.Stop > 3;
+					if (flag4)
+					{
+						this.Session.Stop = StopBits.One;
+					}
+				}
+				this.Port.StopBits = this.Session.Stop;
+				this.Port.Parity = this.Session.Parity;
+				this.Port.RtsEnable = this.Session.RtsEnabled;
+				this.Port.DtrEnable = this.Session.DtrEnabled;
+				try
+				{
+					this.Port.Open();
+				}
+				catch (Exception ex)
+				{
+					this.AppendLog(ex.Message);
+				}
+				// Open failures are only logged, so IsOpen decides whether the session stays
+				// marked open.
+				bool flag5 = this.Port.IsOpen;
+				if (flag5)
+				{
+					this.PortComboBox.IsEnabled = false;
+					if (this.Session.AutoTerminal)
+					{
+						this.OnConnectClicked(null, null);
+					}
+					// Stores the port label with any trailing parenthesised part and the spaces
+					// before it removed.
+					this.Session.FirmVersionLast = this.RegexReplace(this.PortComboBox.Text, "\\s*\\(.*\\)", "");
+					this.receiveWatch.Reset();
+					this.receiveWatch.Start();
+				}
+				else
+				{
+					this.Session.OpenStatus = false;
+				}
+			}
+		}
+	}
+
+	private void StartReceiving(object sender, RoutedEventArgs e)
+	{
+		bool isOpen = this.Port.IsOpen;
+		if (isOpen)
+		{
+            Thread thread = new Thread(new ThreadStart(this.ReceiveLoop));
+            thread.Start();
+		}
+		this.PortComboBox.IsEnabled = true;
+	}
+
+	private void OnSerialDataReceived(object sender, SerialDataReceivedEventArgs e)
+	{
+		// While the reader thread is running, this handler reads nothing so the two never consume
+		// the same bytes.
+		if (this.ReaderRunning)
+		{
+			this.isReceiving = false;
+			return;
+		}
+		this.isReceiving = true;
+		// The stopwatch is restarted on every chunk, so the timestamp is the gap since the
+		// previous chunk, not the time since the port opened.
+		this.receiveWatch.Stop();
+		double elapsedMilliseconds = this.receiveWatch.ElapsedMilliseconds;
+		this.receiveWatch.Reset();
+		this.receiveWatch.Start();
+		byte[] array = null;
+		bool received;
+		bool flag = !this.Session.isHexReveive;
+		if (flag)
+		{
+			string str2 = this.Port.ReadExisting();
+			array = TextUtil.EncodeText(str2);
+			// In text mode an empty read means nothing arrived; only hex mode adds to RxCntFast.
+			received = !(str2 == "");
+		}
+		else
+		{
+			// Reads only what is buffered now, so a chunk can be empty and is then not queued.
+			array = new byte[this.Port.BytesToRead];
+			this.Port.Read(array, 0, array.Length);
+			this.Session.RxCntFast += (uint)array.Length;
+			received = array.Length != 0;
+		}
+		if (received && array != null)
+		{
+			PendingCommand item = default(PendingCommand);
+			item.Bytes = array;
+			item.Timestamp = elapsedMilliseconds;
+			lock (this.commandQueue)
+			{
+				this.commandQueue.Enqueue(item);
+			}
+			lock (this.HexRecvBuffer)
+			{
+				if (this.Session.RecvHexParse)
+				{
+					foreach (var packetHexViewItem1 in this.HexRecvBuffer)
+					{
+						packetHexViewItem1.DataIn(array);
+					}
+				}
+			}
+			lock (this.TxtRecvBuffer)
+			{
+				if (this.Session.RecvTxtParse)
+				{
+					foreach (var packetHexViewItem2 in this.TxtRecvBuffer)
+					{
+						packetHexViewItem2.DataIn(TextUtil.DecodeText(array));
+					}
+				}
+			}
+			// Signalled only after the chunk is queued and fed to the views, so the consumer never
+			// wakes to an empty queue for this chunk.
+			this.dataAvailable.Set();
+		}
+		this.isReceiving = false;
+		if ((int)TextUtil.RefreshMode != 0)
+		{
+			Thread.Sleep(1);
+		}
+	}
+
+	private void ProcessReceiveQueue()
+	{
+		for (;;)
+		{
+			// Waits for the receive handler to signal; the event is reset before draining, so a
+			// chunk queued during the drain sets it again and is not lost.
+			this.dataAvailable.WaitOne();
+			this.dataAvailable.Reset();
+			// Count is read outside the lock; only this loop dequeues, so a nonzero count cannot
+			// drop to zero before the Dequeue below.
+			while (this.commandQueue.Count != 0)
+			{
+				PendingCommand command;
+				lock (this.commandQueue)
+				{
+					command = this.commandQueue.Dequeue();
+				}
+				if (command.Bytes == null)
+				{
+					continue;
+				}
+				if (!this.IsSending)
+				{
+					lock (this.l1Lock)
+					{
+						// Passes true for the last argument when the gap since the previous chunk
+						// exceeded the previous chunk's transmit time, so this chunk arrived after
+						// an idle line.
+						this.SendBytes(command.Bytes, true, command.Timestamp > this.elapsedSeconds);
+					}
+				}
+				else
+				{
+					this.WriteConsole(TextUtil.DecodeText(command.Bytes));
+				}
+				// Estimated transmit time of this chunk in ms, assuming about 10 bits on the wire
+				// per byte: 100 bytes at 9600 baud gives 1000*100/960, about 104 ms. The next
+				// chunk compares its receive gap against this value.
+				this.elapsedSeconds = (double)(1000 * command.Bytes.Length) / (double)(this.Port.BaudRate / 10);
+			}
+		}
+	}
+
+	private void ResetDisplay(object sender, RoutedEventArgs e)
+	{
+		if (this.IsSending)
+		{
+			this.ClosePort();
+		}
+	}
+}

@@ -1,0 +1,42 @@
+using System;
+using System.Windows;
+using System.Windows.Controls;
+
+public partial class PacketPickerWindow : Window
+{
+    System.Collections.ObjectModel.ObservableCollection<publicType.PacketGroupL0> lv;
+    public PacketPickerWindow(System.Collections.ObjectModel.ObservableCollection<publicType.PacketGroupL0> source)
+    {
+        InitializeComponent();
+
+        lv = source;
+        packetList.DataContext = lv;
+    }
+
+    private void Window_Closed(object sender, EventArgs e)
+    {
+        var mainWindow = this.Owner;
+        if (mainWindow != null)
+        {
+            mainWindow.Activate();
+        }
+    }
+    /// <summary>
+    /// Selecting the row when any child gets focus keeps the highlight on the row being used.
+    /// </summary>
+    private void CompleteListBox_GotFocus(object sender, RoutedEventArgs e)
+    {
+        var listBoxItem = (ListBoxItem)sender;
+        listBoxItem.IsSelected = true;
+    }
+
+    /// <summary>
+    /// Setting DialogResult already closes a window shown with ShowDialog; the explicit Close also
+    /// covers a window opened without it.
+    /// </summary>
+    private void Button1_Click(object sender, RoutedEventArgs e)
+    {
+        DialogResult = true;
+        this.Close();
+    }
+}

@@ -1,0 +1,241 @@
+using System;
+using System.ComponentModel;
+using System.Diagnostics;
+using System.CodeDom.Compiler;
+using System.Runtime.CompilerServices;
+using System.Windows;
+using System.Windows.Markup;
+using System.Windows.Media.Animation;
+using ICSharpCode.AvalonEdit;
+using System.Windows.Threading;
+public class PacketRecvWindow2 : Window, IComponentConnector
+{
+
+    // 关于关闭
+    private publicType.PacketRecvL1 packetRecv;
+
+
+    // 日志内容
+    internal TextEditor LogEditor;
+
+    // 状态文字
+    internal System.Windows.Controls.TextBlock StatusText;
+
+
+    private bool contentLoaded;
+
+    public PacketRecvWindow2(publicType.PacketRecvL1 packetL)
+        : base()
+    {
+
+        this.InitializeComponent();
+        packetRecv = packetL;
+
+    }
+
+    // 初始化 详细信息
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    private void OldSpecInit(object sender, RoutedEventArgs ee)
+    {
+
+        string strMsg;
+        System.DateTime dt;
+
+        this.AppendLog(Module.dp<string>(-1555170549));
+        // 一行一行加
+
+        this.AppendLog(Module.dq<string>(1734601489));
+
+        this.AppendLog(Module.ds<string>(318709328));
+
+        dt = System.DateTime.Now;
+        string str = dt.ToString(Module.dn<string>(264516771));
+        string strPort = Module.dm<string>(698660718);
+        dt = System.DateTime.Now;
+        int num = dt.Millisecond;
+        strMsg = BuildLogLine(str, strPort, num.ToString(Module.dm<string>(241484908)), Module.dq<string>(816941059));
+        strMsg = ConcatPair(strMsg, Module.dq<string>(1541021413));
+        this.AppendLog(strMsg);
+    }
+
+    // 关闭时激活父窗体
+    private void OnWindowClosed(object sender, System.EventArgs e)
+    {
+        if (packetRecv != null)
+        {
+            packetRecv.LostCheck = false;
+        }
+        // 获取父窗体
+        Window window = GetOwnerWindow(this);
+        if (window != null)
+        {
+            ActivateWindow(window);
+        }
+    }
+    // 设置查询日志的信息
+    public void AppendLog(string txt3rd)
+    {
+        // 4rd 的线程访问不到日志控件的值
+        AppendLogState state = new AppendLogState();
+        state.Owner = this;
+        state.text = txt3rd;
+        InvokeOnUi(GetDispatcher(this), new Action(state.AppendAndScroll));
+    }
+
+    // 设置状态文字
+    public void SetStatusText(string txtVerNavigationIDL4)
+    {
+        StatusTextState state = new StatusTextState();
+        state.Owner = this;
+        state.text = txtVerNavigationIDL4;
+        Dispatcher dsp = GetDispatcher(this);
+        InvokeOnUi(dsp, new Action(state.SetTextOnUi));
+    }
+
+
+
+    [GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
+    [DebuggerNonUserCode]
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public void InitializeComponent()
+    {
+        if (contentLoaded)
+        {
+            return;
+        }
+        contentLoaded = true;
+        Uri resourceLocator = MakeUri(Module.dm<string>(1399857945), UriKind.Relative);
+        LoadComponentFrom(this, resourceLocator);
+    }
+
+    [EditorBrowsable(EditorBrowsableState.Never)]
+    [DebuggerNonUserCode]
+    [GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
+    void System.Windows.Markup.IComponentConnector.Connect(int connectionId, object target)
+    {
+        switch (connectionId)
+        {
+            case 1:
+                AddClosedHandler((PacketRecvWindow2)target, new System.EventHandler(OnWindowClosed));
+                AddLoadedHandler((PacketRecvWindow2)target, new RoutedEventHandler(OldSpecInit));
+                return;
+            case 2:
+                LogEditor = (TextEditor)target;
+                return;
+            case 3:
+                StatusText = (System.Windows.Controls.TextBlock)target;
+                return;
+        }
+        contentLoaded = true;
+    }
+
+        internal static string BuildLogLine(string first, string second, string third, string fourth)
+        {
+            return first + second + third + fourth;
+        }
+
+        internal static string ConcatPair(string first, string second)
+        {
+            return first + second;
+        }
+
+        internal static Window GetOwnerWindow(Window window)
+        {
+            return window.Owner;
+        }
+
+        internal static bool ActivateWindow(Window window)
+        {
+            return window.Activate();
+        }
+
+        internal static Dispatcher GetDispatcher(DispatcherObject dispatcherObject)
+        {
+            return dispatcherObject.Dispatcher;
+        }
+
+        internal static void InvokeOnUi(Dispatcher dispatcher, Action action)
+        {
+            dispatcher.Invoke(action);
+        }
+
+        internal static Uri MakeUri(string uriString, UriKind uriKind)
+        {
+            return new Uri(uriString, uriKind);
+        }
+
+        internal static void LoadComponentFrom(object component, Uri resourceLocator)
+        {
+            Application.LoadComponent(component, resourceLocator);
+        }
+
+        internal static void AddClosedHandler(Window window, System.EventHandler handler)
+        {
+            window.Closed += handler;
+        }
+
+        internal static void AddLoadedHandler(FrameworkElement element, RoutedEventHandler handler)
+        {
+            element.Loaded += handler;
+        }
+
+        // 追加日志的状态
+    private sealed class AppendLogState
+    {
+        public PacketRecvWindow2 Owner;
+
+        public string text;
+
+        public AppendLogState()
+        {
+        }
+
+        // 在界面线程追加并滚动到底部
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal void AppendAndScroll()
+        {
+            AppendText(Owner.LogEditor, ConcatText(text, Module.dn<string>(-731875905)));
+            ScrollToEnd(Owner.LogEditor);
+            
+        }
+
+        internal static string ConcatText(string first, string second)
+        {
+            return first + second;
+        }
+
+        internal static void AppendText(TextEditor editor, string value)
+        {
+            editor.AppendText(value);
+        }
+
+        internal static void ScrollToEnd(TextEditor editor)
+        {
+            editor.ScrollToEnd();
+        }
+    }
+
+    private sealed class StatusTextState
+    {
+
+        public PacketRecvWindow2 Owner;
+
+        public string text;
+
+        public StatusTextState()
+        {
+        }
+
+
+        // 设置状态文字内容
+        internal void SetTextOnUi()
+        {
+            SetText(Owner.StatusText, text);
+        }
+
+        internal static void SetText(System.Windows.Controls.TextBlock textBlock, string value)
+        {
+            textBlock.Text = value;
+        }
+    }
+}

@@ -1,0 +1,1123 @@
+using Newtonsoft.Json;
+using System;
+using System.Linq;
+using System.Text.RegularExpressions;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+
+using static publicType;
+
+
+
+public class RecvHexEditorWindow : Window, System.Windows.Markup.IComponentConnector, System.Windows.Markup.IStyleConnector
+{
+    public struct FieldTemplate
+    {
+        public string Label;
+        public string ToolTipText;
+        public RecvHexFieldTypeDef FieldType;
+
+        public FieldTemplate(string label, string toolTipText, RecvHexFieldTypeDef fieldType)
+        {
+            this.Label = label;
+            this.ToolTipText = toolTipText;
+            this.FieldType = fieldType;
+        }
+    }
+
+    internal System.Windows.Controls.WrapPanel ButtonPanel;
+    internal System.Windows.Controls.Grid MainGrid;
+    internal System.Windows.Controls.Grid ContentGrid;
+    internal System.Windows.Controls.Grid SideGrid;
+    internal System.Windows.Controls.Grid ToolbarGrid;
+    internal System.Windows.Controls.ListView HexFieldList;
+    internal System.Windows.Controls.StackPanel DetailPanel;
+    internal System.Windows.Controls.Grid DetailGrid;
+    internal System.Windows.Controls.ComboBox TypeComboBox;
+    internal System.Windows.Controls.TextBox NameTextBox;
+    internal System.Windows.Controls.StackPanel NamePanel;
+    internal System.Windows.Controls.ComboBox LengthComboBox;
+    internal System.Windows.Controls.Grid CheckGrid;
+    internal System.Windows.Controls.TextBox CheckTextBox;
+    internal System.Windows.Controls.StackPanel CheckPanel;
+    internal System.Windows.Controls.StackPanel AuxPanel;
+    internal System.Windows.Controls.Grid ValueGrid;
+    internal System.Windows.Controls.Grid ValueListGrid;
+    internal System.Windows.Controls.ListView ValueNameList;
+    internal System.Windows.Controls.StackPanel ValueNamePanel;
+    internal System.Windows.Controls.Grid ValueNameGrid;
+    internal System.Windows.Controls.Grid ValueNameToolGrid;
+    internal System.Windows.Controls.Grid FifoGrid;
+    internal System.Windows.Controls.Grid FifoToolGrid;
+    internal System.Windows.Controls.ListView FifoList;
+    internal System.Windows.Controls.RadioButton HexRadioButton;
+    internal System.Windows.Controls.RadioButton StringRadioButton;
+    internal System.Windows.Controls.Grid LengthGrid;
+    internal System.Windows.Controls.Label StatusLabel;
+    internal System.Windows.Controls.ComboBox MsgLenComboBox;
+    internal System.Windows.Controls.ComboBox CheckComboBox;
+    internal System.Windows.Controls.StackPanel CustomPanel;
+    internal System.Windows.Controls.ComboBox ConvertComboBox;
+    internal System.Windows.Controls.StackPanel FifoPanel;
+    internal System.Windows.Controls.ComboBox ByteComboBox;
+    internal System.Windows.Controls.TextBox ValueTextBox;
+    internal System.Windows.Controls.TextBox CustomTextBox;
+    internal System.Windows.Controls.TextBox DataTextBox;
+    internal System.Windows.Controls.TextBox ExprTextBox;
+    internal System.Windows.Controls.CheckBox RequiredCheckBox;
+    internal System.Windows.Controls.CheckBox EnabledCheckBox;
+    internal System.Windows.Controls.RadioButton TailRadioButton;
+    internal System.Windows.Controls.RadioButton CustomRadioButton;
+    internal System.Windows.Controls.RadioButton ArrayRadioButton;
+    internal System.Windows.Controls.RadioButton NumberRadioButton;
+    internal System.Windows.Controls.StackPanel ExtraPanel;
+    internal System.Windows.Controls.CheckBox ReverseCheckBox;
+    internal System.Windows.Controls.CheckBox ByteCheckBox;
+    internal System.Windows.Controls.Grid OptionGrid;
+    internal GradientLabelControl PacketSender;
+
+    NotifyingObservableCollection<ValueNameClass> valueNames = new NotifyingObservableCollection<ValueNameClass>();  //枚举
+    NotifyingObservableCollection<RecvFifoClass> fifoItems = new NotifyingObservableCollection<RecvFifoClass>();
+
+    FieldTemplate[] fieldTemplates =
+        {
+                  new FieldTemplate(Module.dm<string>(-601761314),
+                  Module.dl<string>(266049887),
+                RecvHexFieldTypeDef.Head),
+          new FieldTemplate(Module.dl<string>(-1702179985),
+              Module.dq<string>(-1988127215),
+            RecvHexFieldTypeDef.Nummber),
+          new FieldTemplate(Module.dp<string>(-94280658),
+              Module.dm<string>(-1713131810),
+            RecvHexFieldTypeDef.Msgid),
+          new FieldTemplate(Module.dn<string>(-141776714),
+              Module.dq<string>(503088600),
+            RecvHexFieldTypeDef.Msglen),
+          new FieldTemplate(Module.dm<string>(-1144963016),
+              Module.dp<string>(-1663985197),
+            RecvHexFieldTypeDef.CustomByte1),
+
+          new FieldTemplate(Module.dm<string>(-1568146759),
+              Module.dn<string>(1258523655),
+            RecvHexFieldTypeDef.CustomByte2),
+
+          new FieldTemplate(Module.dm<string>(-1991330502),
+              Module.dn<string>(1250137422),
+            RecvHexFieldTypeDef.CustomByte3),
+
+          new FieldTemplate(Module.dn<string>(601163313),
+              Module.dq<string>(-598262933),
+            RecvHexFieldTypeDef.CustomByte4),
+
+          new FieldTemplate(Module.dn<string>(1719766470),
+              Module.dn<string>(1625800552),
+            RecvHexFieldTypeDef.CustomByte8),
+          new FieldTemplate(Module.dm<string>(-1796411267),
+              Module.dp<string>(-1965495744),
+            RecvHexFieldTypeDef.CustomArray),
+
+          new FieldTemplate(Module.dq<string>(881155577),
+              Module.dl<string>(1420277827),
+            RecvHexFieldTypeDef.CustomArrayAny),
+
+
+              new FieldTemplate(Module.dm<string>(427753997),
+              Module.dl<string>(1007183013),
+            RecvHexFieldTypeDef.Check),
+              new FieldTemplate(Module.dp<string>(-395791205),
+              Module.dp<string>(851486480),
+            RecvHexFieldTypeDef.Tail)
+        };
+
+
+
+  
+    PacketRecvL1 recvPacket;  //这个是通讯协议配置文件，存储界面填入的各种值
+
+
+
+    #region set
+  
+
+    public RecvHexEditorWindow(PacketRecvL1 packet)
+    {
+        this.recvPacket = packet;
+        this.InitializeComponent();
+
+        this.HexFieldList.DataContext = this.recvPacket.hexFieldContent;
+
+        this.recvPacket.IsWinShow = true;
+        foreach (FieldTemplate template in this.fieldTemplates)
+        {
+            Button button = new Button();
+            button.Content = template.Label;
+            if (template.ToolTipText != Module.dp<string>(-805674125))
+            {
+                button.ToolTip = template.ToolTipText;
+            }
+            
+            button.Style = this.Resources[Module.dp<string>(715515038)] as Style;
+            button.Tag = template.FieldType;
+            this.ButtonPanel.Children.Add(button);
+            button.Click += new RoutedEventHandler(this.FieldButton_Click);
+        }
+
+        this.DetailPanel.Visibility = Visibility.Collapsed;
+    }
+
+    void Window_Closing(object sender, System.ComponentModel.CancelEventArgs e)
+    {
+        this.recvPacket.IsWinShow = false;
+    }
+
+    void Window_Closed(object sender, EventArgs e)
+    {
+        Window owner = this.Owner;
+        while (owner != null)
+        {
+            owner.Activate();
+            break;
+        }
+    }
+
+    void ItemTextBox_PreviewKeyDown(object sender, KeyEventArgs e)
+    {
+        //监测按键是不是Enter
+        if (e.Key != Key.Return) return;
+        FocusManager.SetFocusedElement(FocusManager.GetFocusScope((TextBox)sender), null);
+        Keyboard.ClearFocus();
+    }
+
+    void TextBox_PreviewKeyDown(object sender, KeyEventArgs e)
+    {
+        //监测按键是不是Enter
+        if (e.Key != Key.Return) return;
+        FocusManager.SetFocusedElement(FocusManager.GetFocusScope((TextBox)sender), null);
+        Keyboard.ClearFocus();
+    }
+
+    #endregion
+
+    void FieldButton_Click(object sender, RoutedEventArgs e)
+    {
+        var fieldType =
+            (RecvHexFieldTypeDef)(sender as Button).Tag;
+
+        var msg = new RecvHexFieldContentL2();
+
+        msg.HexType = fieldType;
+
+        if (msg.IsOnlyOne)
+        {
+            foreach (var item in this.recvPacket.hexFieldContent)
+            {
+                if (item.HexType == fieldType)
+                {
+                    this.ShowStatus(msg.FieldName + Module.dq<string>(-1724840870));
+                    return;
+                }
+            }
+        }
+
+        var append = true;
+
+        for (int i = 0; i < this.recvPacket.hexFieldContent.Count; i++)
+        {
+            var existing = this.recvPacket.hexFieldContent[i];
+            if (msg.FieldWeight < existing.FieldWeight)
+            {
+                this.recvPacket.hexFieldContent.Insert(i, msg);
+                append = false;
+                break;
+
+            }
+        }
+        if (append) this.recvPacket.hexFieldContent.Add(msg);
+
+        this.HexFieldList.Items.Refresh();
+        this.HexFieldList.SelectedItem = msg;
+        this.HexFieldList.ScrollIntoView(msg);
+    }
+
+    void CopyField_Click(object sender, RoutedEventArgs e)
+    {
+        var index = this.HexFieldList.SelectedIndex;
+
+        if (index == -1)
+        {
+            this.ShowStatus(Module.dp<string>(2095946726));
+            return;
+        }
+
+        var msg = JsonConvert.DeserializeObject<RecvHexFieldContentL2>(JsonConvert.SerializeObject(this.recvPacket.hexFieldContent[index]));
+
+        if (msg.IsOnlyOne)
+        {
+            foreach (var item in this.recvPacket.hexFieldContent)
+            {
+                if (item.HexType == msg.HexType)
+                {
+                    this.ShowStatus(msg.FieldName + Module.dq<string>(-1724840870));
+                    return;
+                }
+            }
+        }
+
+        var append = true;
+
+        for (int i = 0; i < this.recvPacket.hexFieldContent.Count; i++)
+        {
+            var existing = this.recvPacket.hexFieldContent[i];
+            if (msg.FieldWeight < existing.FieldWeight)
+            {
+                this.recvPacket.hexFieldContent.Insert(i, msg);
+                append = false;
+                break;
+
+            }
+        }
+        if (append) this.recvPacket.hexFieldContent.Add(msg);
+
+        this.HexFieldList.Items.Refresh();
+        this.HexFieldList.SelectedItem = msg;
+        this.HexFieldList.ScrollIntoView(msg);
+    }
+
+    void DeleteField_Click(object sender, RoutedEventArgs e)
+    {
+        this.recvPacket.hexFieldContent.RemoveAt(this.HexFieldList.SelectedIndex);
+        this.HexFieldList.Items.Refresh();
+
+    }
+
+    void MoveUp_Click(object sender, RoutedEventArgs e)
+    {
+
+        if (this.HexFieldList.SelectedIndex == -1)
+        {
+            ShowStatus(Module.dn<string>(-1149741758));
+            return;
+        }
+
+        if (this.HexFieldList.SelectedIndex == 0)
+        {
+            ShowStatus(Module.dp<string>(1959975284));
+            return;
+        }
+
+        var index = this.HexFieldList.SelectedIndex;
+
+        if (this.recvPacket.hexFieldContent[index].FieldWeight >
+            this.recvPacket.hexFieldContent[index - 1].FieldWeight)
+        {
+            string currentName = this.recvPacket.hexFieldContent[index].FieldName;
+            string previousName = this.recvPacket.hexFieldContent[index - 1].FieldName;
+            ShowStatus(currentName + Module.dq<string>(1643550238) + previousName + Module.dn<string>(2068553546));
+            return;
+        }
+
+        var msg = this.recvPacket.hexFieldContent[index];
+
+        this.recvPacket.hexFieldContent.Move(index, index - 1);
+
+        this.HexFieldList.Items.Refresh();
+        this.HexFieldList.SelectedItem = msg;
+        this.HexFieldList.ScrollIntoView(msg);
+    }
+
+    void MoveDown_Click(object sender, RoutedEventArgs e)
+    {
+
+        if (this.HexFieldList.SelectedIndex == -1)
+        {
+            ShowStatus(Module.dn<string>(-1149741758));
+            return;
+        }
+
+        if (this.HexFieldList.SelectedIndex == this.HexFieldList.Items.Count - 1)
+        {
+            ShowStatus(Module.dn<string>(148306731));
+            return;
+        }
+
+        var index = this.HexFieldList.SelectedIndex;
+
+        if (this.recvPacket.hexFieldContent[index].FieldWeight <
+            this.recvPacket.hexFieldContent[index + 1].FieldWeight)
+        {
+            string currentName = this.recvPacket.hexFieldContent[index].FieldName;
+            string nextName = this.recvPacket.hexFieldContent[index + 1].FieldName;
+            ShowStatus(currentName + Module.dm<string>(-146656570) + nextName + Module.dq<string>(153386396));
+            return;
+        }
+
+        var msg = this.recvPacket.hexFieldContent[index];
+        this.recvPacket.hexFieldContent.Move(index, index + 1);
+
+        this.HexFieldList.Items.Refresh();
+        this.HexFieldList.SelectedItem = msg;
+        this.HexFieldList.ScrollIntoView(msg);
+    }
+
+    void HexFieldList_SelectionChanged(object sender, SelectionChangedEventArgs e)
+    {
+        if (this.HexFieldList.SelectedItem == null)
+        {
+            this.DetailPanel.Visibility = Visibility.Collapsed;
+            this.BindField(null);
+        }
+        else
+        {
+            this.DetailPanel.Visibility = Visibility.Visible;
+            this.BindField((RecvHexFieldContentL2)this.HexFieldList.SelectedItem);
+        }
+    }
+
+    void BindField(RecvHexFieldContentL2 field)
+    {
+        this.FillIndexCombos(this.recvPacket.hexFieldContent);
+        this.FillByteCombo();
+
+        this.DetailGrid.DataContext = field;
+        this.TypeComboBox.DataContext = field;
+        this.NameTextBox.DataContext = field;
+        this.ExtraPanel.DataContext = field;
+        this.ReverseCheckBox.DataContext = field;
+        this.ByteCheckBox.DataContext = field;
+        this.NamePanel.DataContext = field;
+        this.LengthComboBox.DataContext = field;
+        this.CheckGrid.DataContext = field;
+        this.CheckTextBox.DataContext = field;
+
+        if (field == null)
+        {
+            this.valueNames = null;
+            this.fifoItems = null;
+        }
+        else if (field.DataConvert == null)
+        {
+            this.valueNames = null;
+            this.fifoItems = null;
+        }
+        else
+        {
+            this.valueNames = JsonConvert.DeserializeObject<NotifyingObservableCollection<ValueNameClass>>(JsonConvert.SerializeObject(field.DataConvert.VNEnum));
+            if (this.valueNames == null)
+            {
+                this.valueNames = new NotifyingObservableCollection<ValueNameClass>();
+            }
+
+            this.fifoItems = JsonConvert.DeserializeObject<NotifyingObservableCollection<RecvFifoClass>>(JsonConvert.SerializeObject(field.DataConvert.FifoList));
+            if (this.fifoItems == null)
+            {
+                this.fifoItems = new NotifyingObservableCollection<RecvFifoClass>();
+            }
+        }
+
+        this.ValueNameList.DataContext = this.valueNames;
+        this.FifoList.DataContext = this.fifoItems;
+        this.CustomPanel.DataContext = field;
+        this.ConvertComboBox.DataContext = field;
+        this.ByteComboBox.DataContext = field;
+        this.ValueTextBox.DataContext = field;
+        this.CustomTextBox.DataContext = field;
+        this.DataTextBox.DataContext = field;
+        this.ExprTextBox.DataContext = field;
+        this.RequiredCheckBox.DataContext = field;
+        this.EnabledCheckBox.DataContext = field;
+
+        if (field != null)
+        {
+            this.MsgLenComboBox.DataContext = field.MsgLen;
+            this.CheckComboBox.DataContext = field.MsgLen;
+            if (field.MsgLen != null)
+            {
+                this.StatusLabel.Content = Module.dn<string>(1137781954);
+                this.MsgLenComboBox.DataContext = field.MsgLen;
+                this.CheckComboBox.DataContext = field.MsgLen;
+            }
+            else if (field.Check != null)
+            {
+                this.StatusLabel.Content = Module.dl<string>(144558982);
+                this.MsgLenComboBox.DataContext = field.Check;
+                this.CheckComboBox.DataContext = field.Check;
+            }
+        }
+
+        this.LengthGrid.DataContext = field;
+    }
+
+    public void FillIndexCombos(NotifyingObservableCollection<RecvHexFieldContentL2> fields)
+    {
+        int i;
+
+        int count = fields.Count;
+
+        this.MsgLenComboBox.Items.Clear();
+
+        this.CheckComboBox.Items.Clear();
+
+        i = 0;
+        while (true)
+        {
+            if (i >= count) { break; }
+            this.MsgLenComboBox.Items.Add(i);
+            this.CheckComboBox.Items.Add(i);
+            i++;
+        }
+    }
+
+    public void FillByteCombo()
+    {
+        this.ByteComboBox.Items.Clear();
+        this.ByteComboBox.Items.Add((byte)4);
+        this.ByteComboBox.Items.Add((byte)5);
+        this.ByteComboBox.Items.Add((byte)6);
+        this.ByteComboBox.Items.Add((byte)7);
+        this.ByteComboBox.Items.Add((byte)8);
+        this.ByteComboBox.Items.Add((byte)16);
+        this.ByteComboBox.Items.Add((byte)32);
+    }
+
+    public void ShowStatus(string message)
+    {
+        this.Dispatcher.Invoke(new Action(() =>
+        {
+            if (this.PacketSender != null) this.PacketSender.AnimateLabelText(message, 2000u, 2u, 0u, false, "");
+        }));
+    }
+
+    void ListViewItem_GotFocus(object sender, RoutedEventArgs e)
+    {
+        ((ListViewItem)sender).IsSelected = true;
+    }
+
+    void ListBoxItem_GotFocus(object sender, RoutedEventArgs e)
+    {
+        ((ListBoxItem)sender).IsSelected = true;
+    }
+
+    void NameTextBox_PreviewTextInput(object sender, TextCompositionEventArgs e)
+    {
+        if (new Regex(Module.dm<string>(219639080)).IsMatch(e.Text))
+        {
+            e.Handled = true;
+        }
+    }
+
+    void NameTextBox_PreviewExecuted(object sender, ExecutedRoutedEventArgs e)
+    {
+        if (e.Command == ApplicationCommands.Paste)
+        {
+            e.Handled = true;
+        }
+    }
+
+    void ItemTextBox_PreviewExecuted(object sender, ExecutedRoutedEventArgs e)
+    {
+        if (e.Command == ApplicationCommands.Paste)
+        {
+            string text = Clipboard.GetText();
+            if (new Regex(Module.dn<string>(-118335370)).IsMatch(text))
+            {
+                e.Handled = true;
+            }
+        }
+    }
+
+    void HexTextBox_PreviewTextInput(object sender, TextCompositionEventArgs e)
+    {
+        if (new Regex(Module.dp<string>(715714077)).IsMatch(e.Text))
+        {
+            e.Handled = true;
+        }
+    }
+
+    void HexTextBox_PreviewExecuted(object sender, ExecutedRoutedEventArgs e)
+    {
+        if (e.Command == ApplicationCommands.Paste)
+        {
+            string text = Clipboard.GetText();
+            if (new Regex(Module.dl<string>(1177424702)).IsMatch(text))
+            {
+                e.Handled = true;
+            }
+        }
+    }
+
+    void ValueNameUp_Click(object sender, RoutedEventArgs e)
+    {
+        if (this.valueNames == null) return;
+
+        if (this.ValueNameList.SelectedIndex == -1)
+        {
+            this.ShowStatus(Module.dp<string>(-1072830976));
+            return;
+        }
+
+        if (this.ValueNameList.SelectedIndex == 0)
+        {
+            this.ShowStatus(Module.dm<string>(1741709773));
+            return;
+        }
+
+        int index = this.ValueNameList.SelectedIndex;
+        ValueNameClass item = this.valueNames[index];
+        this.valueNames.Move(index, index - 1);
+        this.ValueNameList.Items.Refresh();
+        this.ValueNameList.SelectedItem = item;
+        this.ValueNameList.ScrollIntoView(item);
+    }
+
+    void ValueNameDown_Click(object sender, RoutedEventArgs e)
+    {
+        if (this.valueNames == null) return;
+
+        if (this.ValueNameList.SelectedIndex == -1)
+        {
+            this.ShowStatus(Module.dq<string>(654286825));
+            return;
+        }
+
+        if (this.ValueNameList.SelectedIndex == this.ValueNameList.Items.Count - 1)
+        {
+            this.ShowStatus(Module.dp<string>(-236285056));
+            return;
+        }
+
+        int index = this.ValueNameList.SelectedIndex;
+        ValueNameClass item = this.valueNames[index];
+        this.valueNames.Move(index, index + 1);
+        this.ValueNameList.Items.Refresh();
+        this.ValueNameList.SelectedItem = item;
+        this.ValueNameList.ScrollIntoView(item);
+    }
+
+    void ValueNameAdd_Click(object sender, RoutedEventArgs e)
+    {
+        if (this.valueNames == null) return;
+
+        ulong value = 0ul;
+        if (this.valueNames.Count != 0)
+        {
+            value = this.valueNames.Last().Value + 1ul;
+        }
+
+        ValueNameClass item = new ValueNameClass();
+        item.Value = value;
+        this.valueNames.Add(item);
+        this.ValueNameList.SelectedItem = item;
+        this.ValueNameList.ScrollIntoView(item);
+    }
+
+    void ValueNameClear_Click(object sender, RoutedEventArgs e)
+    {
+        if (this.valueNames == null) return;
+        this.valueNames.Clear();
+    }
+
+    void ValueNameDelete_Click(object sender, RoutedEventArgs e)
+    {
+        if (this.valueNames == null) return;
+
+        int index = this.ValueNameList.SelectedIndex;
+        if (index == -1) return;
+
+        this.valueNames.RemoveAt(index);
+        if (this.valueNames.Count == 0) return;
+
+        if (index < this.valueNames.Count)
+        {
+            this.ValueNameList.SelectedIndex = index;
+        }
+        else
+        {
+            this.ValueNameList.SelectedIndex = this.valueNames.Count - 1;
+        }
+        this.ValueNameList.ScrollIntoView(this.ValueNameList.SelectedItem);
+    }
+
+    void ValueNameSave_Click(object sender, RoutedEventArgs e)
+    {
+        if (this.valueNames.GroupBy(item => item.Value).Any(group => group.Count() > 1))
+        {
+            TextUtil.ShowModalDialog(Module.dn<string>(-663340244), Module.dq<string>(165923841), this);
+            return;
+        }
+
+        if (this.valueNames.Any(item => string.IsNullOrEmpty(item.Name)))
+        {
+            TextUtil.ShowModalDialog(Module.dn<string>(-663340244), Module.dm<string>(-152898343), this);
+            return;
+        }
+
+        var field = this.HexFieldList.SelectedItem as RecvHexFieldContentL2;
+        if (field == null) return;
+        if (field.DataConvert == null) return;
+
+        field.DataConvert.VNEnum = JsonConvert.DeserializeObject<NotifyingObservableCollection<ValueNameClass>>(JsonConvert.SerializeObject(this.valueNames));
+        this.ShowStatus(Module.dm<string>(-2028781140));
+    }
+
+    void FifoUp_Click(object sender, RoutedEventArgs e)
+    {
+        if (this.fifoItems == null) return;
+
+        if (this.FifoList.SelectedIndex == -1)
+        {
+            this.ShowStatus(Module.dl<string>(-1544254677));
+            return;
+        }
+
+        if (this.FifoList.SelectedIndex == 0)
+        {
+            this.ShowStatus(Module.dn<string>(-31138601));
+            return;
+        }
+
+        int index = this.FifoList.SelectedIndex;
+        RecvFifoClass item = this.fifoItems[index];
+        this.fifoItems.Move(index, index - 1);
+        this.FifoList.Items.Refresh();
+        this.FifoList.SelectedItem = item;
+        this.FifoList.ScrollIntoView(item);
+    }
+
+    void FifoDown_Click(object sender, RoutedEventArgs e)
+    {
+        if (this.fifoItems == null) return;
+
+        if (this.FifoList.SelectedIndex == -1)
+        {
+            this.ShowStatus(Module.dq<string>(2044151107));
+            return;
+        }
+
+        if (this.FifoList.SelectedIndex == this.FifoList.Items.Count - 1)
+        {
+            this.ShowStatus(Module.dn<string>(148306731));
+            return;
+        }
+
+        int index = this.FifoList.SelectedIndex;
+        RecvFifoClass item = this.fifoItems[index];
+        this.fifoItems.Move(index, index + 1);
+        this.FifoList.Items.Refresh();
+        this.FifoList.SelectedItem = item;
+        this.FifoList.ScrollIntoView(item);
+    }
+
+    void FifoAdd_Click(object sender, RoutedEventArgs e)
+    {
+        if (this.fifoItems == null) return;
+
+        string name = Module.dl<string>(1025593242);
+        if (this.fifoItems.Count != 0)
+        {
+            name = TextUtil.IncrementTrailingNumber(this.fifoItems.Last().name);
+        }
+
+        RecvFifoClass item = new RecvFifoClass();
+        item.name = name;
+        this.fifoItems.Add(item);
+        this.FifoList.SelectedItem = item;
+        this.FifoList.ScrollIntoView(item);
+    }
+
+    void FifoClear_Click(object sender, RoutedEventArgs e)
+    {
+        if (this.fifoItems == null) return;
+        this.fifoItems.Clear();
+    }
+
+    void FifoDelete_Click(object sender, RoutedEventArgs e)
+    {
+        if (this.fifoItems == null) return;
+
+        int index = this.FifoList.SelectedIndex;
+        if (index == -1) return;
+
+        this.fifoItems.RemoveAt(index);
+        if (this.fifoItems.Count == 0) return;
+
+        if (index < this.fifoItems.Count)
+        {
+            this.FifoList.SelectedIndex = index;
+        }
+        else
+        {
+            this.FifoList.SelectedIndex = this.fifoItems.Count - 1;
+        }
+        this.FifoList.ScrollIntoView(this.FifoList.SelectedItem);
+    }
+
+    void FocusFifoExpression(RecvFifoClass item)
+    {
+        TextBox textBox = ImageTreeFinder.FindNamedElement<TextBox>((ListViewItem)this.FifoList.ItemContainerGenerator.ContainerFromItem(item), Module.dq<string>(1555788123));
+        if (textBox != null)
+        {
+            textBox.Focus();
+            textBox.SelectAll();
+        }
+    }
+
+    void FifoSave_Click(object sender, RoutedEventArgs e)
+    {
+        foreach (RecvFifoClass item in this.fifoItems)
+        {
+            ExpErrType error = TextUtil.ValidateExpression(item.expression);
+            if (error == ExpErrType.ErrNull)
+            {
+                item.expression = "";
+            }
+            else if (error == ExpErrType.ErrWithOutX)
+            {
+                TextUtil.ShowModalDialog(Module.dp<string>(-590897973), Module.dp<string>(-53045161) + item.expression + Module.dl<string>(-1599099309), this);
+                this.FocusFifoExpression(item);
+                return;
+            }
+            else if (error == ExpErrType.ErrHasError)
+            {
+                TextUtil.ShowModalDialog(Module.dl<string>(1402124968), Module.dl<string>(836941324) + item.expression + Module.dm<string>(-1895567499), this);
+                this.FocusFifoExpression(item);
+                return;
+            }
+        }
+
+        var field = this.HexFieldList.SelectedItem as RecvHexFieldContentL2;
+        if (field != null && field.DataConvert != null)
+        {
+            field.DataConvert.FifoList = JsonConvert.DeserializeObject<NotifyingObservableCollection<RecvFifoClass>>(JsonConvert.SerializeObject(this.fifoItems));
+            this.ShowStatus(Module.dm<string>(-2028781140));
+        }
+    }
+
+    bool _contentLoaded;
+
+    [System.Diagnostics.DebuggerNonUserCode]
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
+    public void InitializeComponent()
+    {
+        if (this._contentLoaded)
+        {
+            return;
+        }
+        this._contentLoaded = true;
+        System.Uri resourceLocater
+            = new System.Uri(Module.dq<string>(-1311702556), System.UriKind.Relative);
+
+        System.Windows.Application.LoadComponent(this, resourceLocater);
+    }
+
+    [System.Diagnostics.DebuggerNonUserCode()]
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
+    [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Never)]
+    void System.Windows.Markup.IComponentConnector.Connect(int connectionId, object target)
+    {
+        switch (connectionId)
+        {
+            case 1:
+                ((RecvHexEditorWindow)(target)).Closing += new System.ComponentModel.CancelEventHandler(this.Window_Closing);
+                ((RecvHexEditorWindow)(target)).Closed += new System.EventHandler(this.Window_Closed);
+                return;
+            case 5:
+                this.ButtonPanel = ((System.Windows.Controls.WrapPanel)(target));
+                return;
+            case 6:
+                ((Button)(target)).Click += new System.Windows.RoutedEventHandler(this.MoveUp_Click);
+                return;
+            case 7:
+                ((Button)(target)).Click += new System.Windows.RoutedEventHandler(this.MoveDown_Click);
+                return;
+            case 8:
+                ((Button)(target)).Click += new System.Windows.RoutedEventHandler(this.CopyField_Click);
+                return;
+            case 9:
+                this.MainGrid = ((System.Windows.Controls.Grid)(target));
+                return;
+            case 10:
+                this.ContentGrid = ((System.Windows.Controls.Grid)(target));
+                return;
+            case 11:
+                this.SideGrid = ((System.Windows.Controls.Grid)(target));
+                return;
+            case 12:
+                this.ToolbarGrid = ((System.Windows.Controls.Grid)(target));
+                return;
+            case 13:
+                this.HexFieldList = ((System.Windows.Controls.ListView)(target));
+                this.HexFieldList.SelectionChanged += new System.Windows.Controls.SelectionChangedEventHandler(this.HexFieldList_SelectionChanged);
+                return;
+            case 16:
+                this.DetailPanel = ((System.Windows.Controls.StackPanel)(target));
+                return;
+            case 17:
+                this.DetailGrid = ((System.Windows.Controls.Grid)(target));
+                return;
+            case 18:
+                this.TypeComboBox = ((System.Windows.Controls.ComboBox)(target));
+                return;
+            case 19:
+                this.NameTextBox = ((System.Windows.Controls.TextBox)(target));
+                this.NameTextBox.PreviewTextInput += new System.Windows.Input.TextCompositionEventHandler(this.NameTextBox_PreviewTextInput);
+                this.NameTextBox.PreviewKeyDown += new System.Windows.Input.KeyEventHandler(this.TextBox_PreviewKeyDown);
+                this.NameTextBox.AddHandler(
+                    System.Windows.Input.CommandManager.PreviewExecutedEvent,
+                    new System.Windows.Input.ExecutedRoutedEventHandler(this.NameTextBox_PreviewExecuted));
+                return;
+            case 20:
+                this.NamePanel = ((System.Windows.Controls.StackPanel)(target));
+                return;
+            case 21:
+                this.LengthComboBox = ((System.Windows.Controls.ComboBox)(target));
+                return;
+            case 22:
+                this.CheckGrid = ((System.Windows.Controls.Grid)(target));
+                return;
+            case 23:
+                this.CheckTextBox = ((System.Windows.Controls.TextBox)(target));
+                this.CheckTextBox.PreviewKeyDown += new System.Windows.Input.KeyEventHandler(this.TextBox_PreviewKeyDown);
+                return;
+            case 24:
+                this.CheckPanel = ((System.Windows.Controls.StackPanel)(target));
+                return;
+            case 25:
+                this.AuxPanel = ((System.Windows.Controls.StackPanel)(target));
+                return;
+            case 26:
+                ((Button)(target)).Click += new System.Windows.RoutedEventHandler(this.ValueNameClear_Click);
+                return;
+            case 27:
+                ((Button)(target)).Click += new System.Windows.RoutedEventHandler(this.ValueNameUp_Click);
+                return;
+            case 28:
+                ((Button)(target)).Click += new System.Windows.RoutedEventHandler(this.ValueNameDown_Click);
+                return;
+            case 29:
+                ((Button)(target)).Click += new System.Windows.RoutedEventHandler(this.ValueNameAdd_Click);
+                return;
+            case 30:
+                ((Button)(target)).Click += new System.Windows.RoutedEventHandler(this.ValueNameDelete_Click);
+                return;
+            case 31:
+                this.ValueGrid = ((System.Windows.Controls.Grid)(target));
+                return;
+            case 32:
+                this.ValueListGrid = ((System.Windows.Controls.Grid)(target));
+                return;
+            case 33:
+                this.ValueNameList = ((System.Windows.Controls.ListView)(target));
+                return;
+            case 36:
+                ((Button)(target)).Click += new System.Windows.RoutedEventHandler(this.ValueNameSave_Click);
+                return;
+            case 37:
+                this.ValueNamePanel = ((System.Windows.Controls.StackPanel)(target));
+                return;
+            case 38:
+                ((Button)(target)).Click += new System.Windows.RoutedEventHandler(this.FifoClear_Click);
+                return;
+            case 39:
+                ((Button)(target)).Click += new System.Windows.RoutedEventHandler(this.FifoUp_Click);
+                return;
+            case 40:
+                ((Button)(target)).Click += new System.Windows.RoutedEventHandler(this.FifoDown_Click);
+                return;
+            case 41:
+                ((Button)(target)).Click += new System.Windows.RoutedEventHandler(this.FifoAdd_Click);
+                return;
+            case 42:
+                ((Button)(target)).Click += new System.Windows.RoutedEventHandler(this.FifoDelete_Click);
+                return;
+            case 43:
+                this.ValueNameGrid = ((System.Windows.Controls.Grid)(target));
+                return;
+            case 44:
+                this.ValueNameToolGrid = ((System.Windows.Controls.Grid)(target));
+                return;
+            case 45:
+                this.FifoGrid = ((System.Windows.Controls.Grid)(target));
+                return;
+            case 46:
+                this.FifoToolGrid = ((System.Windows.Controls.Grid)(target));
+                return;
+            case 47:
+                this.FifoList = ((System.Windows.Controls.ListView)(target));
+                return;
+            case 50:
+                ((Button)(target)).Click += new System.Windows.RoutedEventHandler(this.FifoSave_Click);
+                return;
+            case 51:
+                this.HexRadioButton = ((System.Windows.Controls.RadioButton)(target));
+                return;
+            case 52:
+                this.StringRadioButton = ((System.Windows.Controls.RadioButton)(target));
+                return;
+            case 53:
+                this.LengthGrid = ((System.Windows.Controls.Grid)(target));
+                return;
+            case 54:
+                this.StatusLabel = ((System.Windows.Controls.Label)(target));
+                return;
+            case 55:
+                this.MsgLenComboBox = ((System.Windows.Controls.ComboBox)(target));
+                return;
+            case 56:
+                this.CheckComboBox = ((System.Windows.Controls.ComboBox)(target));
+                return;
+            case 57:
+                this.CustomPanel = ((System.Windows.Controls.StackPanel)(target));
+                return;
+            case 58:
+                this.ConvertComboBox = ((System.Windows.Controls.ComboBox)(target));
+                return;
+            case 59:
+                this.FifoPanel = ((System.Windows.Controls.StackPanel)(target));
+                return;
+            case 60:
+                this.ByteComboBox = ((System.Windows.Controls.ComboBox)(target));
+                return;
+            case 61:
+                this.ValueTextBox = ((System.Windows.Controls.TextBox)(target));
+
+                this.ValueTextBox.PreviewTextInput += new System.Windows.Input.TextCompositionEventHandler(this.HexTextBox_PreviewTextInput);
+
+                this.ValueTextBox.PreviewKeyDown += new System.Windows.Input.KeyEventHandler(this.TextBox_PreviewKeyDown);
+
+                this.ValueTextBox.AddHandler(
+                    System.Windows.Input.CommandManager.PreviewExecutedEvent,
+                    new System.Windows.Input.ExecutedRoutedEventHandler(this.HexTextBox_PreviewExecuted));
+                return;
+            case 62:
+                this.CustomTextBox = ((System.Windows.Controls.TextBox)(target));
+                return;
+            case 63:
+                this.DataTextBox = ((System.Windows.Controls.TextBox)(target));
+
+                this.DataTextBox.PreviewTextInput += new System.Windows.Input.TextCompositionEventHandler(this.HexTextBox_PreviewTextInput);
+
+                this.DataTextBox.PreviewKeyDown += new System.Windows.Input.KeyEventHandler(this.TextBox_PreviewKeyDown);
+
+                this.DataTextBox.AddHandler(
+                    System.Windows.Input.CommandManager.PreviewExecutedEvent,
+                    new System.Windows.Input.ExecutedRoutedEventHandler(this.HexTextBox_PreviewExecuted));
+                return;
+            case 64:
+                this.ExprTextBox = ((System.Windows.Controls.TextBox)(target));
+
+                this.ExprTextBox.PreviewTextInput += new System.Windows.Input.TextCompositionEventHandler(this.HexTextBox_PreviewTextInput);
+
+                this.ExprTextBox.PreviewKeyDown += new System.Windows.Input.KeyEventHandler(this.TextBox_PreviewKeyDown);
+
+                this.ExprTextBox.AddHandler(
+                    System.Windows.Input.CommandManager.PreviewExecutedEvent,
+                    new System.Windows.Input.ExecutedRoutedEventHandler(this.HexTextBox_PreviewExecuted));
+                return;
+            case 65:
+                this.RequiredCheckBox = ((System.Windows.Controls.CheckBox)(target));
+                return;
+            case 66:
+                this.EnabledCheckBox = ((System.Windows.Controls.CheckBox)(target));
+                return;
+            case 67:
+                this.TailRadioButton = ((System.Windows.Controls.RadioButton)(target));
+                return;
+            case 68:
+                this.CustomRadioButton = ((System.Windows.Controls.RadioButton)(target));
+                return;
+            case 69:
+                this.ArrayRadioButton = ((System.Windows.Controls.RadioButton)(target));
+                return;
+            case 70:
+                this.NumberRadioButton = ((System.Windows.Controls.RadioButton)(target));
+                return;
+            case 71:
+                this.ExtraPanel = ((System.Windows.Controls.StackPanel)(target));
+                return;
+            case 72:
+                this.ReverseCheckBox = ((System.Windows.Controls.CheckBox)(target));
+                return;
+            case 73:
+                this.ByteCheckBox = ((System.Windows.Controls.CheckBox)(target));
+                return;
+            case 74:
+                this.OptionGrid = ((System.Windows.Controls.Grid)(target));
+                return;
+            case 75:
+                this.PacketSender = ((GradientLabelControl)(target));
+                return;
+        }
+        this._contentLoaded = true;
+    }
+
+    [System.Diagnostics.DebuggerNonUserCode()]
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
+    [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Never)]
+    void System.Windows.Markup.IStyleConnector.Connect(int connectionId, object target)
+    {
+        if (connectionId == 2)
+        {
+            System.Windows.EventSetter eventSetter = new System.Windows.EventSetter();
+            eventSetter.Event = System.Windows.UIElement.GotFocusEvent;
+
+            eventSetter.Handler = new RoutedEventHandler(this.ListViewItem_GotFocus);
+
+            ((System.Windows.Style)(target)).Setters.Add(eventSetter);
+            return;
+        }
+        if (connectionId == 3)
+        {
+            System.Windows.EventSetter eventSetter = new System.Windows.EventSetter();
+            eventSetter.Event = System.Windows.UIElement.GotFocusEvent;
+
+            eventSetter.Handler = new RoutedEventHandler(this.ListViewItem_GotFocus);
+
+            ((System.Windows.Style)(target)).Setters.Add(eventSetter);
+            return;
+        }
+        if (connectionId == 4)
+        {
+            System.Windows.EventSetter eventSetter = new System.Windows.EventSetter();
+            eventSetter.Event = System.Windows.UIElement.GotFocusEvent;
+
+            eventSetter.Handler = new RoutedEventHandler(this.ListBoxItem_GotFocus);
+
+            ((System.Windows.Style)(target)).Setters.Add(eventSetter);
+            return;
+        }
+        if (connectionId == 14)
+        {
+            ((System.Windows.Controls.TextBox)(target)).PreviewKeyDown += new System.Windows.Input.KeyEventHandler(this.ItemTextBox_PreviewKeyDown);
+            return;
+        }
+        if (connectionId == 15)
+        {
+            ((System.Windows.Controls.Button)(target)).Click += new System.Windows.RoutedEventHandler(this.DeleteField_Click);
+            return;
+        }
+        if (connectionId == 34)
+        {
+            ((System.Windows.Controls.TextBox)(target)).PreviewKeyDown += new System.Windows.Input.KeyEventHandler(this.ItemTextBox_PreviewKeyDown);
+            return;
+        }
+        if (connectionId == 35)
+        {
+            ((System.Windows.Controls.TextBox)(target)).PreviewKeyDown += new System.Windows.Input.KeyEventHandler(this.ItemTextBox_PreviewKeyDown);
+            return;
+        }
+        if (connectionId == 48)
+        {
+            ((System.Windows.Controls.TextBox)(target)).PreviewKeyDown += new System.Windows.Input.KeyEventHandler(this.ItemTextBox_PreviewKeyDown);
+            return;
+        }
+        if (connectionId == 49)
+        {
+            ((System.Windows.Controls.TextBox)(target)).PreviewKeyDown += new System.Windows.Input.KeyEventHandler(this.ItemTextBox_PreviewKeyDown);
+            ((System.Windows.Controls.TextBox)(target)).AddHandler(
+                System.Windows.Input.CommandManager.PreviewExecutedEvent,
+                new System.Windows.Input.ExecutedRoutedEventHandler(this.ItemTextBox_PreviewExecuted));
+            return;
+        }
+    }
+}

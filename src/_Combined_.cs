@@ -1,0 +1,230 @@
+using System;
+using System.Text;
+using System.Text.RegularExpressions;
+using System.Windows;
+using System.Windows.Data;
+using System.Globalization;
+using System.ComponentModel;
+using System.Windows.Controls;
+using System.Runtime.CompilerServices;
+using System.Drawing;
+
+/// <summary>
+/// Multi-binding converter: value[0] is a bit width (byte), value[1] the register value (uint);
+/// output is hex text padded to that width.
+/// </summary>
+public class NumberFormatMultiConverter : IMultiValueConverter
+{
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public object Convert(object[] value, Type targetType, object parameter, CultureInfo culture)
+    {
+        byte totalBytesTo____22_6_2=0;
+        uint bytesBitsOne_step_6=0;
+        byte isDoubleSpaceInsert_2_0=0;
+        string returnModeValue = "";
+        if (value[0] != DependencyProperty.UnsetValue && value[1] != DependencyProperty.UnsetValue)
+        {
+            // Unboxing casts require the bound values to be exactly byte and uint; an int or other
+            // boxed type throws InvalidCastException.
+            totalBytesTo____22_6_2 = (byte)value[0];
+            bytesBitsOne_step_6 = (uint)value[1];
+
+            // Widths 4 through 8 all print as two hex digits from the low byte; 16 and 32 print
+            // four and eight digits. Any other width yields an empty string.
+            if (totalBytesTo____22_6_2 >= 4 && totalBytesTo____22_6_2 <= 8)
+            {
+                // Truncates to the low byte, so 0x1234 at width 8 shows as "0x34".
+                isDoubleSpaceInsert_2_0 = (byte)bytesBitsOne_step_6;
+                returnModeValue = string.Format("0x{0:X2}", isDoubleSpaceInsert_2_0);
+            }
+            else if (totalBytesTo____22_6_2 == 16)
+            {
+
+                returnModeValue = string.Format("0x{0:X4}", (ushort)bytesBitsOne_step_6);
+            }
+            else if (totalBytesTo____22_6_2 == 32)
+            {
+                returnModeValue = string.Format("0x{0:X8}", bytesBitsOne_step_6);
+            }
+
+            return returnModeValue;
+        }
+
+
+        return returnModeValue;
+    }
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public object[] ConvertBack(object value, Type[] targetType, object parameter, CultureInfo culture)
+    {
+        string binaryStr = null;
+        uint returnValue = 0;
+
+        // The string cast throws if the target pushes back a non-string value.
+        if (value != null && (string)value != "")
+        {
+
+            // Strips every "0b" or "0x" anywhere in the text, not just a leading prefix, and the
+            // rest is still parsed as hex.
+            binaryStr = Regex.Replace((string)value, "0[bx]", "");
+            if (binaryStr.Length > 8)
+            {
+
+                // Keeps the first eight hex digits so the result fits in 32 bits; "0x123456789"
+                // parses as 0x12345678.
+                binaryStr = binaryStr.Substring(0, 8);
+            }
+        }
+
+
+        // Null or empty text makes ToUInt32 return 0; unparsable text is caught and also sends 0.
+        try
+        {
+            returnValue = System.Convert.ToUInt32(binaryStr, 16);
+            // Only the value slot is written back; the bit width source is left unchanged.
+            return new object[] { Binding.DoNothing, returnValue };
+        }
+        catch
+        {
+            return new object[] { Binding.DoNothing, returnValue };
+        }
+
+        
+    }
+}
+
+
+
+
+
+public class EnumDescriptionConverter : IValueConverter
+{
+    private string GetDescription(Enum value)
+    {
+
+        // GetField returns null for combined flag values or undefined numbers, and the resulting
+        // exception ends in null.
+        object[] attributes = value.GetType().GetField(value.ToString()).GetCustomAttributes(false);
+
+
+        // Assumes the first attribute on the enum field is a DescriptionAttribute; any other
+        // attribute type throws, which Convert catches and turns into null.
+        return attributes.Length == 0 ? value.ToString() : (attributes[0] as DescriptionAttribute).Description;
+    }
+
+    object IValueConverter.Convert(object value, Type targetType, object parameter, CultureInfo culture)
+    {
+        string finalValue = null;
+        if (value == null)
+            return null;
+        if (value.GetType().IsEnum == false)
+            return null;
+        try
+        {
+            Enum enumVal = (Enum)value;
+            finalValue = GetDescription(enumVal);
+        }
+        catch
+        {
+            finalValue = null;
+        }
+        return finalValue;
+    }
+
+    object IValueConverter.ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+    {
+        return string.Empty;
+    }
+}
+public class StringPresenceConverter : IValueConverter
+{
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+    {
+        if (value != null)
+        {
+
+            // The "<UnSet>" placeholder is shown as blank text.
+            return (string)value == "<UnSet>" ? "" : (string)value;
+        }
+        return "";
+    }
+
+    public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+    {
+
+        return DependencyProperty.UnsetValue;
+    }
+}
+public class BitFlagLabelConverter : IMultiValueConverter
+{
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public object Convert(object[] value, Type targetType, object parameter, CultureInfo culture)
+    {
+        byte totalBytesTo____22_6_2 = 0;
+        uint bytesBitsOne_step_6 = 0;
+        string returnValue = "";
+
+
+        if (value[0] != DependencyProperty.UnsetValue && value[1] != DependencyProperty.UnsetValue)
+        {
+            totalBytesTo____22_6_2 = (byte)value[0];
+            bytesBitsOne_step_6 = (uint)value[1];
+            returnValue = "Size: " + totalBytesTo____22_6_2.ToString();
+
+            // Lists set bits from the highest down, e.g. width 8 with 0x05 gives "Size: 8, Bit2,
+            // Bit0".
+            for (int i = 31; i >= 0; i--)
+            {
+
+                if ((bytesBitsOne_step_6 & (1L<<i)) != 0)
+                {
+                    returnValue = returnValue + ", ";
+                    if (i == 0)
+                    {
+                        returnValue = returnValue + "Bit0";
+                    }
+                    else if (i == 1)
+                    {
+                        returnValue = returnValue + "Bit1";
+                    }
+                    else
+                    {
+                        returnValue = returnValue + "Bit" + i.ToString();
+                    }
+                }
+
+            }
+
+        }
+
+        return returnValue;
+    }
+
+
+
+    public object[] ConvertBack(object value, Type[] targetType, object parameter, CultureInfo culture)
+    {
+
+
+
+        return new object[] { Binding.DoNothing, Binding.DoNothing };
+
+    }
+
+
+}
+public class BoolToScrollBarVisibilityConverter : IValueConverter
+{
+    public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+    {
+        // True hides the scrollbar; a null or non-bool value throws.
+        return (bool)value ? ScrollBarVisibility.Hidden : ScrollBarVisibility.Visible;
+    }
+
+    public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+    {
+
+        return Binding.DoNothing;
+    }
+}
