@@ -3,7 +3,7 @@ using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Resources;
-using static publicType;
+using publicType;
 
 public partial class BitmaskEditor : UserControl
 {

@@ -1,5 +1,4 @@
 using Dragablz;
-using publicClass;
 using System;
 using System.Collections;
 using System.Collections.Generic;

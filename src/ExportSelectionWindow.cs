@@ -4,7 +4,7 @@ using System.IO;
 using System.Windows;
 using System.Windows.Controls;
 using Newtonsoft.Json;
-using static publicType;
+using publicType;
 
 /// <summary>
 /// ExportSelectionWindow.xaml 的交互逻辑

@@ -1,7 +1,7 @@
 using System;
 using System.Windows;
 using System.Windows.Input;
-using static publicType;
+using publicType;
 
 /// <summary>
 /// GroupNameEditWindow.xaml 的交互逻辑

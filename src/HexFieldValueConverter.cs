@@ -4,7 +4,7 @@ using System.Text;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
-using static publicType;
+using publicType;
 
 /// <summary>
 /// Converts a field's raw bytes to a double for display and back; the binding parameter must be the

@@ -2,7 +2,7 @@ using System;
 using System.Collections.ObjectModel;
 using System.Windows;
 using System.Windows.Controls;
-using static publicType;
+using publicType;
 
 public partial class PacketGroupWindow : Window {
     /// <summary>

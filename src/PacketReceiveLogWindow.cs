@@ -1,6 +1,6 @@
 using System;
 using System.Windows;
-using static publicType;
+using publicType;
 
 public partial class PacketReceiveLogWindow : Window {
     private PacketRecvL1 MyPacketRecvL1;

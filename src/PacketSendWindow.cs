@@ -1,7 +1,7 @@
 using System;
 using System.Windows;
 using System.Windows.Input;
-using static publicType;
+using publicType;
 
 public partial class PacketSendWindow : Window {
     private PacketSendL1 MyPacketSendL1;

@@ -2,7 +2,7 @@ using System;
 using System.IO.Ports;
 using Newtonsoft.Json;
 using Microsoft.Win32;  //使用注册表所需的命名空间
-using static publicType;
+using publicType;
 
 public static class RegistrySettings
 {

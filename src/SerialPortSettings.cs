@@ -5,7 +5,7 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Windows;
-using static publicType;
+using publicType;
 
 /// <summary>
 /// Holds one terminal's settings and live state. Setters go through Set so bound views are

@@ -5,7 +5,7 @@ using System.Windows.Data;
 using System.Globalization;
 using System.Windows.Controls;
 using System.Net.Sockets;
-using static RenteVia.publicType;
+using publicType;
 using System.Security.Cryptography;
 using System.Management;
 /// <summary>

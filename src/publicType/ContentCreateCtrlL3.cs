@@ -141,8 +141,8 @@ namespace publicType
                     {
                         Switch = new ControlSwitchSetL4();
                         // A new switch defaults to on = 1 and off = 0.
-                        Switch.On = 1uL;
-                        Switch.Off = 0uL;
+                        Switch.On = 1;
+                        Switch.Off = 0;
                     }
                     else
                     {

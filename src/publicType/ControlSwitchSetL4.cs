@@ -1,4 +1,3 @@
-using JR;
 using System;
 using System.Diagnostics.CodeAnalysis;
 using System.Runtime.CompilerServices;

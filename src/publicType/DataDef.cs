@@ -81,13 +81,13 @@ namespace publicType
                 // timespan1 is copied from the StrData timer on each StrData assignment and is not
                 // measured here. Number therefore publishes in step with StrData and needs StrData
                 // to be set before it.
-                if (RefreshConfig.CurrentRefreshMode == RefreshSet.Delay)
+                if (TextUtil.RefreshMode == RefreshSet.Delay)
                 {
                     // Once the threshold is reached, the Hard variant notifies even when the value
                     // is unchanged, so the view refreshes at least once per threshold window.
                     // Resetting timespan1 to 0 allows at most one notification until StrData is
                     // assigned again.
-                    if (timespan1 >= RefreshConfig.RefreshThreshold)
+                    if (timespan1 >= TextUtil.RefreshInterval)
                     {
                         this.MutateVerboseHard(ref _Number, value, RaisePropertyChanged());
                         timespan1 = 0;
@@ -99,7 +99,7 @@ namespace publicType
                     return;
                 }
                 // Limit mode notifies on every real change, with no time throttling.
-                if (RefreshConfig.CurrentRefreshMode == RefreshSet.Limit)
+                if (TextUtil.RefreshMode == RefreshSet.Limit)
                 {
                     this.MutateVerbose(ref _Number, value, RaisePropertyChanged());
                     return;
@@ -116,8 +116,8 @@ namespace publicType
         /// Both accumulators start at the threshold, so the first assignment in Delay mode
         /// publishes at once.
         /// </summary>
-        double timespan = RefreshConfig.RefreshThreshold;
-        double timespan1 = RefreshConfig.RefreshThreshold;
+        double timespan = TextUtil.RefreshInterval;
+        double timespan1 = TextUtil.RefreshInterval;
         [Newtonsoft.Json.JsonIgnore]
         public String StrData
         {
@@ -133,9 +133,9 @@ namespace publicType
                 timespan1 = timespan;
                 swRefresh.Reset();
                 swRefresh.Start();
-                if (RefreshConfig.CurrentRefreshMode == RefreshSet.Delay)
+                if (TextUtil.RefreshMode == RefreshSet.Delay)
                 {
-                    if (timespan < RefreshConfig.RefreshThreshold)
+                    if (timespan < TextUtil.RefreshInterval)
                     {
                         _StrData = value;
                         return;
@@ -146,7 +146,7 @@ namespace publicType
                     timespan = 0;
                     return;
                 }
-                if (RefreshConfig.CurrentRefreshMode == RefreshSet.Limit)
+                if (TextUtil.RefreshMode == RefreshSet.Limit)
                 {
                     this.MutateVerbose(ref _StrData, value, RaisePropertyChanged());
                     return;
@@ -218,13 +218,14 @@ namespace publicType
     }
     public static class NotifyPropertyChangedExtension
     {
-        public static void MutateVerbose<TField>(this System.ComponentModel.INotifyPropertyChanged instance, ref TField field, TField newValue, Action<System.ComponentModel.PropertyChangedEventArgs> raise, [System.Runtime.CompilerServices.CallerMemberName] string propertyName = null)
+        public static bool MutateVerbose<TField>(this System.ComponentModel.INotifyPropertyChanged instance, ref TField field, TField newValue, Action<System.ComponentModel.PropertyChangedEventArgs> raise, [System.Runtime.CompilerServices.CallerMemberName] string propertyName = null)
         {
             // An equal value is dropped without raising an event, so bindings do not refresh for
             // repeats.
-            if (EqualityComparer<TField>.Default.Equals(field, newValue)) return;
+            if (EqualityComparer<TField>.Default.Equals(field, newValue)) return false;
             field = newValue;
             raise?.Invoke(new System.ComponentModel.PropertyChangedEventArgs(propertyName));
+            return true;
         }
         /// <summary>
         /// Always assigns and raises, even for an equal value. Use this where a refresh must be

@@ -1,7 +1,4 @@
-using BinConvert;
-using ColorSetting;
 using Dragablz;
-using RenteVia.Pub;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;

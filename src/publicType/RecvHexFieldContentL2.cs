@@ -255,13 +255,13 @@ namespace publicType
             // view.
             set
             {
-                if (RefreshConfig.CurrentRefreshMode == RefreshSet.Auto)
+                if (TextUtil.RefreshMode == RefreshSet.Auto)
                 {
                     this.MutateVerbose(ref _Number, value, RaisePropertyChanged());
                 }
-                else if (RefreshConfig.CurrentRefreshMode == RefreshSet.Delay)
+                else if (TextUtil.RefreshMode == RefreshSet.Delay)
                 {
-                    if (this.timespan1 >= RefreshConfig.RefreshThreshold)
+                    if (this.timespan1 >= TextUtil.RefreshInterval)
                     {
                         this.MutateVerboseHard(ref _Number, value, RaisePropertyChanged());
                         // Resets its own counter only; timespan1 is refilled from timespan on the
@@ -319,16 +319,16 @@ namespace publicType
                 swRefresh.Reset();
                 swRefresh.Start();
 
-                if (RefreshConfig.CurrentRefreshMode == RefreshSet.Auto)
+                if (TextUtil.RefreshMode == RefreshSet.Auto)
                 {
                     this.MutateVerbose(ref _HexData, value, RaisePropertyChanged());
                 }
-                else if (RefreshConfig.CurrentRefreshMode == RefreshSet.Delay)
+                else if (TextUtil.RefreshMode == RefreshSet.Delay)
                 {
                     // For example, with a 100 ms threshold and writes every 30 ms, the view is
                     // notified on the fourth write, when the total reaches 120 ms, and the total
                     // then goes back to 0.
-                    if (this.timespan >= RefreshConfig.RefreshThreshold)
+                    if (this.timespan >= TextUtil.RefreshInterval)
                     {
                         this.MutateVerboseHard(ref _HexData, value, RaisePropertyChanged());
                         this.timespan = 0.0;
