@@ -159,9 +159,8 @@ public class SerialPortSettings : NotifyingObject
         set
         {
             Set(ref isHexReceive, value);
-            // Turning on raw hex receive turns hex parsing off. Because of that, RecvHexParse sets
-            // isHexReveive only after its own field is stored, so its flag ends up cleared again.
-            if (value == true)
+            // Hex parsing needs hex receive, so turning hex receive off turns hex parsing off.
+            if (value == false)
             {
                 RecvHexParse = false;
             }

@@ -220,7 +220,7 @@ namespace publicType
                         }
                         if (lis.Count == 0)
                         {
-                            TextUtil.ShowModalDialog("没有可显示的曲线", "提示", null);
+                            TextUtil.ShowModalDialog("提示", "没有可显示的曲线", null);
                             // Returning here skips MutateVerbose, so OpenCurve stays false and the
                             // toggle springs back.
                             return;
@@ -248,7 +248,7 @@ namespace publicType
                         // TabablzControl, abort. The flag stays false, as above.
                         if (tablist == null)
                         {
-                            TextUtil.ShowModalDialog("打开曲线打开失败：未知错误", "错误", null);
+                            TextUtil.ShowModalDialog("错误", "打开曲线打开失败：未知错误", null);
                             return;
                         }
 
@@ -311,6 +311,9 @@ namespace publicType
                     {
                         winLost = new PacketReceiveLogWindow(this);
                         winLost.Title = this.PacketName + "-丢包率";
+                        // A window that is closing is forgotten first, so its Closed handler
+                        // clearing LostCheck does not call Close() on it again.
+                        winLost.Closing += (s, e) => winLost = null;
                         winLost.Show();
                     }
                 }

@@ -243,7 +243,7 @@ namespace publicType
 						{
 							// The return leaves _OpenCurve unchanged, so the bound toggle stays
 							// off when there is nothing to show.
-							TextUtil.ShowModalDialog("没有需要显示曲线的字段！", "提示", null);
+							TextUtil.ShowModalDialog("提示", "没有需要显示曲线的字段！", null);
 							return;
 						}
 						else
@@ -269,7 +269,7 @@ namespace publicType
 							if (tcControl == null)
 							{
 								// A failure here also returns before _OpenCurve is set.
-								TextUtil.ShowModalDialog("未找到曲线标签控件！", "提示", null);
+								TextUtil.ShowModalDialog("提示", "未找到曲线标签控件！", null);
 								return;
 							}
 							UcCurveList.Clear();
