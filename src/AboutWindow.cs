@@ -7,20 +7,20 @@ using System.Runtime.CompilerServices;
 public partial class AboutWindow : Window
 {
     /// <summary>
-    /// Set once in the constructor and read on load and on closing; the owner's State holds the
+    /// Set once in the constructor and read on load and on closing; the owner's Session holds the
     /// version fields this window reads and writes.
     /// </summary>
-    private MainWindow mainWindow;
+    private MainWindow2 mainWindow;
 
     [MethodImpl(MethodImplOptions.NoInlining)] private void OnLoaded(object b, RoutedEventArgs e)
     {
-        versionLabel.Content = mainWindow.State.SoftVersion;
+        versionLabel.Content = mainWindow.Session.SoftVersion;
         // An empty upgrade string means no newer version is known, so the update notice is skipped
         // before any comparison.
-        if (mainWindow.State.SoftVersionUpgrade != "" && AppHelper.awe(mainWindow.State.SoftVersion, mainWindow.State.SoftVersionUpgrade))
+        if (mainWindow.Session.SoftVersionUpgrade != "" && TextUtil.IsVersionNewer(mainWindow.Session.SoftVersion, mainWindow.Session.SoftVersionUpgrade))
         {
             statusEllipse.Visibility = Visibility.Visible;
-            statusText.Text = Module.dm<string>(2096544789) + mainWindow.State.SoftVersionUpgrade;
+            statusText.Text = Module.dm<string>(2096544789) + mainWindow.Session.SoftVersionUpgrade;
             statusText.Foreground = new SolidColorBrush(Color.FromArgb(255, 24, 68, 247));
             // A failure to launch the page is swallowed so a click never throws out of the window.
             statusText.MouseLeftButtonUp += new MouseButtonEventHandler((c, d) => { try { System.Diagnostics.Process.Start( Module.dp<string>(-1794639280));} catch {} });
@@ -42,7 +42,7 @@ public partial class AboutWindow : Window
         catch { }
     }
 
-    public AboutWindow(MainWindow b, bool flagNonuserrequest = false)
+    public AboutWindow(MainWindow2 b, bool flagNonuserrequest = false)
     {
         InitializeComponent();
 
@@ -64,6 +64,6 @@ public partial class AboutWindow : Window
     {
         // Records the offered upgrade version as silenced; it is written even when that version is
         // empty.
-        if (noticeCheckBox.IsChecked == true) mainWindow.State.SoftVersionNotNotice = mainWindow.State.SoftVersionUpgrade;
+        if (noticeCheckBox.IsChecked == true) mainWindow.Session.SoftVersionNotNotice = mainWindow.Session.SoftVersionUpgrade;
     }
 }

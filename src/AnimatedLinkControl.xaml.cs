@@ -124,7 +124,7 @@ public partial class AnimatedLinkControl
         animationLeft.SetValue(Storyboard.TargetProperty, ContentCanvas); //选择渐变对象
         // Index 2 is EndGradientStop, which must match the stop order in the XAML; reordering the
         // stops retargets these animations.
-        animationLeft.SetValue(Storyboard.TargetPropertyProperty, new PropertyPath("(GradientBrush.GradientStops))[2].(GradientStop.Offset)", gradientPath)); //渐变位置
+        animationLeft.SetValue(Storyboard.TargetPropertyProperty, new PropertyPath("(0).(1)[2].(2)", gradientPath)); //渐变位置
         ann.Children.Add(animationLeft);
         //渐入内部动画参数
         animationLeft = new DoubleAnimation();
@@ -133,9 +133,8 @@ public partial class AnimatedLinkControl
         animationLeft.BeginTime = TimeSpan.FromMilliseconds(0);
         animationLeft.Duration = TimeSpan.FromMilliseconds((uint)(fadeInDuration / 8));
         animationLeft.SetValue(Storyboard.TargetProperty, ContentCanvas); //选择渐变对象
-        // Index 0 is StartGradientStop, although it starts from MiddleGradientStop's initial
-        // offset.
-        animationLeft.SetValue(Storyboard.TargetPropertyProperty, new PropertyPath("(GradientBrush.GradientStops))[0].(GradientStop.Offset)", gradientPath)); //渐变位置
+        // Index 1 is MiddleGradientStop, whose offset was just set to 0.08.
+        animationLeft.SetValue(Storyboard.TargetPropertyProperty, new PropertyPath("(0).(1)[1].(2)", gradientPath)); //渐变位置
         ann.Children.Add(animationLeft);
         //渐入透明度动画参数
         animationLeft = new DoubleAnimation();

@@ -1,4 +1,4 @@
-public class BitFlagsControl : System.Windows.Controls.UserControl, System.Windows.Markup.IComponentConnector
+public partial class BitFlagsControl : System.Windows.Controls.UserControl
 {
     public delegate void PacketSendHandler(publicType.PacketSendL1 packet);
 
@@ -9,16 +9,6 @@ public class BitFlagsControl : System.Windows.Controls.UserControl, System.Windo
     private string lastText = "";
 
     private BitFlagsControl.PacketSendHandler packetSent;
-
-    public System.Windows.Controls.Border BitBorder;
-
-    internal System.Windows.Controls.TextBlock LabelBlock;
-
-    internal System.Windows.Controls.TextBox ValueBox;
-
-    internal System.Windows.Controls.WrapPanel BitPanel;
-
-    private bool contentLoaded;
 
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     public BitFlagsControl(int byteCount = 1)
@@ -142,49 +132,6 @@ public class BitFlagsControl : System.Windows.Controls.UserControl, System.Windo
                 }
                 current = original;
             }
-        }
-    }
-
-    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-    [System.Diagnostics.DebuggerNonUserCode]
-    [System.CodeDom.Compiler.GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-    public void InitializeComponent()
-    {
-        if (!contentLoaded)
-        {
-            while (true)
-            {
-                contentLoaded = true;
-                System.Uri uri = new System.Uri(Module.dq<string>(-1016897431), System.UriKind.Relative);
-                System.Windows.Application.LoadComponent(this, uri);
-                break;
-            }
-        }
-    }
-
-    [System.Diagnostics.DebuggerNonUserCode]
-    [System.CodeDom.Compiler.GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-    [System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
-    void System.Windows.Markup.IComponentConnector.Connect(int connectionId, object target)
-    {
-        switch (connectionId)
-        {
-            default:
-                contentLoaded = true;
-                break;
-            case 3:
-                ValueBox = (System.Windows.Controls.TextBox)target;
-                ((System.Windows.Controls.Primitives.TextBoxBase)ValueBox).TextChanged += new System.Windows.Controls.TextChangedEventHandler(this.ValueBox_TextChanged);
-                break;
-            case 1:
-                BitBorder = (System.Windows.Controls.Border)target;
-                break;
-            case 2:
-                LabelBlock = (System.Windows.Controls.TextBlock)target;
-                break;
-            case 4:
-                this.BitPanel = (System.Windows.Controls.WrapPanel)target;
-                break;
         }
     }
 

@@ -21,6 +21,8 @@ public partial class ByteEditorWindow : System.Windows.Window
 
         FormatPanel.DataContext = CurrentCheck;
         FormatCombo.DataContext = CurrentCheck;
+        FormatCombo.ItemsSource = Enum.GetValues(typeof(publicType.CheckTypeDef)).Cast<publicType.CheckTypeDef>().Distinct();
+        OptionsPanel.DataContext = CurrentCheck;
 
         PopulateByteValues();
     }

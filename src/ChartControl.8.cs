@@ -68,21 +68,21 @@ public partial class ChartControl : Control
          {
             for (int i = 0; i < this.Rows.Count; i++)
             {
-               this.Rows[i].Minimum = this.MaxOfValues(rows[i]);
-               this.Rows[i].Maximum = this.MinOfValues(rows[i]);
+               this.Rows[i].Minimum = MaxOfValues(rows[i]);
+               this.Rows[i].Maximum = MinOfValues(rows[i]);
             }
          }
          else
          {
             for (int i = 0; i < this.Rows.Count; i++)
             {
-               if (this.Rows[i].Minimum < this.MaxOfValues(rows[i]))
+               if (this.Rows[i].Minimum < MaxOfValues(rows[i]))
                {
-                  this.Rows[i].Minimum = this.MaxOfValues(rows[i]);
+                  this.Rows[i].Minimum = MaxOfValues(rows[i]);
                }
-               if (this.Rows[i].Maximum > this.MinOfValues(rows[i]))
+               if (this.Rows[i].Maximum > MinOfValues(rows[i]))
                {
-                  this.Rows[i].Maximum = this.MinOfValues(rows[i]);
+                  this.Rows[i].Maximum = MinOfValues(rows[i]);
                }
             }
          }
@@ -228,7 +228,7 @@ public partial class ChartControl : Control
       {
          if (lockTaken)
          {
-            this.ExitLock(this);
+            ExitLock(this);
          }
       }
    }
@@ -241,7 +241,7 @@ public partial class ChartControl : Control
          while (true)
          {
             RangeChangedHandler previous = current;
-            RangeChangedHandler combined = (RangeChangedHandler)this.CombineDelegates(previous, value);
+            RangeChangedHandler combined = (RangeChangedHandler)CombineDelegates(previous, value);
             // Lock-free subscribe. If another thread changed the handler between read and swap,
             // the loop retries with the newer value.
             current = Interlocked.CompareExchange<RangeChangedHandler>(ref this.scrolledHandler, combined, previous);
@@ -257,7 +257,7 @@ public partial class ChartControl : Control
          while (true)
          {
             RangeChangedHandler previous = current;
-            RangeChangedHandler remaining = (RangeChangedHandler)this.RemoveDelegate(previous, value);
+            RangeChangedHandler remaining = (RangeChangedHandler)RemoveDelegate(previous, value);
             // Same retry loop as add, so concurrent removals are not lost.
             current = Interlocked.CompareExchange<RangeChangedHandler>(ref this.scrolledHandler, remaining, previous);
             if (ReferenceEquals(current, previous))
@@ -281,21 +281,21 @@ public partial class ChartControl : Control
    {
       // True only when the value is an exact power of two: 8 gives log 3 and returns true, while 6
       // returns false.
-      return this.LogBase(value, 2.0) % 1.0 == 0.0;
+      return LogBase(value, 2.0) % 1.0 == 0.0;
    }
 
    private int CeilingPowerOfTwo(int value)
    {
       // Rounds up to a power of two: 5 gives 8, and 8 stays 8.
-      double exponent = this.CeilingValue(this.LogBase(value, 2.0));
-      return (int)this.PowerOf(2.0, exponent);
+      double exponent = CeilingValue(LogBase(value, 2.0));
+      return (int)PowerOf(2.0, exponent);
    }
 
    private int FloorPowerOfTwo(int value)
    {
       // Rounds down to a power of two: 5 gives 4, and 8 stays 8.
-      double exponent = this.FloorValue(this.LogBase(value, 2.0));
-      return (int)this.PowerOf(2.0, exponent);
+      double exponent = FloorValue(LogBase(value, 2.0));
+      return (int)PowerOf(2.0, exponent);
    }
 
    private void RebuildPages()
@@ -383,7 +383,7 @@ public partial class ChartControl : Control
       {
          if (lockTaken)
          {
-            this.ExitLock(sync);
+            ExitLock(sync);
          }
       }
    }

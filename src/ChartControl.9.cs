@@ -163,12 +163,15 @@ public partial class ChartControl : Control
     }
 
     /// <summary>
-    /// Disposes the designer container only on an explicit dispose, not from the finalizer.
+    /// Disposes the designer container and the timer only on an explicit dispose, not from the
+    /// finalizer. The running timer would otherwise keep the control and its data alive.
     /// </summary>
     protected override void Dispose(bool disposing)
     {
         if (disposing && this.components != null)
             this.components.Dispose();
+        if (disposing)
+            this.redrawTimer.Dispose();
         base.Dispose(disposing);
     }
 

@@ -12,7 +12,7 @@ using System.Windows.Input;
 using System.Windows.Markup;
 using System.Windows.Media;
 
-public class ColorPickerControl : UserControl, INotifyPropertyChanged, IComponentConnector, IStyleConnector
+public partial class ColorPickerControl : UserControl, INotifyPropertyChanged
 {
 	public delegate void ColorChangedHandler(object source, Color color);
 
@@ -623,108 +623,6 @@ public class ColorPickerControl : UserControl, INotifyPropertyChanged, IComponen
 		}
 	}
 
-	[MethodImpl(MethodImplOptions.NoInlining)]
-	[DebuggerNonUserCode]
-	[GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-	public void InitializeComponent()
-	{
-		if (this.contentLoaded)
-		{
-			return;
-		}
-		this.contentLoaded = true;
-		Uri resourceLocator = new Uri(AeXPMQhLqLBBXgsEKAekwjPnOPeF.prg_fc34, UriKind.Relative);
-		Application.LoadComponent(this, resourceLocator);
-	}
-
-	[DebuggerNonUserCode]
-	[EditorBrowsable(EditorBrowsableState.Never)]
-	[GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-	void IComponentConnector.Connect(int connectionId, object target)
-	{
-		switch (connectionId)
-		{
-			case 1:
-				((ColorPickerControl)target).MouseDown += new MouseButtonEventHandler(this.Root_MouseDown);
-				return;
-			case 2:
-				this.svCanvas = (Canvas)target;
-				this.svCanvas.MouseLeftButtonDown += new MouseButtonEventHandler(this.SvCanvas_MouseLeftButtonDown);
-				return;
-			case 3:
-				this.svThumb = (Thumb)target;
-				this.svThumb.DragDelta += new DragDeltaEventHandler(this.SvThumb_DragDelta);
-				this.svThumb.DragCompleted += new DragCompletedEventHandler(this.Thumb_DragCompleted);
-				this.svThumb.MouseEnter += new MouseEventHandler(this.SvThumb_MouseEnter);
-				return;
-			case 4:
-				this.hueCanvas = (Canvas)target;
-				this.hueCanvas.MouseLeftButtonDown += new MouseButtonEventHandler(this.HueCanvas_MouseLeftButtonDown);
-				return;
-			case 5:
-				this.hueThumb = (Thumb)target;
-				this.hueThumb.DragDelta += new DragDeltaEventHandler(this.HueThumb_DragDelta);
-				this.hueThumb.DragCompleted += new DragCompletedEventHandler(this.Thumb_DragCompleted);
-				this.hueThumb.MouseEnter += new MouseEventHandler(this.HueThumb_MouseEnter);
-				return;
-			case 6:
-				this.selectedColorBorder = (Border)target;
-				return;
-			case 7:
-				this.headerBorder = (Border)target;
-				return;
-			case 8:
-				this.originalColorBorder = (Border)target;
-				this.originalColorBorder.MouseLeftButtonDown += new MouseButtonEventHandler(this.OriginalColorBorder_MouseLeftButtonDown);
-				return;
-			case 9:
-				this.hsvPanel = (StackPanel)target;
-				return;
-			case 10:
-			case 12:
-			case 14:
-			case 16:
-				((TextBox)target).PreviewKeyDown += new KeyEventHandler(this.TextBox_PreviewKeyDown);
-				((TextBox)target).PreviewTextInput += new TextCompositionEventHandler(this.DecimalTextBox_PreviewTextInput);
-				((TextBox)target).AddHandler(CommandManager.PreviewExecutedEvent, new ExecutedRoutedEventHandler(this.DecimalTextBox_PreviewExecuted));
-				((TextBox)target).LostFocus += new RoutedEventHandler(this.ChannelTextBox_LostFocus);
-				return;
-			case 11:
-				this.rgbPanel = (StackPanel)target;
-				return;
-			case 13:
-				this.hexPanel = (StackPanel)target;
-				return;
-			case 15:
-				this.alphaPanel = (StackPanel)target;
-				return;
-			case 17:
-				this.alphaSlider = (Slider)target;
-				this.alphaSlider.AddHandler(Thumb.DragStartedEvent, new DragStartedEventHandler(this.AlphaSlider_DragStarted));
-				this.alphaSlider.AddHandler(Thumb.DragCompletedEvent, new DragCompletedEventHandler(this.AlphaSlider_DragCompleted));
-				this.alphaSlider.ValueChanged += new RoutedPropertyChangedEventHandler<double>(this.AlphaSlider_ValueChanged);
-				return;
-			case 18:
-				((TextBox)target).PreviewKeyDown += new KeyEventHandler(this.TextBox_PreviewKeyDown);
-				((TextBox)target).PreviewTextInput += new TextCompositionEventHandler(this.HexTextBox_PreviewTextInput);
-				((TextBox)target).AddHandler(CommandManager.PreviewExecutedEvent, new ExecutedRoutedEventHandler(this.HexTextBox_PreviewExecuted));
-				return;
-		}
-
-		this.contentLoaded = true;
-	}
-
-	[DebuggerNonUserCode]
-	[EditorBrowsable(EditorBrowsableState.Never)]
-	[GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-	void IStyleConnector.Connect(int connectionId, object target)
-	{
-		if (connectionId == 19)
-		{
-			((Border)target).MouseLeftButtonDown += new MouseButtonEventHandler(this.PresetBorder_MouseLeftButtonDown);
-		}
-	}
-
 	private void AlphaThumb_MouseEnter(object sender, MouseEventArgs e)
 	{
 		if (e.LeftButton == MouseButtonState.Pressed)
@@ -747,21 +645,28 @@ public class ColorPickerControl : UserControl, INotifyPropertyChanged, IComponen
 		}
 	}
 
-	internal Canvas svCanvas;
-	internal Thumb svThumb;
-	internal Canvas hueCanvas;
-	internal Thumb hueThumb;
-	internal Border selectedColorBorder;
-	internal Border headerBorder;
-	internal Border originalColorBorder;
-	internal StackPanel hsvPanel;
-	internal StackPanel rgbPanel;
-	internal StackPanel hexPanel;
-	internal StackPanel alphaPanel;
-	internal Slider alphaSlider;
-	private bool contentLoaded;
 	private System.Timers.Timer colorTimer;
 	private System.Timers.Timer alphaTimer;
 	private bool isPicking;
 	private bool isDraggingAlpha;
+}
+
+/// <summary>
+/// The program's hidden string holder for this control. Its texts are hidden and not in this tree,
+/// so each field holds a placeholder made of the holder's and the field's name, as the Module
+/// stand-in does for its lookups. The channel boxes of ColorPickerControl.xaml take their Tag from
+/// these fields, so the channel edit works with any value. The regex filters and the alpha
+/// slider's template part name cannot serve as placeholders: the filters let everything through,
+/// and the constructor's lookup of the slider's Track finds nothing and throws.
+/// </summary>
+public static class AeXPMQhLqLBBXgsEKAekwjPnOPeF
+{
+	public static readonly string arm_model = "AeXPMQhLqLBBXgsEKAekwjPnOPeF.arm_model";
+	public static readonly string transparent = "AeXPMQhLqLBBXgsEKAekwjPnOPeF.transparent";
+	public static readonly string arm_sum = "AeXPMQhLqLBBXgsEKAekwjPnOPeF.arm_sum";
+	public static readonly string sum = "AeXPMQhLqLBBXgsEKAekwjPnOPeF.sum";
+	public static readonly string Green = "AeXPMQhLqLBBXgsEKAekwjPnOPeF.Green";
+	public static readonly string regex12793212 = "AeXPMQhLqLBBXgsEKAekwjPnOPeF.regex12793212";
+	public static readonly string regex14259019 = "AeXPMQhLqLBBXgsEKAekwjPnOPeF.regex14259019";
+	public static readonly string regex21589483 = "AeXPMQhLqLBBXgsEKAekwjPnOPeF.regex21589483";
 }

@@ -79,7 +79,7 @@ public class BytesToValueConverter : System.Windows.Data.IMultiValueConverter
             {
                 // Int and UInt accept only byte counts 1, 2, 3, 4 and 8. Any other count shows an
                 // empty string. Float and Double do not check the count here.
-                ValueKind bit_calc = ValueKind.SByte;
+                DataTypeKind bit_calc = DataTypeKind.SByte;
                 switch (convertTypeDef)
                 {
                     case publicType.RecvDataConvertTypeDef.None:
@@ -88,13 +88,13 @@ public class BytesToValueConverter : System.Windows.Data.IMultiValueConverter
                     case publicType.RecvDataConvertTypeDef.Int:
                         switch (byte_count)
                         {
-                            case 1: bit_calc = ValueKind.SByte; break;
-                            case 2: bit_calc = ValueKind.Int16; break;
+                            case 1: bit_calc = DataTypeKind.SByte; break;
+                            case 2: bit_calc = DataTypeKind.Int16; break;
                             // A 3-byte value is read as a 32-bit value after it is padded to four
                             // bytes below.
-                            case 3: bit_calc = ValueKind.Int32; break;
-                            case 4: bit_calc = ValueKind.Int32; break;
-                            case 8: bit_calc = ValueKind.Int64; break;
+                            case 3: bit_calc = DataTypeKind.Int32; break;
+                            case 4: bit_calc = DataTypeKind.Int32; break;
+                            case 8: bit_calc = DataTypeKind.Int64; break;
                             default: return String.Empty;
                         }
                         break;
@@ -102,20 +102,20 @@ public class BytesToValueConverter : System.Windows.Data.IMultiValueConverter
                     case publicType.RecvDataConvertTypeDef.UInt:
                         switch (byte_count)
                         {
-                            case 1: bit_calc = ValueKind.Byte; break;
-                            case 2: bit_calc = ValueKind.UInt16; break;
-                            case 3: bit_calc = ValueKind.UInt32; break;
-                            case 4: bit_calc = ValueKind.UInt32; break;
-                            case 8: bit_calc = ValueKind.UInt64; break;
+                            case 1: bit_calc = DataTypeKind.Byte; break;
+                            case 2: bit_calc = DataTypeKind.UInt16; break;
+                            case 3: bit_calc = DataTypeKind.UInt32; break;
+                            case 4: bit_calc = DataTypeKind.UInt32; break;
+                            case 8: bit_calc = DataTypeKind.UInt64; break;
                             default: return String.Empty;
                         }
                         break;
 
                     case publicType.RecvDataConvertTypeDef.Float:
-                        bit_calc = ValueKind.Float; break;
+                        bit_calc = DataTypeKind.Float; break;
 
                     case publicType.RecvDataConvertTypeDef.Double:
-                        bit_calc = ValueKind.Double; break;
+                        bit_calc = DataTypeKind.Double; break;
 
                     default:
                         return String.Empty;
@@ -154,34 +154,34 @@ public class BytesToValueConverter : System.Windows.Data.IMultiValueConverter
 
                 switch (bit_calc)
                 {
-                    case ValueKind.SByte:
+                    case DataTypeKind.SByte:
                         common_value = (sbyte)data[0];
                         break;
-                    case ValueKind.Byte:
+                    case DataTypeKind.Byte:
                         common_value = (byte)data[0];
                         break;
-                    case ValueKind.Int16:
+                    case DataTypeKind.Int16:
                         common_value = (Int16)BitConverter.ToInt16(data, 0);
                         break;
-                    case ValueKind.UInt16:
+                    case DataTypeKind.UInt16:
                         common_value = (UInt16)BitConverter.ToUInt16(data, 0);
                         break;
-                    case ValueKind.Int32:
+                    case DataTypeKind.Int32:
                         common_value = (Int32)BitConverter.ToInt32(data, 0);
                         break;
-                    case ValueKind.UInt32:
+                    case DataTypeKind.UInt32:
                         common_value = (UInt32)BitConverter.ToUInt32(data, 0);
                         break;
-                    case ValueKind.Int64:
+                    case DataTypeKind.Int64:
                         common_value = (Int64)BitConverter.ToInt64(data, 0);
                         break;
-                    case ValueKind.UInt64:
+                    case DataTypeKind.UInt64:
                         common_value = (UInt64)BitConverter.ToUInt64(data, 0);
                         break;
-                    case ValueKind.Float:
+                    case DataTypeKind.Float:
                         common_value = (float)BitConverter.ToSingle(data, 0);
                         break;
-                    case ValueKind.Double:
+                    case DataTypeKind.Double:
                         common_value = (double)BitConverter.ToDouble(data, 0);
                         break;
                 }
@@ -214,7 +214,7 @@ public class BytesToValueConverter : System.Windows.Data.IMultiValueConverter
 
                 object obj = exp.Evaluate();
 
-                if (!AppHelper.IsNumeric(obj))
+                if (!TextUtil.IsNumericType(obj))
                 {
                     return common_value.ToString("#########0.##########");
                 }
@@ -295,7 +295,7 @@ public class LinesToItemsConverter : System.Windows.Data.IMultiValueConverter
             // stays a single line.
             string[] buffer = text.Split(new string[] { Environment.NewLine }, StringSplitOptions.None);
 
-            List<TextItem> data_list = new List<TextItem>();
+            List<TextLineItem> data_list = new List<TextLineItem>();
 
             int end = 0;
             while (true)
@@ -304,7 +304,7 @@ public class LinesToItemsConverter : System.Windows.Data.IMultiValueConverter
                 // matching line get an empty label, and extra lines are ignored.
                 if (end >= data.Length) break;
 
-                data_list.Add(new TextItem()
+                data_list.Add(new TextLineItem()
                 {
                     Show = data[end] != 0,
                     Text = end < buffer.Length ? buffer[end].Trim() : ""

@@ -18,7 +18,7 @@ public partial class ContentCheckWindow : Window
 {
     /// <summary>
     /// Checksum settings handed in by the caller; bound as DataContext and passed to
-    /// ChecksumHelper.avq on every OK click.
+    /// CrcCalculator.ComputeChecksum on every OK click.
     /// </summary>
     publicType.ContentCheckL3 f1;
 
@@ -209,7 +209,7 @@ public partial class ContentCheckWindow : Window
             return;
 
         // Result is kept in 32 bits and then cut down to CheckByteCnt bytes for display.
-        checkDataByte = Convert.ToUInt32(ChecksumHelper.avq(textBoxData, f1));
+        checkDataByte = Convert.ToUInt32(CrcCalculator.ComputeChecksum(textBoxData, f1));
 
         //校验和
         if (f1.CheckByteCnt == 1)

@@ -21,9 +21,9 @@ public partial class ExpressionDialog : Window
 		// the same string.
 		this.ExpressionTextBox.Text = this.ExpressionTextBox.Text.Replace(Module.dp<string>(529457704), Module.dn<string>(-1719905331)).Replace(Module.dp<string>(1306868298), Module.dl<string>(1043746101)).Replace(Module.dq<string>(-1998872547), Module.dn<string>(-913209879));
 		publicType.ExpErrType expErrType = TextUtil.ValidateExpression(this.ExpressionTextBox.Text);
-		// ErrNull means no error: only then is the expression saved and the dialog closed with a
+		// A valid formula (Success) or an empty one (ErrNull) is saved and the dialog closed with a
 		// true result.
-		if (expErrType == publicType.ExpErrType.ErrNull)
+		if (expErrType == publicType.ExpErrType.Success || expErrType == publicType.ExpErrType.ErrNull)
 		{
 			this.fieldContent.Expression = this.ExpressionTextBox.Text;
 			this.DialogResult = new bool?(true);

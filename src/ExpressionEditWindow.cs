@@ -15,7 +15,7 @@ using System.Text.RegularExpressions;
 using System.Collections.Generic;
 
 // 表达式的作用 （1级窗体）
-public class ExpressionEditWindow : System.Windows.Window, IComponentConnector
+public partial class ExpressionEditWindow : System.Windows.Window
 
 {
 
@@ -23,23 +23,7 @@ public class ExpressionEditWindow : System.Windows.Window, IComponentConnector
     private publicType.RecvContentDataConvertL3 convertData;
 
     // 快捷短语（备忘录）
-    private ChildWindow childWindow;
-
-
-    // 打开快捷短语（备忘录）按键
-    internal System.Windows.Controls.Button OpenButton;
-
-    // 表达式文本
-    internal System.Windows.Controls.TextBox ExpressionBox;
-
-    // 分析按键
-    internal System.Windows.Controls.Button ConvertButton;
-
-    // 关闭按键
-    internal System.Windows.Controls.Button CloseButton;
-
-
-    private bool contentLoaded;
+    private ResultWindow childWindow;
 
         public ExpressionEditWindow(publicType.RecvContentDataConvertL3 packetL)
             : base()
@@ -58,7 +42,7 @@ public class ExpressionEditWindow : System.Windows.Window, IComponentConnector
             
             text = ReplaceText(ReplaceText(ReplaceText(text, Module.dr<string>(1812687491), Module.dr<string>(-1320698883)), Module.dr<string>(-429340859), Module.dp<string>(-300206129)), Module.dr<string>(1623598087), Module.dq<string>(1022710530));
             SetText(ExpressionBox, text);
-            publicType.ExpErrType expErrType = AppHelper.awi(GetText(ExpressionBox));
+            publicType.ExpErrType expErrType = TextUtil.ValidateExpression(GetText(ExpressionBox));
 
             if (expErrType == publicType.ExpErrType.ErrNull)
             {
@@ -66,12 +50,12 @@ public class ExpressionEditWindow : System.Windows.Window, IComponentConnector
             }
             else if (expErrType == publicType.ExpErrType.ErrWithOutX)
             {
-                AppHelper.awf(Module.dp<string>(1951745340), ConcatThree(Module.dm<string>(978458444), GetText(ExpressionBox), Module.dn<string>(1188991882)), this);
+                TextUtil.ShowModalDialog(Module.dp<string>(1951745340), ConcatThree(Module.dm<string>(978458444), GetText(ExpressionBox), Module.dn<string>(1188991882)), this);
                 return;
             }
             else if (expErrType == publicType.ExpErrType.ErrHasError)
             {
-                AppHelper.awf(Module.dm<string>(-697719892), ConcatThree(Module.dq<string>(-17963659), GetText(ExpressionBox), Module.dn<string>(658789000)), this);
+                TextUtil.ShowModalDialog(Module.dm<string>(-697719892), ConcatThree(Module.dq<string>(-17963659), GetText(ExpressionBox), Module.dn<string>(658789000)), this);
                 return;
             }
 
@@ -138,7 +122,7 @@ public class ExpressionEditWindow : System.Windows.Window, IComponentConnector
                 {
                     window = (Window)GetCurrentItem(enumerator);
                     // 已打开的快捷短语窗体
-                    if (AreTypesEqual(GetObjectType(window), GetTypeFromHandle(typeof(ChildWindow).TypeHandle)))
+                    if (AreTypesEqual(GetObjectType(window), GetTypeFromHandle(typeof(ResultWindow).TypeHandle)))
                     {
                         SetWindowState(window, WindowState.Normal);
                         ActivateWindow(window);
@@ -158,60 +142,12 @@ public class ExpressionEditWindow : System.Windows.Window, IComponentConnector
             }
             if (!flag)
             {
-                childWindow = new ChildWindow();
+                childWindow = new ResultWindow();
                 SetOwner(childWindow, this);
                 ShowWindow(childWindow);
             }
         }
 
-
-    [MethodImpl(MethodImplOptions.NoInlining)]
-    [GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-    [DebuggerNonUserCode]
-    public void InitializeComponent()
-    {
-        if (this.contentLoaded)
-        {
-            return;
-        }
-        this.contentLoaded = true;
-        Uri resourceLocator = MakeUri(Module.dr<string>(1244753033), UriKind.Relative);
-        LoadComponentFrom(this, resourceLocator);
-    }
-    [DebuggerNonUserCode]
-    [EditorBrowsable(EditorBrowsableState.Never)]
-    [GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-    void IComponentConnector.Connect(int connectionId, object target)
-    {
-        switch (connectionId)
-        {
-            case 1:
-                AddClosedHandler((ExpressionEditWindow)target, new System.EventHandler(WindowClosed));
-                return;
-            case 2:
-                OpenButton = (System.Windows.Controls.Button)target;
-                AddClickHandler(OpenButton, new System.Windows.RoutedEventHandler(OpenButtonClick));
-                return;
-            case 3:
-                // 编写表达式的地方
-                ExpressionBox = (System.Windows.Controls.TextBox)target;
-                AddPreviewKeyDownHandler(ExpressionBox, new System.Windows.Input.KeyEventHandler(ExpressionBoxPreviewKeyDown));
-                // 按键Ctrl+v
-                AddCommandHandler(ExpressionBox, System.Windows.Input.CommandManager.PreviewExecutedEvent, new System.Windows.Input.ExecutedRoutedEventHandler(ExpressionBoxPreviewExecuted));
-                return;
-            case 4:
-                // 分析
-                ConvertButton = (System.Windows.Controls.Button)target;
-                AddClickHandler(ConvertButton, new System.Windows.RoutedEventHandler(ConvertButtonClick));
-                return;
-            case 5:
-                // 关闭
-                CloseButton = (System.Windows.Controls.Button)target;
-                AddClickHandler(CloseButton, new System.Windows.RoutedEventHandler(CloseButtonClick));
-                return;
-        }
-        this.contentLoaded = true;
-    }
 
         internal static void SetText(System.Windows.Controls.TextBox textBox, string value)
         {
@@ -361,35 +297,5 @@ public class ExpressionEditWindow : System.Windows.Window, IComponentConnector
         internal static void ShowWindow(Window window)
         {
             window.Show();
-        }
-
-        internal static Uri MakeUri(string uriString, UriKind uriKind)
-        {
-            return new Uri(uriString, uriKind);
-        }
-
-        internal static void LoadComponentFrom(object component, Uri resourceLocator)
-        {
-            Application.LoadComponent(component, resourceLocator);
-        }
-
-        internal static void AddClosedHandler(Window window, System.EventHandler handler)
-        {
-            window.Closed += handler;
-        }
-
-        internal static void AddClickHandler(ButtonBase button, RoutedEventHandler handler)
-        {
-            button.Click += handler;
-        }
-
-        internal static void AddPreviewKeyDownHandler(UIElement element, System.Windows.Input.KeyEventHandler handler)
-        {
-            element.PreviewKeyDown += handler;
-        }
-
-        internal static void AddCommandHandler(UIElement element, RoutedEvent routedEvent, Delegate handler)
-        {
-            element.AddHandler(routedEvent, handler);
         }
 }

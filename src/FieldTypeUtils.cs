@@ -281,7 +281,7 @@ public class BcdConverter : IValueConverter
             cnt++;
         }
 
-        return result;
+        return (double)result;
 
     }
 

@@ -69,7 +69,7 @@ public partial class GradientLabelControl : UserControl
         // delay.
         animation.Duration = TimeSpan.FromMilliseconds(textWidth * speed);
         Storyboard.SetTarget(animation, TextLabel);
-        Storyboard.SetTargetProperty(animation, new PropertyPath("", new object[0]));
+        Storyboard.SetTargetProperty(animation, new PropertyPath(Canvas.LeftProperty));
         storyboard.Children.Add(animation);
 
         // Repeated passes: scroll in from the right edge and out to the left
@@ -84,7 +84,7 @@ public partial class GradientLabelControl : UserControl
             animation.BeginTime = TimeSpan.FromMilliseconds(delay + textWidth * speed + (textWidth + canvasWidth) * speed * i);
             animation.Duration = TimeSpan.FromMilliseconds((textWidth + canvasWidth) * speed);
             Storyboard.SetTarget(animation, TextLabel);
-            Storyboard.SetTargetProperty(animation, new PropertyPath("", new object[0]));
+            Storyboard.SetTargetProperty(animation, new PropertyPath(Canvas.LeftProperty));
             storyboard.Children.Add(animation);
         }
 
@@ -106,7 +106,7 @@ public partial class GradientLabelControl : UserControl
         // Integer division: delay 1000 gives 125 ms, and any delay under 8 gives 0 ms.
         animation.Duration = TimeSpan.FromMilliseconds(delay / 8u);
         Storyboard.SetTarget(animation, OpacityCanvas);
-        Storyboard.SetTargetProperty(animation, new PropertyPath("", gradientPathProperties));
+        Storyboard.SetTargetProperty(animation, new PropertyPath("(0).(1)[2].(2)", gradientPathProperties));
         storyboard.Children.Add(animation);
 
         animation = new DoubleAnimation();
@@ -115,7 +115,7 @@ public partial class GradientLabelControl : UserControl
         animation.BeginTime = TimeSpan.FromMilliseconds(0d);
         animation.Duration = TimeSpan.FromMilliseconds(delay / 8u);
         Storyboard.SetTarget(animation, OpacityCanvas);
-        Storyboard.SetTargetProperty(animation, new PropertyPath("", gradientPathProperties));
+        Storyboard.SetTargetProperty(animation, new PropertyPath("(0).(1)[1].(2)", gradientPathProperties));
         storyboard.Children.Add(animation);
 
         animation = new DoubleAnimation();

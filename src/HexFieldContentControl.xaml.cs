@@ -37,7 +37,7 @@ public partial class HexFieldControl : UserControl {
         byte On = HexField.CreateControl.Switch.On;
         byte Off = HexField.CreateControl.Switch.Off;
         for (var i = 0; i < HexMessageBox.Items.Count; i++) {
-            CheckBox box = ControlFinder.FindChild<CheckBox>(HexMessageBox.ItemContainerGenerator.ContainerFromIndex(i));
+            CheckBox box = ImageTreeFinder.FindFirstDescendant<CheckBox>(HexMessageBox.ItemContainerGenerator.ContainerFromIndex(i));
             // Boxes not yet generated are skipped, so HexData can be shorter than the item count.
             if (box == null) {
                 continue;

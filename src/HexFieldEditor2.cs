@@ -1,28 +1,19 @@
 using System;
-using System.CodeDom.Compiler;
 using System.Collections.Generic;
-using System.ComponentModel;
-using System.Diagnostics;
 using System.Linq;
-using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Data;
-using System.Windows.Markup;
 using publicType;
 
-public class HexFieldEditor2 : UserControl, IComponentConnector, IStyleConnector
+public partial class HexFieldEditor2 : UserControl
 {
     public delegate void PacketHandler(PacketSendL1 packet);
 
     public PacketSendL1 Packet;
     private HexFieldContentL2 hexFieldContentL2;
     private int touchable = 1;
-    public Border RootBorder;
-    internal TextBlock StatusText;
-    internal ItemsControl SwitchItems;
-    private bool _contentLoaded;
 
     public HexFieldEditor2(HexFieldContentL2 hexFieldContentL2, int touchable = 1)
     {
@@ -62,44 +53,6 @@ public class HexFieldEditor2 : UserControl, IComponentConnector, IStyleConnector
 
     public event PacketHandler PacketSent;
 
-    [GeneratedCode("PresentationBuildTasks", "4.0.0.0"), EditorBrowsable(EditorBrowsableState.Never), DebuggerNonUserCode, MethodImpl(MethodImplOptions.NoInlining)]
-    public void InitializeComponent()
-    {
-        if (!_contentLoaded)
-        {
-            _contentLoaded = true;
-            Uri resourceLocater = CreateUri("/RenteVia;component/userControlEx/draggableitemdisplay/VWTboRYIJiwQbmpMqoajoOJiLier.xaml", UriKind.Relative);
-            LoadComponent(this, resourceLocater);
-        }
-    }
-
-    [GeneratedCode("PresentationBuildTasks", "4.0.0.0"), DebuggerNonUserCode, EditorBrowsable(EditorBrowsableState.Never)]
-    void System.Windows.Markup.IComponentConnector.Connect(int connectionId, object target)
-    {
-        switch (connectionId)
-        {
-            case 1:
-                RootBorder = (Border)target;
-                break;
-            case 2:
-                StatusText = (TextBlock)target;
-                break;
-            case 3:
-                SwitchItems = (ItemsControl)target;
-                break;
-            default:
-                _contentLoaded = true;
-                break;
-        }
-    }
-    [GeneratedCode("PresentationBuildTasks", "4.0.0.0"), DebuggerNonUserCode, EditorBrowsable(EditorBrowsableState.Never)]
-    void System.Windows.Markup.IStyleConnector.Connect(int connectionId, object target)
-    {
-        if (connectionId == 4)
-        {
-            AddClickHandler((CheckBox)target, OnSwitchClick);
-        }
-    }
     internal static ItemContainerGenerator GetItemContainerGenerator(ItemsControl b)
     {
         return b.ItemContainerGenerator;
@@ -125,32 +78,12 @@ public class HexFieldEditor2 : UserControl, IComponentConnector, IStyleConnector
         return b.Count;
     }
 
-    internal static Uri CreateUri(string uriString, UriKind uriKind)
-    {
-        return new Uri(uriString, uriKind);
-    }
-
-    internal static void LoadComponent(object target, Uri location)
-    {
-        Application.LoadComponent(target, location);
-    }
-
-    internal static void AddClickHandler(ButtonBase b, RoutedEventHandler b1)
-    {
-        b.Click += b1;
-    }
-
 }
 
-public class SelectionEditor : UserControl, IComponentConnector
+public partial class SelectionEditor : UserControl
 {
     public delegate void SelectionHandler(PacketSendL1 packet);
     public PacketSendL1 Packet;
-    public Border ContainerBorder;
-    internal TextBlock HeaderText;
-    internal TextBox InputBox;
-    internal ComboBox ValueCombo;
-    private bool _contentLoaded;
     private int touchable = 1;
     public SelectionEditor(int touchable = 1)
     {
@@ -176,40 +109,6 @@ public class SelectionEditor : UserControl, IComponentConnector
 
     public event SelectionHandler Selected;
 
-    [GeneratedCode("PresentationBuildTasks", "4.0.0.0"), EditorBrowsable(EditorBrowsableState.Never), DebuggerNonUserCode, MethodImpl(MethodImplOptions.NoInlining)]
-    public void InitializeComponent()
-    {
-        if (!_contentLoaded)
-        {
-            Uri resourceLocater = CreateUri("/RenteVia;component/userControlEx/draggableitemdisplay/LZlsQLEksdlIDXArEuyrHCrbdMQY.xaml", UriKind.Relative);
-            _contentLoaded = true;
-            LoadComponent(this, resourceLocater);
-        }
-    }
-
-    [GeneratedCode("PresentationBuildTasks", "4.0.0.0"), EditorBrowsable(EditorBrowsableState.Never), DebuggerNonUserCode]
-    void System.Windows.Markup.IComponentConnector.Connect(int connectionId, object target)
-    {
-        switch (connectionId)
-        {
-        case 1:
-            ContainerBorder = (Border)target;
-            break;
-        case 2:
-            HeaderText = (TextBlock)target;
-            break;
-        case 3:
-            InputBox = (TextBox)target;
-            break;
-        case 4:
-            ValueCombo = (ComboBox)target;
-            AddRoutedHandler(ValueCombo, ButtonBase.ClickEvent, new RoutedEventHandler(OnValueButtonClick));
-            break;
-        default:
-            _contentLoaded = true;
-            break;
-        }
-    }
     internal static object GetOriginalSource(RoutedEventArgs b)
     {
         return b.OriginalSource;
@@ -223,21 +122,6 @@ public class SelectionEditor : UserControl, IComponentConnector
     internal static void SetSelectedItem(Selector b, object combox)
     {
         b.SelectedItem = combox;
-    }
-
-    internal static Uri CreateUri(string uriString, UriKind uriKind)
-    {
-        return new Uri(uriString, uriKind);
-    }
-
-    internal static void LoadComponent(object target, Uri location)
-    {
-        Application.LoadComponent(target, location);
-    }
-
-    internal static void AddRoutedHandler(UIElement b, RoutedEvent routedEvent, Delegate handler)
-    {
-        b.AddHandler(routedEvent, handler);
     }
 
 }

@@ -204,12 +204,12 @@ public class HexFieldValueConverter : IValueConverter
                 // Convert.ToXxx throw an OverflowException; in-range values are rounded to the
                 // nearest integer by Convert.ToXxx.
                 if (dValue > sbyte.MaxValue)
-                    return new sbyte[] { sbyte.MaxValue };
+                    return new byte[] { (byte)sbyte.MaxValue };
                 if (dValue < sbyte.MinValue)
-                    return new sbyte[] { sbyte.MinValue };
-                // The 1-byte signed case returns an sbyte array, not a byte array, and returns
-                // before the 3-byte and endian steps, which one byte does not need.
-                return new sbyte[] { (System.Convert.ToSByte(dValue)) };
+                    return new byte[] { unchecked((byte)sbyte.MinValue) };
+                // The 1-byte signed case returns the sbyte's two's-complement byte before the
+                // 3-byte and endian steps, which one byte does not need.
+                return new byte[] { (byte)(System.Convert.ToSByte(dValue)) };
             case DataTypeKind.Byte:
                 if (dValue > byte.MaxValue)
                     return new byte[] { byte.MaxValue };

@@ -7,7 +7,7 @@ public partial class InputDialog : Window
 {
     private publicType.RecvTxtFieldContentL2 fieldContent;
 
-    private ChildWindow childWindow;
+    private ResultWindow childWindow;
 
     public InputDialog(publicType.RecvTxtFieldContentL2 b)
     {
@@ -26,20 +26,20 @@ public partial class InputDialog : Window
         inputBox.Text = inputBox.Text.Replace( Module.dp<string>(841204971), Module.dp<string>(-639853163)).Replace( Module.dq<string>(-693648994), Module.dp<string>(-300206129))
             .Replace( Module.dm<string>(1552382849), Module.dq<string>(1022710530));
 
-        publicType.ExpErrType r = AppHelper.awi(inputBox.Text);
+        publicType.ExpErrType r = TextUtil.ValidateExpression(inputBox.Text);
         // An empty formula is accepted: the box is cleared and the dialog falls through to save an
         // empty expression.
         if (r == publicType.ExpErrType.ErrNull) inputBox.Text = "";
         else if (r == publicType.ExpErrType.ErrWithOutX)
         {
-            AppHelper.awf( Module.dn<string>(-1312183509), Module.dp<string>(339638172) + inputBox.Text + Module.dq<string>(-1824096058), this); //表达式不含有【X】
+            TextUtil.ShowModalDialog( Module.dn<string>(-1312183509), Module.dp<string>(339638172) + inputBox.Text + Module.dq<string>(-1824096058), this); //表达式不含有【X】
             // On an invalid formula the dialog stays open with the text as edited, and the field
             // is left unchanged.
             return;
         }
         else if (r == publicType.ExpErrType.ErrHasError)
         {
-            AppHelper.awf( Module.dr<string>(2015743308), Module.dq<string>(-17963659) + inputBox.Text + Module.dr<string>(191794267), this);
+            TextUtil.ShowModalDialog( Module.dr<string>(2015743308), Module.dq<string>(-17963659) + inputBox.Text + Module.dr<string>(191794267), this);
             return;
         }
 
@@ -87,10 +87,10 @@ public partial class InputDialog : Window
 
     private void WindowRestore(object b, RoutedEventArgs e)
     {
-        // Restores the existing ChildWindow if one is open, so only one is created.
+        // Restores the existing ResultWindow if one is open, so only one is created.
         foreach (Window rWindow in Application.Current.Windows)
         {
-            if (rWindow.GetType() == typeof( ChildWindow ))
+            if (rWindow.GetType() == typeof( ResultWindow ))
             {
                 rWindow.Activate();
                 rWindow.WindowState = WindowState.Normal;
@@ -98,7 +98,7 @@ public partial class InputDialog : Window
             }
         }
 
-        childWindow = new ChildWindow();
+        childWindow = new ResultWindow();
         childWindow.Owner = this;
         childWindow.Show();
     }

@@ -141,7 +141,7 @@ public partial class MainWindow2 : Window
     private void RefreshTextBinding(object sender, RoutedEventArgs e)
     {
         ClearTextBox(FilterTextBox);
-        UpdateBindingSource(ResolveBindingExpression(FilterTextBox, TextBox.TextProperty));
+        UpdateBindingSource(GetBindingExpression(FilterTextBox, TextBox.TextProperty));
     }
 
     private void ResetAllCounters(object sender, RoutedEventArgs e)
@@ -180,12 +180,12 @@ public partial class MainWindow2 : Window
 
     private void OnListViewItemSelected(object sender, RoutedEventArgs e)
     {
-        SetItemSelected((ListViewItem)sender, true);
+        SetListBoxItemSelected((ListViewItem)sender, true);
     }
 
     private void OnListBoxItemSelected(object sender, RoutedEventArgs e)
     {
-        SetItemSelected((ListBoxItem)sender, true);
+        SetListBoxItemSelected((ListBoxItem)sender, true);
     }
 
     private void ShowBothPanels(object sender, RoutedEventArgs e)
@@ -203,15 +203,15 @@ public partial class MainWindow2 : Window
     private void ImportGroupsFromFile(object sender, RoutedEventArgs e)
     {
         System.Windows.Forms.OpenFileDialog dialog = CreateOpenFileDialog();
-        SetOpenDialogFilter(dialog, Module.dl<string>(-2054851059));
+        SetWinFormsDialogFilter(dialog, Module.dl<string>(-2054851059));
         // Any result other than OK, including cancel, leaves the group list untouched.
-        if (ShowFormsDialog(dialog) != System.Windows.Forms.DialogResult.OK)
+        if (ShowWinFormsDialog(dialog) != System.Windows.Forms.DialogResult.OK)
         {
             return;
         }
         // FileShare.ReadWrite lets the file be read while another program still has it open for
         // writing.
-        FileStream stream = OpenFileWithAccess(GetOpenFileName(dialog), FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
+        FileStream stream = OpenFileWithAccess(GetWinFormsFileName(dialog), FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
         StreamReader reader = CreateStreamReader(stream);
         string json = ReadToEnd(reader);
         CloseTextReader(reader);
@@ -271,7 +271,7 @@ public partial class MainWindow2 : Window
         // A JSON round trip gives a deep copy, so editing the copy does not change the source
         // group's packet lists.
         PacketGroupL0 copy = JsonConvert.DeserializeObject<PacketGroupL0>(SerializeToJson(PacketGroups[index]));
-        copy.GroupName = ConcatenateStrings(copy.GroupName, Module.dn<string>(877808731));
+        copy.GroupName = ConcatStrings(copy.GroupName, Module.dn<string>(877808731));
         // The copy is placed right after the original and selected.
         PacketGroups.Insert(index + 1, copy);
         SetSelectedItem(GroupBox, copy);

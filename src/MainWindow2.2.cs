@@ -40,7 +40,7 @@ public partial class MainWindow2 : Window
 		if (!Session.CycleSend)
 			return;
 
-		if (!IsSerialPortOpen(Port))
+		if (!IsPortOpen(Port))
 		{
 			AppendLog("COM port is not yet opened!");
 			Session.CycleSend = false;
@@ -49,7 +49,7 @@ public partial class MainWindow2 : Window
 
 		// Text mode with empty text still counts as sendable when a line ending is set, because
 		// the tail alone is written.
-		if (Session.packet.HexMode && Session.packet.HexByteData.Length == 0 || !Session.packet.HexMode && StringsAreEqual(Session.packet.TxtData, "") && Session.packet.TailType == TailTypeDef.NONE)
+		if (Session.packet.HexMode && Session.packet.HexByteData.Length == 0 || !Session.packet.HexMode && StringEquals(Session.packet.TxtData, "") && Session.packet.TailType == TailTypeDef.NONE)
 		{
 			AppendLog("You should enter something to be sent!");
 			Session.CycleSend = false;
@@ -95,7 +95,7 @@ public partial class MainWindow2 : Window
 			return;
 		}
 
-		if (!IsSerialPortOpen(Port))
+		if (!IsPortOpen(Port))
 		{
 			AppendLog("Com port is not yet opened!");
 			Session.CycleComboSend = false;
@@ -140,7 +140,7 @@ public partial class MainWindow2 : Window
 
 		var pack = PacketGroups[Session.GroupSelectIndex].CycleSendList[comboIndex];
 		// if entering data to be sent is blank
-		if (pack.HexMode && pack.HexByteData.Length == 0 || !pack.HexMode && StringsAreEqual(pack.TxtData, "") && pack.TailType == TailTypeDef.NONE)
+		if (pack.HexMode && pack.HexByteData.Length == 0 || !pack.HexMode && StringEquals(pack.TxtData, "") && pack.TailType == TailTypeDef.NONE)
 		{
 			AppendLog("No data to send for packet ");
 			Session.CycleComboSend = false;
@@ -157,14 +157,14 @@ public partial class MainWindow2 : Window
 	public void SendPacket(SerialPort port, PacketSendL1 packet, Timer sendTimer = null, int timeout = 0, bool sendOnEnter = false)
 	{
 		// The open check looks at the Port field, not the port parameter.
-		if (!IsSerialPortOpen(Port))
+		if (!IsPortOpen(Port))
 		{
 			AppendLog("Com port is not yet opened!");
 			return;
 		}
 
 		// if entering data to be sent is blank
-		if (packet.HexMode && packet.HexByteData.Length == 0 || !packet.HexMode && StringsAreEqual(packet.TxtData, "") && packet.TailType == TailTypeDef.NONE)
+		if (packet.HexMode && packet.HexByteData.Length == 0 || !packet.HexMode && StringEquals(packet.TxtData, "") && packet.TailType == TailTypeDef.NONE)
 		{
 			AppendLog("You should enter something to be sent!");
 			return;
@@ -227,13 +227,13 @@ public partial class MainWindow2 : Window
 				var lock2 = l1Lock;
 				lock (lock2)
 				{
-					SendBytes(GetEncodedBytes(GetSerialEncoding(port), ConcatenateStrings(text, tail)), false, true);
+					SendBytes(GetEncodedBytes(GetPortEncoding(port), ConcatStrings(text, tail)), false, true);
 				}
 
-				WriteSerialText(port, ConcatenateStrings(text, tail));
+				WriteToPort(port, ConcatStrings(text, tail));
 				// The transmit count uses the port encoding's byte count, not the string length,
 				// so multi-byte characters are counted correctly.
-				Session.TxCnt += (uint)GetByteCount(GetSerialEncoding(port), ConcatenateStrings(text, tail));
+				Session.TxCnt += (uint)GetByteCount(GetPortEncoding(port), ConcatStrings(text, tail));
 			}
 
 			// The timer is re-armed only after a write succeeds; a timeout of 0 or less sends
@@ -258,10 +258,10 @@ public partial class MainWindow2 : Window
 		// marks a hex input.
 		if ((bool)GetTag(sender as TextBox))
 		{
-			if (IsRegexMatch(CreateRegex("^[A-F|a-f|0-9| ]$"), GetCompositionText(e)))
+			if (RegexIsMatch(CreateRegex("^[A-F|a-f|0-9| ]$"), GetCompositionText(e)))
 			{
 				AppendLog("Invalid character of Hex format!");
-				SetEventHandled(e, true);
+				SetHandled(e, true);
 			}
 		}
 	}
@@ -272,10 +272,10 @@ public partial class MainWindow2 : Window
 		// is turned on.
 		if (!(bool)GetTag(sender as TextBox) && Session.isEnterSend)
 		{
-			if (GetPressedKey(e) == Key.Return)
+			if (GetKey(e) == Key.Return)
 			{
 				SendPacket(Port, Session.packet, null, 0, true);
-				SetEventHandled(e, true);
+				SetHandled(e, true);
 			}
 		}
 	}
@@ -285,13 +285,13 @@ public partial class MainWindow2 : Window
 	{
 		if ((bool)GetTag(sender as TextBox))
 		{
-			if (GetExecutedCommand(e) == (object)GetPasteCommand())
+			if (GetCommand(e) == (object)GetPasteCommand())
 			{
 				var text = GetClipboardText();
-				if (IsRegexMatch(CreateRegex("^[A-F|a-f|0-9| ]*$"), text))
+				if (RegexIsMatch(CreateRegex("^[A-F|a-f|0-9| ]*$"), text))
 				{
 					AppendLog("Found non Hex characters, have removed automatically!");
-					SetEventHandled(e, true);
+					SetHandled(e, true);
 				}
 
 				// Carriage returns and dashes are stripped from the clipboard text, and the result
@@ -304,31 +304,31 @@ public partial class MainWindow2 : Window
 	[MethodImpl(MethodImplOptions.NoInlining)]
 	private void OnTextInputFilter(object sender, TextCompositionEventArgs e)
 	{
-		if (IsRegexMatch(CreateRegex("^[0-9| ]$"), GetCompositionText(e)))
-			SetEventHandled(e, true);
+		if (RegexIsMatch(CreateRegex("^[0-9| ]$"), GetCompositionText(e)))
+			SetHandled(e, true);
 	}
 
 	private void OnTextBoxEnterKey(object sender, KeyEventArgs e)
 	{
-		if (GetPressedKey(e) == Key.Return)
+		if (GetKey(e) == Key.Return)
 		{
 			SetFocusedElement(GetFocusScope((TextBox)sender), null);
 			ClearKeyboardFocus();
 		}
 
 		// The space key is swallowed in these boxes.
-		if (GetPressedKey(e) == Key.Space)
-			SetEventHandled(e, true);
+		if (GetKey(e) == Key.Space)
+			SetHandled(e, true);
 	}
 
 	[MethodImpl(MethodImplOptions.NoInlining)]
 	private void OnClipboardCommand(object sender, ExecutedRoutedEventArgs e)
 	{
-		if (GetExecutedCommand(e) == (object)GetPasteCommand())
+		if (GetCommand(e) == (object)GetPasteCommand())
 		{
 			var text = GetClipboardText();
-			if (IsRegexMatch(CreateRegex("^[0-9| ]$"), text))
-				SetEventHandled(e, true);
+			if (RegexIsMatch(CreateRegex("^[0-9| ]$"), text))
+				SetHandled(e, true);
 		}
 	}
 
@@ -354,16 +354,16 @@ public partial class MainWindow2 : Window
 	private void SavePacketGroups(object sender, KeyEventArgs e)
 	{
 		// 保存数据：Ctrl + S
-		if (GetModifierKeys(GetKeyboardDevice(e)) == ModifierKeys.Control && GetPressedKey(e) == Key.S)
+		if (GetModifiers(GetKeyboardDevice(e)) == ModifierKeys.Control && GetKey(e) == Key.S)
 		{
 			try
 			{
 				var json = SerializeToJson(PacketGroups);
 
-				var folder = ConcatenateStrings(GetEnvironmentVariable("PC_com_config\\"), "PC_com_v1.0");
+				var folder = ConcatStrings(GetEnvironmentVariable("PC_com_config\\"), "PC_com_v1.0");
 				if (!DirectoryExists(folder))
 					CreateDirectory(folder);
-				var path = ConcatenateStrings(folder, "PC_com_1.0.cfg");
+				var path = ConcatStrings(folder, "PC_com_1.0.cfg");
 
 				var fileStream = OpenFileStream(path, FileMode.Create);
 				var writer = CreateStreamWriter(fileStream);
@@ -376,7 +376,7 @@ public partial class MainWindow2 : Window
 			{
 			}
 
-			SetEventHandled(e, true);
+			SetHandled(e, true);
 			AppendLog("Automatically store config file");
 		}
 	}
@@ -391,7 +391,7 @@ public partial class MainWindow2 : Window
 
 	private void RefreshLogView(object state)
 	{
-		if (GetStringBuilderLength(OutputBuffer) > 0)
+		if (GetBuilderLength(OutputBuffer) > 0)
 			InvokeOnDispatcher(GetDispatcher(this), RefreshOutput);
 	}
 

@@ -275,7 +275,7 @@ public partial class MainWindow2 : Window
 					}
 					// Stores the port label with any trailing parenthesised part and the spaces
 					// before it removed.
-					this.Session.FirmVersionLast = this.RegexReplace(this.PortComboBox.Text, "\\s*\\(.*\\)", "");
+					this.Session.FirmVersionLast = RegexReplace(this.PortComboBox.Text, "\\s*\\(.*\\)", "");
 					this.receiveWatch.Reset();
 					this.receiveWatch.Start();
 				}
@@ -405,7 +405,7 @@ public partial class MainWindow2 : Window
 				}
 				else
 				{
-					this.WriteConsole(TextUtil.DecodeText(command.Bytes));
+					WriteConsole(TextUtil.DecodeText(command.Bytes));
 				}
 				// Estimated transmit time of this chunk in ms, assuming about 10 bits on the wire
 				// per byte: 100 bytes at 9600 baud gives 1000*100/960, about 104 ms. The next

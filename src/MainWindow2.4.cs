@@ -18,7 +18,7 @@ public partial class MainWindow2 : System.Windows.Window, System.Windows.Markup.
 			bool flag = false;
 			using (System.Collections.Generic.IEnumerator<publicType.PacketRecvL1> enumerator = this.PacketGroups[this.Session.GroupSelectIndex].RecvHexList.GetEnumerator())
 			{
-				while (this.MoveNextEnumerator(enumerator))
+				while (MoveNextEnumerator(enumerator))
 				{
 					publicType.PacketRecvL1 packetRecvL1 = enumerator.Current;
 					if (packetRecvL1.Checked)
@@ -28,43 +28,43 @@ public partial class MainWindow2 : System.Windows.Window, System.Windows.Markup.
 						switch (recvHexErroTypeDef)
 						{
 						case publicType.RecvHexErroTypeDef.NoContent:
-							this.ShowMessage(Module.dn<string>(-663340244), this.ConcatenateThree(Module.dl<string>(-487528305), packetRecvL1.Number.ToString(), Module.dp<string>(967138732)));
+							this.ShowMessage(Module.dn<string>(-663340244), ConcatThree(Module.dl<string>(-487528305), packetRecvL1.Number.ToString(), Module.dp<string>(967138732)));
 							break;
 						case publicType.RecvHexErroTypeDef.NoHead:
-							this.ShowMessage(Module.dm<string>(-551114994), this.ConcatenateThree(Module.dn<string>(-249180659), packetRecvL1.Number.ToString(), Module.dn<string>(-1096089921)));
+							this.ShowMessage(Module.dm<string>(-551114994), ConcatThree(Module.dn<string>(-249180659), packetRecvL1.Number.ToString(), Module.dn<string>(-1096089921)));
 							break;
 						case publicType.RecvHexErroTypeDef.HeadMore:
-							this.ShowMessage(Module.dq<string>(-771995050), this.ConcatenateThree(Module.dl<string>(-487528305), packetRecvL1.Number.ToString(), Module.dl<string>(-1927266306)));
+							this.ShowMessage(Module.dq<string>(-771995050), ConcatThree(Module.dl<string>(-487528305), packetRecvL1.Number.ToString(), Module.dl<string>(-1927266306)));
 							break;
 						case publicType.RecvHexErroTypeDef.NumberMore:
-							this.ShowMessage(Module.dq<string>(-771995050), this.ConcatenateThree(Module.dn<string>(-249180659), packetRecvL1.Number.ToString(), Module.dl<string>(302226920)));
+							this.ShowMessage(Module.dq<string>(-771995050), ConcatThree(Module.dn<string>(-249180659), packetRecvL1.Number.ToString(), Module.dl<string>(302226920)));
 							break;
 						case publicType.RecvHexErroTypeDef.IdMore:
-							this.ShowMessage(Module.dq<string>(-771995050), this.ConcatenateThree(Module.dq<string>(-801251537), packetRecvL1.Number.ToString(), Module.dm<string>(568633683)));
+							this.ShowMessage(Module.dq<string>(-771995050), ConcatThree(Module.dq<string>(-801251537), packetRecvL1.Number.ToString(), Module.dm<string>(568633683)));
 							break;
 						case publicType.RecvHexErroTypeDef.LenMore:
-							this.ShowMessage(Module.dm<string>(-551114994), this.ConcatenateThree(Module.dn<string>(-249180659), packetRecvL1.Number.ToString(), Module.dq<string>(-1502153715)));
+							this.ShowMessage(Module.dm<string>(-551114994), ConcatThree(Module.dn<string>(-249180659), packetRecvL1.Number.ToString(), Module.dq<string>(-1502153715)));
 							break;
 						case publicType.RecvHexErroTypeDef.AnyMore:
-							this.ShowMessage(Module.dm<string>(-551114994), this.ConcatenateThree(Module.dm<string>(998059199), packetRecvL1.Number.ToString(), Module.dl<string>(-517868860)));
+							this.ShowMessage(Module.dm<string>(-551114994), ConcatThree(Module.dm<string>(998059199), packetRecvL1.Number.ToString(), Module.dl<string>(-517868860)));
 							break;
 						case publicType.RecvHexErroTypeDef.TailMore:
-							this.ShowMessage(Module.dl<string>(1402124968), this.ConcatenateThree(Module.dn<string>(-249180659), packetRecvL1.Number.ToString(), Module.dn<string>(185186102)));
+							this.ShowMessage(Module.dl<string>(1402124968), ConcatThree(Module.dn<string>(-249180659), packetRecvL1.Number.ToString(), Module.dn<string>(185186102)));
 							break;
 						case publicType.RecvHexErroTypeDef.AnyButNoLen:
-							this.ShowMessage(Module.dp<string>(-590897973), this.ConcatenateThree(Module.dl<string>(-487528305), packetRecvL1.Number.ToString(), Module.dp<string>(704046243)));
+							this.ShowMessage(Module.dp<string>(-590897973), ConcatThree(Module.dl<string>(-487528305), packetRecvL1.Number.ToString(), Module.dp<string>(704046243)));
 							break;
 						case publicType.RecvHexErroTypeDef.MsgLenSBigE:
-							this.ShowMessage(Module.dm<string>(-551114994), this.ConcatenateThree(Module.dn<string>(-249180659), packetRecvL1.Number.ToString(), Module.dl<string>(2039662678)));
+							this.ShowMessage(Module.dm<string>(-551114994), ConcatThree(Module.dn<string>(-249180659), packetRecvL1.Number.ToString(), Module.dl<string>(2039662678)));
 							break;
 						case publicType.RecvHexErroTypeDef.CheckSBigE:
-							this.ShowMessage(Module.dn<string>(-663340244), this.ConcatenateThree(Module.dn<string>(-249180659), packetRecvL1.Number.ToString(), Module.dl<string>(1438173316)));
+							this.ShowMessage(Module.dn<string>(-663340244), ConcatThree(Module.dn<string>(-249180659), packetRecvL1.Number.ToString(), Module.dl<string>(1438173316)));
 							break;
 						case publicType.RecvHexErroTypeDef.CheckRangeBeforeId:
-							this.ShowMessage(Module.dp<string>(-590897973), this.ConcatenateThree(Module.dm<string>(998059199), packetRecvL1.Number.ToString(), Module.dp<string>(-469411804)));
+							this.ShowMessage(Module.dp<string>(-590897973), ConcatThree(Module.dm<string>(998059199), packetRecvL1.Number.ToString(), Module.dp<string>(-469411804)));
 							break;
 						case publicType.RecvHexErroTypeDef.AnyOutLen:
-							this.ShowMessage(Module.dq<string>(-771995050), this.ConcatenateThree(Module.dl<string>(-487528305), packetRecvL1.Number.ToString(), Module.dl<string>(-1125452070)));
+							this.ShowMessage(Module.dq<string>(-771995050), ConcatThree(Module.dl<string>(-487528305), packetRecvL1.Number.ToString(), Module.dl<string>(-1125452070)));
 							break;
 						// NoTailAndCheck and any unlisted result count as valid: the packet is
 						// queued and the loop moves on to the next one.
@@ -79,14 +79,14 @@ public partial class MainWindow2 : System.Windows.Window, System.Windows.Markup.
 								// clears are made under the same monitor; the flag records whether
 								// the lock was actually taken so finally releases only a held
 								// lock.
-								this.EnterMonitor(list, ref flag2);
+								EnterMonitor(list, ref flag2);
 								this.HexRecvBuffer.Add(new publicType.PacketRecvL1Wrapper(packetRecvL1));
 							}
 							finally
 							{
 								if (flag2)
 								{
-									this.ExitMonitor(list);
+									ExitMonitor(list);
 								}
 							}
 							// Continue skips the failure exit below, so valid packets never clear
@@ -125,14 +125,14 @@ public partial class MainWindow2 : System.Windows.Window, System.Windows.Markup.
 		bool flag = false;
 		try
 		{
-			this.EnterMonitor(list, ref flag);
+			EnterMonitor(list, ref flag);
 			this.HexRecvBuffer.Clear();
 		}
 		finally
 		{
 			if (flag)
 			{
-				this.ExitMonitor(list);
+				ExitMonitor(list);
 			}
 		}
 	}
@@ -150,7 +150,7 @@ public partial class MainWindow2 : System.Windows.Window, System.Windows.Markup.
 			bool flag = false;
 			using (System.Collections.Generic.IEnumerator<publicType.PacketRecvTxtL1> enumerator = this.PacketGroups[this.Session.GroupSelectIndex].RecvTxtList.GetEnumerator())
 			{
-				while (this.MoveNextEnumerator(enumerator))
+				while (MoveNextEnumerator(enumerator))
 				{
 					publicType.PacketRecvTxtL1 packetRecvTxtL = enumerator.Current;
 					if (packetRecvTxtL.Checked)
@@ -160,16 +160,16 @@ public partial class MainWindow2 : System.Windows.Window, System.Windows.Markup.
 						switch (recvTxtErroTypeDef)
 						{
 						case publicType.RecvTxtErroTypeDef.NoContent:
-							this.ShowMessage(Module.dl<string>(1402124968), this.ConcatenateThree(Module.dm<string>(998059199), packetRecvTxtL.Number.ToString(), Module.dn<string>(230451706)));
+							this.ShowMessage(Module.dl<string>(1402124968), ConcatThree(Module.dm<string>(998059199), packetRecvTxtL.Number.ToString(), Module.dn<string>(230451706)));
 							break;
 						case publicType.RecvTxtErroTypeDef.NoHeadAndTail:
-							this.ShowMessage(Module.dp<string>(-590897973), this.ConcatenateThree(Module.dm<string>(998059199), packetRecvTxtL.Number.ToString(), Module.dl<string>(-1988076101)));
+							this.ShowMessage(Module.dp<string>(-590897973), ConcatThree(Module.dm<string>(998059199), packetRecvTxtL.Number.ToString(), Module.dl<string>(-1988076101)));
 							break;
 						case publicType.RecvTxtErroTypeDef.NoSplit:
-							this.ShowMessage(Module.dm<string>(-551114994), this.ConcatenateThree(Module.dp<string>(-1637035934), packetRecvTxtL.Number.ToString(), Module.dl<string>(-997867317)));
+							this.ShowMessage(Module.dm<string>(-551114994), ConcatThree(Module.dp<string>(-1637035934), packetRecvTxtL.Number.ToString(), Module.dl<string>(-997867317)));
 							break;
 						case publicType.RecvTxtErroTypeDef.NoMatchText:
-							this.ShowMessage(Module.dq<string>(-771995050), this.ConcatenateThree(Module.dp<string>(-1637035934), packetRecvTxtL.Number.ToString(), Module.dq<string>(-149304397)));
+							this.ShowMessage(Module.dq<string>(-771995050), ConcatThree(Module.dp<string>(-1637035934), packetRecvTxtL.Number.ToString(), Module.dq<string>(-149304397)));
 							break;
 						// Any result other than the four listed errors counts as a valid text
 						// packet and is queued.
@@ -179,14 +179,14 @@ public partial class MainWindow2 : System.Windows.Window, System.Windows.Markup.
 							bool flag2 = false;
 							try
 							{
-								this.EnterMonitor(list, ref flag2);
+								EnterMonitor(list, ref flag2);
 								this.TxtRecvBuffer.Add(new publicType.PacketRecvTxtL1Wrapper(packetRecvTxtL));
 							}
 							finally
 							{
 								if (flag2)
 								{
-									this.ExitMonitor(list);
+									ExitMonitor(list);
 								}
 							}
 							continue;
@@ -218,14 +218,14 @@ public partial class MainWindow2 : System.Windows.Window, System.Windows.Markup.
 		bool flag = false;
 		try
 		{
-			this.EnterMonitor(list, ref flag);
+			EnterMonitor(list, ref flag);
 			this.TxtRecvBuffer.Clear();
 		}
 		finally
 		{
 			if (flag)
 			{
-				this.ExitMonitor(list);
+				ExitMonitor(list);
 			}
 		}
 	}
@@ -235,13 +235,13 @@ public partial class MainWindow2 : System.Windows.Window, System.Windows.Markup.
 		System.Windows.Controls.Button button = b as System.Windows.Controls.Button;
 		if (button != null)
 		{
-			publicType.RecvHexFieldContentL2 recvHexFieldContentL = this.GetDataContext(button) as publicType.RecvHexFieldContentL2;
+			publicType.RecvHexFieldContentL2 recvHexFieldContentL = GetDataContext(button) as publicType.RecvHexFieldContentL2;
 			// The hex editor is opened only when the row has a DataConvert object to edit.
 			if (recvHexFieldContentL != null && recvHexFieldContentL.DataConvert != null)
 			{
 				MainWindow mainWindow = new MainWindow(recvHexFieldContentL.DataConvert);
-				this.SetWindowOwner(mainWindow, this);
-				this.ShowWindowDialog(mainWindow);
+				SetWindowOwner(mainWindow, this);
+				ShowWindowDialog(mainWindow);
 			}
 		}
 	}
@@ -251,12 +251,12 @@ public partial class MainWindow2 : System.Windows.Window, System.Windows.Markup.
 		System.Windows.Controls.Button button = b as System.Windows.Controls.Button;
 		if (button != null)
 		{
-			publicType.RecvTxtFieldContentL2 recvTxtFieldContentL = this.GetDataContext(button) as publicType.RecvTxtFieldContentL2;
+			publicType.RecvTxtFieldContentL2 recvTxtFieldContentL = GetDataContext(button) as publicType.RecvTxtFieldContentL2;
 			if (recvTxtFieldContentL != null)
 			{
 				ExpressionDialog expressionDialog = new ExpressionDialog(recvTxtFieldContentL);
-				this.SetWindowOwner(expressionDialog, this);
-				this.ShowWindowDialog(expressionDialog);
+				SetWindowOwner(expressionDialog, this);
+				ShowWindowDialog(expressionDialog);
 			}
 		}
 	}
@@ -270,32 +270,32 @@ public partial class MainWindow2 : System.Windows.Window, System.Windows.Markup.
 	private void SetEncoding(object b, System.Windows.RoutedEventArgs e)
 	{
 		System.Windows.Controls.MenuItem menuItem = b as System.Windows.Controls.MenuItem;
-		if (this.StringsAreEqual(this.GetElementName(menuItem), Module.dq<string>(-1088418030)))
+		if (StringEquals(GetElementName(menuItem), Module.dq<string>(-1088418030)))
 		{
-			this.SetChecked(this.Utf8MenuItem, false);
-			this.SetChecked(this.div, false);
+			SetChecked(this.Utf8MenuItem, false);
+			SetChecked(this.div, false);
 			this.Session.EncodeSel = publicType.EncodeSet.GB2312;
-			this.SetSerialEncoding(this.Port, this.GetEncodingByName(Module.dp<string>(142260646)));
+			SetPortEncoding(this.Port, GetEncodingByName(Module.dp<string>(142260646)));
 			TextUtil.DefaultEncoding = publicType.EncodeSet.GB2312;
 			return;
 		}
-		if (this.StringsAreEqual(this.GetElementName(menuItem), Module.dm<string>(663684550)))
+		if (StringEquals(GetElementName(menuItem), Module.dm<string>(663684550)))
 		{
-			this.SetChecked(this.AsciiMenuItem, false);
-			this.SetChecked(this.div, false);
+			SetChecked(this.AsciiMenuItem, false);
+			SetChecked(this.div, false);
 			this.Session.EncodeSel = publicType.EncodeSet.UTF8;
-			this.SetSerialEncoding(this.Port, this.GetEncodingByName(Module.dl<string>(1007311698)));
+			SetPortEncoding(this.Port, GetEncodingByName(Module.dl<string>(1007311698)));
 			TextUtil.DefaultEncoding = publicType.EncodeSet.UTF8;
 			return;
 		}
 		// A menu item whose name matches none of the three branches changes nothing.
-		if (this.StringsAreEqual(this.GetElementName(menuItem), Module.dm<string>(-1332216206)))
+		if (StringEquals(GetElementName(menuItem), Module.dm<string>(-1332216206)))
 		{
-			this.SetChecked(this.Utf8MenuItem, false);
-			this.SetChecked(this.AsciiMenuItem, false);
+			SetChecked(this.Utf8MenuItem, false);
+			SetChecked(this.AsciiMenuItem, false);
 			this.Session.EncodeSel = publicType.EncodeSet.ASCII;
 			// ASCII uses the dedicated ASCII encoding object rather than a lookup by name.
-			this.SetSerialEncoding(this.Port, this.GetAsciiEncoding());
+			SetPortEncoding(this.Port, GetAsciiEncoding());
 			TextUtil.DefaultEncoding = publicType.EncodeSet.ASCII;
 		}
 	}
@@ -312,23 +312,23 @@ public partial class MainWindow2 : System.Windows.Window, System.Windows.Markup.
 	private void UpdateEncodingMenus(object b, System.Windows.RoutedEventArgs e)
 	{
 		System.Windows.Controls.MenuItem menuItem = b as System.Windows.Controls.MenuItem;
-		if (this.StringsAreEqual(this.GetElementName(menuItem), Module.dp<string>(1366202663)))
+		if (StringEquals(GetElementName(menuItem), Module.dp<string>(1366202663)))
 		{
-			if (!this.IsMenuItemChecked(this.AsciiMenuItem))
+			if (!IsMenuItemChecked(this.AsciiMenuItem))
 			{
-				this.SetChecked(this.AsciiMenuItem, true);
+				SetChecked(this.AsciiMenuItem, true);
 			}
 		}
-		else if (this.StringsAreEqual(this.GetElementName(menuItem), Module.dq<string>(814884126)))
+		else if (StringEquals(GetElementName(menuItem), Module.dq<string>(814884126)))
 		{
-			if (!this.IsMenuItemChecked(this.Utf8MenuItem))
+			if (!IsMenuItemChecked(this.Utf8MenuItem))
 			{
-				this.SetChecked(this.Utf8MenuItem, true);
+				SetChecked(this.Utf8MenuItem, true);
 			}
 		}
-		else if (this.StringsAreEqual(this.GetElementName(menuItem), Module.dl<string>(-1198320876)) && !this.IsMenuItemChecked(this.div))
+		else if (StringEquals(GetElementName(menuItem), Module.dl<string>(-1198320876)) && !IsMenuItemChecked(this.div))
 		{
-			this.SetChecked(this.div, true);
+			SetChecked(this.div, true);
 		}
 	}
 
@@ -339,18 +339,18 @@ public partial class MainWindow2 : System.Windows.Window, System.Windows.Markup.
 	[method: System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 	private void BindTxtItem(object b, System.Windows.RoutedEventArgs e)
 	{
-		publicType.PacketSendL1 packetSendL = (publicType.PacketSendL1)this.GetDataContext(b as System.Windows.Controls.CheckBox);
+		publicType.PacketSendL1 packetSendL = (publicType.PacketSendL1)GetDataContext(b as System.Windows.Controls.CheckBox);
 		// The container is null while the row is virtualized or not yet generated, and the lookup
 		// then finds no text box.
-		System.Windows.Controls.TextBox textBox = ImageTreeFinder.FindNamedElement<System.Windows.Controls.TextBox>((System.Windows.Controls.ListViewItem)this.GetContainerFromItem(this.GetItemContainerGenerator(this.CycleSendView), packetSendL), Module.dp<string>(1638145547));
+		System.Windows.Controls.TextBox textBox = ImageTreeFinder.FindNamedElement<System.Windows.Controls.TextBox>((System.Windows.Controls.ListViewItem)GetContainerFromItem(GetItemContainerGenerator(this.CycleSendView), packetSendL), Module.dp<string>(1638145547));
 		this.BindPacketSend(textBox, packetSendL);
 	}
 
 	[method: System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 	private void RebindTxtItem(object b, System.Windows.RoutedEventArgs e)
 	{
-		publicType.PacketSendL1 packetSendL = (publicType.PacketSendL1)this.GetDataContext(b as System.Windows.Controls.CheckBox);
-		System.Windows.Controls.TextBox textBox = ImageTreeFinder.FindNamedElement<System.Windows.Controls.TextBox>((System.Windows.Controls.ListViewItem)this.GetContainerFromItem(this.GetItemContainerGenerator(this.CycleSendView), packetSendL), Module.dp<string>(1638145547));
+		publicType.PacketSendL1 packetSendL = (publicType.PacketSendL1)GetDataContext(b as System.Windows.Controls.CheckBox);
+		System.Windows.Controls.TextBox textBox = ImageTreeFinder.FindNamedElement<System.Windows.Controls.TextBox>((System.Windows.Controls.ListViewItem)GetContainerFromItem(GetItemContainerGenerator(this.CycleSendView), packetSendL), Module.dp<string>(1638145547));
 		this.BindPacketSend(textBox, packetSendL);
 	}
 
@@ -360,16 +360,16 @@ public partial class MainWindow2 : System.Windows.Window, System.Windows.Markup.
 	[method: System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 	private void BindHexItemLoop(object b, System.Windows.RoutedEventArgs e)
 	{
-		publicType.PacketSendL1 packetSendL = (publicType.PacketSendL1)this.GetDataContext(b as System.Windows.Controls.CheckBox);
-		System.Windows.Controls.TextBox textBox = ImageTreeFinder.FindNamedElement<System.Windows.Controls.TextBox>((System.Windows.Controls.ListViewItem)this.GetContainerFromItem(this.GetItemContainerGenerator(this.HexPacketList), packetSendL), Module.dl<string>(-1034301720));
+		publicType.PacketSendL1 packetSendL = (publicType.PacketSendL1)GetDataContext(b as System.Windows.Controls.CheckBox);
+		System.Windows.Controls.TextBox textBox = ImageTreeFinder.FindNamedElement<System.Windows.Controls.TextBox>((System.Windows.Controls.ListViewItem)GetContainerFromItem(GetItemContainerGenerator(this.HexPacketList), packetSendL), Module.dl<string>(-1034301720));
 		this.BindPacketSend(textBox, packetSendL);
 	}
 
 	[method: System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 	private void BindHexItem(object b, System.Windows.RoutedEventArgs e)
 	{
-		publicType.PacketSendL1 packetSendL = (publicType.PacketSendL1)this.GetDataContext(b as System.Windows.Controls.CheckBox);
-		System.Windows.Controls.TextBox textBox = ImageTreeFinder.FindNamedElement<System.Windows.Controls.TextBox>((System.Windows.Controls.ListViewItem)this.GetContainerFromItem(this.GetItemContainerGenerator(this.HexPacketList), packetSendL), Module.dl<string>(-1034301720));
+		publicType.PacketSendL1 packetSendL = (publicType.PacketSendL1)GetDataContext(b as System.Windows.Controls.CheckBox);
+		System.Windows.Controls.TextBox textBox = ImageTreeFinder.FindNamedElement<System.Windows.Controls.TextBox>((System.Windows.Controls.ListViewItem)GetContainerFromItem(GetItemContainerGenerator(this.HexPacketList), packetSendL), Module.dl<string>(-1034301720));
 		this.BindPacketSend(textBox, packetSendL);
 	}
 
@@ -386,7 +386,7 @@ public partial class MainWindow2 : System.Windows.Window, System.Windows.Markup.
 	private void OnPacketTextChanged(object b, System.Windows.RoutedEventArgs e)
 	{
 		System.Windows.Controls.TextBox textBox = b as System.Windows.Controls.TextBox;
-		publicType.PacketSendL1 packetSendL = (publicType.PacketSendL1)this.GetDataContext(textBox);
+		publicType.PacketSendL1 packetSendL = (publicType.PacketSendL1)GetDataContext(textBox);
 		this.BindPacketSend(textBox, packetSendL);
 	}
 
@@ -397,26 +397,26 @@ public partial class MainWindow2 : System.Windows.Window, System.Windows.Markup.
 	[method: System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 	private void BindPacketSend(System.Windows.Controls.TextBox b, publicType.PacketSendL1 e)
 	{
-		this.RemoveBindingFromElement(b, System.Windows.Controls.TextBox.TextProperty);
+		ClearBinding(b, System.Windows.Controls.TextBox.TextProperty);
 		if (e.HexMode)
 		{
 			// In hex mode the text goes through HexStringConverter and keeps the default update
 			// trigger.
-			System.Windows.Data.Binding binding = this.CreateBinding();
-			this.SetBindingSource(binding, e);
-			this.SetBindingPath(binding, this.CreatePropertyPath(Module.dn<string>(-492281145), new object[0]));
-			this.SetBindingMode(binding, System.Windows.Data.BindingMode.TwoWay);
-			this.SetBindingConverter(binding, new HexStringConverter());
-			this.ApplyBinding(b, System.Windows.Controls.TextBox.TextProperty, binding);
+			System.Windows.Data.Binding binding = CreateBinding();
+			SetBindingSource(binding, e);
+			SetBindingPath(binding, CreatePropertyPath(Module.dn<string>(-492281145), new object[0]));
+			SetBindingMode(binding, System.Windows.Data.BindingMode.TwoWay);
+			SetBindingConverter(binding, new HexStringConverter());
+			SetElementBinding(b, System.Windows.Controls.TextBox.TextProperty, binding);
 			return;
 		}
-		System.Windows.Data.Binding binding2 = this.CreateBinding();
-		this.SetBindingSource(binding2, e);
-		this.SetBindingPath(binding2, this.CreatePropertyPath(Module.dn<string>(1744925169), new object[0]));
-		this.SetBindingMode(binding2, System.Windows.Data.BindingMode.TwoWay);
+		System.Windows.Data.Binding binding2 = CreateBinding();
+		SetBindingSource(binding2, e);
+		SetBindingPath(binding2, CreatePropertyPath(Module.dn<string>(1744925169), new object[0]));
+		SetBindingMode(binding2, System.Windows.Data.BindingMode.TwoWay);
 		// Plain text updates the packet on every keystroke.
-		this.SetUpdateSourceTrigger(binding2, System.Windows.Data.UpdateSourceTrigger.PropertyChanged);
-		this.ApplyBinding(b, System.Windows.Controls.TextBox.TextProperty, binding2);
+		SetUpdateSourceTrigger(binding2, System.Windows.Data.UpdateSourceTrigger.PropertyChanged);
+		SetElementBinding(b, System.Windows.Controls.TextBox.TextProperty, binding2);
 	}
 
 	private void ShowBasicPanel()

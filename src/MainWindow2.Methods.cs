@@ -9,9 +9,13 @@ using System.Management;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
+using System.Windows.Data;
+using System.Windows.Input;
 using publicType;
 
 public partial class MainWindow2 : Window
@@ -196,7 +200,7 @@ public partial class MainWindow2 : Window
                 // decimal.
                 if (GetStringLength(text) <= 3)
                     list.RemoveAt(idx);
-                else if (!StringEqualsWithComparison(SubstringOf(text, 0, 3), Module.dq<string>(2118181035), StringComparison.CurrentCultureIgnoreCase))
+                else if (!StringEqualsWithComparison(GetSubstring(text, 0, 3), Module.dq<string>(2118181035), StringComparison.CurrentCultureIgnoreCase))
                     list.RemoveAt(idx);
                 else if (!decimal.TryParse(RemoveSubstring(text, 0, 3), out _))
                     list.RemoveAt(idx);
@@ -231,7 +235,7 @@ public partial class MainWindow2 : Window
             Devices.Clear();
             for (int idx = 0; idx < refresher.Entries.Length; idx++)
             {
-                string name = FindComPortName(ConcatenateStrings(Module.dm<string>(365336267), array[idx].ToString()));
+                string name = FindComPortName(ConcatStrings(Module.dm<string>(365336267), array[idx].ToString()));
                 if (name != null)
                 {
                     Devices.Add(new PortEntry
@@ -344,7 +348,7 @@ public partial class MainWindow2 : Window
                 SleepThread(10);
             }
 
-            CloseSerialPort(Port);
+            ClosePort(Port);
             ReaderRunning = false;
         }
         catch (Exception ex)
@@ -371,7 +375,7 @@ public partial class MainWindow2 : Window
                     continue;
 
                 // The first packet that finds the port closed stops the rest of the sequence.
-                if (!IsSerialPortOpen(Port))
+                if (!IsPortOpen(Port))
                 {
                     AppendLog(Module.dq<string>(1042947620));
                     break;
@@ -387,7 +391,7 @@ public partial class MainWindow2 : Window
                         break;
                     }
                 }
-                else if (StringsAreEqual(packet.TxtData, "") && packet.TailType == 0)
+                else if (StringEquals(packet.TxtData, "") && packet.TailType == 0)
                 {
                     AppendLog(Module.dq<string>(1944448918));
                     break;
@@ -522,5 +526,640 @@ public partial class MainWindow2 : Window
     internal static Stream GetManifestResourceStream(Assembly assembly, string name)
     {
         return assembly.GetManifestResourceStream(name);
+    }
+
+    internal static void AddButtonClickHandler(System.Windows.Controls.Primitives.ButtonBase button, RoutedEventHandler handler)
+    {
+        button.Click += handler;
+    }
+
+    internal static void AppendEditorText(ICSharpCode.AvalonEdit.TextEditor editor, string text)
+    {
+        editor.AppendText(text);
+    }
+
+    internal static System.Windows.Data.BindingExpressionBase SetElementBinding(FrameworkElement element, DependencyProperty property, System.Windows.Data.BindingBase binding)
+    {
+        return element.SetBinding(property, binding);
+    }
+
+    internal static void ClearArray(Array array, int index, int length)
+    {
+        Array.Clear(array, index, length);
+    }
+
+    internal static void ClearChildren(UIElementCollection children)
+    {
+        children.Clear();
+    }
+
+    internal static void ClearConsole()
+    {
+        Console.Clear();
+    }
+
+    internal static void ClearEditor(ICSharpCode.AvalonEdit.TextEditor editor)
+    {
+        editor.Clear();
+    }
+
+    internal static void ClearKeyboardFocus()
+    {
+        Keyboard.ClearFocus();
+    }
+
+    internal static StringBuilder ClearStringBuilder(StringBuilder builder)
+    {
+        return builder.Clear();
+    }
+
+    internal static void ClearTextBox(TextBox textBox)
+    {
+        textBox.Clear();
+    }
+
+    internal static void ClosePort(SerialPort port)
+    {
+        port.Close();
+    }
+
+    internal static void CloseStream(Stream stream)
+    {
+        stream.Close();
+    }
+
+    internal static void CloseTextReader(TextReader reader)
+    {
+        reader.Close();
+    }
+
+    internal static void CloseTextWriter(TextWriter writer)
+    {
+        // Closing the writer flushes it and also closes the underlying stream.
+        writer.Close();
+    }
+
+    internal static void CloseWindow(Window window)
+    {
+        window.Close();
+    }
+
+    internal static string ConcatStrings(string first, string second)
+    {
+        return first + second;
+    }
+
+    internal static string ConcatThree(string first, string second, string third)
+    {
+        return first + second + third;
+    }
+
+    internal static Binding CreateBinding()
+    {
+        return new Binding();
+    }
+
+    internal static DirectoryInfo CreateDirectory(string path)
+    {
+        return Directory.CreateDirectory(path);
+    }
+
+    internal static System.Windows.Forms.OpenFileDialog CreateOpenFileDialog()
+    {
+        return new System.Windows.Forms.OpenFileDialog();
+    }
+
+    internal static PropertyPath CreatePropertyPath(string path, object[] pathParameters)
+    {
+        return new PropertyPath(path, pathParameters);
+    }
+
+    internal static Regex CreateRegex(string pattern)
+    {
+        return new Regex(pattern);
+    }
+
+    internal static StreamReader CreateStreamReader(Stream stream)
+    {
+        // The encoding is taken from a byte-order mark if present, otherwise UTF-8 is used.
+        return new StreamReader(stream);
+    }
+
+    internal static StreamWriter CreateStreamWriter(Stream stream)
+    {
+        // This writes UTF-8 without a byte-order mark.
+        return new StreamWriter(stream);
+    }
+
+    internal static bool DirectoryExists(string path)
+    {
+        return Directory.Exists(path);
+    }
+
+    /// <summary>
+    /// lockTaken must be false on entry. It turns true only once the lock is held, so a finally
+    /// block should call ExitMonitor only when it is true.
+    /// </summary>
+    internal static void EnterMonitor(object lockObject, ref bool lockTaken)
+    {
+        Monitor.Enter(lockObject, ref lockTaken);
+    }
+
+    /// <summary>
+    /// This throws SynchronizationLockException if the calling thread does not hold the lock.
+    /// </summary>
+    internal static void ExitMonitor(object lockObject)
+    {
+        Monitor.Exit(lockObject);
+    }
+
+    internal static void FlushTextWriter(TextWriter writer)
+    {
+        writer.Flush();
+    }
+
+    internal static WindowCollection GetApplicationWindows(Application application)
+    {
+        return application.Windows;
+    }
+
+    internal static Encoding GetAsciiEncoding()
+    {
+        return Encoding.ASCII;
+    }
+
+    /// <summary>
+    /// This returns the encoded length in bytes, which can be larger than the character count for
+    /// multi-byte encodings.
+    /// </summary>
+    internal static int GetByteCount(Encoding encoding, string text)
+    {
+        return encoding.GetByteCount(text);
+    }
+
+    internal static UIElementCollection GetChildren(Panel panel)
+    {
+        return panel.Children;
+    }
+
+    internal static string GetClipboardText()
+    {
+        // This returns an empty string when the clipboard holds no text.
+        return Clipboard.GetText();
+    }
+
+    internal static ColumnDefinitionCollection GetColumnDefinitions(Grid grid)
+    {
+        return grid.ColumnDefinitions;
+    }
+
+    internal static ColumnDefinition GetColumnDefinition(ColumnDefinitionCollection columns, int index)
+    {
+        return columns[index];
+    }
+
+    internal static string GetCompositionText(TextCompositionEventArgs args)
+    {
+        return args.Text;
+    }
+
+    internal static DependencyObject GetContainerFromItem(System.Windows.Controls.ItemContainerGenerator generator, object item)
+    {
+        return generator.ContainerFromItem(item);
+    }
+
+    internal static Application GetCurrentApplication()
+    {
+        return Application.Current;
+    }
+
+    internal static object GetDataContext(FrameworkElement element)
+    {
+        return element.DataContext;
+    }
+
+    internal static System.Windows.Threading.Dispatcher GetDispatcher(System.Windows.Threading.DispatcherObject dispatcherObject)
+    {
+        return dispatcherObject.Dispatcher;
+    }
+
+    internal static string GetElementName(FrameworkElement element)
+    {
+        return element.Name;
+    }
+
+    internal static byte[] GetEncodedBytes(Encoding encoding, string text)
+    {
+        return encoding.GetBytes(text);
+    }
+
+    /// <summary>
+    /// An unknown encoding name throws ArgumentException.
+    /// </summary>
+    internal static Encoding GetEncodingByName(string name)
+    {
+        return Encoding.GetEncoding(name);
+    }
+
+    internal static string GetEnvironmentVariable(string name)
+    {
+        return Environment.GetEnvironmentVariable(name);
+    }
+
+    internal static string GetExceptionMessage(Exception exception)
+    {
+        return exception.Message;
+    }
+
+    internal static ICommand GetCommand(ExecutedRoutedEventArgs args)
+    {
+        return args.Command;
+    }
+
+    internal static DependencyObject GetFocusScope(DependencyObject element)
+    {
+        return FocusManager.GetFocusScope(element);
+    }
+
+    internal static System.Windows.Controls.ItemContainerGenerator GetItemContainerGenerator(ItemsControl itemsControl)
+    {
+        return itemsControl.ItemContainerGenerator;
+    }
+
+    internal static int GetItemCount(System.Windows.Data.CollectionView view)
+    {
+        return view.Count;
+    }
+
+    internal static ItemCollection GetItems(ItemsControl itemsControl)
+    {
+        return itemsControl.Items;
+    }
+
+    internal static KeyboardDevice GetKeyboardDevice(KeyboardEventArgs args)
+    {
+        return args.KeyboardDevice;
+    }
+
+    internal static Window GetMainWindow(Application application)
+    {
+        return application.MainWindow;
+    }
+
+    internal static ModifierKeys GetModifiers(KeyboardDevice device)
+    {
+        return device.Modifiers;
+    }
+
+    internal static string GetWinFormsFileName(System.Windows.Forms.FileDialog dialog)
+    {
+        return dialog.FileName;
+    }
+
+    internal static RoutedUICommand GetPasteCommand()
+    {
+        return ApplicationCommands.Paste;
+    }
+
+    internal static Key GetKey(KeyEventArgs args)
+    {
+        return args.Key;
+    }
+
+    internal static int GetSelectedIndex(Selector selector)
+    {
+        return selector.SelectedIndex;
+    }
+
+    internal static Encoding GetPortEncoding(SerialPort port)
+    {
+        return port.Encoding;
+    }
+
+    internal static string[] GetSerialPortNames()
+    {
+        return SerialPort.GetPortNames();
+    }
+
+    internal static int GetBuilderLength(StringBuilder builder)
+    {
+        return builder.Length;
+    }
+
+    internal static int GetStringLength(string text)
+    {
+        return text.Length;
+    }
+
+    internal static object GetTag(FrameworkElement element)
+    {
+        return element.Tag;
+    }
+
+    internal static string GetTextBoxText(TextBox textBox)
+    {
+        return textBox.Text;
+    }
+
+    internal static double GetVerticalOffset(ICSharpCode.AvalonEdit.TextEditor editor)
+    {
+        return editor.VerticalOffset;
+    }
+
+    internal static double GetWindowLeft(Window window)
+    {
+        return window.Left;
+    }
+
+    internal static double GetWindowTop(Window window)
+    {
+        return window.Top;
+    }
+
+    /// <summary>
+    /// Invoke is synchronous: the caller blocks until the action has run on the dispatcher's
+    /// thread. Calling it from a thread the UI thread is waiting on will deadlock.
+    /// </summary>
+    internal static void InvokeOnDispatcher(System.Windows.Threading.Dispatcher dispatcher, Action action)
+    {
+        dispatcher.Invoke(action);
+    }
+
+    internal static bool IsMenuItemChecked(MenuItem menuItem)
+    {
+        return menuItem.IsChecked;
+    }
+
+    internal static bool RegexIsMatch(Regex regex, string input)
+    {
+        return regex.IsMatch(input);
+    }
+
+    internal static bool IsPortOpen(SerialPort port)
+    {
+        return port.IsOpen;
+    }
+
+    internal static bool MoveNextEnumerator(IEnumerator enumerator)
+    {
+        return enumerator.MoveNext();
+    }
+
+    internal static string ObjectToString(object value)
+    {
+        return value.ToString();
+    }
+
+    /// <summary>
+    /// With FileMode.Append, access is write-only; other modes open for read and write.
+    /// </summary>
+    internal static FileStream OpenFileStream(string path, FileMode mode)
+    {
+        return new FileStream(path, mode);
+    }
+
+    internal static FileStream OpenFileWithAccess(string path, FileMode mode, FileAccess access, FileShare share)
+    {
+        return File.Open(path, mode, access, share);
+    }
+
+    /// <summary>
+    /// This parses with the current culture, so the decimal separator depends on system settings. A
+    /// null string gives 0.
+    /// </summary>
+    internal static decimal ParseDecimal(string text)
+    {
+        return Convert.ToDecimal(text);
+    }
+
+    /// <summary>
+    /// A null string gives 0. Non-numeric text throws FormatException, and values outside the int
+    /// range throw OverflowException.
+    /// </summary>
+    internal static int ParseInt(string text)
+    {
+        return Convert.ToInt32(text);
+    }
+
+    internal static string ReadToEnd(TextReader reader)
+    {
+        return reader.ReadToEnd();
+    }
+
+    internal static void RefreshView(System.Windows.Data.CollectionView view)
+    {
+        view.Refresh();
+    }
+
+    internal static string RegexReplace(string input, string pattern, string replacement)
+    {
+        // The pattern is compiled and cached by the static Regex cache, so repeated calls with the
+        // same pattern avoid recompiling.
+        return Regex.Replace(input, pattern, replacement);
+    }
+
+    internal static void ClearBinding(DependencyObject target, DependencyProperty property)
+    {
+        BindingOperations.ClearBinding(target, property);
+    }
+
+    internal static string RemoveSubstring(string text, int startIndex, int count)
+    {
+        return text.Remove(startIndex, count);
+    }
+
+    internal static string ReplaceText(string text, string oldValue, string newValue)
+    {
+        return text.Replace(oldValue, newValue);
+    }
+
+    internal static System.Windows.Data.BindingExpression GetBindingExpression(FrameworkElement element, DependencyProperty property)
+    {
+        return element.GetBindingExpression(property);
+    }
+
+    internal static void ScrollEditorToEnd(ICSharpCode.AvalonEdit.TextEditor editor)
+    {
+        editor.ScrollToEnd();
+    }
+
+    internal static string SerializeToJson(object value)
+    {
+        return JsonConvert.SerializeObject(value);
+    }
+
+    internal static void SetBindingConverter(Binding binding, System.Windows.Data.IValueConverter converter)
+    {
+        binding.Converter = converter;
+    }
+
+    internal static void SetBindingMode(Binding binding, BindingMode mode)
+    {
+        binding.Mode = mode;
+    }
+
+    internal static void SetBindingPath(Binding binding, PropertyPath path)
+    {
+        binding.Path = path;
+    }
+
+    internal static void SetBindingSource(Binding binding, object source)
+    {
+        binding.Source = source;
+    }
+
+    /// <summary>
+    /// The data is not kept on the clipboard after the application exits.
+    /// </summary>
+    internal static void SetClipboardData(object data)
+    {
+        Clipboard.SetDataObject(data);
+    }
+
+    internal static void SetColumnWidth(ColumnDefinition column, GridLength width)
+    {
+        column.Width = width;
+    }
+
+    internal static void SetConsoleTitle(string title)
+    {
+        Console.Title = title;
+    }
+
+    internal static void SetHandled(RoutedEventArgs args, bool handled)
+    {
+        args.Handled = handled;
+    }
+
+    internal static void SetFocusedElement(DependencyObject scope, IInputElement element)
+    {
+        FocusManager.SetFocusedElement(scope, element);
+    }
+
+    internal static void SetIsEnabled(UIElement element, bool enabled)
+    {
+        element.IsEnabled = enabled;
+    }
+
+    internal static void SetListBoxItemSelected(ListBoxItem item, bool selected)
+    {
+        item.IsSelected = selected;
+    }
+
+    internal static void SetWinFormsDialogFilter(System.Windows.Forms.FileDialog dialog, string filter)
+    {
+        dialog.Filter = filter;
+    }
+
+    internal static void SetSelectedItem(Selector selector, object item)
+    {
+        selector.SelectedItem = item;
+    }
+
+    internal static void SetPortEncoding(SerialPort port, Encoding encoding)
+    {
+        port.Encoding = encoding;
+    }
+
+    internal static void SetTextBoxText(TextBox textBox, string text)
+    {
+        textBox.Text = text;
+    }
+
+    /// <summary>
+    /// With true, Ctrl+C arrives as an ordinary key instead of ending the console process.
+    /// </summary>
+    internal static void SetTreatControlCAsInput(bool value)
+    {
+        Console.TreatControlCAsInput = value;
+    }
+
+    internal static void SetUpdateSourceTrigger(Binding binding, UpdateSourceTrigger trigger)
+    {
+        binding.UpdateSourceTrigger = trigger;
+    }
+
+    internal static void SetWindowOwner(Window window, Window owner)
+    {
+        window.Owner = owner;
+    }
+
+    internal static System.Windows.Forms.DialogResult ShowWinFormsDialog(System.Windows.Forms.CommonDialog dialog)
+    {
+        return dialog.ShowDialog();
+    }
+
+    /// <summary>
+    /// This blocks until the window closes. It throws if the window is already shown.
+    /// </summary>
+    internal static bool? ShowWindowDialog(Window window)
+    {
+        return window.ShowDialog();
+    }
+
+    internal static void SleepThread(int milliseconds)
+    {
+        Thread.Sleep(milliseconds);
+    }
+
+    internal static void StartThread2(Thread thread)
+    {
+        thread.Start();
+    }
+
+    internal static bool StringEqualsWithComparison(string left, string right, StringComparison comparison)
+    {
+        return left.Equals(right, comparison);
+    }
+
+    internal static bool StringEquals(string left, string right)
+    {
+        return left == right;
+    }
+
+    /// <summary>
+    /// This throws ArgumentOutOfRangeException when startIndex plus length goes past the end of the
+    /// string.
+    /// </summary>
+    internal static string GetSubstring(string text, int startIndex, int length)
+    {
+        return text.Substring(startIndex, length);
+    }
+
+    /// <summary>
+    /// This pushes the target's current value to the source regardless of UpdateSourceTrigger.
+    /// </summary>
+    internal static void UpdateBindingSource(System.Windows.Data.BindingExpressionBase expression)
+    {
+        expression.UpdateSource();
+    }
+
+    internal static void WriteBytes(SerialPort port, byte[] buffer, int offset, int count)
+    {
+        port.Write(buffer, offset, count);
+    }
+
+    internal static void WriteConsole(string text)
+    {
+        Console.Write(text);
+    }
+
+    internal static void WriteConsoleLine(string text)
+    {
+        Console.WriteLine(text);
+    }
+
+    /// <summary>
+    /// The text is encoded with the port's Encoding. This throws InvalidOperationException if the
+    /// port is not open.
+    /// </summary>
+    internal static void WriteToPort(SerialPort port, string text)
+    {
+        port.Write(text);
+    }
+
+    internal static void WriteText(TextWriter writer, string text)
+    {
+        writer.Write(text);
     }
 }

@@ -10,13 +10,14 @@ public partial class MessageDialog : Window
     private bool setDialogResult;
 
     /// <summary>
-    /// The title and message text are shown as given.
+    /// The title and message text are shown as given. needRecord is true for a modal dialog whose
+    /// OK returns true; a dialog opened with Show must leave it false.
     /// </summary>
     public MessageDialog(string title, string result, bool needRecord = true)
     {
         InitializeComponent();
         this.Title = title;
-        
+        this.setDialogResult = needRecord;
         this.MessageText.Text = result;
     }
 

@@ -19,7 +19,7 @@ public class ByteArrayValueConverter : IMultiValueConverter {
         if (isLittleEndian && isBigEndian) {
             b = b.Reverse().ToArray();
         }
-        ValueNameCollection<ValueNameClass> passData = value[4] as ValueNameCollection<ValueNameClass>;
+        NotifyingObservableCollection<ValueNameClass> passData = value[4] as NotifyingObservableCollection<ValueNameClass>;
         if (passData != null) {
             // A 3-byte field gets one zero byte appended so it compares as a 4-byte value.
             if (bitWidth == 3) {
@@ -71,7 +71,7 @@ public class RecvSelectItemConverter : System.Windows.Data.IValueConverter {
         if (recvValue == null) return false;
 
         switch (recvValue.SelectItem) {
-        case SelectMaskBit.Unmasked:
+        case RecvDataConvertTypeDef.None:
             return false;
         default:
             return true;
@@ -87,7 +87,7 @@ public class SelectItemVisibilityConverter : System.Windows.Data.IValueConverter
         RecvContentDataConvertL3 recvValue = value as RecvContentDataConvertL3;
         if (recvValue == null) return System.Windows.Visibility.Collapsed;
 
-        if (recvValue.SelectItem != SelectMaskBit.Unmasked) {
+        if (recvValue.SelectItem != RecvDataConvertTypeDef.None) {
             return System.Windows.Visibility.Visible;
         }
         return System.Windows.Visibility.Collapsed;
@@ -108,58 +108,6 @@ public class NumberVisibilityConverter : System.Windows.Data.IValueConverter {
     }
 }
 
-/// <summary>
-/// Formats a number as decimal text by byte width and parses hex text back into a ulong.
-/// </summary>
-public class HexStringConverter : IMultiValueConverter {
-    public object Convert(object[] value, Type targetType, object parameter, System.Globalization.CultureInfo culture) {
-        ulong ullvalue=0;
-        object retv="";
-        int numberSystem;
-
-        try {
-            numberSystem = (int)value[0];
-            ullvalue = (ulong)value[1];
-        }
-        catch {
-            return "";
-        }
-
-        switch (numberSystem) {
-        case 8: return string.Format("{0}", ullvalue);
-        // Three bytes keep only the low 24 bits, e.g. 0x12345678 shows as 0x345678 = 3430008.
-        case 3: return string.Format("{0}", (UInt32)ullvalue & 0xFFFFFF);
-        case 4: return string.Format("{0}", (UInt32)ullvalue);
-        case 2: return string.Format("{0}", (UInt16)ullvalue);
-        case 1: return string.Format("{0}", (byte)ullvalue);
-        // Any other width gives an empty string.
-        default:
-            break;
-        }
-        return retv;
-    }
-    public object[] ConvertBack(object value, Type[] targetType, object parameter, System.Globalization.CultureInfo culture) {
-        ulong number=0;
-        // Every '-' is dropped first, so "-1F" parses as 0x1F.
-        string text = System.Text.RegularExpressions.Regex.Replace((string)value, "-*", "");
-        while (true) {
-            text = System.Text.RegularExpressions.Regex.Replace(text, "\\s", "");
-            // Whitespace is removed and only the last 16 hex digits (64 bits) are kept, so longer
-            // input keeps its low-order digits.
-            if (text.Length > 16) {
-                text = text.Substring(text.Length - 16);
-            }
-            else break;
-        }
-
-        // Non-hex text leaves number at 0, which is still pushed back to the second binding.
-        try {
-             number = System.Convert.ToUInt64(text, 16);
-        }
-        catch { }
-        return new object[] { Binding.DoNothing, number };
-    }
-}
 public class EqualityNullableConverter : System.Windows.Data.IValueConverter {
     public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture) {
         // A null value gives a null bool, leaving a three-state control undetermined.

@@ -48,14 +48,6 @@ public class HoldClickButton
     void RaiseClick() =>
         base.OnClick();
 }
-public class ColorToBrushConverter
-    : IValueConverter
-{
-    public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture) =>
-        value is Color b ? new SolidColorBrush(b) : Brushes.Transparent;
-    public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture) =>
-        value is SolidColorBrush b ? b.Color : Colors.Transparent;
-}
 public class ColorRgbToBrushConverter : IValueConverter
 {
     public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture) =>
@@ -253,6 +245,12 @@ public class CalibrationData
     public int Index;
     public double Minimum;
     public double Maximum;
+}
+public enum SeriesStyle
+{
+    Line,
+    LinePoint,
+    Stairs
 }
 public class ThresholdSettings
 {

@@ -11,24 +11,11 @@ using System.Windows.Controls.Primitives;
 using System.Runtime.CompilerServices;
 
     // 发包器的作用 （1级窗体）
-public class PacketNameWindow : System.Windows.Window, IComponentConnector
+public partial class PacketNameWindow : System.Windows.Window
 {
 
     // 类型
     private publicType.PacketSendL1 packetSend;
-
-    // 名称的文本框
-    internal System.Windows.Controls.TextBox PacketNameBox;
-
-    // 按键1
-    internal System.Windows.Controls.Button OkButton;
-
-
-    // 按键2
-    internal System.Windows.Controls.Button CancelButton;
-
-
-    private bool contentLoaded;
 
         public PacketNameWindow(publicType.PacketSendL1 packetL)
             : base()
@@ -86,44 +73,6 @@ public class PacketNameWindow : System.Windows.Window, IComponentConnector
                 ActivateWindow(window);
             }
         }
-    [DebuggerNonUserCode]
-    [MethodImpl(MethodImplOptions.NoInlining)]
-    [GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-    public void InitializeComponent()
-    {
-        if (contentLoaded)
-        {
-            return;
-        }
-        contentLoaded = true;
-        Uri resourceLocator = MakeUri(Module.dp<string>(-405180413), UriKind.Relative);
-        LoadComponentFrom(this, resourceLocator);
-    }
-    [GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-    [DebuggerNonUserCode]
-    [EditorBrowsable(EditorBrowsableState.Never)]
-    void IComponentConnector.Connect(int connectionId, object target)
-    {
-        switch (connectionId)
-        {
-            case 1:
-                AddClosedHandler((PacketNameWindow)target, new System.EventHandler(WindowClosed));
-                return;
-            case 2:
-                PacketNameBox = (System.Windows.Controls.TextBox)target;
-                AddPreviewKeyDownHandler(PacketNameBox, new System.Windows.Input.KeyEventHandler(PacketNameBoxPreviewKeyDown));
-                return;
-            case 3:
-                OkButton = (System.Windows.Controls.Button)target;
-                AddClickHandler(OkButton, new System.Windows.RoutedEventHandler(OkButtonClick));
-                return;
-            case 4:
-                CancelButton = (System.Windows.Controls.Button)target;
-                AddClickHandler(CancelButton, new System.Windows.RoutedEventHandler(CancelButtonClick));
-                return;
-        }
-        contentLoaded = true;
-    }
 
         // 将值传到控件
         internal static void SetText(System.Windows.Controls.TextBox textBox, string value)
@@ -175,33 +124,5 @@ public class PacketNameWindow : System.Windows.Window, IComponentConnector
         internal static bool ActivateWindow(Window window)
         {
             return window.Activate();
-        }
-
-        internal static Uri MakeUri(string uriString, UriKind uriKind)
-        {
-            return new Uri(uriString, uriKind);
-        }
-
-        internal static void LoadComponentFrom(object component, Uri resourceLocator)
-        {
-            Application.LoadComponent(component, resourceLocator);
-        }
-
-        // 经查找是 窗体销毁调用
-        internal static void AddClosedHandler(Window window, System.EventHandler handler)
-        {
-            window.Closed += handler;
-        }
-
-        // 写入预备键按下事件 回车查找到
-        internal static void AddPreviewKeyDownHandler(UIElement element, System.Windows.Input.KeyEventHandler handler)
-        {
-            element.PreviewKeyDown += handler;
-        }
-
-        // 按键点击事件
-        internal static void AddClickHandler(ButtonBase button, RoutedEventHandler handler)
-        {
-            button.Click += handler;
         }
 }

@@ -8,21 +8,12 @@ using System.Windows.Markup;
 using System.Windows.Media.Animation;
 using ICSharpCode.AvalonEdit;
 using System.Windows.Threading;
-public class PacketRecvWindow2 : Window, IComponentConnector
+public partial class PacketRecvWindow2 : Window
 {
 
     // 关于关闭
     private publicType.PacketRecvL1 packetRecv;
 
-
-    // 日志内容
-    internal TextEditor LogEditor;
-
-    // 状态文字
-    internal System.Windows.Controls.TextBlock StatusText;
-
-
-    private bool contentLoaded;
 
     public PacketRecvWindow2(publicType.PacketRecvL1 packetL)
         : base()
@@ -94,41 +85,6 @@ public class PacketRecvWindow2 : Window, IComponentConnector
 
 
 
-    [GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-    [DebuggerNonUserCode]
-    [MethodImpl(MethodImplOptions.NoInlining)]
-    public void InitializeComponent()
-    {
-        if (contentLoaded)
-        {
-            return;
-        }
-        contentLoaded = true;
-        Uri resourceLocator = MakeUri(Module.dm<string>(1399857945), UriKind.Relative);
-        LoadComponentFrom(this, resourceLocator);
-    }
-
-    [EditorBrowsable(EditorBrowsableState.Never)]
-    [DebuggerNonUserCode]
-    [GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-    void System.Windows.Markup.IComponentConnector.Connect(int connectionId, object target)
-    {
-        switch (connectionId)
-        {
-            case 1:
-                AddClosedHandler((PacketRecvWindow2)target, new System.EventHandler(OnWindowClosed));
-                AddLoadedHandler((PacketRecvWindow2)target, new RoutedEventHandler(OldSpecInit));
-                return;
-            case 2:
-                LogEditor = (TextEditor)target;
-                return;
-            case 3:
-                StatusText = (System.Windows.Controls.TextBlock)target;
-                return;
-        }
-        contentLoaded = true;
-    }
-
         internal static string BuildLogLine(string first, string second, string third, string fourth)
         {
             return first + second + third + fourth;
@@ -157,26 +113,6 @@ public class PacketRecvWindow2 : Window, IComponentConnector
         internal static void InvokeOnUi(Dispatcher dispatcher, Action action)
         {
             dispatcher.Invoke(action);
-        }
-
-        internal static Uri MakeUri(string uriString, UriKind uriKind)
-        {
-            return new Uri(uriString, uriKind);
-        }
-
-        internal static void LoadComponentFrom(object component, Uri resourceLocator)
-        {
-            Application.LoadComponent(component, resourceLocator);
-        }
-
-        internal static void AddClosedHandler(Window window, System.EventHandler handler)
-        {
-            window.Closed += handler;
-        }
-
-        internal static void AddLoadedHandler(FrameworkElement element, RoutedEventHandler handler)
-        {
-            element.Loaded += handler;
         }
 
         // 追加日志的状态

@@ -47,7 +47,7 @@ public partial class PacketSelectionWindow : Window
         }
         for (int i = 0; i < packetGroupL0s.Count; i++)
         {
-            var checkBox = ControlFinder.FindVisualChild<CheckBox>((ListBoxItem)packetList.ItemContainerGenerator.ContainerFromItem(packetList.Items[i]));
+            var checkBox = ImageTreeFinder.FindFirstDescendant<CheckBox>((ListBoxItem)packetList.ItemContainerGenerator.ContainerFromItem(packetList.Items[i]));
             if (checkBox == null)
             {
                 continue;
@@ -76,7 +76,7 @@ public partial class PacketSelectionWindow : Window
         }
         for (int i = 0; i < packetGroupL0s.Count; i++)
         {
-            var checkBox = ControlFinder.FindVisualChild<CheckBox>((ListBoxItem)packetList.ItemContainerGenerator.ContainerFromItem(packetList.Items[i]));
+            var checkBox = ImageTreeFinder.FindFirstDescendant<CheckBox>((ListBoxItem)packetList.ItemContainerGenerator.ContainerFromItem(packetList.Items[i]));
             if (checkBox == null)
             {
                 return;
@@ -106,7 +106,7 @@ public partial class PacketSelectionWindow : Window
             // order. Rows without a container are left out of the export.
             for (int j = 0; j < packetGroupL0s.Count; j++)
             {
-                var checkBox = ControlFinder.FindVisualChild<CheckBox>((ListBoxItem)packetList.ItemContainerGenerator.ContainerFromItem(packetList.Items[j]));
+                var checkBox = ImageTreeFinder.FindFirstDescendant<CheckBox>((ListBoxItem)packetList.ItemContainerGenerator.ContainerFromItem(packetList.Items[j]));
                 if (checkBox == null)
                 {
                     continue;

@@ -99,13 +99,13 @@ public static class RegistrySettings
                 // Covers both an absent value and JSON that deserialized to null.
                 if (obj.CheckInfo == null) obj.CheckInfo = new ContentCheckL3();
 
+                obj.UpdateTime = Convert.ToInt32(rk.GetValue("UT", obj.UpdateTime));//更新次数统计   
                 if (obj.UpdateTime < 0) obj.UpdateTime = 0;
                 obj.UpdateTime++;
                 obj.CycleLimit = Convert.ToBoolean(rk.GetValue("CycleLimit", obj.CycleLimit));//循环限制使能
                 obj.CycleTimes = Convert.ToInt32(rk.GetValue("CycleTimes", obj.CycleTimes));// 循环发送次数
 
                 obj.IsMaxState = Convert.ToBoolean(rk.GetValue("IsMaxState", obj.IsMaxState));//窗口状态    
-                obj.UpdateTime = Convert.ToInt32(rk.GetValue("UT", obj.UpdateTime));//更新次数统计   
                 obj.WinWidth = Convert.ToInt32(rk.GetValue("WinWidth", obj.WinWidth));   //窗口设置保存
                 obj.WinHeight = Convert.ToInt32(rk.GetValue("WinHeight", obj.WinHeight));   //窗口设置保存
 

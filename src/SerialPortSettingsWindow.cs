@@ -23,17 +23,17 @@ public partial class SerialPortSettingsWindow : Window
 	{
 		new NamedOption
 		{
-			Name = "1.5",
+			Name = "1",
 			index = 1
 		},
 		new NamedOption
 		{
-			Name = "2",
+			Name = "1.5",
 			index = 3
 		},
 		new NamedOption
 		{
-			Name = "3",
+			Name = "2",
 			index = 2
 		}
 	};
@@ -54,6 +54,7 @@ public partial class SerialPortSettingsWindow : Window
 	private void BtnOk_Click(object sender, RoutedEventArgs e)
 	{
 		int result;
+		int baud = this.connection.Baud;
 		// Non-digits are stripped before parsing, so "9,600" becomes 9600. Empty input leaves
 		// CustomBaud unchanged.
 		string text = Regex.Replace(CustomBaudBox.Text, "[^0-9]+", "");
@@ -74,8 +75,9 @@ public partial class SerialPortSettingsWindow : Window
 			this.connection.CustomBaud = result;
 		}
 		// Compare before assigning below. Once the fields are overwritten, this test could never
-		// be true. A change to the custom baud alone does not set DialogResult.
-		if (this.connection.Data != (int)DataBitsComboBox.SelectedItem
+		// be true. A new custom baud has already moved Baud.
+		if (this.connection.Baud != baud
+			|| this.connection.Data != (int)DataBitsComboBox.SelectedItem
 			|| this.connection.Stop != (StopBits)StopBitsComboBox.SelectedValue
 			|| this.connection.Parity != (Parity)ParityComboBox.SelectedItem
 			|| this.connection.RtsEnabled != RtsCheckBox.IsChecked.Value

@@ -64,9 +64,8 @@ public class NumberFormatMultiConverter : IMultiValueConverter
         if (value != null && (string)value != "")
         {
 
-            // Strips every "0b" or "0x" anywhere in the text, not just a leading prefix, and the
-            // rest is still parsed as hex.
-            binaryStr = Regex.Replace((string)value, "0[bx]", "");
+            // Strips a leading "0b" or "0x"; the rest is parsed as hex.
+            binaryStr = Regex.Replace((string)value, "^0[bx]", "");
             if (binaryStr.Length > 8)
             {
 
@@ -97,45 +96,6 @@ public class NumberFormatMultiConverter : IMultiValueConverter
 
 
 
-public class EnumDescriptionConverter : IValueConverter
-{
-    private string GetDescription(Enum value)
-    {
-
-        // GetField returns null for combined flag values or undefined numbers, and the resulting
-        // exception ends in null.
-        object[] attributes = value.GetType().GetField(value.ToString()).GetCustomAttributes(false);
-
-
-        // Assumes the first attribute on the enum field is a DescriptionAttribute; any other
-        // attribute type throws, which Convert catches and turns into null.
-        return attributes.Length == 0 ? value.ToString() : (attributes[0] as DescriptionAttribute).Description;
-    }
-
-    object IValueConverter.Convert(object value, Type targetType, object parameter, CultureInfo culture)
-    {
-        string finalValue = null;
-        if (value == null)
-            return null;
-        if (value.GetType().IsEnum == false)
-            return null;
-        try
-        {
-            Enum enumVal = (Enum)value;
-            finalValue = GetDescription(enumVal);
-        }
-        catch
-        {
-            finalValue = null;
-        }
-        return finalValue;
-    }
-
-    object IValueConverter.ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
-    {
-        return string.Empty;
-    }
-}
 public class StringPresenceConverter : IValueConverter
 {
     [MethodImpl(MethodImplOptions.NoInlining)]
@@ -213,18 +173,4 @@ public class BitFlagLabelConverter : IMultiValueConverter
     }
 
 
-}
-public class BoolToScrollBarVisibilityConverter : IValueConverter
-{
-    public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
-    {
-        // True hides the scrollbar; a null or non-bool value throws.
-        return (bool)value ? ScrollBarVisibility.Hidden : ScrollBarVisibility.Visible;
-    }
-
-    public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
-    {
-
-        return Binding.DoNothing;
-    }
 }

@@ -97,7 +97,7 @@ namespace publicType
       {
         // CheckCntChangedEvent is raised after every assignment, even when the value is unchanged,
         // since judgecnt reassigns the count on each recalculation.
-        this.MutateVerbose<int>(ref this._CheckByteCnt, value, this.RaisePropertyChanged(), "CheckByteCntChangedEvent");
+        this.MutateVerbose<int>(ref this._CheckByteCnt, value, this.RaisePropertyChanged());
         if (this._CheckCntChanged == null)
           return;
         this._CheckCntChanged();
@@ -111,7 +111,7 @@ namespace publicType
       {
         // Listeners are notified on every assignment, with no check that the value actually
         // changed.
-        this.MutateVerbose<int>(ref this._RangStart, value, this.RaisePropertyChanged(), "StartChangedEvent");
+        this.MutateVerbose<int>(ref this._RangStart, value, this.RaisePropertyChanged());
         if (this._CheckChanged == null)
           return;
         this._CheckChanged();
@@ -123,7 +123,7 @@ namespace publicType
       get => this._RangEnd;
       [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] set
       {
-        this.MutateVerbose<int>(ref this._RangEnd, value, this.RaisePropertyChanged(), "EndChangedEvent");
+        this.MutateVerbose<int>(ref this._RangEnd, value, this.RaisePropertyChanged());
         if (this._CheckChanged == null)
           return;
         this._CheckChanged();
@@ -135,7 +135,7 @@ namespace publicType
       get => this._Comb16;
       [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] set
       {
-        this.MutateVerbose<bool>(ref this._Comb16, value, this.RaisePropertyChanged(), "Comb16ChangedEvent");
+        this.MutateVerbose<bool>(ref this._Comb16, value, this.RaisePropertyChanged());
         if (this._CheckChanged == null)
           return;
         this._CheckChanged();
@@ -147,7 +147,7 @@ namespace publicType
       get => this._CycleCarry;
       [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] set
       {
-        this.MutateVerbose<bool>(ref this._CycleCarry, value, this.RaisePropertyChanged(), "CycleCarryChangedEvent");
+        this.MutateVerbose<bool>(ref this._CycleCarry, value, this.RaisePropertyChanged());
         if (this._CheckChanged == null)
           return;
         this._CheckChanged();
@@ -159,7 +159,7 @@ namespace publicType
       get => this._OnesComp;
       [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] set
       {
-        this.MutateVerbose<bool>(ref this._OnesComp, value, this.RaisePropertyChanged(), "OnesCompChangedEvent");
+        this.MutateVerbose<bool>(ref this._OnesComp, value, this.RaisePropertyChanged());
         // OnesComp and TwosComp exclude each other. Setting one to true clears the other. The
         // nested setter raises CheckChangedEvent as well, so listeners may receive two
         // notifications for one change.
@@ -176,7 +176,7 @@ namespace publicType
       get => this._TwosComp;
       [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] set
       {
-        this.MutateVerbose<bool>(ref this._TwosComp, value, this.RaisePropertyChanged(), "TwosCompChangedEvent");
+        this.MutateVerbose<bool>(ref this._TwosComp, value, this.RaisePropertyChanged());
         // Mirrors OnesComp. Only a true value clears the other option. Setting false leaves it
         // untouched.
         if (value)
@@ -195,7 +195,7 @@ namespace publicType
         // Event handlers are attached to each newly assigned parameter set but never detached from
         // the one it replaces. A replaced set that is still referenced elsewhere can therefore
         // still raise this object's events.
-        this.MutateVerbose<ContentCrcParamSetL4>(ref this._CrcParam, value, this.RaisePropertyChanged(), "CrcParamChangedEvent");
+        this.MutateVerbose<ContentCrcParamSetL4>(ref this._CrcParam, value, this.RaisePropertyChanged());
         if (this._CrcParam != null)
         {
           // The count is recalculated at once for the new width. After that, the WidthChangedEvent
@@ -221,7 +221,7 @@ namespace publicType
       get => this._SelectItem;
       [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] set
       {
-        this.MutateVerbose<CheckTypeDef>(ref this._SelectItem, value, this.RaisePropertyChanged(), "SelectItemChangedEvent");
+        this.MutateVerbose<CheckTypeDef>(ref this._SelectItem, value, this.RaisePropertyChanged());
         // CrcParam is assigned after _SelectItem has been stored. This order matters because
         // judgecnt, run from the CrcParam setter, reads _SelectItem to tell SUM16 from SUM or XOR.
         switch (value)

@@ -45,11 +45,11 @@ namespace publicType
         /// optional settings objects, read-only and single-use flags.
         /// </summary>
         private readonly PropertyInit[] PropertyInitTable = {
-         new PropertyInit(HexFieldTypeDef.CustomByte1       ,1, "1字节自定义内容"  ,1,new ContentCntSetL3(), null                        , null                              , null                          ,false, false),
-         new PropertyInit(HexFieldTypeDef.CustomByte2       ,2, "2字节自定义内容"  ,2,new ContentCntSetL3(), null                        , null                              , null                          ,false, false),
-         new PropertyInit(HexFieldTypeDef.CustomByte3       ,3, "3字节自定义内容"  ,3,new ContentCntSetL3(), null                        , null                              , null                          ,false, false),
-         new PropertyInit(HexFieldTypeDef.CustomByte4       ,4, "4字节自定义内容"  ,4,new ContentCntSetL3(), null                        , null                              , null                          ,false, false),
-         new PropertyInit(HexFieldTypeDef.CustomByte8       ,5, "8字节自定义内容"  ,8,new ContentCntSetL3(), null                        , null                              , null                          ,false, false),
+         new PropertyInit(HexFieldTypeDef.CustomByte1       ,1, "1字节自定义内容"  ,1,new ContentCntSetL3(), new ContentCreateCtrlL3()    , null                              , null                          ,false, false),
+         new PropertyInit(HexFieldTypeDef.CustomByte2       ,2, "2字节自定义内容"  ,2,new ContentCntSetL3(), new ContentCreateCtrlL3()    , null                              , null                          ,false, false),
+         new PropertyInit(HexFieldTypeDef.CustomByte3       ,3, "3字节自定义内容"  ,3,new ContentCntSetL3(), new ContentCreateCtrlL3()    , null                              , null                          ,false, false),
+         new PropertyInit(HexFieldTypeDef.CustomByte4       ,4, "4字节自定义内容"  ,4,new ContentCntSetL3(), new ContentCreateCtrlL3()    , null                              , null                          ,false, false),
+         new PropertyInit(HexFieldTypeDef.CustomByte8       ,5, "8字节自定义内容"  ,8,new ContentCntSetL3(), new ContentCreateCtrlL3()    , null                              , null                          ,false, false),
          new PropertyInit(HexFieldTypeDef.Msgid             ,6, "MsgID"           ,1,new ContentCntSetL3(), new ContentCreateCtrlL3()    , null                              , null                          ,false, true),
          new PropertyInit(HexFieldTypeDef.Nummber           ,7, "数值型"          ,1,new ContentCntSetL3(), new ContentCreateCtrlL3()    , null                              , null                          ,false, false),
          new PropertyInit(HexFieldTypeDef.Msglen            ,8, "来自MSG长度自动计算",1,new ContentCntSetL3(), null                        , null                              , new ContentMsgLenL3()         ,true,  true),
@@ -69,7 +69,7 @@ namespace publicType
         private ContentMsgLenL3 _MsgLen;
         private bool _HasBigEndian;
         private bool _IsBigEndian;
-        private byte[] _HexData;
+        private byte[] _HexData = new byte[0];
 
         public HexFieldContentL2()
         {
@@ -193,8 +193,6 @@ namespace publicType
                 // given.
                 if (value != 0)
                 {
-                    // HexData must already be non-null here; a CntLimit set before any HexData
-                    // throws NullReferenceException.
                     if (this.HexData.Length > value)
                     {
                         this.HexData = HexData.Take(value).ToArray();
@@ -230,7 +228,7 @@ namespace publicType
             NeedBigEndian();
             // Reassigns the same object with the forced variant so bindings refresh even though
             // the reference did not change.
-            NotifyPropertyChangedExtension.MutateVerboseHard(this, ref _CreateControl, _CreateControl, RaisePropertyChanged());
+            NotifyPropertyChangedExtension.MutateVerboseHard(this, ref _CreateControl, _CreateControl, RaisePropertyChanged(), nameof(CreateControl));
         }
 
         /// <summary>
@@ -256,7 +254,7 @@ namespace publicType
 
         private void _Check_CheckChangedEvent()
         {
-            NotifyPropertyChangedExtension.MutateVerboseHard(this, ref _Check, _Check, RaisePropertyChanged());
+            NotifyPropertyChangedExtension.MutateVerboseHard(this, ref _Check, _Check, RaisePropertyChanged(), nameof(Check));
         }
 
         /// <summary>
@@ -273,7 +271,7 @@ namespace publicType
 
         private void _MsgLen_RangChangedEvent()
         {
-            NotifyPropertyChangedExtension.MutateVerboseHard(this, ref _MsgLen, _MsgLen, RaisePropertyChanged());
+            NotifyPropertyChangedExtension.MutateVerboseHard(this, ref _MsgLen, _MsgLen, RaisePropertyChanged(), nameof(MsgLen));
         }
 
         /// <summary>

@@ -86,9 +86,9 @@ namespace publicType
         public PacketRecvL1()
         {
             hexFieldContent.CollectionChanged += HexListChanged;
-            // Create the timer and disable it at once with Change(-1, 0), so Shine can re-arm it
-            // later without any flash at startup.
-            timerIntTwink = new Timer(timerIntTwinkCallback, null, 0, 100);
+            // Create the timer disabled (due time -1), so its callback cannot run before
+            // timerIntTwink is assigned; Shine re-arms it later.
+            timerIntTwink = new Timer(timerIntTwinkCallback, null, -1, 100);
             timerIntTwink.Change(-1, 0);
         }
 

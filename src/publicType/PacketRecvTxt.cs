@@ -145,10 +145,9 @@ namespace publicType
 		public PacketRecvTxtL1()
 		{
 			TxtFieldContent.CollectionChanged += this.TxtListChanged;
-			// The timer is created with a zero due time and then parked at once with Change(-1,
-			// 0), so it only fires after Shine arms it. An early first tick would only clear
-			// Shine.
-			timerIntTwink = new Timer(new TimerCallback(timerIntTwinkCallback), null, 0, 100);
+			// The timer is created parked (due time -1), so its callback cannot run before
+			// timerIntTwink is assigned; it only fires after Shine arms it.
+			timerIntTwink = new Timer(new TimerCallback(timerIntTwinkCallback), null, -1, 100);
 			timerIntTwink.Change(-1, 0);
 		}
 

@@ -167,7 +167,7 @@ namespace publicType
 
             while (true)
             {
-                timerIntTwink = new Timer(timerIntTwinkCallback, null, 0, 100);
+                timerIntTwink = new Timer(timerIntTwinkCallback, null, -1, 100);
                 break;
             }
 

@@ -49,7 +49,7 @@ namespace publicType
                     CtrlChangedEvent();
                 // Choosing any type rebuilds these lists empty, so items from object initialisers
                 // that set VNEnum before SelectItem are lost. The defaults table sets SelectItem
-                // through the constructor first.
+                // before the other members.
                 if (value == RecvDataConvertTypeDef.Enum)
                     VNEnum = new NotifyingObservableCollection<ValueNameClass>();
                 else VNEnum = null;

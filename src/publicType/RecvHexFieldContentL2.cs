@@ -15,30 +15,33 @@ namespace publicType
         /// </summary>
         private PropertyInit[] PropertyInitTable = new PropertyInit[]
         {
-            new PropertyInit( RecvHexFieldTypeDef.Nummber, 5, Module.dp<string>(334384935), 8, ContentCntSetL3.One(false, false), new RecvContentDataConvertL3(RecvDataConvertTypeDef.Enum) {OptSelectArray = new RecvDataConvertTypeDef[] { RecvDataConvertTypeDef.Enum },
-                Line = new LineProperty(RecvDataConvertTypeDef.Number),
-                VNEnum = new NotifyingObservableCollection<ValueNameClass>(new ValueNameClass[] { new ValueNameClass(1, Module.dn<string>(-609622359), Module.dn<string>(1941142985)) }),
-                Expression = " \r\n#先定义名字和数组名，然后输入数据函数，下面是例子" + " \r\n#Name = 'Sensor'" + " \r\n#ChannelName = ['ch1','ch2','ch3']" + " \r\n#DataCnt = 1" + " \r\n#Call = RecvTool({'A':'B'})" + " \r\n#DataArray = 数据数组" + " \r\n#关键词Name,ChannelName(可选),DataCnt(可选),Call,DataArray" + " \r\n"}, null, null, ContentMsgLenL3.One(false, false), true, true),
+            new PropertyInit( RecvHexFieldTypeDef.Head, 0, Module.dm<string>(-601761314), 0, new ContentCntSetL3(), null, null, null, false, true),
 
-            new PropertyInit( RecvHexFieldTypeDef.CustomByte1, 15, Module.dm<string>(836155224), 8, ContentCntSetL3.One(false, true), null, null, ContentMsgLenL3.One(false, false), false, true),
+            new PropertyInit( RecvHexFieldTypeDef.Nummber, 5, Module.dp<string>(334384935), 1, new ContentCntSetL3(), new RecvContentDataConvertL3() { SelectItem = RecvDataConvertTypeDef.UInt, OptSelectArray = new RecvDataConvertTypeDef[] { RecvDataConvertTypeDef.UInt } }, null, null, true, true),
 
-            new PropertyInit( RecvHexFieldTypeDef.CustomByte2, 5, Module.dm<string>(1852558595), 8, ContentCntSetL3.One(false, true), null, null, ContentMsgLenL3.One(false, false), false, false),
+            new PropertyInit( RecvHexFieldTypeDef.Msgid, 5, Module.dp<string>(-352196290), 1, new ContentCntSetL3(), new RecvContentDataConvertL3() { SelectItem = RecvDataConvertTypeDef.ByteIndicator, OptSelectArray = new RecvDataConvertTypeDef[] { RecvDataConvertTypeDef.Enum, RecvDataConvertTypeDef.ByteIndicator }
+                , Indicate = Module.dn<string>(-1070527587) }, null, null, false, true),
 
-            new PropertyInit( RecvHexFieldTypeDef.CustomByte3, 5, Module.dm<string>(-2129455722), 8, ContentCntSetL3.One(false, true), null, null, ContentMsgLenL3.One(false, false), false, false),
+            new PropertyInit( RecvHexFieldTypeDef.Msglen, 5, Module.dq<string>(-1385507876), 1, new ContentCntSetL3(), new RecvContentDataConvertL3() { SelectItem = RecvDataConvertTypeDef.UInt, OptSelectArray = new RecvDataConvertTypeDef[] { RecvDataConvertTypeDef.UInt } }, null, new ContentMsgLenL3(), true, true),
 
-            new PropertyInit( RecvHexFieldTypeDef.CustomByte4, 5, Module.dm<string>(836155654), 8, ContentCntSetL3.One(false, true), null, null, ContentMsgLenL3.One(false, false), false, false),
+            new PropertyInit( RecvHexFieldTypeDef.CustomByte1, 5, Module.dm<string>(836155224), 1, new ContentCntSetL3(), new RecvContentDataConvertL3() { SelectItem = RecvDataConvertTypeDef.UInt, OptSelectArray = new RecvDataConvertTypeDef[] { RecvDataConvertTypeDef.None, RecvDataConvertTypeDef.Int, RecvDataConvertTypeDef.UInt, RecvDataConvertTypeDef.BCD, RecvDataConvertTypeDef.Enum, RecvDataConvertTypeDef.ByteIndicator, RecvDataConvertTypeDef.BitIndicator } }, null, null, true, false),
 
-            new PropertyInit( RecvHexFieldTypeDef.CustomByte8, 0, Module.dn<string>(-1959249219), 8, ContentCntSetL3.One(false, true), null, null, ContentMsgLenL3.One(false, false), false, false),
+            new PropertyInit( RecvHexFieldTypeDef.CustomByte2, 5, Module.dm<string>(1852558595), 2, new ContentCntSetL3(), new RecvContentDataConvertL3() { SelectItem = RecvDataConvertTypeDef.UInt, OptSelectArray = new RecvDataConvertTypeDef[] { RecvDataConvertTypeDef.None, RecvDataConvertTypeDef.Int, RecvDataConvertTypeDef.UInt, RecvDataConvertTypeDef.BCD, RecvDataConvertTypeDef.Enum, RecvDataConvertTypeDef.ByteIndicator, RecvDataConvertTypeDef.BitIndicator } }, null, null, true, false),
 
-            new PropertyInit( RecvHexFieldTypeDef.Msgid, 7, Module.dp<string>(-352196290), 1, ContentCntSetL3.One(true, true), new RecvContentDataConvertL3(RecvDataConvertTypeDef.ByteIndicator) {OptSelectArray = new RecvDataConvertTypeDef[] { RecvDataConvertTypeDef.Enum, RecvDataConvertTypeDef.ByteIndicator }
-                , Indicate = Module.dn<string>(-1070527587), VNEnum = new NotifyingObservableCollection<ValueNameClass>(new ValueNameClass[] { new ValueNameClass(1, Module.dn<string>(-1070533167), Module.dm<string>(1652182739)), new ValueNameClass(1, Module.dl<string>(-111631229), Module.dm<string>(-112488557)) })}, null, null, ContentMsgLenL3.One(false, false), false, false),
+            new PropertyInit( RecvHexFieldTypeDef.CustomByte3, 5, Module.dm<string>(-2129455722), 3, new ContentCntSetL3(), new RecvContentDataConvertL3() { SelectItem = RecvDataConvertTypeDef.UInt, OptSelectArray = new RecvDataConvertTypeDef[] { RecvDataConvertTypeDef.None, RecvDataConvertTypeDef.Int, RecvDataConvertTypeDef.UInt, RecvDataConvertTypeDef.BCD, RecvDataConvertTypeDef.Enum, RecvDataConvertTypeDef.ByteIndicator, RecvDataConvertTypeDef.BitIndicator } }, null, null, true, false),
 
-            new PropertyInit( RecvHexFieldTypeDef.Msglen, 6, Module.dq<string>(-1385507876), 2, ContentCntSetL3.One(true), new RecvContentDataConvertL3(RecvDataConvertTypeDef.Enum) {OptSelectArray = new RecvDataConvertTypeDef[] { RecvDataConvertTypeDef.Enum }},null, ContentMsgLenL3.One(true), true, true),
+            new PropertyInit( RecvHexFieldTypeDef.CustomByte4, 5, Module.dm<string>(836155654), 4, new ContentCntSetL3(), new RecvContentDataConvertL3() { SelectItem = RecvDataConvertTypeDef.UInt, OptSelectArray = new RecvDataConvertTypeDef[] { RecvDataConvertTypeDef.None, RecvDataConvertTypeDef.Int, RecvDataConvertTypeDef.UInt, RecvDataConvertTypeDef.Float, RecvDataConvertTypeDef.BCD, RecvDataConvertTypeDef.Enum, RecvDataConvertTypeDef.ByteIndicator, RecvDataConvertTypeDef.BitIndicator } }, null, null, true, false),
 
-            new PropertyInit( RecvHexFieldTypeDef.Nuannceunannce, 2, Module.dn<string>(1941142629), 4, ContentCntSetL3.One(true), null, null, null, false, false),
+            new PropertyInit( RecvHexFieldTypeDef.CustomByte8, 5, Module.dn<string>(-1959249219), 8, new ContentCntSetL3(), new RecvContentDataConvertL3() { SelectItem = RecvDataConvertTypeDef.UInt, OptSelectArray = new RecvDataConvertTypeDef[] { RecvDataConvertTypeDef.None, RecvDataConvertTypeDef.Int, RecvDataConvertTypeDef.UInt, RecvDataConvertTypeDef.Double, RecvDataConvertTypeDef.BCD, RecvDataConvertTypeDef.Enum, RecvDataConvertTypeDef.ByteIndicator, RecvDataConvertTypeDef.BitIndicator } }, null, null, true, false),
 
-            new PropertyInit( RecvHexFieldTypeDef.Check, 0, Module.dm<string>(1783401399), 1, null, new RecvContentDataConvertL3(RecvDataConvertTypeDef.ByteIndicator) {OptSelectArray = new RecvDataConvertTypeDef[] { RecvDataConvertTypeDef.ByteIndicator }
-                , Indicate = Module.dm<string>(1917614355)} , ContentCheckL3.One(true), null, false, true)
+            new PropertyInit( RecvHexFieldTypeDef.CustomArray, 5, Module.dn<string>(1941142629), 4, new ContentCntSetL3(), new RecvContentDataConvertL3() { SelectItem = RecvDataConvertTypeDef.None, OptSelectArray = new RecvDataConvertTypeDef[] { RecvDataConvertTypeDef.None, RecvDataConvertTypeDef.Fifo } }, null, null, true, false),
+
+            new PropertyInit( RecvHexFieldTypeDef.CustomArrayAny, 5, Module.dq<string>(881155577), 0, new ContentCntSetL3(), new RecvContentDataConvertL3() { SelectItem = RecvDataConvertTypeDef.None, OptSelectArray = new RecvDataConvertTypeDef[] { RecvDataConvertTypeDef.None, RecvDataConvertTypeDef.Fifo } }, null, null, true, true),
+
+            new PropertyInit( RecvHexFieldTypeDef.Check, 10, Module.dm<string>(1783401399), 1, null, new RecvContentDataConvertL3() { SelectItem = RecvDataConvertTypeDef.ByteIndicator, OptSelectArray = new RecvDataConvertTypeDef[] { RecvDataConvertTypeDef.ByteIndicator }
+                , Indicate = Module.dm<string>(1917614355)} , new ContentCheckL3(), null, true, true),
+
+            new PropertyInit( RecvHexFieldTypeDef.Tail, 15, Module.dp<string>(-395791205), 0, new ContentCntSetL3(), null, null, null, false, true)
         };
         private RecvHexFieldTypeDef _HexType;
         public RecvHexFieldTypeDef HexType
@@ -141,7 +144,7 @@ namespace publicType
                     return;
                 }
                 // Pads with zero bytes at the end, for example 2 bytes with a limit of 4 become 4
-                // bytes with two trailing zeros. HexData must be non-null here.
+                // bytes with two trailing zeros.
                 if (HexData.Length < value)//长度不足
                 {
                     fill = new byte[value - HexData.Length];
@@ -289,7 +292,7 @@ namespace publicType
         private double timespan = 0.0;
         private double timespan1 = 0.0;
 
-        private byte[] _HexData;
+        private byte[] _HexData = new byte[0];
         public byte[] HexData
         {
             get { return _HexData; }

@@ -393,7 +393,6 @@ namespace publicType
         {
             Button button = sender as Button;
             ListviewMember member = button.DataContext as ListviewMember;
-            CS_Curve.OriginalColor = member.color;
             // The handler is detached while the data context changes so that loading this member's
             // style does not count as a user change.
             CB_LineStyle.SelectionChanged -= CB_LineStyle_SelectionChanged;
@@ -401,7 +400,9 @@ namespace publicType
             CB_LineStyle.SelectionChanged += CB_LineStyle_SelectionChanged;
             CS_Curve.Source = member;
             // Removed before being added so that repeated clicks keep exactly one subscription.
+            // Loading this member's colour in between raises no change on any curve.
             CS_Curve.ColorChanged -= CS_Curve_ColorChangedEvent;
+            CS_Curve.OriginalColor = member.color;
             CS_Curve.ColorChanged += CS_Curve_ColorChangedEvent;
             Popup_ColorSet.PlacementTarget = button;
             Popup_ColorSet.IsOpen = true;

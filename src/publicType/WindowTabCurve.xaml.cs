@@ -16,6 +16,7 @@ namespace publicType
         public WindowTabCurve()
         {
             InitializeComponent();
+            Tab_Main.ClosingItemCallback = ClosingTabItem;
         }
 
         /// <summary>
