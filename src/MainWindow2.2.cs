@@ -170,10 +170,17 @@ public partial class MainWindow2 : Window
 			return;
 		}
 
+		var sender = new PacketSender();
+		sender.Packet = packet;
+		sender.Owner = this;
+		sender.Port = port;
+		sender.SendTimer = sendTimer;
+		sender.Timeout = timeout;
+		sender.SendOnEnter = sendOnEnter;
 		// The write runs through StaActionQueue instead of in the caller.
 		new StaActionQueue(new Action<int>(state =>
 		{
-			WritePacket(port, packet.HexMode, packet.HexByteData, packet.TxtData, packet.TailType, sendTimer, timeout);
+			sender.Send(state);
 			// Enter-key sends skip the success message.
 			if (!sendOnEnter)
 				AppendLog("Success send!");
@@ -258,7 +265,7 @@ public partial class MainWindow2 : Window
 		// marks a hex input.
 		if ((bool)GetTag(sender as TextBox))
 		{
-			if (RegexIsMatch(CreateRegex("^[A-F|a-f|0-9| ]$"), GetCompositionText(e)))
+			if (!RegexIsMatch(CreateRegex("^[A-F|a-f|0-9| ]$"), GetCompositionText(e)))
 			{
 				AppendLog("Invalid character of Hex format!");
 				SetHandled(e, true);
@@ -288,15 +295,15 @@ public partial class MainWindow2 : Window
 			if (GetCommand(e) == (object)GetPasteCommand())
 			{
 				var text = GetClipboardText();
-				if (RegexIsMatch(CreateRegex("^[A-F|a-f|0-9| ]*$"), text))
+				if (!RegexIsMatch(CreateRegex("^[A-F|a-f|0-9| ]*$"), text))
 				{
 					AppendLog("Found non Hex characters, have removed automatically!");
 					SetHandled(e, true);
 				}
-
-				// Carriage returns and dashes are stripped from the clipboard text, and the result
-				// is written back to the clipboard.
-				SetClipboardData(ReplaceText(ReplaceText(text, "\r", ""), "—", ""));
+				else
+					// Carriage returns and line feeds are stripped from accepted clipboard text, and
+					// the result is written back to the clipboard.
+					SetClipboardData(ReplaceText(ReplaceText(text, "\r", ""), "\n", ""));
 			}
 		}
 	}
@@ -304,7 +311,7 @@ public partial class MainWindow2 : Window
 	[MethodImpl(MethodImplOptions.NoInlining)]
 	private void OnTextInputFilter(object sender, TextCompositionEventArgs e)
 	{
-		if (RegexIsMatch(CreateRegex("^[0-9| ]$"), GetCompositionText(e)))
+		if (!RegexIsMatch(CreateRegex("^[0-9| ]$"), GetCompositionText(e)))
 			SetHandled(e, true);
 	}
 
@@ -327,7 +334,7 @@ public partial class MainWindow2 : Window
 		if (GetCommand(e) == (object)GetPasteCommand())
 		{
 			var text = GetClipboardText();
-			if (RegexIsMatch(CreateRegex("^[0-9| ]$"), text))
+			if (!RegexIsMatch(CreateRegex("^[0-9| ]*$"), text))
 				SetHandled(e, true);
 		}
 	}
@@ -383,10 +390,10 @@ public partial class MainWindow2 : Window
 
 	public void AppendLog(string message)
 	{
-		InvokeOnDispatcher(GetDispatcher(this), () => dgx.Add(new awi
-		{
-			awl = $"[{DateTime.Now:HH:mm:ss}] {message}"
-		}));
+		var context = new LogContext();
+		context.Owner = this;
+		context.Target = message;
+		InvokeOnDispatcher(GetDispatcher(this), context.Send);
 	}
 
 	private void RefreshLogView(object state)
@@ -397,33 +404,16 @@ public partial class MainWindow2 : Window
 
 	public void SendBytes(byte[] data, bool hasPending, bool isReady)
 	{
+		var writer = new LogWriter();
+		writer.Data = data;
+		writer.Owner = this;
+		writer.IsReady = isReady;
+		writer.HasPending = hasPending;
 		// Sent bytes are shown only when both log mode and send-log mode are on; pending data is
 		// always shown.
 		if (!hasPending && (!Session.isLogMode || !Session.isSendLogMode))
 			return;
 
-		InvokeOnDispatcher(GetDispatcher(this), () =>
-		{
-			if (!hasPending)
-			{
-				var formatSyntaxHighlighting = new awk
-				{
-					awr = Brushes.Gray,
-					awt = awq()
-				};
-				// awv is flipped between 0 and 1 on the new object.
-				formatSyntaxHighlighting.awv = (byte)((formatSyntaxHighlighting.awv + 1) % 2);
-				award awMassage =
-				new award{ Bytes = data, Foreground= formatSyntaxHighlighting };
-				dgs.Add(awMassage);
-			}
-			else
-			{
-				award txrMsg =
-					new award { Bytes = data, Foreground = Brushes.RoyalBlue };
-
-				dgs.Add(txrMsg);
-			}
-		});
+		InvokeOnDispatcher(GetDispatcher(this), writer.WriteLog);
 	}
 }

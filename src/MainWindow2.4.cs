@@ -273,7 +273,7 @@ public partial class MainWindow2 : System.Windows.Window, System.Windows.Markup.
 		if (StringEquals(GetElementName(menuItem), Module.dq<string>(-1088418030)))
 		{
 			SetChecked(this.Utf8MenuItem, false);
-			SetChecked(this.div, false);
+			SetChecked(this.OtherEncodingMenuItem, false);
 			this.Session.EncodeSel = publicType.EncodeSet.GB2312;
 			SetPortEncoding(this.Port, GetEncodingByName(Module.dp<string>(142260646)));
 			TextUtil.DefaultEncoding = publicType.EncodeSet.GB2312;
@@ -282,7 +282,7 @@ public partial class MainWindow2 : System.Windows.Window, System.Windows.Markup.
 		if (StringEquals(GetElementName(menuItem), Module.dm<string>(663684550)))
 		{
 			SetChecked(this.AsciiMenuItem, false);
-			SetChecked(this.div, false);
+			SetChecked(this.OtherEncodingMenuItem, false);
 			this.Session.EncodeSel = publicType.EncodeSet.UTF8;
 			SetPortEncoding(this.Port, GetEncodingByName(Module.dl<string>(1007311698)));
 			TextUtil.DefaultEncoding = publicType.EncodeSet.UTF8;
@@ -326,9 +326,9 @@ public partial class MainWindow2 : System.Windows.Window, System.Windows.Markup.
 				SetChecked(this.Utf8MenuItem, true);
 			}
 		}
-		else if (StringEquals(GetElementName(menuItem), Module.dl<string>(-1198320876)) && !IsMenuItemChecked(this.div))
+		else if (StringEquals(GetElementName(menuItem), Module.dl<string>(-1198320876)) && !IsMenuItemChecked(this.OtherEncodingMenuItem))
 		{
-			SetChecked(this.div, true);
+			SetChecked(this.OtherEncodingMenuItem, true);
 		}
 	}
 

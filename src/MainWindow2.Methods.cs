@@ -16,6 +16,7 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Data;
 using System.Windows.Input;
+using Newtonsoft.Json;
 using publicType;
 
 public partial class MainWindow2 : Window

@@ -159,7 +159,7 @@ public partial class MainWindow2 : Window
                 Utf8MenuItem.IsChecked = true;
                 break;
             case publicType.EncodeSet.ASCII:
-                AsciiEncodingMenuItem.IsChecked = true;
+                OtherEncodingMenuItem.IsChecked = true;
                 break;
             case publicType.EncodeSet.GB2312:
             default:

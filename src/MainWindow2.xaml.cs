@@ -9,6 +9,10 @@ public partial class MainWindow2 : Window
 {
     private sealed partial class KeyPressContext
     {
+        public MainWindow2 Owner;
+
+        public ConsoleKeyInfo Key;
+
         internal void Run()
         {
             string text = null;
@@ -271,7 +275,7 @@ public partial class MainWindow2 : Window
         internal void Send()
         {
             if (Owner.PacketEditor != null)
-                Owner.PacketEditor.bxa(Target, 2000u, 2u, 0u, false, "");
+                Owner.PacketEditor.AnimateLabelText(Target, 2000u, 2u, 0u, false, "");
         }
     }
 

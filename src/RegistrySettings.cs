@@ -110,6 +110,7 @@ public static class RegistrySettings
                 obj.WinHeight = Convert.ToInt32(rk.GetValue("WinHeight", obj.WinHeight));   //窗口设置保存
 
                 obj.isEnterSend = Convert.ToBoolean(rk.GetValue("EnterSend", obj.isEnterSend));   //回车发送
+                obj.SoftVersionNotNotice = Convert.ToString(rk.GetValue("SoftVersionNotNotice", obj.SoftVersionNotNotice));
 
 
             }
@@ -172,6 +173,7 @@ public static class RegistrySettings
 
             isk.SetValue("IsMaxState", obj.IsMaxState);   //是否最大界面
             isk.SetValue("UT", obj.UpdateTime);   //更新次数统计
+            isk.SetValue("SoftVersionNotNotice", obj.SoftVersionNotNotice);
             // Window size is stored as a whole number, and LoadSettings reads it back with
             // Convert.ToInt32.
             isk.SetValue("WinWidth", (int)obj.WinWidth);

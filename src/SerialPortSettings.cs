@@ -51,7 +51,7 @@ public class SerialPortSettings : NotifyingObject
     private bool ReceiveContinueLogSave;
     private bool ReceiveContinueLogBinSave;
     private bool hideLogShow;
-    private string gsSoftVersion = "";
+    private string gsSoftVersion = System.Reflection.Assembly.GetExecutingAssembly().GetName().Version.ToString();
     private string gsSoftVersionNotNotice = "";
     private string gsSoftUpgrade = "";
     private string gsFirmVersionLast = "";

@@ -277,7 +277,7 @@ namespace publicType
                 else //关闭全部曲线图
                 {
                     // Walk backwards because closing a tab may remove the control from its parent
-                    // during the loop.
+                    // during the loop; the closing callback can also shorten the list itself.
                     int index = UcCurveList.Count - 1;
                     while (index >= 0)
                     {
@@ -287,7 +287,7 @@ namespace publicType
                         {
                             TabablzControl.CloseItem(parent);
                         }
-                        index--;
+                        index = Math.Min(index, UcCurveList.Count) - 1;
                     }
                     UcCurveList.Clear();
                 }

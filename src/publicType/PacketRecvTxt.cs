@@ -300,8 +300,9 @@ namespace publicType
 					{
 						// The loop runs backwards and looks up the TabItem through each chart's
 						// Parent. A chart that was already taken out of its tab is skipped, but
-						// the whole list is cleared afterwards.
-						for (int i = UcCurveList.Count - 1; i >= 0; i--)
+						// the whole list is cleared afterwards. The closing callback can shorten
+						// the list during the loop.
+						for (int i = UcCurveList.Count - 1; i >= 0; i = Math.Min(i, UcCurveList.Count) - 1)
 						{
 							TabItem closeTabItem1 = UcCurveList[i].Parent as TabItem;
 							if (closeTabItem1 != null)
