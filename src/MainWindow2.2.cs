@@ -301,9 +301,11 @@ public partial class MainWindow2 : Window
 					SetHandled(e, true);
 				}
 				else
+				{
 					// Carriage returns and line feeds are stripped from accepted clipboard text, and
 					// the result is written back to the clipboard.
 					SetClipboardData(ReplaceText(ReplaceText(text, "\r", ""), "\n", ""));
+				}
 			}
 		}
 	}

@@ -321,7 +321,12 @@ public partial class MainWindow2 : Window
 		{
 			string str2 = this.Port.ReadExisting();
 			array = TextUtil.EncodeText(str2);
-			// In text mode an empty read means nothing arrived; only hex mode adds to RxCntFast.
+			this.Session.RxCntFast += (uint)array.Length;
+			// Each text arrival pushes the one-shot drain timer back to 1000 ms, so DrainSerialPort
+			// runs only after a second with no text.
+			this.clockTimer.Change(-1, -1);
+			this.clockTimer.Change(1000, -1);
+			// In text mode an empty read means nothing arrived.
 			received = !(str2 == "");
 		}
 		else
@@ -369,6 +374,24 @@ public partial class MainWindow2 : Window
 		if ((int)TextUtil.RefreshMode != 0)
 		{
 			Thread.Sleep(1);
+		}
+	}
+
+	private void DrainSerialPort(object state)
+	{
+		// Stops the one-shot timer first so it does not fire again while the buffer is being
+		// discarded.
+		this.clockTimer.Change(-1, -1);
+		try
+		{
+			if (this.Port.IsOpen)
+			{
+				this.Session.RxCnt += (uint)this.Port.BytesToRead;
+				this.Port.DiscardInBuffer();
+			}
+		}
+		catch
+		{
 		}
 	}
 

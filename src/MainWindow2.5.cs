@@ -97,7 +97,7 @@ public partial class MainWindow2 : Window
             if (!s.Enable)
                 continue;
 
-            SolidColorBrush colorBrush = new BrushConverter().ConvertFromString(nameof(MainWindow.colorBrush)) as SolidColorBrush;
+            SolidColorBrush colorBrush = new BrushConverter().ConvertFromString("LightGray") as SolidColorBrush;
             // The flag is reset for each packet, so a separator follows only a packet that
             // produced at least one control.
             hasControl = false;
@@ -134,7 +134,7 @@ public partial class MainWindow2 : Window
                                 // text is converted and written back to the hex field at once. The
                                 // field is also passed as the converter parameter for the
                                 // conversion.
-                                editor.ValueBox.SetBinding(TextBox.TextProperty, new Binding(COMMANDNAME)
+                                editor.ValueBox.SetBinding(TextBox.TextProperty, new Binding(nameof(HexFieldContentL2.HexData))
                                 {
                                     Source = hexField,
                                     Mode = BindingMode.TwoWay,
@@ -143,9 +143,9 @@ public partial class MainWindow2 : Window
                                     UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged
                                 });
 
-                                // The label is one-way and shows the control description's Info
+                                // The label is one-way and shows the control description's Name
                                 // text.
-                                editor.LabelText.SetBinding(TextBlock.TextProperty, new Binding(Info)
+                                editor.LabelText.SetBinding(TextBlock.TextProperty, new Binding(nameof(ContentCreateCtrlL3.Name))
                                 {
                                     Source = hexField.CreateControl
                                 });
@@ -166,7 +166,7 @@ public partial class MainWindow2 : Window
                                 //绑定数据
                                 sliderControl.ValueSlider.SetBinding(
                                     System.Windows.Controls.Slider.ValueProperty,
-                                    new Binding(COMMANDNAME)
+                                    new Binding(nameof(HexFieldContentL2.HexData))
                                     {
                                         Source = hexField,
                                         Mode = BindingMode.TwoWay,
@@ -180,23 +180,23 @@ public partial class MainWindow2 : Window
                                 // reshape the slider without a rebuild.
                                 sliderControl.ValueSlider.SetBinding(
                                     System.Windows.Controls.Primitives.RangeBase.MaximumProperty,
-                                    new Binding(nameof(CreateControlDef.CreateControlEntity.SliderMax))
+                                    new Binding(nameof(ControlSliderSetL4.SliderMax))
                                     {
                                         Source = hexField.CreateControl.Slider
                                     });
                                 sliderControl.ValueSlider.SetBinding(
                                     System.Windows.Controls.Primitives.RangeBase.MinimumProperty,
-                                    new Binding(nameof(CreateControlDef.CreateControlEntity.SliderMin))
+                                    new Binding(nameof(ControlSliderSetL4.SliderMin))
                                     {
                                         Source = hexField.CreateControl.Slider
                                     });
-                                sliderControl.ValueSlider.SetBinding(System.Windows.Controls.Slider.TickFrequencyProperty, new Binding(nameof(CreateControlDef.CreateControlEntity.SliderStep))
+                                sliderControl.ValueSlider.SetBinding(System.Windows.Controls.Slider.TickFrequencyProperty, new Binding(nameof(ControlSliderSetL4.SliderTick))
                                 {
                                     Source = hexField.CreateControl.Slider,
                                 });
-                                // The title shows the CreateControl object's COMMANDNAME property,
-                                // not the hex field's value.
-                                sliderControl.TitleText.SetBinding(TextBlock.TextProperty, new Binding(COMMANDNAME) { Source = hexField.CreateControl
+                                // The title shows the CreateControl object's Name property, not
+                                // the hex field's value.
+                                sliderControl.TitleText.SetBinding(TextBlock.TextProperty, new Binding(nameof(ContentCreateCtrlL3.Name)) { Source = hexField.CreateControl
                                 });
 
                                 //事件回调
@@ -223,7 +223,7 @@ public partial class MainWindow2 : Window
                                 //绑定数据
                                 sliderControl.ValueSlider.SetBinding(
                                     System.Windows.Controls.Slider.ValueProperty,
-                                    new Binding(COMMANDNAME)
+                                    new Binding(nameof(HexFieldContentL2.HexData))
                                     {
                                         Source = hexField,
                                         Mode = BindingMode.TwoWay,
@@ -234,21 +234,21 @@ public partial class MainWindow2 : Window
                                     });
                                 sliderControl.ValueSlider.SetBinding(
                                     System.Windows.Controls.Primitives.RangeBase.MaximumProperty,
-                                    new Binding(nameof(CreateControlDef.CreateControlEntity.SliderMax))
+                                    new Binding(nameof(ControlSliderSetL4.SliderMax))
                                     {
                                         Source = hexField.CreateControl.Slider
                                     });
                                 sliderControl.ValueSlider.SetBinding(
                                     System.Windows.Controls.Primitives.RangeBase.MinimumProperty,
-                                    new Binding(nameof(CreateControlDef.CreateControlEntity.SliderMin))
+                                    new Binding(nameof(ControlSliderSetL4.SliderMin))
                                     {
                                         Source = hexField.CreateControl.Slider
                                     });
-                                sliderControl.ValueSlider.SetBinding(System.Windows.Controls.Slider.TickFrequencyProperty, new Binding(nameof(CreateControlDef.CreateControlEntity.SliderStep))
+                                sliderControl.ValueSlider.SetBinding(System.Windows.Controls.Slider.TickFrequencyProperty, new Binding(nameof(ControlSliderSetL4.SliderTick))
                                 {
                                     Source = hexField.CreateControl.Slider,
                                 });
-                                sliderControl.TitleText.SetBinding(TextBlock.TextProperty, new Binding(COMMANDNAME) { Source = hexField.CreateControl
+                                sliderControl.TitleText.SetBinding(TextBlock.TextProperty, new Binding(nameof(ContentCreateCtrlL3.Name)) { Source = hexField.CreateControl
                                 });
 
                                 //事件回调
@@ -278,7 +278,7 @@ public partial class MainWindow2 : Window
 
                                 // The binding is two-way and updates per keystroke, so the mask
                                 // text writes straight back into the field's hex value.
-                                maskControl.MaskInput.SetBinding(TextBox.TextProperty, new Binding(COMMANDNAME)
+                                maskControl.MaskInput.SetBinding(TextBox.TextProperty, new Binding(nameof(HexFieldContentL2.HexData))
                                 {
                                     Source = hexField,
                                     Mode = BindingMode.TwoWay,
@@ -286,7 +286,7 @@ public partial class MainWindow2 : Window
                                     ConverterParameter = hexField,
                                     UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged
                                 });
-                                maskControl.Label.SetBinding(TextBlock.TextProperty, new Binding(Info)
+                                maskControl.Label.SetBinding(TextBlock.TextProperty, new Binding(nameof(ContentCreateCtrlL3.Name))
                                 {
                                     Source = hexField.CreateControl
                                 });
@@ -310,16 +310,16 @@ public partial class MainWindow2 : Window
                                 // field.
                                 c.SwitchItems.DataContext = hexField;
 
-                                // The converter gets the base code item count, the enum item count
-                                // and the hex value together. The switch items are rebuilt when
-                                // any of the three change, not only when the value changes.
+                                // The converter gets the hex value and the two byte-order flags
+                                // together. The switch items are rebuilt when any of the three
+                                // change, not only when the value changes.
                                 MultiBinding multiBinding = new MultiBinding { Converter = new HexByteOrderConverter() };
-                                multiBinding.Bindings.Add(new Binding("Base_Code.Items.Count") { Source = hexField });
-                                multiBinding.Bindings.Add(new Binding("CreateControl.GetEnumList.Items.Count") { Source = hexField });
-                                multiBinding.Bindings.Add(new Binding(COMMANDNAME) { Source = hexField });
+                                multiBinding.Bindings.Add(new Binding(nameof(HexFieldContentL2.HexData)) { Source = hexField });
+                                multiBinding.Bindings.Add(new Binding(nameof(HexFieldContentL2.IsBigEndian)) { Source = hexField });
+                                multiBinding.Bindings.Add(new Binding(nameof(HexFieldContentL2.HasBigEndian)) { Source = hexField });
                                 c.SwitchItems.SetBinding(System.Windows.Controls.ItemsControl.ItemsSourceProperty, multiBinding);
 
-                                c.StatusText.SetBinding(TextBlock.TextProperty, new Binding(Info)
+                                c.StatusText.SetBinding(TextBlock.TextProperty, new Binding(nameof(ContentCreateCtrlL3.Name))
                                 {
                                     Source = hexField.CreateControl
                                 });
@@ -339,7 +339,7 @@ public partial class MainWindow2 : Window
                                 c.ContainerBorder.Background = colorBrush;
                                 //绑定枚举选项已选项
                                 c.ValueCombo.SetBinding(System.Windows.Controls.Primitives.Selector.SelectedValueProperty,
-                                    new Binding(COMMANDNAME)
+                                    new Binding(nameof(HexFieldContentL2.HexData))
                                     {
                                         Source = hexField,
                                         Mode = BindingMode.TwoWay,
@@ -347,13 +347,13 @@ public partial class MainWindow2 : Window
                                         ConverterParameter = hexField
                                     });
                                 //绑定枚举选项展示数据
-                                c.ValueCombo.SetBinding(System.Windows.Controls.ItemsControl.ItemsSourceProperty, new Binding("CreateControl.GetEnumList")
+                                c.ValueCombo.SetBinding(System.Windows.Controls.ItemsControl.ItemsSourceProperty, new Binding(nameof(ContentCreateCtrlL3.VNEnum))
                                 {
                                     Source = hexField.CreateControl, Mode = BindingMode.OneWay
                                 });
 
                                 //隐藏真实hex数据
-                                c.InputBox.SetBinding(TextBox.TextProperty, new Binding(COMMANDNAME)
+                                c.InputBox.SetBinding(TextBox.TextProperty, new Binding(nameof(HexFieldContentL2.HexData))
                                 {
                                     Source = hexField,
                                     Mode = BindingMode.TwoWay,
@@ -362,7 +362,7 @@ public partial class MainWindow2 : Window
                                     UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged
                                 });
                                 //枚举名称展示
-                                c.HeaderText.SetBinding(TextBlock.TextProperty, new Binding(Info)
+                                c.HeaderText.SetBinding(TextBlock.TextProperty, new Binding(nameof(ContentCreateCtrlL3.Name))
                                 {
                                     Source = hexField.CreateControl
                                 });
@@ -392,7 +392,7 @@ public partial class MainWindow2 : Window
                 separator.Width = 2;
                 separator.Height = 20;
                 separator.CornerRadius = new CornerRadius(1);
-                separator.Background = new BrushConverter().ConvertFromString(nameof(MainWindow.colorBrush)) as SolidColorBrush;
+                separator.Background = new BrushConverter().ConvertFromString("LightGray") as SolidColorBrush;
                 panel.Children.Add(separator);
             }
         }

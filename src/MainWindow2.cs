@@ -128,6 +128,8 @@ public partial class MainWindow2 : Window
         this.receiveTimer.Change(-1, 0);
         this.comboTimer = new Timer(new TimerCallback(this.SendComboItem), null, 0, 1000);
         this.comboTimer.Change(-1, 0);
+        this.clockTimer = new Timer(new TimerCallback(this.DrainSerialPort), null, 0, 1000);
+        this.clockTimer.Change(-1, 0);
         this.pollTimer = new Timer(new TimerCallback(this.CloseTextLog), null, 0, 100);
         this.pollTimer.Change(-1, 0);
         this.binLogTimer = new Timer(new TimerCallback(this.CloseBinLog), null, 0, 100);

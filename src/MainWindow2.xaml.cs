@@ -65,6 +65,10 @@ public partial class MainWindow2 : Window
                             else
                             {
                                 text = Convert.ToString(Key.KeyChar);
+                                // This one character value is swapped for a different string
+                                // before sending. All other characters are sent as typed.
+                                if (text == Module.dp<string>(575323848))
+                                    text = Module.dr<string>(1772120744);
                                 // Keys already buffered are drained into a single string, so a
                                 // paste or fast typing goes out in one Write instead of one write
                                 // per character.

@@ -134,7 +134,7 @@ public partial class MainWindow2 : Window
 
     /// <summary>
     /// Reads the number after "HardVerHmi:V" or "HardVerHmi:v"; "HardVerHmi:V7" gives 7. With no
-    /// match the text stays "", and int.Parse throws.
+    /// match the text stays "" and the number is 0.
     /// </summary>
     private int ParseNumber(string str)
     {
@@ -146,7 +146,9 @@ public partial class MainWindow2 : Window
             text = match.Value;
         }
 
-        return int.Parse(Regex.Replace(text, "HardVerHmi:[V|v]", ""));
+        int number;
+        int.TryParse(Regex.Replace(text, "HardVerHmi:[V|v]", ""), out number);
+        return number;
     }
 
     private string ExtractFirstMatch(string str)
