@@ -55,9 +55,9 @@ namespace publicType
                 }
             }
 
-            TimOut = new Timer(new TimerCallback(TimOutCallback), null, 0, 100);
-            // Built disarmed; DataIn arms it as a one-shot.
-            TimOut.Change(-1, 0);
+            // Built disarmed, so the callback cannot run before TimOut is set; DataIn arms it as a
+            // one-shot.
+            TimOut = new Timer(new TimerCallback(TimOutCallback), null, -1, 100);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

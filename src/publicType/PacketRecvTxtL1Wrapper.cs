@@ -36,7 +36,7 @@ namespace publicType
                 Split = TextUtil.EscapeSpecialChars(packet.Split);
             }
 
-            TimOut = new Timer(new TimerCallback(TimOutCallback), null, 0, 100);
+            TimOut = new Timer(new TimerCallback(TimOutCallback), null, -1, 100);
             // Builds the timer disarmed. DataIn arms it as a one-shot, so the callback runs only
             // after input stops arriving.
             TimOut.Change(-1, 0);

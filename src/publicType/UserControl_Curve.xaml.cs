@@ -36,7 +36,9 @@ namespace publicType
             // one, "All", which leaves the cache unlimited.
             Cbb_Limit.SelectedValue = 0;
             //计时器，用于订阅数据时更新curve界面
-            TimerDataIn = new Timer(TimerDataInHandle, null, 0, 50);
+            // Started only once assigned: its callback locks on TimerDataIn.
+            TimerDataIn = new Timer(TimerDataInHandle, null, -1, 50);
+            TimerDataIn.Change(0, 50);
             //保存curve数据到文件的计时器
             timerLogSave = new Timer(timerLogSaveCallback, null, 0, 100);
             // Created and then stopped at once; it is only started when real-time saving is
