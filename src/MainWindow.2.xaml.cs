@@ -24,8 +24,8 @@ public partial class MainWindow2 : Window
         }
         // The console is placed at the main window's top-left corner; the last SetWindowPos
         // argument of 1 keeps the console's current size and moves it only.
-        int left = (int)GetWindowLeft(GetMainWindow(GetCurrentApplication()));
-        int top = (int)GetWindowTop(GetMainWindow(GetCurrentApplication()));
+        int left = (int)GetWindowLeft(TextUtil.GetMainWindow(TextUtil.GetCurrentApplication()));
+        int top = (int)GetWindowTop(TextUtil.GetMainWindow(TextUtil.GetCurrentApplication()));
         IntPtr consoleHandle = GetConsoleWindow();
         try
         {
@@ -81,9 +81,9 @@ public partial class MainWindow2 : Window
                 Session.CycleSend = false;
             }
             // Every window except the main one is closed while the console session runs.
-            foreach (Window window in GetApplicationWindows(GetCurrentApplication()))
+            foreach (Window window in GetApplicationWindows(TextUtil.GetCurrentApplication()))
             {
-                if (window != GetMainWindow(GetCurrentApplication()))
+                if (window != TextUtil.GetMainWindow(TextUtil.GetCurrentApplication()))
                 {
                     CloseWindow(window);
                 }
@@ -271,7 +271,7 @@ public partial class MainWindow2 : Window
         // A JSON round trip gives a deep copy, so editing the copy does not change the source
         // group's packet lists.
         PacketGroupL0 copy = JsonConvert.DeserializeObject<PacketGroupL0>(SerializeToJson(PacketGroups[index]));
-        copy.GroupName = ConcatStrings(copy.GroupName, Module.dn<string>(877808731));
+        copy.GroupName = TextUtil.ConcatStrings(copy.GroupName, Module.dn<string>(877808731));
         // The copy is placed right after the original and selected.
         PacketGroups.Insert(index + 1, copy);
         SetSelectedItem(GroupBox, copy);

@@ -234,13 +234,13 @@ public partial class MainWindow2 : Window
 				var lock2 = l1Lock;
 				lock (lock2)
 				{
-					SendBytes(GetEncodedBytes(GetPortEncoding(port), ConcatStrings(text, tail)), false, true);
+					SendBytes(TextUtil.GetEncodedBytes(GetPortEncoding(port), TextUtil.ConcatStrings(text, tail)), false, true);
 				}
 
-				WriteToPort(port, ConcatStrings(text, tail));
+				WriteToPort(port, TextUtil.ConcatStrings(text, tail));
 				// The transmit count uses the port encoding's byte count, not the string length,
 				// so multi-byte characters are counted correctly.
-				Session.TxCnt += (uint)GetByteCount(GetPortEncoding(port), ConcatStrings(text, tail));
+				Session.TxCnt += (uint)GetByteCount(GetPortEncoding(port), TextUtil.ConcatStrings(text, tail));
 			}
 
 			// The timer is re-armed only after a write succeeds; a timeout of 0 or less sends
@@ -265,7 +265,7 @@ public partial class MainWindow2 : Window
 		// marks a hex input.
 		if ((bool)GetTag(sender as TextBox))
 		{
-			if (!RegexIsMatch(CreateRegex("^[A-F|a-f|0-9| ]$"), GetCompositionText(e)))
+			if (!RegexIsMatch(TextUtil.CreateRegex("^[A-F|a-f|0-9| ]$"), GetCompositionText(e)))
 			{
 				AppendLog("Invalid character of Hex format!");
 				SetHandled(e, true);
@@ -295,7 +295,7 @@ public partial class MainWindow2 : Window
 			if (GetCommand(e) == (object)GetPasteCommand())
 			{
 				var text = GetClipboardText();
-				if (!RegexIsMatch(CreateRegex("^[A-F|a-f|0-9| ]*$"), text))
+				if (!RegexIsMatch(TextUtil.CreateRegex("^[A-F|a-f|0-9| ]*$"), text))
 				{
 					AppendLog("Found non Hex characters, have removed automatically!");
 					SetHandled(e, true);
@@ -313,7 +313,7 @@ public partial class MainWindow2 : Window
 	[MethodImpl(MethodImplOptions.NoInlining)]
 	private void OnTextInputFilter(object sender, TextCompositionEventArgs e)
 	{
-		if (!RegexIsMatch(CreateRegex("^[0-9| ]$"), GetCompositionText(e)))
+		if (!RegexIsMatch(TextUtil.CreateRegex("^[0-9| ]$"), GetCompositionText(e)))
 			SetHandled(e, true);
 	}
 
@@ -336,7 +336,7 @@ public partial class MainWindow2 : Window
 		if (GetCommand(e) == (object)GetPasteCommand())
 		{
 			var text = GetClipboardText();
-			if (!RegexIsMatch(CreateRegex("^[0-9| ]*$"), text))
+			if (!RegexIsMatch(TextUtil.CreateRegex("^[0-9| ]*$"), text))
 				SetHandled(e, true);
 		}
 	}
@@ -369,10 +369,10 @@ public partial class MainWindow2 : Window
 			{
 				var json = SerializeToJson(PacketGroups);
 
-				var folder = ConcatStrings(GetEnvironmentVariable("PC_com_config\\"), "PC_com_v1.0");
+				var folder = TextUtil.ConcatStrings(GetEnvironmentVariable("PC_com_config\\"), "PC_com_v1.0");
 				if (!DirectoryExists(folder))
 					CreateDirectory(folder);
-				var path = ConcatStrings(folder, "PC_com_1.0.cfg");
+				var path = TextUtil.ConcatStrings(folder, "PC_com_1.0.cfg");
 
 				var fileStream = OpenFileStream(path, FileMode.Create);
 				var writer = CreateStreamWriter(fileStream);

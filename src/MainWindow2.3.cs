@@ -275,7 +275,7 @@ public partial class MainWindow2 : Window
 					}
 					// Stores the port label with any trailing parenthesised part and the spaces
 					// before it removed.
-					this.Session.FirmVersionLast = RegexReplace(this.PortComboBox.Text, "\\s*\\(.*\\)", "");
+					this.Session.FirmVersionLast = TextUtil.RegexReplace(this.PortComboBox.Text, "\\s*\\(.*\\)", "");
 					this.receiveWatch.Reset();
 					this.receiveWatch.Start();
 				}

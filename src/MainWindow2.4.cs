@@ -275,7 +275,7 @@ public partial class MainWindow2 : System.Windows.Window, System.Windows.Markup.
 			SetChecked(this.Utf8MenuItem, false);
 			SetChecked(this.OtherEncodingMenuItem, false);
 			this.Session.EncodeSel = publicType.EncodeSet.GB2312;
-			SetPortEncoding(this.Port, GetEncodingByName(Module.dp<string>(142260646)));
+			SetPortEncoding(this.Port, TextUtil.GetEncodingByName(Module.dp<string>(142260646)));
 			TextUtil.DefaultEncoding = publicType.EncodeSet.GB2312;
 			return;
 		}
@@ -284,7 +284,7 @@ public partial class MainWindow2 : System.Windows.Window, System.Windows.Markup.
 			SetChecked(this.AsciiMenuItem, false);
 			SetChecked(this.OtherEncodingMenuItem, false);
 			this.Session.EncodeSel = publicType.EncodeSet.UTF8;
-			SetPortEncoding(this.Port, GetEncodingByName(Module.dl<string>(1007311698)));
+			SetPortEncoding(this.Port, TextUtil.GetEncodingByName(Module.dl<string>(1007311698)));
 			TextUtil.DefaultEncoding = publicType.EncodeSet.UTF8;
 			return;
 		}
@@ -295,7 +295,7 @@ public partial class MainWindow2 : System.Windows.Window, System.Windows.Markup.
 			SetChecked(this.AsciiMenuItem, false);
 			this.Session.EncodeSel = publicType.EncodeSet.ASCII;
 			// ASCII uses the dedicated ASCII encoding object rather than a lookup by name.
-			SetPortEncoding(this.Port, GetAsciiEncoding());
+			SetPortEncoding(this.Port, TextUtil.GetAsciiEncoding());
 			TextUtil.DefaultEncoding = publicType.EncodeSet.ASCII;
 		}
 	}

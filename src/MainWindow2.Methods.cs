@@ -201,7 +201,7 @@ public partial class MainWindow2 : Window
                 // decimal.
                 if (GetStringLength(text) <= 3)
                     list.RemoveAt(idx);
-                else if (!StringEqualsWithComparison(GetSubstring(text, 0, 3), Module.dq<string>(2118181035), StringComparison.CurrentCultureIgnoreCase))
+                else if (!StringEqualsWithComparison(TextUtil.GetSubstring(text, 0, 3), Module.dq<string>(2118181035), StringComparison.CurrentCultureIgnoreCase))
                     list.RemoveAt(idx);
                 else if (!decimal.TryParse(RemoveSubstring(text, 0, 3), out _))
                     list.RemoveAt(idx);
@@ -236,7 +236,7 @@ public partial class MainWindow2 : Window
             Devices.Clear();
             for (int idx = 0; idx < refresher.Entries.Length; idx++)
             {
-                string name = FindComPortName(ConcatStrings(Module.dm<string>(365336267), array[idx].ToString()));
+                string name = FindComPortName(TextUtil.ConcatStrings(Module.dm<string>(365336267), array[idx].ToString()));
                 if (name != null)
                 {
                     Devices.Add(new PortEntry
@@ -605,11 +605,6 @@ public partial class MainWindow2 : Window
         window.Close();
     }
 
-    internal static string ConcatStrings(string first, string second)
-    {
-        return first + second;
-    }
-
     internal static string ConcatThree(string first, string second, string third)
     {
         return first + second + third;
@@ -633,11 +628,6 @@ public partial class MainWindow2 : Window
     internal static PropertyPath CreatePropertyPath(string path, object[] pathParameters)
     {
         return new PropertyPath(path, pathParameters);
-    }
-
-    internal static Regex CreateRegex(string pattern)
-    {
-        return new Regex(pattern);
     }
 
     internal static StreamReader CreateStreamReader(Stream stream)
@@ -684,11 +674,6 @@ public partial class MainWindow2 : Window
         return application.Windows;
     }
 
-    internal static Encoding GetAsciiEncoding()
-    {
-        return Encoding.ASCII;
-    }
-
     /// <summary>
     /// This returns the encoded length in bytes, which can be larger than the character count for
     /// multi-byte encodings.
@@ -729,11 +714,6 @@ public partial class MainWindow2 : Window
         return generator.ContainerFromItem(item);
     }
 
-    internal static Application GetCurrentApplication()
-    {
-        return Application.Current;
-    }
-
     internal static object GetDataContext(FrameworkElement element)
     {
         return element.DataContext;
@@ -747,19 +727,6 @@ public partial class MainWindow2 : Window
     internal static string GetElementName(FrameworkElement element)
     {
         return element.Name;
-    }
-
-    internal static byte[] GetEncodedBytes(Encoding encoding, string text)
-    {
-        return encoding.GetBytes(text);
-    }
-
-    /// <summary>
-    /// An unknown encoding name throws ArgumentException.
-    /// </summary>
-    internal static Encoding GetEncodingByName(string name)
-    {
-        return Encoding.GetEncoding(name);
     }
 
     internal static string GetEnvironmentVariable(string name)
@@ -800,11 +767,6 @@ public partial class MainWindow2 : Window
     internal static KeyboardDevice GetKeyboardDevice(KeyboardEventArgs args)
     {
         return args.KeyboardDevice;
-    }
-
-    internal static Window GetMainWindow(Application application)
-    {
-        return application.MainWindow;
     }
 
     internal static ModifierKeys GetModifiers(KeyboardDevice device)
@@ -950,13 +912,6 @@ public partial class MainWindow2 : Window
     internal static void RefreshView(System.Windows.Data.CollectionView view)
     {
         view.Refresh();
-    }
-
-    internal static string RegexReplace(string input, string pattern, string replacement)
-    {
-        // The pattern is compiled and cached by the static Regex cache, so repeated calls with the
-        // same pattern avoid recompiling.
-        return Regex.Replace(input, pattern, replacement);
     }
 
     internal static void ClearBinding(DependencyObject target, DependencyProperty property)
@@ -1116,15 +1071,6 @@ public partial class MainWindow2 : Window
     internal static bool StringEquals(string left, string right)
     {
         return left == right;
-    }
-
-    /// <summary>
-    /// This throws ArgumentOutOfRangeException when startIndex plus length goes past the end of the
-    /// string.
-    /// </summary>
-    internal static string GetSubstring(string text, int startIndex, int length)
-    {
-        return text.Substring(startIndex, length);
     }
 
     /// <summary>
