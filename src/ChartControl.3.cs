@@ -74,10 +74,10 @@ public partial class ChartControl : Control {
             // The time scale zooms with Ctrl over the plot area or with no modifier over the
             // scroll bar, but not while a column drag is locked.
             if (((ctrl && rect.Contains(AnchorPoint)) || z.Contains(AnchorPoint)) && !(IsColumnDragging && IsLocked)) {
-                // The drag source is locked before the control, the same order the Ctrl+A path
-                // cannot conflict with since it takes only the control lock.
-                lock (DragSource) {
-                    lock (this) {
+                // The control is locked before the drag source, the same order as FormatRows and
+                // the reset methods.
+                lock (this) {
+                    lock (DragSource) {
                         long previous = MaxValue;
                         if (GetWheelDelta(b) > 0) {
                             // Wheel-in first shrinks the grip width down to 1, then widens pages,

@@ -117,11 +117,11 @@ public partial class ChartControl : Control
 	/// </summary>
 	public void ClearSeriesData()
 	{
-		// Every locking method here takes DragSource before this. Keeping that order is what stops
-		// two of these calls from deadlocking each other.
-		lock(DragSource)
+		// Every locking method here takes this before DragSource, the order FormatRows uses too.
+		// Keeping that order is what stops two of these calls from deadlocking each other.
+		lock(this)
 		{
-			lock(this)
+			lock(DragSource)
 			{
 				// The series stay in Rows and keep their colour, style and axis. Only their sample
 				// lists are emptied.
@@ -157,9 +157,9 @@ public partial class ChartControl : Control
 	/// </summary>
 	public void ResetMarkers()
 	{
-		lock(DragSource)
+		lock(this)
 		{
-			lock(this)
+			lock(DragSource)
 			{
 				// pageSize must be back at 1 before RebuildPages runs, so the pages are rebuilt
 				// from the default size.
@@ -184,9 +184,9 @@ public partial class ChartControl : Control
 	/// </summary>
 	public void OffsetMarkers()
 	{
-		lock(DragSource)
+		lock(this)
 		{
-			lock(this)
+			lock(DragSource)
 			{
 				Columns.ForEach(delegate(ThresholdSettings data)
 				{
@@ -205,9 +205,9 @@ public partial class ChartControl : Control
 	/// </summary>
 	public void Recalculate()
 	{
-		lock(DragSource)
+		lock(this)
 		{
-			lock(this)
+			lock(DragSource)
 			{
 				pageSize = 1;
 				GripWidth = 1;

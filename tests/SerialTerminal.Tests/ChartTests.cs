@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
+using System.Threading;
 using Xunit;
 
 // ChartControl is Windows Forms: these tests need a display (xvfb-run under Mono).
@@ -119,5 +120,30 @@ public class ChartTests
                 Assert.Equal(rising ? new[] { low, high } : new[] { high, low }, shown.GetRange(2 * k, 2));
             }
         }
+    }
+
+    // New data with X fitted and an axis reset on another thread take the chart's two locks in
+    // the same order, so neither waits for the other for ever.
+    [Fact]
+    public void FittedDataAndAxisResetOnTwoThreadsBothFinish()
+    {
+        // Not disposed on failure: Dispose would wait for a lock a hung thread holds.
+        ChartControl chart = CurveChart(true);
+        chart.AddSeries("wave", Color.Red, SeriesStyle.Line, true, 0);
+        var data = new Thread(() =>
+        {
+            for (int i = 0; i < 2000; i++)
+                chart.FormatRows(new List<List<double>> { Enumerable.Repeat((double)i, 20).ToList() }, Labels(20));
+        }) { IsBackground = true };
+        var reset = new Thread(() =>
+        {
+            for (int i = 0; i < 2000; i++)
+                chart.OffsetMarkers();
+        }) { IsBackground = true };
+        data.Start();
+        reset.Start();
+
+        Assert.True(data.Join(30000) && reset.Join(30000));
+        chart.Dispose();
     }
 }
