@@ -25,15 +25,15 @@ public partial class PacketReceiveLogWindow : Window {
     }
 
     /// <summary>
-    /// Safe to call from any thread: Invoke blocks the caller until the line is appended and
-    /// scrolled.
+    /// Safe to call from any thread: BeginInvoke queues the append and scroll without waiting for
+    /// the UI thread.
     /// </summary>
     public void AppendLog(string LogMsg) {
         // 使用 Dispatcher 执行 UI 更新
-        this.Dispatcher.Invoke(() => {
+        this.Dispatcher.BeginInvoke(new Action(() => {
             logEditor.AppendText(LogMsg + "\n");
             logEditor.ScrollToEnd(); // 自动滚动到底部
-        });
+        }));
     }
 
     private void NewPacketRecvL1_Loaded(object sender, RoutedEventArgs e) {
@@ -49,8 +49,8 @@ public partial class PacketReceiveLogWindow : Window {
 
     public void SetStatusText(string txtsc) {
         // 使用 Dispatcher 执行 UI 更新
-        this.Dispatcher.Invoke(() => {
+        this.Dispatcher.BeginInvoke(new Action(() => {
             statusText.Text = txtsc;
-        });
+        }));
     }
 }

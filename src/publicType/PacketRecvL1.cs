@@ -94,9 +94,8 @@ namespace publicType
 
         private void HexListChanged(object sender, NotifyCollectionChangedEventArgs args)
         {
-            // Only Reset renumbers the IDs, so after Add or Remove the ID values may no longer
-            // match the positions.
-            if (args.Action == NotifyCollectionChangedAction.Reset)
+            // Every action but Reset renumbers the IDs, so each field's ID is its position.
+            if (args.Action != NotifyCollectionChangedAction.Reset)
             {
                 foreach (RecvHexFieldContentL2 hex in hexFieldContent)
                 {

@@ -171,20 +171,20 @@ namespace publicType
                     }
                 }
 
-                // Tries three possible line ends in turn and takes the first one found. Each found
-                // end cuts off one frame.
-                while (findTail && splitMode)
+                // Split mode tries three possible line ends in turn and takes the first one found;
+                // match mode cuts at Tail. Each found end cuts off one frame.
+                while (findTail && (splitMode || Tail != ""))
                 {
-                    string tail = Module.dp<string>(1354136751);
+                    string tail = splitMode ? Module.dp<string>(1354136751) : Tail;
                     int tailIndex = TextSearchExtensions.FindSubstring(StringBuf, tail, 0);
 
-                    if (tailIndex == -1)
+                    if (tailIndex == -1 && splitMode)
                     {
                         tail = Module.dl<string>(752142192);
                         tailIndex = TextSearchExtensions.FindSubstring(StringBuf, tail, 0);
                     }
 
-                    if (tailIndex == -1)
+                    if (tailIndex == -1 && splitMode)
                     {
                         tail = Module.dp<string>(378602911);
                         tailIndex = TextSearchExtensions.FindSubstring(StringBuf, tail, 0);
