@@ -23,8 +23,6 @@ public partial class HexFieldEditor : Window
 
         this.TailComboBox.ItemsSource = Enum.GetValues(typeof(TailTypeDef));
         this.CheckTypeComboBox.ItemsSource = Enum.GetValues(typeof(CheckTypeDef)).Cast<CheckTypeDef>().Distinct().ToArray();
-        this.ControlTypeComboBox.ItemsSource = Enum.GetValues(typeof(CreateControlTypeDef));
-        this.CountComboBox.ItemsSource = new int[] { 1, 2, 3, 4, 8 };
 
         this.DataContext = this.sendPacket;
         this.HexFieldList.ItemsSource = this.sendPacket.hexFieldContent;
@@ -153,12 +151,18 @@ public partial class HexFieldEditor : Window
         int count = this.sendPacket.hexFieldContent.Count;
         this.LenStartComboBox.ItemsSource = Enumerable.Range(0, count).ToArray();
         this.LenEndComboBox.ItemsSource = Enumerable.Range(0, count).ToArray();
-        this.CheckStartComboBox.ItemsSource = Enumerable.Range(0, count).ToArray();
-        this.CheckEndComboBox.ItemsSource = Enumerable.Range(0, count).ToArray();
+        // A checksum covers only the fields before it.
+        int index = this.sendPacket.hexFieldContent.IndexOf(field);
+        this.CheckStartComboBox.ItemsSource = Enumerable.Range(0, index).ToArray();
+        this.CheckEndComboBox.ItemsSource = Enumerable.Range(0, index).ToArray();
+        // Float and Double controls need exactly 4 and 8 bytes.
+        this.ControlTypeComboBox.ItemsSource = Enum.GetValues(typeof(CreateControlTypeDef)).Cast<CreateControlTypeDef>()
+            .Where(t => (t != CreateControlTypeDef.Float || field.CntLimit == 4) && (t != CreateControlTypeDef.Double || field.CntLimit == 8)).ToArray();
 
         // Only counters and length fields choose their byte count; the other kinds have it from
-        // their kind or from the checksum.
+        // their kind or from the checksum. The counter is a uint, so it has at most 4 bytes.
         this.CountComboBox.IsEnabled = field.HexType == HexFieldTypeDef.Nummber || field.HexType == HexFieldTypeDef.Msglen;
+        this.CountComboBox.ItemsSource = field.HexType == HexFieldTypeDef.Nummber ? new int[] { 1, 2, 3, 4 } : new int[] { 1, 2, 3, 4, 8 };
 
         this.DetailPanel.DataContext = field;
         this.DetailPanel.Visibility = Visibility.Visible;

@@ -46,9 +46,9 @@ namespace publicType
                         ((PacketSendL1)item).ControlCreateEvent += InitControlCreateChanged;
                     }
                 }
-                // Only Add asks the interface for new Init controls; Replace, Move and Remove do
+                // Add and Remove ask the interface for new Init controls; Replace and Move do
                 // not.
-                if (args.Action == NotifyCollectionChangedAction.Add)
+                if (args.Action == NotifyCollectionChangedAction.Add || args.Action == NotifyCollectionChangedAction.Remove)
                 {
                     GroupControlCreateEvent?.Invoke(ControlPannel.Init);
                 }
@@ -68,9 +68,9 @@ namespace publicType
                         ((PacketSendL1)item).ControlCreateEvent += CycleControlCreateChanged;
                     }
                 }
-                // Only Add asks the interface for new Cycle controls; Replace, Move and Remove do
+                // Add and Remove ask the interface for new Cycle controls; Replace and Move do
                 // not.
-                if (args.Action == NotifyCollectionChangedAction.Add)
+                if (args.Action == NotifyCollectionChangedAction.Add || args.Action == NotifyCollectionChangedAction.Remove)
                 {
                     GroupControlCreateEvent?.Invoke(ControlPannel.Cycle);
                 }
