@@ -369,10 +369,10 @@ public partial class MainWindow2 : Window
 			{
 				var json = SerializeToJson(PacketGroups);
 
-				var folder = TextUtil.ConcatStrings(GetEnvironmentVariable("PC_com_config\\"), "PC_com_v1.0");
+				var folder = TextUtil.ConcatStrings(GetEnvironmentVariable("APPDATA"), "\\RenteVia");
 				if (!DirectoryExists(folder))
 					CreateDirectory(folder);
-				var path = TextUtil.ConcatStrings(folder, "PC_com_1.0.cfg");
+				var path = TextUtil.ConcatStrings(folder, "\\PacketGroups.json");
 
 				var fileStream = OpenFileStream(path, FileMode.Create);
 				var writer = CreateStreamWriter(fileStream);

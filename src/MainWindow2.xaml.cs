@@ -123,9 +123,13 @@ public partial class MainWindow2 : Window
         {
             Owner.PortComboBox.Items.Refresh();
             // Auto-open fires only when the refreshed list has at least one entry and no port is
-            // already open.
+            // already open; with nothing selected it opens the first port.
             if (Owner.Session.AutoOpen && !Owner.Session.OpenStatus && Entries.Length != 0)
+            {
+                if (Owner.PortComboBox.SelectedIndex == -1)
+                    Owner.PortComboBox.SelectedIndex = 0;
                 Owner.Session.OpenStatus = true;
+            }
         }
     }
 
