@@ -230,8 +230,8 @@ public partial class MainWindow2 : Window
             return;
         }
         PacketGroupWindow groupWindow = new PacketGroupWindow(groups);
-        SetWindowOwner(groupWindow, this);
-        bool? result = ShowWindowDialog(groupWindow);
+        TextUtil.SetOwner(groupWindow, this);
+        bool? result = TextUtil.ShowDialogWindow(groupWindow);
         // Groups are added only if the preview window returns true; closing it any other way
         // discards the whole import.
         if (result != true)
@@ -249,8 +249,8 @@ public partial class MainWindow2 : Window
     private void OpenGroupEditor(object sender, RoutedEventArgs e)
     {
         ExportSelectionWindow exportWindow = new ExportSelectionWindow(PacketGroups);
-        SetWindowOwner(exportWindow, this);
-        ShowWindowDialog(exportWindow);
+        TextUtil.SetOwner(exportWindow, this);
+        TextUtil.ShowDialogWindow(exportWindow);
     }
 
     private void AddPacketGroup(object sender, RoutedEventArgs e)
@@ -361,7 +361,7 @@ public partial class MainWindow2 : Window
         // Uses Session.GroupSelectIndex instead of the list selection, so both must point at the
         // same group.
         GroupNameEditWindow editWindow = new GroupNameEditWindow(PacketGroups[Session.GroupSelectIndex]);
-        SetWindowOwner(editWindow, this);
-        ShowWindowDialog(editWindow);
+        TextUtil.SetOwner(editWindow, this);
+        TextUtil.ShowDialogWindow(editWindow);
     }
 }

@@ -49,7 +49,7 @@ public partial class MainWindow2 : Window
 
 		// Text mode with empty text still counts as sendable when a line ending is set, because
 		// the tail alone is written.
-		if (Session.packet.HexMode && Session.packet.HexByteData.Length == 0 || !Session.packet.HexMode && StringEquals(Session.packet.TxtData, "") && Session.packet.TailType == TailTypeDef.NONE)
+		if (Session.packet.HexMode && Session.packet.HexByteData.Length == 0 || !Session.packet.HexMode && TextUtil.IsEqualText(Session.packet.TxtData, "") && Session.packet.TailType == TailTypeDef.NONE)
 		{
 			AppendLog("You should enter something to be sent!");
 			Session.CycleSend = false;
@@ -140,7 +140,7 @@ public partial class MainWindow2 : Window
 
 		var pack = PacketGroups[Session.GroupSelectIndex].CycleSendList[comboIndex];
 		// if entering data to be sent is blank
-		if (pack.HexMode && pack.HexByteData.Length == 0 || !pack.HexMode && StringEquals(pack.TxtData, "") && pack.TailType == TailTypeDef.NONE)
+		if (pack.HexMode && pack.HexByteData.Length == 0 || !pack.HexMode && TextUtil.IsEqualText(pack.TxtData, "") && pack.TailType == TailTypeDef.NONE)
 		{
 			AppendLog("No data to send for packet ");
 			Session.CycleComboSend = false;
@@ -164,7 +164,7 @@ public partial class MainWindow2 : Window
 		}
 
 		// if entering data to be sent is blank
-		if (packet.HexMode && packet.HexByteData.Length == 0 || !packet.HexMode && StringEquals(packet.TxtData, "") && packet.TailType == TailTypeDef.NONE)
+		if (packet.HexMode && packet.HexByteData.Length == 0 || !packet.HexMode && TextUtil.IsEqualText(packet.TxtData, "") && packet.TailType == TailTypeDef.NONE)
 		{
 			AppendLog("You should enter something to be sent!");
 			return;

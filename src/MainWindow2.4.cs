@@ -18,7 +18,7 @@ public partial class MainWindow2 : System.Windows.Window, System.Windows.Markup.
 			bool flag = false;
 			using (System.Collections.Generic.IEnumerator<publicType.PacketRecvL1> enumerator = this.PacketGroups[this.Session.GroupSelectIndex].RecvHexList.GetEnumerator())
 			{
-				while (MoveNextEnumerator(enumerator))
+				while (TextUtil.MoveNextItem(enumerator))
 				{
 					publicType.PacketRecvL1 packetRecvL1 = enumerator.Current;
 					if (packetRecvL1.Checked)
@@ -150,7 +150,7 @@ public partial class MainWindow2 : System.Windows.Window, System.Windows.Markup.
 			bool flag = false;
 			using (System.Collections.Generic.IEnumerator<publicType.PacketRecvTxtL1> enumerator = this.PacketGroups[this.Session.GroupSelectIndex].RecvTxtList.GetEnumerator())
 			{
-				while (MoveNextEnumerator(enumerator))
+				while (TextUtil.MoveNextItem(enumerator))
 				{
 					publicType.PacketRecvTxtL1 packetRecvTxtL = enumerator.Current;
 					if (packetRecvTxtL.Checked)
@@ -240,8 +240,8 @@ public partial class MainWindow2 : System.Windows.Window, System.Windows.Markup.
 			if (recvHexFieldContentL != null && recvHexFieldContentL.DataConvert != null)
 			{
 				MainWindow mainWindow = new MainWindow(recvHexFieldContentL.DataConvert);
-				SetWindowOwner(mainWindow, this);
-				ShowWindowDialog(mainWindow);
+				TextUtil.SetOwner(mainWindow, this);
+				TextUtil.ShowDialogWindow(mainWindow);
 			}
 		}
 	}
@@ -255,8 +255,8 @@ public partial class MainWindow2 : System.Windows.Window, System.Windows.Markup.
 			if (recvTxtFieldContentL != null)
 			{
 				ExpressionDialog expressionDialog = new ExpressionDialog(recvTxtFieldContentL);
-				SetWindowOwner(expressionDialog, this);
-				ShowWindowDialog(expressionDialog);
+				TextUtil.SetOwner(expressionDialog, this);
+				TextUtil.ShowDialogWindow(expressionDialog);
 			}
 		}
 	}
@@ -270,7 +270,7 @@ public partial class MainWindow2 : System.Windows.Window, System.Windows.Markup.
 	private void SetEncoding(object b, System.Windows.RoutedEventArgs e)
 	{
 		System.Windows.Controls.MenuItem menuItem = b as System.Windows.Controls.MenuItem;
-		if (StringEquals(GetElementName(menuItem), Module.dq<string>(-1088418030)))
+		if (TextUtil.IsEqualText(GetElementName(menuItem), Module.dq<string>(-1088418030)))
 		{
 			SetChecked(this.Utf8MenuItem, false);
 			SetChecked(this.OtherEncodingMenuItem, false);
@@ -279,7 +279,7 @@ public partial class MainWindow2 : System.Windows.Window, System.Windows.Markup.
 			TextUtil.DefaultEncoding = publicType.EncodeSet.GB2312;
 			return;
 		}
-		if (StringEquals(GetElementName(menuItem), Module.dm<string>(663684550)))
+		if (TextUtil.IsEqualText(GetElementName(menuItem), Module.dm<string>(663684550)))
 		{
 			SetChecked(this.AsciiMenuItem, false);
 			SetChecked(this.OtherEncodingMenuItem, false);
@@ -289,7 +289,7 @@ public partial class MainWindow2 : System.Windows.Window, System.Windows.Markup.
 			return;
 		}
 		// A menu item whose name matches none of the three branches changes nothing.
-		if (StringEquals(GetElementName(menuItem), Module.dm<string>(-1332216206)))
+		if (TextUtil.IsEqualText(GetElementName(menuItem), Module.dm<string>(-1332216206)))
 		{
 			SetChecked(this.Utf8MenuItem, false);
 			SetChecked(this.AsciiMenuItem, false);
@@ -312,21 +312,21 @@ public partial class MainWindow2 : System.Windows.Window, System.Windows.Markup.
 	private void UpdateEncodingMenus(object b, System.Windows.RoutedEventArgs e)
 	{
 		System.Windows.Controls.MenuItem menuItem = b as System.Windows.Controls.MenuItem;
-		if (StringEquals(GetElementName(menuItem), Module.dp<string>(1366202663)))
+		if (TextUtil.IsEqualText(GetElementName(menuItem), Module.dp<string>(1366202663)))
 		{
 			if (!IsMenuItemChecked(this.AsciiMenuItem))
 			{
 				SetChecked(this.AsciiMenuItem, true);
 			}
 		}
-		else if (StringEquals(GetElementName(menuItem), Module.dq<string>(814884126)))
+		else if (TextUtil.IsEqualText(GetElementName(menuItem), Module.dq<string>(814884126)))
 		{
 			if (!IsMenuItemChecked(this.Utf8MenuItem))
 			{
 				SetChecked(this.Utf8MenuItem, true);
 			}
 		}
-		else if (StringEquals(GetElementName(menuItem), Module.dl<string>(-1198320876)) && !IsMenuItemChecked(this.OtherEncodingMenuItem))
+		else if (TextUtil.IsEqualText(GetElementName(menuItem), Module.dl<string>(-1198320876)) && !IsMenuItemChecked(this.OtherEncodingMenuItem))
 		{
 			SetChecked(this.OtherEncodingMenuItem, true);
 		}

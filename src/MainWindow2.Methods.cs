@@ -199,7 +199,7 @@ public partial class MainWindow2 : Window
                 // A name is kept only if it is longer than three characters, its first three
                 // characters match the expected prefix ignoring case, and the rest parses as a
                 // decimal.
-                if (GetStringLength(text) <= 3)
+                if (TextUtil.GetLength(text) <= 3)
                     list.RemoveAt(idx);
                 else if (!StringEqualsWithComparison(TextUtil.GetSubstring(text, 0, 3), Module.dq<string>(2118181035), StringComparison.CurrentCultureIgnoreCase))
                     list.RemoveAt(idx);
@@ -369,7 +369,7 @@ public partial class MainWindow2 : Window
     {
         using (IEnumerator<PacketSendL1> enumerator = PacketGroups[Session.GroupSelectIndex].InitSendList.GetEnumerator())
         {
-            while (MoveNextEnumerator(enumerator))
+            while (TextUtil.MoveNextItem(enumerator))
             {
                 PacketSendL1 packet = enumerator.Current;
                 if (!packet.Checked)
@@ -392,7 +392,7 @@ public partial class MainWindow2 : Window
                         break;
                     }
                 }
-                else if (StringEquals(packet.TxtData, "") && packet.TailType == 0)
+                else if (TextUtil.IsEqualText(packet.TxtData, "") && packet.TailType == 0)
                 {
                     AppendLog(Module.dq<string>(1944448918));
                     break;
@@ -809,11 +809,6 @@ public partial class MainWindow2 : Window
         return builder.Length;
     }
 
-    internal static int GetStringLength(string text)
-    {
-        return text.Length;
-    }
-
     internal static object GetTag(FrameworkElement element)
     {
         return element.Tag;
@@ -861,11 +856,6 @@ public partial class MainWindow2 : Window
     internal static bool IsPortOpen(SerialPort port)
     {
         return port.IsOpen;
-    }
-
-    internal static bool MoveNextEnumerator(IEnumerator enumerator)
-    {
-        return enumerator.MoveNext();
     }
 
     internal static string ObjectToString(object value)
@@ -1035,22 +1025,9 @@ public partial class MainWindow2 : Window
         binding.UpdateSourceTrigger = trigger;
     }
 
-    internal static void SetWindowOwner(Window window, Window owner)
-    {
-        window.Owner = owner;
-    }
-
     internal static System.Windows.Forms.DialogResult ShowWinFormsDialog(System.Windows.Forms.CommonDialog dialog)
     {
         return dialog.ShowDialog();
-    }
-
-    /// <summary>
-    /// This blocks until the window closes. It throws if the window is already shown.
-    /// </summary>
-    internal static bool? ShowWindowDialog(Window window)
-    {
-        return window.ShowDialog();
     }
 
     internal static void SleepThread(int milliseconds)
@@ -1066,11 +1043,6 @@ public partial class MainWindow2 : Window
     internal static bool StringEqualsWithComparison(string left, string right, StringComparison comparison)
     {
         return left.Equals(right, comparison);
-    }
-
-    internal static bool StringEquals(string left, string right)
-    {
-        return left == right;
     }
 
     /// <summary>

@@ -1,8 +1,8 @@
 // Stand-in for the outside library AvalonEdit (namespaces ICSharpCode.AvalonEdit.Highlighting and
 // .Highlighting.Xshd), called members only: HighlightingManager.Instance and
 // HighlightingLoader.Load(XmlReader, IHighlightingDefinitionReferenceResolver).
-// Load reads the whole .xshd document and keeps its name; it throws on a reader that is not a
-// SyntaxDefinition, as the real loader does on bad input. No colouring rules are kept.
+// Load reads the whole .xshd document; it throws on a reader that is not a SyntaxDefinition, as the
+// real loader does on bad input. No colouring rules are kept.
 
 using System;
 using System.Xml;
@@ -11,7 +11,6 @@ namespace ICSharpCode.AvalonEdit.Highlighting
 {
     public interface IHighlightingDefinition
     {
-        string Name { get; }
     }
 
     public interface IHighlightingDefinitionReferenceResolver
@@ -37,17 +36,11 @@ namespace ICSharpCode.AvalonEdit.Highlighting.Xshd
             XmlElement root = document.DocumentElement;
             if (root == null || root.LocalName != "SyntaxDefinition")
                 throw new XmlException("The highlighting definition has no SyntaxDefinition root element.");
-            return new XshdDefinition(root.GetAttribute("name"));
+            return new XshdDefinition();
         }
 
         private sealed class XshdDefinition : IHighlightingDefinition
         {
-            public XshdDefinition(string name)
-            {
-                Name = name;
-            }
-
-            public string Name { get; }
         }
     }
 }

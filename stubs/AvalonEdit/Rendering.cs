@@ -3,8 +3,7 @@
 // VisualLineElementGenerator (CurrentContext, GetFirstInterestedOffset, ConstructElement),
 // CurrentContext.VisualLine.LastDocumentLine.{Offset, Length, EndOffset}, VisualLineElement and
 // FormattedTextElement(string, int). The TextBox-based TextEditor draws no visual lines, so nothing
-// here runs a generator; StartGeneration/FinishGeneration let a caller drive one over a context.
-// These types use no WPF type.
+// here runs a generator. These types use no WPF type.
 
 using ICSharpCode.AvalonEdit.Document;
 
@@ -45,45 +44,22 @@ namespace ICSharpCode.AvalonEdit.Rendering
         public DocumentLine LastDocumentLine { get; }
     }
 
-    /// <summary>A piece of a visual line standing for DocumentLength characters of the document.</summary>
+    /// <summary>A piece of a visual line.</summary>
     public abstract class VisualLineElement
     {
-        protected VisualLineElement(int visualLength, int documentLength)
-        {
-            VisualLength = visualLength;
-            DocumentLength = documentLength;
-        }
-
-        public int VisualLength { get; }
-
-        public int DocumentLength { get; }
     }
 
-    /// <summary>An element that shows Text in place of DocumentLength characters of the document.</summary>
+    /// <summary>An element that shows a text in place of documentLength characters of the document.</summary>
     public class FormattedTextElement : VisualLineElement
     {
         public FormattedTextElement(string text, int documentLength)
-            : base(1, documentLength)
         {
-            Text = text;
         }
-
-        public string Text { get; }
     }
 
     public abstract class VisualLineElementGenerator
     {
-        protected ITextRunConstructionContext CurrentContext { get; private set; }
-
-        public virtual void StartGeneration(ITextRunConstructionContext context)
-        {
-            CurrentContext = context;
-        }
-
-        public virtual void FinishGeneration()
-        {
-            CurrentContext = null;
-        }
+        protected ITextRunConstructionContext CurrentContext { get; }
 
         /// <summary>The first offset at or after startOffset where this generator makes an element, or -1.</summary>
         public abstract int GetFirstInterestedOffset(int startOffset);

@@ -3,8 +3,7 @@
 //   Merge     - every tab in the first TabablzControl, which fills the layout.
 //   SingleCol - one TabablzControl per tab, stacked in one column, each row of equal height.
 //   DoubleCol - one TabablzControl per tab, in a grid of two columns, filled row by row.
-// The panels made by tiling take the first control's ClosingItemCallback. When a tab is closed and
-// leaves its panel empty, the layout tiles again in the same mode so no empty panel stays.
+// The panels made by tiling take the first control's ClosingItemCallback.
 
 using System;
 using System.Collections.Generic;
@@ -25,7 +24,6 @@ namespace Dragablz.Dockablz
 
         // The first entry is the control written in the layout; the others were made by tiling.
         private readonly List<TabablzControl> panels = new List<TabablzControl>();
-        private TileType mode = TileType.Merge;
 
         public void Tile(TileType type)
         {
@@ -34,9 +32,7 @@ namespace Dragablz.Dockablz
                 if (!(Content is TabablzControl first))
                     return;
                 panels.Add(first);
-                first.OwnerLayout = this;
             }
-            mode = type;
             TabablzControl primary = panels[0];
 
             // Take every tab out of every panel, in panel order, and the panels out of the layout.
@@ -50,8 +46,6 @@ namespace Dragablz.Dockablz
 
             if (type == TileType.Merge || items.Count <= 1)
             {
-                foreach (TabablzControl extra in panels.Skip(1))
-                    extra.OwnerLayout = null;
                 panels.RemoveRange(1, panels.Count - 1);
                 foreach (object item in items)
                     primary.Items.Add(item);
@@ -77,7 +71,7 @@ namespace Dragablz.Dockablz
                 }
                 else
                 {
-                    panel = new TabablzControl { ClosingItemCallback = primary.ClosingItemCallback, OwnerLayout = this };
+                    panel = new TabablzControl { ClosingItemCallback = primary.ClosingItemCallback };
                     panels.Add(panel);
                 }
                 panel.Items.Add(items[i]);
@@ -86,16 +80,8 @@ namespace Dragablz.Dockablz
                 Grid.SetColumn(panel, i % columns);
                 grid.Children.Add(panel);
             }
-            foreach (TabablzControl extra in panels.Skip(items.Count))
-                extra.OwnerLayout = null;
             panels.RemoveRange(items.Count, panels.Count - items.Count);
             Content = grid;
-        }
-
-        internal void OnItemClosed(TabablzControl panel)
-        {
-            if (panels.Count > 1 && panel.Items.Count == 0)
-                Tile(mode);
         }
     }
 }

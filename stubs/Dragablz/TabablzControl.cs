@@ -1,11 +1,10 @@
 // Stand-in for the outside library Dragablz (Dragablz.TabablzControl and the closing callback types),
 // called members only. TabablzControl is a TabControl whose items are the TabItems the program adds;
 // tabs are not dragged or torn off. The static SelectItem/CloseItem find the control that holds the
-// item among all TabablzControls alive, loaded or not (the program selects a tab before its window is
-// shown). CloseItem calls the holder's ClosingItemCallback, then removes the item.
+// item through the item's logical parent, which is set as soon as it is added, before its window is
+// shown. CloseItem calls the holder's ClosingItemCallback, then removes the item.
 
 using System;
-using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Markup;
@@ -22,13 +21,10 @@ namespace Dragablz
 
     public class ItemActionCallbackArgs<TOwner> where TOwner : FrameworkElement
     {
-        public ItemActionCallbackArgs(TOwner owner, DragablzItem dragablzItem)
+        public ItemActionCallbackArgs(DragablzItem dragablzItem)
         {
-            Owner = owner ?? throw new ArgumentNullException(nameof(owner));
             DragablzItem = dragablzItem ?? throw new ArgumentNullException(nameof(dragablzItem));
         }
-
-        public TOwner Owner { get; }
 
         public DragablzItem DragablzItem { get; }
     }
@@ -49,27 +45,12 @@ namespace Dragablz
         public static readonly DependencyProperty ClosingItemCallbackProperty =
             DependencyProperty.Register(nameof(ClosingItemCallback), typeof(ItemActionCallback), typeof(TabablzControl));
 
-        // Every control created and not yet collected, so that a tab is found before its window loads.
-        private static readonly List<WeakReference<TabablzControl>> Instances = new List<WeakReference<TabablzControl>>();
-
-        public TabablzControl()
-        {
-            lock (Instances)
-            {
-                Instances.RemoveAll(r => !r.TryGetTarget(out _));
-                Instances.Add(new WeakReference<TabablzControl>(this));
-            }
-        }
-
         /// <summary>Called with the closing tab before CloseItem removes it.</summary>
         public ItemActionCallback ClosingItemCallback
         {
             get => (ItemActionCallback)GetValue(ClosingItemCallbackProperty);
             set => SetValue(ClosingItemCallbackProperty, value);
         }
-
-        /// <summary>The Dockablz layout that placed this control in one of its panels, if any.</summary>
-        internal Dockablz.Layout OwnerLayout { get; set; }
 
         /// <summary>Selects the tab holding item in whichever TabablzControl holds it.</summary>
         public static void SelectItem(object item)
@@ -85,29 +66,17 @@ namespace Dragablz
             TabablzControl owner = FindOwner(item);
             if (owner == null)
                 return;
-            owner.ClosingItemCallback?.Invoke(new ItemActionCallbackArgs<TabablzControl>(owner, new DragablzItem(item)));
+            owner.ClosingItemCallback?.Invoke(new ItemActionCallbackArgs<TabablzControl>(new DragablzItem(item)));
             owner.Items.Remove(item);
-            owner.OwnerLayout?.OnItemClosed(owner);
         }
 
         private static TabablzControl FindOwner(object item)
         {
-            if (item == null)
-                return null;
             // A TabItem added to Items is its own container, whose logical parent is the control.
             if (item is DependencyObject container
-                && ItemsControl.ItemsControlFromItemContainer(container) is TabablzControl direct
-                && direct.Items.Contains(item))
-                return direct;
-            lock (Instances)
-            {
-                foreach (WeakReference<TabablzControl> reference in Instances)
-                {
-                    if (reference.TryGetTarget(out TabablzControl control) && control.Dispatcher.CheckAccess()
-                        && control.Items.Contains(item))
-                        return control;
-                }
-            }
+                && ItemsControl.ItemsControlFromItemContainer(container) is TabablzControl owner
+                && owner.Items.Contains(item))
+                return owner;
             return null;
         }
     }
