@@ -17,7 +17,7 @@ public class BitItemsConverter : System.Windows.Data.IMultiValueConverter
         var strForamt = "";
         try
         {
-            if (value[3] == System.Windows.DependencyProperty.UnsetValue)
+            if (value[3] == System.Windows.DependencyProperty.UnsetValue || value[3] == null)
             {
                 return null;
             }
@@ -29,7 +29,7 @@ public class BitItemsConverter : System.Windows.Data.IMultiValueConverter
             return null;
         }
 
-        if (null == value[0])
+        if (!(value[0] is byte[]) || !(value[1] is bool) || !(value[2] is bool))
         {
             return null;
         }

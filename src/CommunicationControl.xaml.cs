@@ -265,9 +265,9 @@ public class LinesToItemsConverter : System.Windows.Data.IMultiValueConverter
 
         try
         {
-            // The label text may not be bound yet, or may not be a string. In either case no list
-            // is produced.
-            if (value[3] == System.Windows.DependencyProperty.UnsetValue)
+            // The label text may not be bound yet, may be null, or may not be a string. In each
+            // case no list is produced.
+            if (value[3] == System.Windows.DependencyProperty.UnsetValue || value[3] == null)
             {
                 return null;
             }
@@ -279,7 +279,7 @@ public class LinesToItemsConverter : System.Windows.Data.IMultiValueConverter
             return null;
         }
 
-        if (value[0] is byte[] data)
+        if (value[0] is byte[] data && value[1] is bool && value[2] is bool)
         {
             bool little = (bool)value[1];
             bool sign = (bool)value[2];
@@ -347,7 +347,7 @@ public class BitsToItemsConverter : System.Windows.Data.IMultiValueConverter
 
         try
         {
-            if (value[3] == System.Windows.DependencyProperty.UnsetValue)
+            if (value[3] == System.Windows.DependencyProperty.UnsetValue || value[3] == null)
             {
                 return null;
             }
@@ -359,7 +359,7 @@ public class BitsToItemsConverter : System.Windows.Data.IMultiValueConverter
             return null;
         }
 
-        if (value[0] is byte[] data)
+        if (value[0] is byte[] data && value[1] is bool && value[2] is bool)
         {
             bool little = (bool)value[1];
             bool sign = (bool)value[2];

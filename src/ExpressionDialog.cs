@@ -30,12 +30,6 @@ public partial class ExpressionDialog : Window
 			this.Close();
 			return;
 		}
-		if (expErrType == publicType.ExpErrType.ErrHasError)
-		{
-			// The text is cleared before the message below is built, so the message shows an empty
-			// expression.
-			this.ExpressionTextBox.Text = "";
-		}
 		if (expErrType == publicType.ExpErrType.ErrWithOutX)
 		{
 			TextUtil.ShowModalDialog(Module.dp<string>(-590897973), Module.dn<string>(257327760) + this.ExpressionTextBox.Text + Module.dq<string>(-1775588021), this);

@@ -41,6 +41,8 @@ public class ByteArrayValueConverter : IMultiValueConverter {
                     valueCode = (ushort)valueCode;
                     break;
                 case 3:
+                    valueCode = (uint)valueCode & 0xFFFFFF;
+                    break;
                 case 4:
                     valueCode = (uint)valueCode;
                     break;

@@ -7,7 +7,7 @@ using System.ComponentModel;
 public class NotifyingObservableCollection<T> : ObservableCollection<T> where T : INotifyPropertyChanged
 {
     /// <summary>
-    /// Subscribes to items as they are added and unsubscribes as they are removed, so that
+    /// Subscribes to items as they are added and unsubscribes as they are removed or replaced, so that
     /// ItemPropertyChanged covers only current members.
     /// </summary>
     protected override void OnCollectionChanged(NotifyCollectionChangedEventArgs e)
@@ -18,6 +18,12 @@ public class NotifyingObservableCollection<T> : ObservableCollection<T> where T 
         // Remove Handler
         else if (e.Action == NotifyCollectionChangedAction.Remove)
             UnRegisterPropertyChanged(e.OldItems);
+        // Replace Handler
+        else if (e.Action == NotifyCollectionChangedAction.Replace)
+        {
+            UnRegisterPropertyChanged(e.OldItems);
+            RegisterPropertyChanged(e.NewItems);
+        }
 
         // Finalllllyyyy, call up to the real observable collection
         base.OnCollectionChanged(e);

@@ -76,6 +76,10 @@ public partial class PacketRecvWindow : Window
 
 	private void Button_DelTxtTypeL2_Click(object sender, RoutedEventArgs e)
 	{
+		if (PacketListView.SelectedIndex == -1)
+		{
+			return;
+		}
 		((PacketRecvTxtL1)DataContext).TxtFieldContent.RemoveAt(PacketListView.SelectedIndex);
 		PacketListView.Items.Refresh();
 	}

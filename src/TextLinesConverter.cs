@@ -17,9 +17,9 @@ public class TextLinesConverter : System.Windows.Data.IMultiValueConverter
         var strForamt = "";
         try
         {
-            // Returns null when the format binding is unset or is not a string, which leaves the
+            // Returns null when the format binding is unset, null or not a string, which leaves the
             // list empty.
-            if (value[3] == System.Windows.DependencyProperty.UnsetValue)
+            if (value[3] == System.Windows.DependencyProperty.UnsetValue || value[3] == null)
             {
                 return null;
             }
@@ -31,7 +31,7 @@ public class TextLinesConverter : System.Windows.Data.IMultiValueConverter
             return null;
         }
 
-        if (null == value)
+        if (!(value[0] is byte[]) || !(value[1] is bool) || !(value[2] is bool))
         {
             return null;
         }

@@ -56,7 +56,7 @@ data = (byte[])value[0];
             else if (dataType == (int)RecvDataConvertTypeDef.Int16)
                 itemValue = (UInt16)itemValue;
             else if (dataType == (int)RecvDataConvertTypeDef.Int24)
-                itemValue = (UInt32)itemValue;
+                itemValue = (UInt32)itemValue & 0xFFFFFF;
             else if (dataType == (int)RecvDataConvertTypeDef.Int32)
                 itemValue = (UInt32)itemValue;
             else if (dataType != (int)RecvDataConvertTypeDef.UInt32)

@@ -48,13 +48,15 @@ namespace publicType
         bool _ShowCurve;
 
 
+        [Newtonsoft.Json.JsonIgnore]
         public String Expression
         {
             get { return _Expression; }
             // The rewrite runs in three ordered passes: every "@" gains a "]", then an escaped
             // "\@]" is restored to "\@", then "\@" becomes a bare "@". So "a@b" is stored as
             // "a@]b" and "\@b" as "@b". Reordering the passes changes the result. Assigning a
-            // stored value back adds another "]" ("a@]b" becomes "a@]]b").
+            // stored value back adds another "]" ("a@]b" becomes "a@]]b"), so saving and loading
+            // go through the field under the same name.
             set { value = value.Replace("@", "@]"); value = value.Replace("\\@]", "\\@"); value = value.Replace("\\@", "@"); this.MutateVerbose(ref _Expression, value, RaisePropertyChanged()); }
         }
         public LineProperty Line
@@ -62,6 +64,7 @@ namespace publicType
             get { return _Line; }
             set { this.MutateVerbose(ref _Line, value, RaisePropertyChanged()); }
         }
+        [Newtonsoft.Json.JsonProperty(nameof(Expression))]
         String _Expression = "";
         /// <summary>
         /// 是否打开时显示

@@ -40,13 +40,11 @@ namespace publicType
         public RecvDataConvertTypeDef SelectItem
         {
             get => _SelectItem;
-            // Listeners are notified before VNEnum, FifoList and Indicate are reset, so a handler
-            // reading them sees the values from the earlier selection.
+            // Listeners are notified after VNEnum, FifoList and Indicate are reset, so a handler
+            // reading them sees the values for the new selection.
             set
             {
                 this.MutateVerbose(ref _SelectItem, value, RaisePropertyChanged());
-                if (CtrlChangedEvent != null)
-                    CtrlChangedEvent();
                 // Choosing any type rebuilds these lists empty, so items from object initialisers
                 // that set VNEnum before SelectItem are lost. The defaults table sets SelectItem
                 // before the other members.
@@ -60,6 +58,8 @@ namespace publicType
                 // The indicator text is kept only for the two indicator types.
                 if (value != RecvDataConvertTypeDef.BitIndicator && value != RecvDataConvertTypeDef.ByteIndicator)
                     Indicate = ""; //清空指示灯
+                if (CtrlChangedEvent != null)
+                    CtrlChangedEvent();
             }
         }
 
@@ -82,6 +82,7 @@ namespace publicType
                 // Turns these quote marks into ASCII single quotes so the expression parser sees
                 // plain string quotes. A null value throws here.
                 value = value.Replace("‘", "'");
+                value = value.Replace("’", "'");
                 value = value.Replace("«", "'");
                 value = value.Replace("»", "'");
                 this.MutateVerbose(ref _Expression, value, RaisePropertyChanged());
