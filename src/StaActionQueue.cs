@@ -20,8 +20,9 @@ public class StaActionQueue
     static void RunAction()
     {
         // TryEnter lets only one thread drain the queue; the other threads exit at once and leave
-        // their entries to that drain loop.
-        if (Monitor.TryEnter(m_lock))
+        // their entries to that drain loop. The drainer looks again after releasing the lock, so
+        // an entry added between its last check and the release is not left waiting.
+        while (mAllSync.Count() > 0 && Monitor.TryEnter(m_lock))
         {
             try
             {
