@@ -16,10 +16,17 @@ public partial class MainWindow2 : Window
 		bool? flag = dialog.ShowDialog();
 		if (flag == true)
 		{
-			using (StreamWriter streamWriter = File.CreateText(dialog.FileName))
+			try
 			{
-				streamWriter.Write(this.LogEditor.Text);
-				streamWriter.Flush();
+				using (StreamWriter streamWriter = File.CreateText(dialog.FileName))
+				{
+					streamWriter.Write(this.LogEditor.Text);
+					streamWriter.Flush();
+				}
+			}
+			catch (Exception ex)
+			{
+				this.AppendLog(ex.Message);
 			}
 		}
 	}
@@ -44,28 +51,31 @@ public partial class MainWindow2 : Window
 			this.logWriter.AutoFlush = true;
 			return;
 		}
-		// The timer is stopped before the final flush so no timed flush runs after the writer is
-		// closed.
+		// The timer is stopped before the final flush; a timed flush already running is kept off
+		// the closed writer by queueLock, which the close below takes too.
 		this.pollTimer.Change(-1, 0);
 		this.CloseTextLog(null);
-		bool flag = this.logWriter != null;
-		if (flag)
+		lock (this.queueLock)
 		{
-			this.logWriter.Close();
-			this.logWriter = null;
+			bool flag = this.logWriter != null;
+			if (flag)
+			{
+				this.logWriter.Close();
+				this.logWriter = null;
+			}
 		}
 	}
 
 	private void CloseTextLog(object state)
 	{
-		bool flag = this.logWriter != null;
-		if (flag)
+		object syncLogWriter = this.queueLock;
+		lock (syncLogWriter)
 		{
-			object syncLogWriter = this.queueLock;
-			lock (syncLogWriter)
+			// The writer is checked under the lock that its close takes, and the shared log text
+			// is written and cleared under it, so no text is written twice or dropped.
+			bool flag = this.logWriter != null;
+			if (flag)
 			{
-				// The shared log text is written and cleared under the same lock that guards it,
-				// so no text is written twice or dropped between the two steps.
 				bool flag3 = this.logText.Length != 0;
 				if (flag3)
 				{
@@ -105,22 +115,26 @@ public partial class MainWindow2 : Window
 		{
 			this.binLogTimer.Change(-1, 0);
 			this.CloseBinLog(null);
-			bool flag = this.binLogWriter != null;
-			if (flag)
+			lock (this.binLogLock)
 			{
-				this.binLogWriter.Close();
-				this.binLogWriter = null;
+				bool flag = this.binLogWriter != null;
+				if (flag)
+				{
+					this.binLogWriter.Close();
+					this.binLogWriter = null;
+				}
 			}
 		}
 	}
 
 	private void CloseBinLog(object state)
 	{
-		bool flag = this.binLogWriter != null;
-		if (flag)
+		object syncLogBinWriter = this.binLogLock;
+		lock (syncLogBinWriter)
 		{
-			object syncLogBinWriter = this.binLogLock;
-			lock (syncLogBinWriter)
+			// Checked and flushed under the lock that its close takes.
+			bool flag = this.binLogWriter != null;
+			if (flag)
 			{
 				bool flag3 = this.binLogBuffer.Count != 0;
 				if (flag3)
@@ -128,9 +142,9 @@ public partial class MainWindow2 : Window
 					this.binLogWriter.Write(this.binLogBuffer.ToArray());
 					this.binLogBuffer.Clear();
 				}
+				// BinaryWriter has no AutoFlush, so each timed pass flushes explicitly.
+				this.binLogWriter.Flush();
 			}
-			// BinaryWriter has no AutoFlush, so each timed pass flushes explicitly.
-			this.binLogWriter.Flush();
 		}
 		bool rtlogBinSave = this.Session.RTLogBinSave;
 		if (rtlogBinSave)

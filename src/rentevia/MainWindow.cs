@@ -59,15 +59,15 @@ namespace RenteVia
                     streamWriter.Flush();
                     streamWriter.Close();
                     fileStream.Close();
+                    AppendLog(Module.dn<string>(349392408));
                 }
-                catch
+                catch (Exception ex)
                 {
+                    AppendLog(ex.Message);
                 }
 
-                // The key is marked handled and the log line written even when the save threw,
-                // since the empty catch swallows every error.
+                // The key is marked handled whether or not the save succeeded.
                 e.Handled = true;
-                AppendLog(Module.dn<string>(349392408));
             }
         }
 
@@ -127,10 +127,18 @@ namespace RenteVia
                 return;
             }
 
-            StreamWriter streamWriter = new StreamWriter(saveFileDialog.FileName);
-            streamWriter.Write(logEditor.Text);
-            streamWriter.Flush();
-            streamWriter.Close();
+            try
+            {
+                using (StreamWriter streamWriter = new StreamWriter(saveFileDialog.FileName))
+                {
+                    streamWriter.Write(logEditor.Text);
+                    streamWriter.Flush();
+                }
+            }
+            catch (Exception ex)
+            {
+                AppendLog(ex.Message);
+            }
         }
 
         private void ToggleRealTimeLog(object b, RoutedEventArgs e)
@@ -158,20 +166,24 @@ namespace RenteVia
 
             // The pending buffer is written before the timer is stopped and the writer closed, so
             // text still queued reaches the file. CloseRealTimeLog does not re-arm here because
-            // RTLogSave was already cleared above.
+            // RTLogSave was already cleared above; a timed pass already running is kept off the
+            // closed writer by BufferLock.
             CloseRealTimeLog(null);
             ChangeTimer(DebounceTimer, -1, 0);
-            LogWriter.Close();
-            LogWriter = null;
+            lock (BufferLock)
+            {
+                LogWriter.Close();
+                LogWriter = null;
+            }
         }
 
         private void CloseRealTimeLog(object o)
         {
-            if (LogWriter != null)
+            // BufferLock keeps producers from adding to LogBuffer while it is written and cleared,
+            // so no text falls between Write and Clear; the writer is closed under it too.
+            lock (BufferLock)
             {
-                // BufferLock keeps producers from adding to LogBuffer while it is written and
-                // cleared, so no text falls between Write and Clear.
-                lock (BufferLock)
+                if (LogWriter != null)
                 {
                     if (LogBuffer.Length != 0)
                     {
@@ -213,26 +225,29 @@ namespace RenteVia
             // timer is not re-armed.
             FlushBinaryLog(null);
             ChangeTimer(FlushTimer, -1, 0);
-            BinaryLogWriter.Close();
-            BinaryLogWriter = null;
+            lock (RawLock)
+            {
+                BinaryLogWriter.Close();
+                BinaryLogWriter = null;
+            }
         }
 
         private void FlushBinaryLog(object o)
         {
-            if (BinaryLogWriter != null)
+            // RawLock keeps producers out while RawBytes is copied and cleared, so no byte is lost
+            // between ToArray and Clear; the writer is flushed and closed under it too.
+            lock (RawLock)
             {
-                // RawLock keeps producers out while RawBytes is copied and cleared, so no byte is
-                // lost between ToArray and Clear.
-                lock (RawLock)
+                if (BinaryLogWriter != null)
                 {
                     if (RawBytes.Count != 0)
                     {
                         BinaryLogWriter.Write(RawBytes.ToArray());
                         RawBytes.Clear();
                     }
-                }
 
-                BinaryLogWriter.Flush();
+                    BinaryLogWriter.Flush();
+                }
             }
 
             // The timer is armed one-shot with period 0, so each tick schedules the next; clearing
