@@ -216,9 +216,16 @@ public partial class MainWindow2 : Window
         string json = ReadToEnd(reader);
         CloseTextReader(reader);
         CloseStream(stream);
-        ObservableCollection<PacketGroupL0> groups = JsonConvert.DeserializeObject<ObservableCollection<PacketGroupL0>>(json);
-        // A null result from the deserializer (such as JSON "null") and an empty list each get
-        // their own message.
+        ObservableCollection<PacketGroupL0> groups = null;
+        try
+        {
+            groups = JsonConvert.DeserializeObject<ObservableCollection<PacketGroupL0>>(json);
+        }
+        catch (Exception)
+        {
+        }
+        // A file that is not a group list, a null result from the deserializer (such as JSON
+        // "null") and an empty list each end with a message.
         if (groups == null)
         {
             ShowMessage(Module.dn<string>(-663340244), Module.dl<string>(-815566617));

@@ -415,7 +415,15 @@ public partial class MainWindow : Window
         st_reader.Close();
         fs.Close();
 
-        ObservableCollection<PacketGroupL0> tempData = JsonConvert.DeserializeObject<ObservableCollection<PacketGroupL0>>(tempstring);
+        ObservableCollection<PacketGroupL0> tempData = null;
+        try
+        {
+            tempData = JsonConvert.DeserializeObject<ObservableCollection<PacketGroupL0>>(tempstring);
+        }
+        catch (Exception)
+        {
+            // A file that is not a packet group list gets the same message as a null result.
+        }
 
         if (tempData == null)
         {

@@ -363,14 +363,14 @@ public partial class MainWindow : Window
         //DeSerializerObject
         try
         {
-            var fs = new FileStream(Environment.GetEnvironmentVariable("") + "" + "", FileMode.Open);
-            var sr = new StreamReader(fs);
-            var sqrString = sr.ReadToEnd();
-            // A missing or unreadable file leaves packetGroups unchanged. A null result is
-            // replaced below with an empty collection.
-            packetGroups = DeserializeObject<ObservableCollection<publicType.PacketGroupL0>>(sqrString);
-            sr.Close();
-            fs.Close();
+            using (var fs = new FileStream(Environment.GetEnvironmentVariable("") + "" + "", FileMode.Open))
+            using (var sr = new StreamReader(fs))
+            {
+                var sqrString = sr.ReadToEnd();
+                // A missing or unreadable file leaves packetGroups unchanged. A null result is
+                // replaced below with an empty collection.
+                packetGroups = DeserializeObject<ObservableCollection<publicType.PacketGroupL0>>(sqrString);
+            }
         }
         catch
         { }

@@ -380,13 +380,14 @@ public partial class MainWindow2 : Window
 				FlushTextWriter(writer);
 				CloseTextWriter(writer);
 				CloseStream(fileStream);
+				AppendLog("Automatically store config file");
 			}
-			catch
+			catch (Exception ex)
 			{
+				AppendLog(GetExceptionMessage(ex));
 			}
 
 			SetHandled(e, true);
-			AppendLog("Automatically store config file");
 		}
 	}
 

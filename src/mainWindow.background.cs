@@ -313,13 +313,14 @@ public partial class MainWindow2 : Window
         try
         {
             // A missing or unreadable file leaves PacketGroups as it was; the null check below
-            // then supplies an empty collection.
-            FileStream fs = new FileStream(Environment.GetEnvironmentVariable("APPDATA") + "\\RenteVia" + "\\PacketGroups.json", FileMode.Open);
-            StreamReader reader = new StreamReader(fs);
-            jsonStr = reader.ReadToEnd();
-            PacketGroups = JsonConvert.DeserializeObject<ObservableCollection<PacketGroupL0>>(jsonStr);
-            reader.Close();
-            fs.Close();
+            // then supplies an empty collection. The file is closed either way, so the exit save
+            // can replace it.
+            using (FileStream fs = new FileStream(Environment.GetEnvironmentVariable("APPDATA") + "\\RenteVia" + "\\PacketGroups.json", FileMode.Open))
+            using (StreamReader reader = new StreamReader(fs))
+            {
+                jsonStr = reader.ReadToEnd();
+                PacketGroups = JsonConvert.DeserializeObject<ObservableCollection<PacketGroupL0>>(jsonStr);
+            }
         }
         catch
         {
