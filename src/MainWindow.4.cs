@@ -1332,19 +1332,38 @@ public partial class MainWindow : Window
 									text = Module.dr<string>(1772120744);
 								}
 								// Keys already waiting are drained into the same string, so a
-								// burst of input goes out in one write. Drained keys are sent by
-								// KeyChar only. The keyLabels table, the swap above and the Ctrl+X
-								// check do not apply to them.
+								// burst of input goes out in one write. They are mapped as above,
+								// and a Ctrl+X among them ends the drain and is handled after the
+								// write.
 								while (IsKeyAvailable())
 								{
 									KeyInfo = ReadKeyInfo(true);
-									text = ConcatStrings(text, CharToString(KeyInfo.KeyChar));
+									if (KeyInfo.Key == ConsoleKey.X && KeyInfo.Modifiers == ConsoleModifiers.Control)
+									{
+										break;
+									}
+									if (MainWindow.keyLabels.ContainsKey(KeyInfo.Key))
+									{
+										text = ConcatStrings(text, MainWindow.keyLabels[KeyInfo.Key]);
+									}
+									else if (AreEqual(CharToString(KeyInfo.KeyChar), Module.dp<string>(575323848)))
+									{
+										text = ConcatStrings(text, Module.dr<string>(1772120744));
+									}
+									else
+									{
+										text = ConcatStrings(text, CharToString(KeyInfo.KeyChar));
+									}
 								}
 								WriteToPort(Terminal.serialPort, text);
 							}
 						}
 						catch
 						{
+						}
+						if (KeyInfo.Key == ConsoleKey.X && KeyInfo.Modifiers == ConsoleModifiers.Control)
+						{
+							Terminal.SendEscapeAndHide();
 						}
 					}
 					PauseThread(1);

@@ -71,11 +71,19 @@ public partial class MainWindow2 : Window
                                     text = Module.dr<string>(1772120744);
                                 // Keys already buffered are drained into a single string, so a
                                 // paste or fast typing goes out in one Write instead of one write
-                                // per character.
+                                // per character. They are mapped as above, and a Ctrl+X among
+                                // them ends the drain and closes the port after the write.
                                 while (Console.KeyAvailable)
                                 {
                                     Key = Console.ReadKey(true);
-                                    text += Convert.ToString(Key.KeyChar);
+                                    if (Key.Modifiers == ConsoleModifiers.Control && Key.Key == ConsoleKey.X)
+                                        break;
+                                    if (KeyEscapeSequences.ContainsKey(Key.Key))
+                                        text += KeyEscapeSequences[Key.Key];
+                                    else if (Convert.ToString(Key.KeyChar) == Module.dp<string>(575323848))
+                                        text += Module.dr<string>(1772120744);
+                                    else
+                                        text += Convert.ToString(Key.KeyChar);
                                 }
 
                                 Owner.Port.Write(text);
@@ -84,6 +92,9 @@ public partial class MainWindow2 : Window
                         catch
                         {
                         }
+
+                        if (Key.Modifiers == ConsoleModifiers.Control && Key.Key == ConsoleKey.X)
+                            Owner.ClosePort();
                     }
 
                     // A one-millisecond sleep keeps keystroke latency low without a pure
