@@ -96,16 +96,16 @@ public class HttpHelper
             {
                 if (index > 0)
                 {
-                    buffer.AppendFormat(Module.dl<string>(393763325), key, parameters[key]);
+                    buffer.AppendFormat(Module.dl<string>(393763325), WebUtility.UrlEncode(key), WebUtility.UrlEncode(parameters[key]));
                 }
                 else
                 {
-                    buffer.AppendFormat(Module.dl<string>(-1216087680), key, parameters[key]);
+                    buffer.AppendFormat(Module.dl<string>(-1216087680), WebUtility.UrlEncode(key), WebUtility.UrlEncode(parameters[key]));
                     index++;
                 }
             }
-            // Keys and values are ASCII-encoded as they are, so any character outside ASCII is
-            // replaced.
+            // Keys and values are URL-encoded above (UTF-8, percent escapes), so the body is plain
+            // ASCII.
             byte[] bytes = Encoding.ASCII.GetBytes(buffer.ToString());
             using (Stream requestStream = request.GetRequestStream())
             {

@@ -353,7 +353,6 @@ public partial class MainWindow : System.Windows.Window, System.Windows.Markup.I
 					Monitor.Enter(obj2, ref flag2);
 					logEditor.Clear();
 					ErrorCount = 0;
-					ReceiveBuffer.Clear();
 				}
 				finally
 				{

@@ -426,17 +426,17 @@ public partial class MainWindow : Window, System.Windows.Markup.IComponentConnec
 		// The send-queue worker is started before any timer runs, so queued sends have a consumer
 		// from the start.
 		new Thread(ProcessSendQueue).Start();
-		// Timers are built with a period, then immediately parked with Change(-1, 0) so none fires
+		// Timers are built disarmed (due time -1) and parked with Change(-1, 0) so none fires
 		// until a send mode or log explicitly re-arms it.
-		StatusTimer = new Timer(RunCycleSend, null, 0, 1000);
+		StatusTimer = new Timer(RunCycleSend, null, -1, 1000);
 		StatusTimer.Change(-1, 0);
-		ClockTimer = new Timer(RunComboSend, null, 0, 1000);
+		ClockTimer = new Timer(RunComboSend, null, -1, 1000);
 		ClockTimer.Change(-1, 0);
-		HeartbeatTimer = new Timer(DrainSerialPort, null, 0, 1000);
+		HeartbeatTimer = new Timer(DrainSerialPort, null, -1, 1000);
 		HeartbeatTimer.Change(-1, 0);
-		DebounceTimer = new Timer(CloseRealTimeLog, null, 0, 100);
+		DebounceTimer = new Timer(CloseRealTimeLog, null, -1, 100);
 		DebounceTimer.Change(-1, 0);
-		FlushTimer = new Timer(FlushBinaryLog, null, 0, 100);
+		FlushTimer = new Timer(FlushBinaryLog, null, -1, 100);
 		FlushTimer.Change(-1, 0);
 		// This timer is left running at a 10 ms period, so pending received text is flushed
 		// roughly 100 times a second for the whole life of the window.

@@ -311,10 +311,9 @@ public partial class MainWindow2 : Window
                 {
                     EnterMonitor(value2, ref lockTaken2);
                     ClearEditor(LogEditor);
-                    // Resets BufferOffset together with the editor and buffer so that later
-                    // offsets start from zero.
+                    // Resets BufferOffset together with the editor so that later offsets start
+                    // from zero; the pending text is still appended below.
                     BufferOffset = 0;
-                    ClearStringBuilder(OutputBuffer);
                 }
                 finally
                 {

@@ -122,17 +122,17 @@ public partial class MainWindow2 : Window
         // The queue worker starts before the timers and settings exist, so it must not rely on
         // them being set up on its first pass.
         new Thread(new ThreadStart(ProcessReceiveQueue)).Start();
-        // Each of these timers is created and then changed to an infinite due time (-1), so it
-        // stays idle until code elsewhere restarts it with Change.
-        this.receiveTimer = new Timer(new TimerCallback(this.StopCycleSend), null, 0, 1000);
+        // Each of these timers is created with an infinite due time (-1), so no callback runs
+        // here; it stays idle until code elsewhere restarts it with Change.
+        this.receiveTimer = new Timer(new TimerCallback(this.StopCycleSend), null, -1, 1000);
         this.receiveTimer.Change(-1, 0);
-        this.comboTimer = new Timer(new TimerCallback(this.SendComboItem), null, 0, 1000);
+        this.comboTimer = new Timer(new TimerCallback(this.SendComboItem), null, -1, 1000);
         this.comboTimer.Change(-1, 0);
-        this.clockTimer = new Timer(new TimerCallback(this.DrainSerialPort), null, 0, 1000);
+        this.clockTimer = new Timer(new TimerCallback(this.DrainSerialPort), null, -1, 1000);
         this.clockTimer.Change(-1, 0);
-        this.pollTimer = new Timer(new TimerCallback(this.CloseTextLog), null, 0, 100);
+        this.pollTimer = new Timer(new TimerCallback(this.CloseTextLog), null, -1, 100);
         this.pollTimer.Change(-1, 0);
-        this.binLogTimer = new Timer(new TimerCallback(this.CloseBinLog), null, 0, 100);
+        this.binLogTimer = new Timer(new TimerCallback(this.CloseBinLog), null, -1, 100);
         this.binLogTimer.Change(-1, 0);
         // Unlike the timers above, the render timer is never paused here and fires every 10 ms
         // from construction on.
