@@ -56,7 +56,15 @@ public partial class BitFlagsControl : System.Windows.Controls.UserControl
     {
         if (CompareStrings(GetTextValue(ValueBox), lastText) != 0)
         {
-            ulong value = System.Convert.ToUInt64(GetTextValue(ValueBox), 16);
+            ulong value;
+            try
+            {
+                value = System.Convert.ToUInt64(GetTextValue(ValueBox), 16);
+            }
+            catch
+            {
+                return;
+            }
             string text = value.ToString(Module.dn<string>(-237869379));
             SetTextValue(ValueBox, text);
             lastText = GetTextValue(ValueBox);

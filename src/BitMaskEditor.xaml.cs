@@ -99,8 +99,16 @@ public partial class BitMaskEditor : UserControl
         if(string.Compare(this.ValueBox.Text, this._lastData) != 0)
         {
             // Rewrites the text in lowercase without padding, unlike the uppercase padded form
-            // produced by ticking.
-            string value = Convert.ToUInt64(this.ValueBox.Text, 16).ToString("x");
+            // produced by ticking. Empty, non-hex or over-long text is left as typed.
+            string value;
+            try
+            {
+                value = Convert.ToUInt64(this.ValueBox.Text, 16).ToString("x");
+            }
+            catch
+            {
+                return;
+            }
             this.ValueBox.Text = value;
             this._lastData = this.ValueBox.Text;
             return;

@@ -42,9 +42,9 @@ public class BoolToLengthConverter : IValueConverter
     {
         if ((bool)value)
         {
-            return 400;
+            return 400.0;
         }
-        return 0;
+        return 0.0;
     }
 
     public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)

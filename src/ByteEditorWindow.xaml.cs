@@ -75,6 +75,7 @@ public partial class ByteEditorWindow : System.Windows.Window
             catch (Exception)
             {
                 FileNameBox.Clear();
+                Script_Bin = new byte[0];
             }
         // This runs whether the dialog was accepted or cancelled, so any old result is always
         // removed.
@@ -172,9 +173,15 @@ public partial class ByteEditorWindow : System.Windows.Window
             for (int i = 0; i < FileContent.Length; i += 2)
             {
                 string p = FileContent.Substring(i, 2);
-                // Convert.ToByte throws FormatException on a character that is not hex, and
-                // nothing here catches it.
-                List_mem_write.Add(Convert.ToByte(p, 16));
+                // A character that is not hex leaves the result empty.
+                try
+                {
+                    List_mem_write.Add(Convert.ToByte(p, 16));
+                }
+                catch (Exception)
+                {
+                    return;
+                }
             }
             script_bin = List_mem_write.ToArray();
         }

@@ -74,7 +74,7 @@ public partial class ContentCheckWindow : Window
                 fileNameTextBox.Text = binFileName;
 
                 // The stream is closed only on success; if ReadBytes throws, the catch clears the
-                // name but leaves the file handle open and SendDataList unchanged.
+                // name and the bytes of any earlier file but leaves the file handle open.
                 FileStream fs = File.Open(binFileName, FileMode.Open);
                 BinaryReader br = new BinaryReader(fs);
 
@@ -89,6 +89,7 @@ public partial class ContentCheckWindow : Window
             catch (Exception)
             {
                 fileNameTextBox.Clear();
+                SendDataList = new byte[0];
             }
         }
 
@@ -105,8 +106,8 @@ public partial class ContentCheckWindow : Window
 
     private void InputNumOnly(object sender, TextCompositionEventArgs e)
     {
-        // Only decimal digits pass typing; a-f can arrive only through paste.
-        Regex re = new Regex("[^0-9]+");  //[^0-9] 非数字
+        // Only hex digits pass typing.
+        Regex re = new Regex("[^0-9a-fA-F]+");  //[^0-9a-fA-F] 非十六进制
         if (re.IsMatch(e.Text))
             e.Handled = true;
     }
@@ -124,9 +125,10 @@ public partial class ContentCheckWindow : Window
             //检验粘贴是否正确
             var sPaste = (String)Clipboard.GetText();
 
-            // A paste of one or two hex chars is marked handled and so dropped; anything else goes
-            // through after spaces and commas are stripped from the clipboard.
-            Regex r = new Regex(@"^[0-9a-fA-F]{1,2}$");
+            // A paste holding anything but hex digits, spaces and commas is marked handled and so
+            // dropped; anything else goes through after spaces and commas are stripped from the
+            // clipboard.
+            Regex r = new Regex(@"[^0-9a-fA-F ,]");
             if (r.IsMatch(sPaste))
                 e.Handled = true;
 
@@ -196,8 +198,15 @@ public partial class ContentCheckWindow : Window
             {
                 //使用substring获得两个字符
                 String MyStr = hexS.Substring(j, 2);
-                // Throws FormatException on any non-hex pair, which this handler does not catch.
-                SendDataBuffList.Add(Convert.ToByte(MyStr, 16));
+                // A non-hex pair leaves the output empty.
+                try
+                {
+                    SendDataBuffList.Add(Convert.ToByte(MyStr, 16));
+                }
+                catch (Exception)
+                {
+                    return;
+                }
             }
 
             textBoxData = SendDataBuffList.ToArray();

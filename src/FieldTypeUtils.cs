@@ -327,9 +327,9 @@ public class BcdConverter : IValueConverter
             cnt--;
         }
 
-        // Packed bytes are built most significant first. They are reversed only when the field
-        // carries a byte-order flag set to little-endian.
-        if (model.HasBigEndian == true && model.IsBigEndian == false)
+        // Packed bytes are built most significant first. Mirrors Convert: they are reversed
+        // unless the field is big-endian.
+        if (model.HasBigEndian == false || model.IsBigEndian == false)
         {
             restr = restr.Reverse().ToArray();
         }

@@ -197,6 +197,13 @@ public class HexFieldValueConverter : IValueConverter
                 return field.HexData;
         }
 
+        // A 3-byte field holds 24 bits, so its value is clamped to that range before the 4-byte
+        // result is cut to three bytes below.
+        if (field.CntLimit == 3 && type == DataTypeKind.Int32)
+            dValue = Math.Max(-0x800000, Math.Min(0x7FFFFF, dValue));
+        else if (field.CntLimit == 3 && type == DataTypeKind.UInt32)
+            dValue = Math.Max(0, Math.Min(0xFFFFFF, dValue));
+
         switch (type)
         {
             case DataTypeKind.SByte:

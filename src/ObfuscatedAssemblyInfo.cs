@@ -135,9 +135,9 @@ public class IntegerFormatConverter : System.Windows.Data.IMultiValueConverter
 		switch (num)
 		{
 		case 1:
-			return FormatValue("{0:D3}", (byte)obj);
+			return FormatValue("{0:X2}", (byte)obj);
 		case 2:
-			return FormatValue("{0:D4}", (ushort)obj);
+			return FormatValue("{0:X4}", (ushort)obj);
 		case 3:
 			return FormatValue("{0:X6}", (uint)obj & 16777215U);
 		case 4:

@@ -31,8 +31,8 @@ public partial class PacketPickerWindow : Window
     }
 
     /// <summary>
-    /// Setting DialogResult already closes a window shown with ShowDialog; the explicit Close also
-    /// covers a window opened without it.
+    /// Setting DialogResult only works when the window was opened with ShowDialog, as its caller
+    /// does; it also closes the window.
     /// </summary>
     private void Button1_Click(object sender, RoutedEventArgs e)
     {

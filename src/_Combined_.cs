@@ -76,7 +76,8 @@ public class NumberFormatMultiConverter : IMultiValueConverter
         }
 
 
-        // Null or empty text makes ToUInt32 return 0; unparsable text is caught and also sends 0.
+        // Null or empty text makes ToUInt32 return 0; unparsable text is caught and writes nothing
+        // back, so the register value is kept.
         try
         {
             returnValue = System.Convert.ToUInt32(binaryStr, 16);
@@ -85,7 +86,7 @@ public class NumberFormatMultiConverter : IMultiValueConverter
         }
         catch
         {
-            return new object[] { Binding.DoNothing, returnValue };
+            return new object[] { Binding.DoNothing, Binding.DoNothing };
         }
 
         
