@@ -147,11 +147,22 @@ public partial class ExportSelectionWindow : Window
         if (result == true)
         {
             string filePath = dialog.FileName;
-            // CreateText replaces any existing file at the chosen path.
-            StreamWriter writer = System.IO.File.CreateText(filePath);
-            writer.Write(json);
-            writer.Flush();
-            writer.Close();
+            // CreateText replaces any existing file at the chosen path. A failed write closes the
+            // file, says why and keeps the window open.
+            try
+            {
+                using (StreamWriter writer = System.IO.File.CreateText(filePath))
+                {
+                    writer.Write(json);
+                    writer.Flush();
+                    writer.Close();
+                }
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show(this, ex.Message);
+                return;
+            }
             // The window closes only after a file was written. A cancelled save dialog keeps it
             // open with the ticks intact.
             this.Close();

@@ -37,10 +37,17 @@ namespace publicType
                 {
                     item.Number = InitSendList.IndexOf(item);
                 }
+                // Removed or replaced items stop forwarding their control requests.
+                if (args.Action == NotifyCollectionChangedAction.Remove || args.Action == NotifyCollectionChangedAction.Replace)
+                {
+                    foreach (var item in args.OldItems)
+                    {
+                        ((PacketSendL1)item).ControlCreateEvent -= InitControlCreateChanged;
+                    }
+                }
                 if (args.Action == NotifyCollectionChangedAction.Add || args.Action == NotifyCollectionChangedAction.Replace)
                 {
-                    // Reset leaves NewItems null, so only Add and Replace are walked; replaced or
-                    // removed items keep their old subscription.
+                    // Reset leaves NewItems null, so only Add and Replace are walked.
                     foreach (var item in args.NewItems)
                     {
                         ((PacketSendL1)item).ControlCreateEvent += InitControlCreateChanged;
@@ -58,6 +65,13 @@ namespace publicType
                 foreach (var item in CycleSendList)
                 {
                     item.Number = CycleSendList.IndexOf(item);
+                }
+                if (args.Action == NotifyCollectionChangedAction.Remove || args.Action == NotifyCollectionChangedAction.Replace)
+                {
+                    foreach (var item in args.OldItems)
+                    {
+                        ((PacketSendL1)item).ControlCreateEvent -= CycleControlCreateChanged;
+                    }
                 }
                 // Subscribes items added to the cycle list so their own control requests are
                 // forwarded as Cycle.
