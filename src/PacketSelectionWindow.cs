@@ -126,10 +126,21 @@ public partial class PacketSelectionWindow : Window
         if (res ==
             true)
         {
-            var si = System.IO.File.CreateText(i.FileName);
-            si.Write(text);
-            si.Flush();
-            si.Close();
+            // A failed write closes the file, says why and keeps the window open.
+            try
+            {
+                using (var si = System.IO.File.CreateText(i.FileName))
+                {
+                    si.Write(text);
+                    si.Flush();
+                    si.Close();
+                }
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show(this, ex.Message);
+                return;
+            }
             // The window closes only after a file was written; cancelling the dialog keeps it
             // open.
             this.Close();
