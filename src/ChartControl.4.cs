@@ -215,8 +215,9 @@ public partial class ChartControl : Control
         int y = 0;
         foreach (ColorTag tag in state.Tags)
         {
-            DrawTextAt(graphics, tag.Text, GetControlFont(this), CreateSolidBrush(AccentColor),
-                new PointF(5 + state.AnchorPoint.X, 5 + state.AnchorPoint.Y + y * GetFontHeight(GetControlFont(this))));
+            using (SolidBrush textBrush = CreateSolidBrush(AccentColor))
+                DrawTextAt(graphics, tag.Text, GetControlFont(this), textBrush,
+                    new PointF(5 + state.AnchorPoint.X, 5 + state.AnchorPoint.Y + y * GetFontHeight(GetControlFont(this))));
             // The marker starts one font size in from the text origin, and 6 px down roughly
             // centers it on the line.
             int markX = 5 + state.AnchorPoint.X + (int)GetFontSize(GetControlFont(this));

@@ -66,8 +66,8 @@ public partial class ChartControl : Control
 					ThresholdSettings axis = Columns[row];
 					// The first step brings the label value down to the nearest multiple of Seed,
 					// and later steps are whole Seed units. For example, StartX=23 and Seed=10
-					// give step 3, so the labels are 23, 20, 10 and so on. StartX=-3 gives step 7,
-					// so the labels are -3, -10 and so on. Seed must be nonzero.
+					// give step 3, so the labels are 20, 10 and so on. StartX=-3 gives step 7,
+					// so the labels are -10 and so on. Seed must be nonzero.
 					uint step = (uint)AbsoluteInt(axis.StartX) % axis.Seed;
 					// A step of 0 means StartX is already a multiple of Seed, so the loop starts
 					// on a labelled value.
@@ -89,8 +89,8 @@ public partial class ChartControl : Control
 					long value = axis.StartX;
 					while (value >= axis.StartY)
 					{
-						// A value that is not a multiple of Seed is only stepped past and never
-						// labelled. StartX itself is the exception, and it is still drawn.
+						// A value that is not a multiple of Seed, which only StartX can be, is
+						// stepped past and not labelled, as DrawTrace draws no grid line there.
 						if (value % axis.Seed != 0L)
 						{
 							value -= step;

@@ -12,12 +12,13 @@ public partial class ChartControl : Control
 	/// <param name="p_data_no">データ系列番号</param>
 	public void RemoveSeries(Int32 p_data_no)
 	{
+		CalibrationData removed = Rows[p_data_no];
 		Rows.RemoveAt(p_data_no);
 
 		if(Rows.Count != 0)
 		{
 			// データ削除がユーザに通知する
-			ItemAddedEventArgs args = new ItemAddedEventArgs(Rows[p_data_no].Label, Rows[p_data_no].Tint, p_data_no);
+			ItemAddedEventArgs args = new ItemAddedEventArgs(removed.Label, removed.Tint, p_data_no);
 			if(itemRemovedHandler != null)
 				itemRemovedHandler(this, args);
 		}
@@ -337,8 +338,8 @@ public partial class ChartControl : Control
 			{
 				lock(this)
 				{
-					Columns[p_data_column].UpperLimit = p_min_value;
-					Columns[p_data_column].LowerLimit = p_max_value;
+					Columns[p_data_column].UpperLimit = p_max_value;
+					Columns[p_data_column].LowerLimit = p_min_value;
 				}
 				// The redraw runs after the lock is released, so only the limit writes are done
 				// under the lock.

@@ -431,6 +431,14 @@ public partial class ColorPickerControl : UserControl, INotifyPropertyChanged
 			green = 0.0;
 			blue = second;
 		}
+		// The thumbs already stand at these values, so the fields are set without moving them; the
+		// SelectedColor setter leaves them alone while picking.
+		this.hue = hue;
+		this.saturation = saturation;
+		this.brightness = brightness;
+		this.OnPropertyChanged("Hue");
+		this.OnPropertyChanged("Saturation");
+		this.OnPropertyChanged("Value");
 		Color color = this.SelectedColor;
 		this.SelectedColor = Color.FromArgb(color.A, (byte)((red + match) * 255.0), (byte)((green + match) * 255.0), (byte)((blue + match) * 255.0));
 	}
@@ -639,10 +647,9 @@ public partial class ColorPickerControl : UserControl, INotifyPropertyChanged
 	}
 	private void ApplyAlphaChange()
 	{
-		if (this.isDraggingAlpha)
-		{
-			this.UpdateAlphaFromSlider();
-		}
+		// Every slider change counts, not only a drag: a click on the track, the keyboard, and
+		// the last move of a drag that has just ended.
+		this.UpdateAlphaFromSlider();
 	}
 
 	private System.Timers.Timer colorTimer;

@@ -36,10 +36,10 @@ public class ColorStringConverter : IValueConverter
         string text = value as string;
         if (text != null){
             // Whitespace, a "0x" prefix and any "#" are removed, and only the last eight hex
-            // digits are kept as AARRGGBB. Shorter input is parsed as it is, so "FF0000" gives
-            // 0x00FF0000, which is red with alpha 0. Text that does not parse returns
+            // digits are kept as AARRGGBB. Six digits carry no alpha byte, so "FF0000" is opaque
+            // red; other shorter input is parsed as it is. Text that does not parse returns
             // Binding.DoNothing, so the bound color keeps its previous value.
-            try{text = ReplaceText(ReplaceText(TrimText(text), "0x", ""), "#", "");if (TextLength(text) >= 8){text = RemoveLeadingChars(text, TextLength(text) - 8);}uint argb = 0;if (uint.TryParse(text, NumberStyles.HexNumber, null, out argb)){return Color.FromArgb((byte)((argb >> 24) & 255), (byte)((argb >> 16) & 255), (byte)((argb >> 8) & 255), (byte)(argb & 255));}}catch{}}
+            try{text = ReplaceText(ReplaceText(TrimText(text), "0x", ""), "#", "");if (TextLength(text) >= 8){text = RemoveLeadingChars(text, TextLength(text) - 8);}if (TextLength(text) == 6){text = "FF" + text;}uint argb = 0;if (uint.TryParse(text, NumberStyles.HexNumber, null, out argb)){return Color.FromArgb((byte)((argb >> 24) & 255), (byte)((argb >> 16) & 255), (byte)((argb >> 8) & 255), (byte)(argb & 255));}}catch{}}
         return Binding.DoNothing;
     }
     internal static string FormatColor(string format, object[] args){return string.Format(format, args);}

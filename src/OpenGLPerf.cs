@@ -18,19 +18,22 @@ public class HoldClickButton
     : Button
 {
     Timer repeatTimer;
+    volatile bool held;
     public HoldClickButton() : base() =>
         repeatTimer = new(OnRepeatTick, null, Timeout.Infinite, Timeout.Infinite);
     protected override void OnPreviewMouseLeftButtonDown(MouseButtonEventArgs b)
     {
         // The first repeat fires 350 ms after the press, and a due time with period 0 makes it a
         // single shot.
+        held = true;
         repeatTimer.Change(350, 0);
         base.OnPreviewMouseLeftButtonDown(b);
     }
     protected override void OnPreviewMouseLeftButtonUp(MouseButtonEventArgs b)
     {
         // Setting the due time to -1 stops the timer. A tick already running can still re-arm it
-        // and raise one more click.
+        // and raise one more click; the tick after it sees the release and stops.
+        held = false;
         repeatTimer.Change(-1, 0);
         do
         { base.OnPreviewMouseLeftButtonUp(b); }
@@ -40,6 +43,8 @@ public class HoldClickButton
     {
         // Each tick re-arms its own 30 ms single shot. This keeps repeating until the button is
         // released.
+        if (!held)
+            return;
         repeatTimer.Change(30, 0);
         // The tick runs on a thread-pool thread, so the click must be raised on the UI dispatcher.
         // Invoke blocks until the handler finishes.
@@ -75,8 +80,9 @@ public class HexStringToColorConverter : IValueConverter
             while (s.Length > 8)
                 s = s.Substring(s.Length - 8);
 
-            // Shorter input parses as a smaller number with the high bytes zero, so "FF0000" gives
-            // alpha 0 and a fully transparent color, not opaque red.
+            // Six digits carry no alpha byte, so "FF0000" is opaque red.
+            if (s.Length == 6)
+                s = "FF" + s;
             if (uint.TryParse(s, System.Globalization.NumberStyles.HexNumber, null, out uint hex))
             {
                 return Color.FromArgb(

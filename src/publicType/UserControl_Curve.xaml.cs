@@ -509,11 +509,11 @@ namespace publicType
             }
             else
             {
-                // Entering single-curve mode leaves only the first curve visible, which requires
-                // at least one curve.
+                // Entering single-curve mode leaves only the first curve visible, if there is one.
                 HideAllCurve(null, null);
                 waveBox.SetSeriesVisible(0, true);
-                memberData[0].Show = true;
+                if (memberData.Count > 0)
+                    memberData[0].Show = true;
             }
             AdaptYRefresh();
         }
@@ -593,20 +593,24 @@ namespace publicType
 
         private void MenuItem_Click_Clear(object sender, RoutedEventArgs e)
         {
-            DataByte.Clear();
-            IndexStr.Clear();
-            ExpList.Clear();
-            //为主动清除波形后能继续添加曲线必要操作
-            waveBox.IsOpen = false;
-            waveBox.IsOpen = true;
-            waveBox.ClearSeries();
-            waveBox.ResetMarkers();
-            waveBox.AxisCount = 1;
-            // The bound list is cleared on the UI thread because the ListView observes it.
-            this.Dispatcher.Invoke(() =>
+            // Under the lock the data timer holds, so a flush never sees the rows half cleared.
+            lock (TimerDataIn)
             {
-                memberData.Clear();
-            });
+                DataByte.Clear();
+                IndexStr.Clear();
+                ExpList.Clear();
+                //为主动清除波形后能继续添加曲线必要操作
+                waveBox.IsOpen = false;
+                waveBox.IsOpen = true;
+                waveBox.ClearSeries();
+                waveBox.ResetMarkers();
+                waveBox.AxisCount = 1;
+                // The bound list is cleared on the UI thread because the ListView observes it.
+                this.Dispatcher.Invoke(() =>
+                {
+                    memberData.Clear();
+                });
+            }
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -918,8 +922,13 @@ namespace publicType
                     // closed, so no data is lost when saving is switched off.
                     timerLogSaveCallback(null);
                     timerLogSave.Change(-1, 0);
-                    SWSaveLog.Close();
-                    SWSaveLog = null;
+                    // Closed under the buffer lock, so a callback already running never writes to
+                    // a closed or missing writer.
+                    lock (lockerLogSave)
+                    {
+                        SWSaveLog.Close();
+                        SWSaveLog = null;
+                    }
                 }
             }
         }
@@ -934,7 +943,7 @@ namespace publicType
             {
                 lock (lockerLogSave)
                 {
-                    SWSaveLog.Write(LogBuffer);
+                    SWSaveLog?.Write(LogBuffer);
                     LogBuffer = "";
                 }
             }

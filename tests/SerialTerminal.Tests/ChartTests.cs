@@ -146,4 +146,37 @@ public class ChartTests
         Assert.True(data.Join(30000) && reset.Join(30000));
         chart.Dispose();
     }
+
+    // Removing a series reports that series, whether others follow it or it was the last.
+    [Fact]
+    public void RemovingASeriesReportsTheRemovedOne()
+    {
+        using (ChartControl chart = CurveChart(false))
+        {
+            chart.AddSeries("a", Color.Red, SeriesStyle.Line, true, 0);
+            chart.AddSeries("b", Color.Blue, SeriesStyle.Line, true, 0);
+            chart.AddSeries("c", Color.Green, SeriesStyle.Line, true, 0);
+            var reported = new List<ChartControl.ItemAddedEventArgs>();
+            chart.SelectionChanged += (sender, e) => reported.Add(e);
+
+            chart.RemoveSeries(0);
+            chart.RemoveSeries(1);
+
+            Assert.Equal(new[] { "a", "c" }, reported.Select(e => e.SeriesLabel));
+            Assert.Equal(new[] { Color.Red, Color.Green }, reported.Select(e => e.SeriesColor));
+            Assert.Equal("b", chart.Rows.Single().Label);
+        }
+    }
+
+    [Fact]
+    public void AxisScaleTakesTheMinimumBelowAndTheMaximumAbove()
+    {
+        using (ChartControl chart = CurveChart(false))
+        {
+            chart.SetMarkerPosition(0, -5, 20);
+
+            Assert.Equal(20d, chart.Columns[0].UpperLimit);
+            Assert.Equal(-5d, chart.Columns[0].LowerLimit);
+        }
+    }
 }
