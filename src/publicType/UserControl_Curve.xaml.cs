@@ -616,15 +616,16 @@ namespace publicType
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void RefreshCurve(List<double> singledatalist)
         {
-            // A sample whose length does not match the series count is dropped silently, because
-            // each element is appended by index to its own series row.
-            if (singledatalist.Count != waveBox.Rows.Count)
-            {
-                return;
-            }
             Timer parsedState = TimerDataIn;
             lock (parsedState)
             {
+                // A sample whose length does not match the series count is dropped silently,
+                // because each element is appended by index to its own series row. Checked under
+                // the lock the curve clear takes, so the rows cannot be emptied after the check.
+                if (singledatalist.Count != waveBox.Rows.Count)
+                {
+                    return;
+                }
                 string label = DateTime.Now.ToString(Module.dp<string>(-1832341741)) + Module.dm<string>(319507448) + DateTime.Now.Millisecond.ToString(Module.dl<string>(114347112));
                 for (int levelParam = 0; levelParam < singledatalist.Count; levelParam++)
                 {
@@ -715,14 +716,15 @@ namespace publicType
             {
                 return;
             }
-            if (mutidatalist.Count != waveBox.Rows.Count)
-            {
-                return;
-            }
-            // Same lock as the timer flush, so one block of samples is appended as a whole.
+            // Same lock as the timer flush, so one block of samples is appended as a whole; the
+            // series count is checked under it, as the curve clear takes it too.
             Timer parsedState = TimerDataIn;
             lock (parsedState)
             {
+                if (mutidatalist.Count != waveBox.Rows.Count)
+                {
+                    return;
+                }
                 DateTime dateTime = DateTime.Now;
                 string label;
                 int indexLen = mutidatalist.Count;
