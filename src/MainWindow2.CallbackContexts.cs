@@ -217,7 +217,7 @@ public partial class MainWindow2 : Window
                         string link = "";
                         if (i < links.Length)
                             link = links[i];
-                        Owner.LogView.bmr(url, link);
+                        Owner.LogView.AddImage(url, link);
                         shown = true;
                     }
                     catch (Exception)
@@ -226,9 +226,9 @@ public partial class MainWindow2 : Window
                 }
             }
 
-            // The size is applied only if at least one image was passed to bmr without throwing
-            // and bmq returns true.
-            if (shown && Owner.LogView.bmq())
+            // The size is applied only if at least one image was passed to AddImage without
+            // throwing and HasImages returns true.
+            if (shown && Owner.LogView.HasImages())
             {
                 Owner.LogView.Height = Info.adheight;
                 Owner.LogView.Width = Info.adwidth;
