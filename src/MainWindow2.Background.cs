@@ -78,9 +78,9 @@ public partial class MainWindow2 : Window
             {
                 Dispatcher.Invoke(new Action(OnCloseStatus));
                 AppendLog("No serial port found");
-                if (IsSending)
+                if (IsConsoleMode)
                 {
-                    ClosePort();
+                    CloseConsole();
                 }
             }
             Dispatcher.Invoke(new Action(OnPortSelected));
@@ -111,9 +111,9 @@ public partial class MainWindow2 : Window
                 {
                     Dispatcher.Invoke(new Action(OnResetStatus));
                     AppendLog("Serial port removed");
-                    if (IsSending)
+                    if (IsConsoleMode)
                     {
-                        ClosePort();
+                        CloseConsole();
                     }
                 }
                 Devices.Remove(Devices[i]);

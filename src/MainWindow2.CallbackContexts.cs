@@ -17,19 +17,19 @@ public partial class MainWindow2 : Window
         {
             string text = null;
             // The outer loop switches between the closed-port wait below and the open-port
-            // forwarding loop. It runs until IsSending is cleared.
-            while (Owner.IsSending)
+            // forwarding loop. It runs until IsConsoleMode is cleared.
+            while (Owner.IsConsoleMode)
             {
                 // While no port is open, keys are still polled so that Ctrl+X is honoured. Every
                 // other key read here is discarded.
-                while (!Owner.Session.OpenStatus && Owner.IsSending)
+                while (!Owner.Session.OpenStatus && Owner.IsConsoleMode)
                 {
                     if (Console.KeyAvailable)
                     {
                         Key = Console.ReadKey(true);
                         if (Key.Key == ConsoleKey.X && Key.Modifiers == ConsoleModifiers.Control)
                         {
-                            Owner.ClosePort();
+                            Owner.CloseConsole();
                             break;
                         }
                     }
@@ -41,16 +41,16 @@ public partial class MainWindow2 : Window
                     Console.Title = Module.dm<string>(-245812802) + Owner.Port.PortName + Module.dq<string>(1641160754) +
                                     Owner.Port.BaudRate + Module.dl<string>(794670443);
 
-                while (Owner.Session.OpenStatus && Owner.IsSending)
+                while (Owner.Session.OpenStatus && Owner.IsConsoleMode)
                 {
                     if (Console.KeyAvailable)
                     {
                         Key = Console.ReadKey(true);
-                        // Ctrl+X is consumed here and never forwarded. After ClosePort, the loop
-                        // condition ends this inner loop once OpenStatus clears.
+                        // Ctrl+X is consumed here and never forwarded. After CloseConsole, the
+                        // loop condition ends this inner loop once OpenStatus clears.
                         if (Key.Modifiers == ConsoleModifiers.Control && Key.Key == ConsoleKey.X)
                         {
-                            Owner.ClosePort();
+                            Owner.CloseConsole();
                             continue;
                         }
 
@@ -94,7 +94,7 @@ public partial class MainWindow2 : Window
                         }
 
                         if (Key.Modifiers == ConsoleModifiers.Control && Key.Key == ConsoleKey.X)
-                            Owner.ClosePort();
+                            Owner.CloseConsole();
                     }
 
                     // A one-millisecond sleep keeps keystroke latency low without a pure
@@ -107,17 +107,17 @@ public partial class MainWindow2 : Window
         }
     }
 
-    private sealed class UiStateContext
+    private sealed class WindowHideContext
     {
         public MainWindow2 Owner;
 
-        public bool Toggle;
+        public bool Hide;
 
-        internal void ApplyHandle()
+        internal void Apply()
         {
             IntPtr handle = new WindowInteropHelper(Owner).Handle;
-            // When Toggle is true the window is passed 0 (hidden), otherwise 1 (shown).
-            if (Toggle)
+            // When Hide is true the window is passed 0 (hidden), otherwise 1 (shown).
+            if (Hide)
                 ShowWindow(handle, 0);
             else
                 ShowWindow(handle, 1);

@@ -10,15 +10,15 @@ using System.Windows.Input;
 public partial class MainWindow2 : Window
 {
     /// <summary>
-    /// Opens or reuses the console window for interactive sending. Does nothing while a send
+    /// Opens or reuses the console window for interactive sending. Does nothing while a console
     /// session is already running. Any exception during setup is swallowed, so a failed open leaves
     /// no message beyond the AllocConsole check.
     /// </summary>
-    private void OnConnectClicked(object sender, RoutedEventArgs e)
+    private void OpenConsole(object sender, RoutedEventArgs e)
     {
         KeyPressContext context = new KeyPressContext();
         context.Owner = this;
-        if (IsSending)
+        if (IsConsoleMode)
         {
             return;
         }
@@ -63,7 +63,7 @@ public partial class MainWindow2 : Window
             WriteConsoleLine(Module.dn<string>(535690533));
             // Receive parsing and cyclic send modes are switched off before the key loop starts,
             // so they do not run alongside interactive sending.
-            IsSending = true;
+            IsConsoleMode = true;
             if (Session.isHexReveive)
             {
                 Session.isHexReveive = false;
@@ -89,7 +89,7 @@ public partial class MainWindow2 : Window
                 }
             }
             SetConsoleTitle(Module.dl<string>(-566490959));
-            SetRunState(true);
+            HideMainWindow(true);
             // The key is cleared before the thread starts, so the loop does not act on a key left
             // from an earlier session.
             context.Key = default(ConsoleKeyInfo);
@@ -101,10 +101,10 @@ public partial class MainWindow2 : Window
     }
 
     /// <summary>
-    /// Ends the console session. If no console exists it returns early, so IsSending and the run
-    /// state stay unchanged.
+    /// Ends the console session. If no console exists it returns early, so IsConsoleMode and the
+    /// main window's visibility stay unchanged.
     /// </summary>
-    private void ClosePort()
+    private void CloseConsole()
     {
         SetConsoleTitle(Module.dn<string>(-983734453));
         IntPtr consoleHandle = GetConsoleWindow();
@@ -124,18 +124,18 @@ public partial class MainWindow2 : Window
         {
         }
         ShowWindow(consoleHandle, 0);
-        IsSending = false;
-        SetRunState(false);
+        IsConsoleMode = false;
+        HideMainWindow(false);
     }
 
-    private void SetRunState(bool running)
+    private void HideMainWindow(bool hide)
     {
-        UiStateContext context = new UiStateContext();
+        WindowHideContext context = new WindowHideContext();
         context.Owner = this;
-        context.Toggle = running;
+        context.Hide = hide;
         // The UI update is sent through the dispatcher because this may be called from the console
         // thread.
-        InvokeOnDispatcher(GetDispatcher(this), context.ApplyHandle);
+        InvokeOnDispatcher(GetDispatcher(this), context.Apply);
     }
 
     private void RefreshTextBinding(object sender, RoutedEventArgs e)

@@ -285,7 +285,7 @@ public partial class MainWindow2 : Window
 					this.PortComboBox.IsEnabled = false;
 					if (this.Session.AutoTerminal)
 					{
-						this.OnConnectClicked(null, null);
+						this.OpenConsole(null, null);
 					}
 					// Stores the port label with any trailing parenthesised part and the spaces
 					// before it removed.
@@ -430,7 +430,7 @@ public partial class MainWindow2 : Window
 				{
 					continue;
 				}
-				if (!this.IsSending)
+				if (!this.IsConsoleMode)
 				{
 					lock (this.l1Lock)
 					{
@@ -452,11 +452,11 @@ public partial class MainWindow2 : Window
 		}
 	}
 
-	private void ResetDisplay(object sender, RoutedEventArgs e)
+	private void CloseConsoleOnHexDisplay(object sender, RoutedEventArgs e)
 	{
-		if (this.IsSending)
+		if (this.IsConsoleMode)
 		{
-			this.ClosePort();
+			this.CloseConsole();
 		}
 	}
 }

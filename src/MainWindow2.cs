@@ -48,7 +48,7 @@ public partial class MainWindow2 : Window
     private const uint MenuFlagDisabled = 256u;
     private static Dictionary<ConsoleKey, string> KeyEscapeSequences;
     private const string ConsoleWindowTitle = "控制台";
-    private bool IsSending;
+    private bool IsConsoleMode;
 
     public SerialPortSettings Session = new SerialPortSettings();
     private ObservableCollection<publicType.PacketGroupL0> PacketGroups = new ObservableCollection<publicType.PacketGroupL0>();
