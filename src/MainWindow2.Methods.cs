@@ -335,26 +335,26 @@ public partial class MainWindow2 : Window
     }
 
     /// <summary>
-    /// Keeps the reader flagged as running until isReceiving turns false, polling every 10 ms. It
-    /// then closes the port and clears ReaderRunning.
+    /// Keeps the port flagged as closing until isReadingPort turns false, polling every 10 ms. It
+    /// then closes the port and clears IsPortClosing.
     /// </summary>
-    private void ReceiveLoop()
+    private void ClosePortWhenIdle()
     {
         try
         {
-            ReaderRunning = true;
-            while (isReceiving)
+            IsPortClosing = true;
+            while (isReadingPort)
             {
                 SleepThread(10);
             }
 
             ClosePort(Port);
-            ReaderRunning = false;
+            IsPortClosing = false;
         }
         catch (Exception ex)
         {
             // Any exception is only logged. If it is thrown before the flag is reset,
-            // ReaderRunning stays true.
+            // IsPortClosing stays true.
             AppendLog(GetExceptionMessage(ex));
         }
     }

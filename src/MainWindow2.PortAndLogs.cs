@@ -301,12 +301,12 @@ public partial class MainWindow2 : Window
 		}
 	}
 
-	private void StartReceiving(object sender, RoutedEventArgs e)
+	private void StartClosingPort(object sender, RoutedEventArgs e)
 	{
 		bool isOpen = this.Port.IsOpen;
 		if (isOpen)
 		{
-            Thread thread = new Thread(new ThreadStart(this.ReceiveLoop));
+            Thread thread = new Thread(new ThreadStart(this.ClosePortWhenIdle));
             thread.Start();
 		}
 		this.PortComboBox.IsEnabled = true;
@@ -314,14 +314,14 @@ public partial class MainWindow2 : Window
 
 	private void OnSerialDataReceived(object sender, SerialDataReceivedEventArgs e)
 	{
-		// While the reader thread is running, this handler reads nothing so the two never consume
-		// the same bytes.
-		if (this.ReaderRunning)
+		// While the port is being closed, this handler reads nothing, so no read runs into the
+		// close.
+		if (this.IsPortClosing)
 		{
-			this.isReceiving = false;
+			this.isReadingPort = false;
 			return;
 		}
-		this.isReceiving = true;
+		this.isReadingPort = true;
 		// The stopwatch is restarted on every chunk, so the timestamp is the gap since the
 		// previous chunk, not the time since the port opened.
 		this.receiveWatch.Stop();
@@ -384,7 +384,7 @@ public partial class MainWindow2 : Window
 			// wakes to an empty queue for this chunk.
 			this.dataAvailable.Set();
 		}
-		this.isReceiving = false;
+		this.isReadingPort = false;
 		if ((int)TextUtil.RefreshMode != 0)
 		{
 			Thread.Sleep(1);

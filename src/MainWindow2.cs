@@ -34,8 +34,8 @@ public partial class MainWindow2 : Window
     private StreamWriter logWriter;
     private Timer binLogTimer;
     private BinaryWriter binLogWriter;
-    private volatile bool isReceiving;
-    private volatile bool ReaderRunning;
+    private volatile bool isReadingPort;
+    private volatile bool IsPortClosing;
     private const int RefreshIntervalMs = 1000;
     private Timer clockTimer;
     private double elapsedSeconds;
