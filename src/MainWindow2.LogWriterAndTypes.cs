@@ -133,7 +133,7 @@ public partial class MainWindow2
             }
             if (Owner.Session.RTLogSave)
             {
-                lock (Owner.queueLock)
+                lock (Owner.textLogLock)
                 {
                     Owner.logText.Append(stringBuilder);
                 }

@@ -36,9 +36,9 @@ public partial class MainWindow2 : Window
 		this.Session.RTLogSave = !this.Session.RTLogSave;
 		if (this.Session.RTLogSave)
 		{
-			// One-shot timer: a period of 0 means CloseTextLog re-arms it each time while logging
+			// One-shot timer: a period of 0 means FlushTextLog re-arms it each time while logging
 			// stays on.
-			this.pollTimer.Change(5000, 0);
+			this.textLogTimer.Change(5000, 0);
 			DateTime now = DateTime.Now;
 			string text = now.ToString("yyMMdd_HHmmss");
 			string folder = Directory.GetCurrentDirectory() + "\\Log";
@@ -52,10 +52,10 @@ public partial class MainWindow2 : Window
 			return;
 		}
 		// The timer is stopped before the final flush; a timed flush already running is kept off
-		// the closed writer by queueLock, which the close below takes too.
-		this.pollTimer.Change(-1, 0);
-		this.CloseTextLog(null);
-		lock (this.queueLock)
+		// the closed writer by textLogLock, which the close below takes too.
+		this.textLogTimer.Change(-1, 0);
+		this.FlushTextLog(null);
+		lock (this.textLogLock)
 		{
 			bool flag = this.logWriter != null;
 			if (flag)
@@ -66,9 +66,9 @@ public partial class MainWindow2 : Window
 		}
 	}
 
-	private void CloseTextLog(object state)
+	private void FlushTextLog(object state)
 	{
-		object syncLogWriter = this.queueLock;
+		object syncLogWriter = this.textLogLock;
 		lock (syncLogWriter)
 		{
 			// The writer is checked under the lock that its close takes, and the shared log text
@@ -87,7 +87,7 @@ public partial class MainWindow2 : Window
 		bool rtlogSave = this.Session.RTLogSave;
 		if (rtlogSave)
 		{
-			this.pollTimer.Change(5000, 0);
+			this.textLogTimer.Change(5000, 0);
 		}
 	}
 
@@ -114,7 +114,7 @@ public partial class MainWindow2 : Window
 		else
 		{
 			this.binLogTimer.Change(-1, 0);
-			this.CloseBinLog(null);
+			this.FlushBinLog(null);
 			lock (this.binLogLock)
 			{
 				bool flag = this.binLogWriter != null;
@@ -127,7 +127,7 @@ public partial class MainWindow2 : Window
 		}
 	}
 
-	private void CloseBinLog(object state)
+	private void FlushBinLog(object state)
 	{
 		object syncLogBinWriter = this.binLogLock;
 		lock (syncLogBinWriter)
@@ -338,8 +338,8 @@ public partial class MainWindow2 : Window
 			this.Session.RxCntFast += (uint)array.Length;
 			// Each text arrival pushes the one-shot drain timer back to 1000 ms, so DrainSerialPort
 			// runs only after a second with no text.
-			this.clockTimer.Change(-1, -1);
-			this.clockTimer.Change(1000, -1);
+			this.drainTimer.Change(-1, -1);
+			this.drainTimer.Change(1000, -1);
 			// In text mode an empty read means nothing arrived.
 			received = !(str2 == "");
 		}
@@ -395,7 +395,7 @@ public partial class MainWindow2 : Window
 	{
 		// Stops the one-shot timer first so it does not fire again while the buffer is being
 		// discarded.
-		this.clockTimer.Change(-1, -1);
+		this.drainTimer.Change(-1, -1);
 		try
 		{
 			if (this.Port.IsOpen)

@@ -27,16 +27,16 @@ public partial class MainWindow2 : Window
 		SendPacket(Port, packet);
 	}
 
-	private void OnStopCycleClick(object sender, RoutedEventArgs e) => StopCycleSend(null);
+	private void OnCycleSendChecked(object sender, RoutedEventArgs e) => SendCycleItem(null);
 
-	private void OnStopTimerClick(object sender, RoutedEventArgs e) => ChangeTimer(receiveTimer, -1, -1);
+	private void OnCycleSendUnchecked(object sender, RoutedEventArgs e) => ChangeTimer(cycleTimer, -1, -1);
 
 	[MethodImpl(MethodImplOptions.NoInlining)]
-	private void StopCycleSend(object state)
+	private void SendCycleItem(object state)
 	{
 		// The timer is disarmed before any check, so every early return below leaves single-packet
 		// cycling stopped.
-		ChangeTimer(receiveTimer, -1, -1);
+		ChangeTimer(cycleTimer, -1, -1);
 		if (!Session.CycleSend)
 			return;
 
@@ -56,9 +56,9 @@ public partial class MainWindow2 : Window
 			return;
 		}
 
-		// Passing the timer and the packet's delay lets WritePacket re-arm receiveTimer after a
+		// Passing the timer and the packet's delay lets WritePacket re-arm cycleTimer after a
 		// successful write, which calls this method again and keeps the cycle going.
-		SendPacket(Port, Session.packet, receiveTimer, Session.packet.Delay);
+		SendPacket(Port, Session.packet, cycleTimer, Session.packet.Delay);
 	}
 
 	private void OnCycleComboClick(object sender, RoutedEventArgs e)

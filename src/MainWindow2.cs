@@ -23,21 +23,21 @@ public partial class MainWindow2 : Window
     public static List<PortEntry> Devices;
     private SoftwareUpdateWindow InfoView;
     private ByteEditorWindow CheckView;
-    private Timer receiveTimer;
+    private Timer cycleTimer;
     private Timer comboTimer;
     private int comboIndex;
     private int BufferOffset;
     private const int ChunkSize = 32;
     private const int BitsPerByte = 8;
     public Timer RenderTimer;
-    private Timer pollTimer;
+    private Timer textLogTimer;
     private StreamWriter logWriter;
     private Timer binLogTimer;
     private BinaryWriter binLogWriter;
     private volatile bool isReadingPort;
     private volatile bool IsPortClosing;
     private const int RefreshIntervalMs = 1000;
-    private Timer clockTimer;
+    private Timer drainTimer;
     private double elapsedSeconds;
     private const int InvalidHandle = -1;
     private const int StdOutputHandle = -11;
@@ -58,7 +58,7 @@ public partial class MainWindow2 : Window
     private object l1Lock = new object();
     private object ReceiveHandle = new object();
     private StringBuilder logText = new StringBuilder();
-    private object queueLock = new object();
+    private object textLogLock = new object();
     private List<byte> binLogBuffer = new List<byte>();
     private object binLogLock = new object();
     private Stopwatch receiveWatch = new Stopwatch();
@@ -124,15 +124,15 @@ public partial class MainWindow2 : Window
         new Thread(new ThreadStart(ProcessReceiveQueue)).Start();
         // Each of these timers is created with an infinite due time (-1), so no callback runs
         // here; it stays idle until code elsewhere restarts it with Change.
-        this.receiveTimer = new Timer(new TimerCallback(this.StopCycleSend), null, -1, 1000);
-        this.receiveTimer.Change(-1, 0);
+        this.cycleTimer = new Timer(new TimerCallback(this.SendCycleItem), null, -1, 1000);
+        this.cycleTimer.Change(-1, 0);
         this.comboTimer = new Timer(new TimerCallback(this.SendComboItem), null, -1, 1000);
         this.comboTimer.Change(-1, 0);
-        this.clockTimer = new Timer(new TimerCallback(this.DrainSerialPort), null, -1, 1000);
-        this.clockTimer.Change(-1, 0);
-        this.pollTimer = new Timer(new TimerCallback(this.CloseTextLog), null, -1, 100);
-        this.pollTimer.Change(-1, 0);
-        this.binLogTimer = new Timer(new TimerCallback(this.CloseBinLog), null, -1, 100);
+        this.drainTimer = new Timer(new TimerCallback(this.DrainSerialPort), null, -1, 1000);
+        this.drainTimer.Change(-1, 0);
+        this.textLogTimer = new Timer(new TimerCallback(this.FlushTextLog), null, -1, 100);
+        this.textLogTimer.Change(-1, 0);
+        this.binLogTimer = new Timer(new TimerCallback(this.FlushBinLog), null, -1, 100);
         this.binLogTimer.Change(-1, 0);
         // Unlike the timers above, the render timer is never paused here and fires every 10 ms
         // from construction on.
