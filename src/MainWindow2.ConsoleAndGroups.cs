@@ -149,9 +149,9 @@ public partial class MainWindow2 : Window
         Session.RxCnt = 0u;
         Session.RxCntFast = 0u;
         Session.TxCnt = 0u;
-        // Clearing the log and resetting BufferOffset happen under the same lock as EditorHandle,
-        // so a writer never sees a cleared editor with an old offset.
-        object syncRoot = EditorHandle;
+        // Clearing the log and resetting BufferOffset happen under editorLock, so a writer never
+        // sees a cleared editor with an old offset.
+        object syncRoot = editorLock;
         lock (syncRoot)
         {
             RefreshLogView(null);

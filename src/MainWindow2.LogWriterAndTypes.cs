@@ -49,8 +49,8 @@ public partial class MainWindow2
                     int offset = 0;
                     int count = 0;
                     // BufferOffset is shared between calls, so reading and updating it is kept
-                    // under EditorHandle.
-                    lock (Owner.EditorHandle)
+                    // under editorLock.
+                    lock (Owner.editorLock)
                     {
                         // Each pass consumes at least one byte, since BufferOffset is below width
                         // here, so the loop always ends.
@@ -87,7 +87,7 @@ public partial class MainWindow2
                     text = Regex.Replace(text, Module.dm<string>(-1194185064), "");
                     text = text.Replace(Module.dm<string>(143313532), Module.dn<string>(-391746620));
                     stringBuilder.Append(text);
-                    lock (Owner.EditorHandle)
+                    lock (Owner.editorLock)
                     {
                         int lastCr = -1;
                         int lastLf = -1;
@@ -126,7 +126,7 @@ public partial class MainWindow2
             // view and file log get identical content.
             if (!Owner.Session.HideLogShow)
             {
-                lock (Owner.ReceiveHandle)
+                lock (Owner.outputLock)
                 {
                     Owner.OutputBuffer.Append(stringBuilder);
                 }

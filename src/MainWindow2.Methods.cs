@@ -119,12 +119,12 @@ public partial class MainWindow2 : Window
     }
 
     /// <summary>
-    /// Holds SessionHandle so this refresh cannot overlap with RunCycle or ParseItems, which take
+    /// Holds portListLock so this refresh cannot overlap with RunCycle or ParseItems, which take
     /// the same lock.
     /// </summary>
     private void CloseSession()
     {
-        object value = SessionHandle;
+        object value = portListLock;
         bool lockTaken = false;
         try
         {
@@ -139,12 +139,12 @@ public partial class MainWindow2 : Window
     }
 
     /// <summary>
-    /// Takes the same SessionHandle lock as CloseSession and ParseItems, so the port list is never
+    /// Takes the same portListLock lock as CloseSession and ParseItems, so the port list is never
     /// rebuilt while another of them runs.
     /// </summary>
     private void RunCycle()
     {
-        object value = SessionHandle;
+        object value = portListLock;
         bool lockTaken = false;
         try
         {
@@ -160,13 +160,13 @@ public partial class MainWindow2 : Window
 
     /// <summary>
     /// Builds Devices from the system port names in ascending numeric order, then refreshes the UI
-    /// items on the dispatcher. It runs under SessionHandle, and every early return still releases
+    /// items on the dispatcher. It runs under portListLock, and every early return still releases
     /// the lock in the finally block.
     /// </summary>
     [MethodImpl(MethodImplOptions.NoInlining)]
     private void ParseItems()
     {
-        object value = SessionHandle;
+        object value = portListLock;
         bool lockTaken = false;
         try
         {
@@ -289,12 +289,12 @@ public partial class MainWindow2 : Window
 
     /// <summary>
     /// Moves buffered received text into the log editor. Locks are taken in the order
-    /// ReceiveHandle, then EditorHandle. Any other code that takes both locks must use the same
+    /// outputLock, then editorLock. Any other code that takes both locks must use the same
     /// order, or the two threads can deadlock.
     /// </summary>
     private void RefreshOutput()
     {
-        object value = ReceiveHandle;
+        object value = outputLock;
         bool lockTaken = false;
         try
         {
@@ -305,7 +305,7 @@ public partial class MainWindow2 : Window
             // top.
             if (Session.FullClear && GetVerticalOffset(LogEditor) != 0.0)
             {
-                object value2 = EditorHandle;
+                object value2 = editorLock;
                 bool lockTaken2 = false;
                 try
                 {

@@ -432,7 +432,7 @@ public partial class MainWindow2 : Window
 				}
 				if (!this.IsConsoleMode)
 				{
-					lock (this.l1Lock)
+					lock (this.displayLock)
 					{
 						// Passes true for the last argument when the gap since the previous chunk
 						// exceeded the previous chunk's transmit time, so this chunk arrived after

@@ -194,9 +194,9 @@ public partial class MainWindow2 : Window
 		{
 			if (hexMode)
 			{
-				// Only the display call runs under l1Lock; the port write itself runs outside the
+				// Only the display call runs under displayLock; the port write itself runs outside the
 				// lock.
-				var lock1 = l1Lock;
+				var lock1 = displayLock;
 				lock (lock1)
 				{
 					SendBytes(data, false, true);
@@ -231,7 +231,7 @@ public partial class MainWindow2 : Window
 						break;
 				}
 
-				var lock2 = l1Lock;
+				var lock2 = displayLock;
 				lock (lock2)
 				{
 					SendBytes(TextUtil.GetEncodedBytes(GetPortEncoding(port), TextUtil.ConcatStrings(text, tail)), false, true);

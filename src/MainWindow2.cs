@@ -53,10 +53,10 @@ public partial class MainWindow2 : Window
     public SerialPortSettings Session = new SerialPortSettings();
     private ObservableCollection<publicType.PacketGroupL0> PacketGroups = new ObservableCollection<publicType.PacketGroupL0>();
     public SerialPort Port = new SerialPort();
-    private object SessionHandle = new object();
+    private object portListLock = new object();
     private StringBuilder OutputBuffer = new StringBuilder();
-    private object l1Lock = new object();
-    private object ReceiveHandle = new object();
+    private object displayLock = new object();
+    private object outputLock = new object();
     private StringBuilder logText = new StringBuilder();
     private object textLogLock = new object();
     private List<byte> binLogBuffer = new List<byte>();
@@ -66,7 +66,7 @@ public partial class MainWindow2 : Window
     private object rxLock = new object();
     private Queue<PendingCommand> commandQueue = new Queue<PendingCommand>();
     private EventWaitHandle dataAvailable = new EventWaitHandle(false, EventResetMode.ManualReset);
-    private object EditorHandle = new object();
+    private object editorLock = new object();
     private List<publicType.PacketRecvL1Wrapper> HexRecvBuffer = new List<publicType.PacketRecvL1Wrapper>();
     private List<publicType.PacketRecvTxtL1Wrapper> TxtRecvBuffer = new List<publicType.PacketRecvTxtL1Wrapper>();
 
