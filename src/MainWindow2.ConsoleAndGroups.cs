@@ -151,8 +151,7 @@ public partial class MainWindow2 : Window
         Session.TxCnt = 0u;
         // Clearing the log and resetting BufferOffset happen under editorLock, so a writer never
         // sees a cleared editor with an old offset.
-        object syncRoot = editorLock;
-        lock (syncRoot)
+        lock (editorLock)
         {
             RefreshLogView(null);
             ClearEditor(LogEditor);

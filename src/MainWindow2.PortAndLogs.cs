@@ -68,8 +68,7 @@ public partial class MainWindow2 : Window
 
 	private void FlushTextLog(object state)
 	{
-		object syncLogWriter = this.textLogLock;
-		lock (syncLogWriter)
+		lock (this.textLogLock)
 		{
 			// The writer is checked under the lock that its close takes, and the shared log text
 			// is written and cleared under it, so no text is written twice or dropped.
@@ -129,8 +128,7 @@ public partial class MainWindow2 : Window
 
 	private void FlushBinLog(object state)
 	{
-		object syncLogBinWriter = this.binLogLock;
-		lock (syncLogBinWriter)
+		lock (this.binLogLock)
 		{
 			// Checked and flushed under the lock that its close takes.
 			bool flag = this.binLogWriter != null;

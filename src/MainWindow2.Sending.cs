@@ -196,8 +196,7 @@ public partial class MainWindow2 : Window
 			{
 				// Only the display call runs under displayLock; the port write itself runs outside the
 				// lock.
-				var lock1 = displayLock;
-				lock (lock1)
+				lock (displayLock)
 				{
 					SendBytes(data, false, true);
 				}
@@ -231,8 +230,7 @@ public partial class MainWindow2 : Window
 						break;
 				}
 
-				var lock2 = displayLock;
-				lock (lock2)
+				lock (displayLock)
 				{
 					SendBytes(TextUtil.GetEncodedBytes(GetPortEncoding(port), TextUtil.ConcatStrings(text, tail)), false, true);
 				}
