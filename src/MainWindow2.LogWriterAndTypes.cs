@@ -213,13 +213,13 @@ public partial class MainWindow2
         public uint Build;
     }
 
-    private struct PacketKind
+    private struct DeviceBroadcastHeader
     {
-        public uint Seconds;
+        public uint Size;
 
-        public uint Minutes;
+        public uint DeviceType;
 
-        public uint Hours;
+        public uint Reserved;
     }
 
     private struct PendingCommand

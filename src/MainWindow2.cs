@@ -312,7 +312,7 @@ public partial class MainWindow2 : Window
         // other messages it does not point to a device header.
         if (msg == deviceChangeMessage
             && wParam.ToInt32() == deviceArrival
-            && ((PacketKind)Marshal.PtrToStructure(lParam, typeof(PacketKind))).Minutes == deviceTypePort)
+            && ((DeviceBroadcastHeader)Marshal.PtrToStructure(lParam, typeof(DeviceBroadcastHeader))).DeviceType == deviceTypePort)
         {
             Thread thread = new Thread(new ThreadStart(RunCycle));
             thread.Priority = ThreadPriority.Highest;
