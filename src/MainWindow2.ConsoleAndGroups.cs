@@ -303,7 +303,7 @@ public partial class MainWindow2 : Window
             SetDataContext(HexPacketList, null);
             SetDataContext(RecvHexView, null);
             SetDataContext(FilterListView, null);
-            ClearChildren(GetChildren(BasicPanel));
+            ClearChildren(GetChildren(InitPanel));
             SetDataContext(CycleSendView, null);
             ClearChildren(GetChildren(CyclePanel));
             return;

@@ -22,14 +22,14 @@ public partial class MainWindow2 : Window
         bool hasControl;
         if (panelType == ControlPannel.Basic)
         {
-            panel = PacketTagWrap;
+            panel = BasicPanel;
             // The Basic panel edits only the single session packet. It is wrapped in a new
             // collection so the loop below treats all three panel types the same way.
             sendList = new ObservableCollection<PacketSendL1> { Session.packet };
         }
         else if (panelType == ControlPannel.Init)
         {
-            panel = BasicPanel;
+            panel = InitPanel;
             // The Init and Cycle lists come from the currently selected group. GroupSelectIndex
             // must be a valid index into PacketGroups.
             sendList = PacketGroups[Session.GroupSelectIndex].InitSendList;
