@@ -300,9 +300,9 @@ public partial class MainWindow2 : Window
         if (index == -1)
         {
             SetIsEnabled(PacketTabs, false);
-            SetDataContext(HexPacketList, null);
+            SetDataContext(InitSendView, null);
             SetDataContext(RecvHexView, null);
-            SetDataContext(FilterListView, null);
+            SetDataContext(RecvTxtView, null);
             ClearChildren(GetChildren(InitPanel));
             SetDataContext(CycleSendView, null);
             ClearChildren(GetChildren(CyclePanel));
@@ -310,9 +310,9 @@ public partial class MainWindow2 : Window
         }
         SetIsEnabled(PacketTabs, true);
         SetDataContext(CycleSendView, PacketGroups[index].CycleSendList);
-        SetDataContext(HexPacketList, PacketGroups[index].InitSendList);
+        SetDataContext(InitSendView, PacketGroups[index].InitSendList);
         SetDataContext(RecvHexView, PacketGroups[index].RecvHexList);
-        SetDataContext(FilterListView, PacketGroups[index].RecvTxtList);
+        SetDataContext(RecvTxtView, PacketGroups[index].RecvTxtList);
         foreach (PacketRecvL1 packet in PacketGroups[index].RecvHexList)
         {
             foreach (RecvHexFieldContentL2 field in packet.hexFieldContent)

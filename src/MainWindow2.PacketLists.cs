@@ -24,9 +24,9 @@ public partial class MainWindow2 : Window
         PacketGroups[Session.GroupSelectIndex].InitSendList.Add(itemPacketSend);
         // The view is refreshed before the new item is selected and scrolled to, so that the grid
         // already contains it.
-        RefreshView(HexPacketList.Items);
-        HexPacketList.SelectedItem = itemPacketSend;
-        HexPacketList.ScrollIntoView(itemPacketSend);
+        RefreshView(InitSendView.Items);
+        InitSendView.SelectedItem = itemPacketSend;
+        InitSendView.ScrollIntoView(itemPacketSend);
     }
 
     /// <summary>
@@ -35,7 +35,7 @@ public partial class MainWindow2 : Window
     /// </summary>
     private void DuplicateInitSend(object sender, RoutedEventArgs e)
     {
-        int InitPacketSendListSelectedIndex = HexPacketList.SelectedIndex;
+        int InitPacketSendListSelectedIndex = InitSendView.SelectedIndex;
         if (InitPacketSendListSelectedIndex == -1)
         {
             AppendLog("错误，请选择一个一个项目复制!");
@@ -48,9 +48,9 @@ public partial class MainWindow2 : Window
         PacketSendL1 itemPacketSend = JsonConvert.DeserializeObject<PacketSendL1>(SerializeToJson(PacketGroups[Session.GroupSelectIndex].InitSendList[InitPacketSendListSelectedIndex]));
         // The copy is appended at the end of the list, not inserted after the source row.
         PacketGroups[Session.GroupSelectIndex].InitSendList.Add(itemPacketSend);
-        RefreshView(HexPacketList.Items);
-        HexPacketList.SelectedItem = itemPacketSend;
-        HexPacketList.ScrollIntoView(itemPacketSend);
+        RefreshView(InitSendView.Items);
+        InitSendView.SelectedItem = itemPacketSend;
+        InitSendView.ScrollIntoView(itemPacketSend);
     }
 
     /// <summary>
@@ -59,8 +59,8 @@ public partial class MainWindow2 : Window
     /// </summary>
     private void RemoveInitSend(object sender, RoutedEventArgs e)
     {
-        int InitPacketSendListSelectedIndex = HexPacketList.SelectedIndex;
-        if (HexPacketList.SelectedIndex == -1)
+        int InitPacketSendListSelectedIndex = InitSendView.SelectedIndex;
+        if (InitSendView.SelectedIndex == -1)
         {
             AppendLog("错误，请选择一个一个项目！");
             return;
@@ -77,9 +77,9 @@ public partial class MainWindow2 : Window
         // becomes 4, so row 3 is selected. If the list is now empty, the earlier return leaves
         // nothing selected.
         if (InitPacketSendListSelectedIndex >= PacketGroups[Session.GroupSelectIndex].InitSendList.Count)
-            HexPacketList.SelectedIndex = PacketGroups[Session.GroupSelectIndex].InitSendList.Count - 1;
+            InitSendView.SelectedIndex = PacketGroups[Session.GroupSelectIndex].InitSendList.Count - 1;
         else
-            HexPacketList.SelectedIndex = InitPacketSendListSelectedIndex;
+            InitSendView.SelectedIndex = InitPacketSendListSelectedIndex;
     }
 
 
@@ -89,27 +89,27 @@ public partial class MainWindow2 : Window
     /// </summary>
     private void MoveInitSendUp(object sender, RoutedEventArgs e)
     {
-        if (HexPacketList.SelectedIndex == -1)
+        if (InitSendView.SelectedIndex == -1)
         {
             AppendLog("错误，请选择一个一个项目！");
             return;
         }
 
-        if (HexPacketList.SelectedIndex == 0)
+        if (InitSendView.SelectedIndex == 0)
         {
             AppendLog("错误，已经是第一个项目！");
             return;
         }
 
-        int InitPacketSendListSelectedIndex = HexPacketList.SelectedIndex;
+        int InitPacketSendListSelectedIndex = InitSendView.SelectedIndex;
         // The item is read before Move so it can be reselected by reference, because the old index
         // no longer points to it afterwards.
         PacketSendL1 itemPacketSend = PacketGroups[Session.GroupSelectIndex].InitSendList[InitPacketSendListSelectedIndex];
         // Move on the bound collection reorders the rows without rebuilding the list, so the grid
         // updates in place. The guards above ensure the index is at least 1.
         PacketGroups[Session.GroupSelectIndex].InitSendList.Move(InitPacketSendListSelectedIndex, InitPacketSendListSelectedIndex - 1);
-        HexPacketList.SelectedItem = itemPacketSend;
-        HexPacketList.ScrollIntoView(itemPacketSend);
+        InitSendView.SelectedItem = itemPacketSend;
+        InitSendView.ScrollIntoView(itemPacketSend);
     }
 
     /// <summary>
@@ -118,7 +118,7 @@ public partial class MainWindow2 : Window
     /// </summary>
     private void MoveInitSendDown(object sender, RoutedEventArgs e)
     {
-        if (HexPacketList.SelectedIndex == -1)
+        if (InitSendView.SelectedIndex == -1)
         {
             AppendLog("错误，请选择一个一个项目！");
             return;
@@ -126,18 +126,18 @@ public partial class MainWindow2 : Window
 
         // The bound on the last row comes from the grid's Items count. This assumes the grid shows
         // exactly the InitSendList of the selected group.
-        if (HexPacketList.SelectedIndex == HexPacketList.Items.Count - 1)
+        if (InitSendView.SelectedIndex == InitSendView.Items.Count - 1)
         {
             AppendLog("错误，已经是最后一个项目！");
             return;
         }
 
-        int InitPacketSendListSelectedIndex = HexPacketList.SelectedIndex;
+        int InitPacketSendListSelectedIndex = InitSendView.SelectedIndex;
         PacketSendL1 itemPacketSend = PacketGroups[Session.GroupSelectIndex].InitSendList[InitPacketSendListSelectedIndex];
         // The guards above ensure the target index index+1 is still inside the list.
         PacketGroups[Session.GroupSelectIndex].InitSendList.Move(InitPacketSendListSelectedIndex, InitPacketSendListSelectedIndex + 1);
-        HexPacketList.SelectedItem = itemPacketSend;
-        HexPacketList.ScrollIntoView(itemPacketSend);
+        InitSendView.SelectedItem = itemPacketSend;
+        InitSendView.ScrollIntoView(itemPacketSend);
     }
 
     /// <summary>
@@ -376,9 +376,9 @@ public partial class MainWindow2 : Window
         };
 
         PacketGroups[Session.GroupSelectIndex].RecvTxtList.Add(itemPacketRecv);
-        RefreshView(FilterListView.Items);
-        FilterListView.SelectedItem = itemPacketRecv;
-        FilterListView.ScrollIntoView(itemPacketRecv);
+        RefreshView(RecvTxtView.Items);
+        RecvTxtView.SelectedItem = itemPacketRecv;
+        RecvTxtView.ScrollIntoView(itemPacketRecv);
     }
 
     /// <summary>
@@ -387,7 +387,7 @@ public partial class MainWindow2 : Window
     /// </summary>
     private void DuplicateRecvTxt(object sender, RoutedEventArgs e)
     {
-        int RecvTxtListSelectedIndex = FilterListView.SelectedIndex;
+        int RecvTxtListSelectedIndex = RecvTxtView.SelectedIndex;
         if (RecvTxtListSelectedIndex == -1)
         {
             AppendLog("错误，请选择一个一个项目复制!");
@@ -400,9 +400,9 @@ public partial class MainWindow2 : Window
             JsonConvert.DeserializeObject<PacketRecvTxtL1>(
                 SerializeToJson(PacketGroups[Session.GroupSelectIndex].RecvTxtList[RecvTxtListSelectedIndex]));
         PacketGroups[Session.GroupSelectIndex].RecvTxtList.Add(itemPacketRecv);
-        RefreshView(FilterListView.Items);
-        FilterListView.SelectedItem = itemPacketRecv;
-        FilterListView.ScrollIntoView(itemPacketRecv);
+        RefreshView(RecvTxtView.Items);
+        RecvTxtView.SelectedItem = itemPacketRecv;
+        RecvTxtView.ScrollIntoView(itemPacketRecv);
     }
 
     /// <summary>
@@ -411,8 +411,8 @@ public partial class MainWindow2 : Window
     /// </summary>
     private void RemoveRecvTxt(object sender, RoutedEventArgs e)
     {
-        int RecvTxtListSelectedIndex = FilterListView.SelectedIndex;
-        if (FilterListView.SelectedIndex == -1)
+        int RecvTxtListSelectedIndex = RecvTxtView.SelectedIndex;
+        if (RecvTxtView.SelectedIndex == -1)
         {
             AppendLog("错误，请选择一个一个项目！");
             return;
@@ -425,54 +425,54 @@ public partial class MainWindow2 : Window
             return;
 
         if (RecvTxtListSelectedIndex >= PacketGroups[Session.GroupSelectIndex].RecvTxtList.Count)
-            FilterListView.SelectedIndex = PacketGroups[Session.GroupSelectIndex].RecvTxtList.Count - 1;
+            RecvTxtView.SelectedIndex = PacketGroups[Session.GroupSelectIndex].RecvTxtList.Count - 1;
         else
-            FilterListView.SelectedIndex = RecvTxtListSelectedIndex;
+            RecvTxtView.SelectedIndex = RecvTxtListSelectedIndex;
     }
 
 
     private void MoveRecvTxtUp(object sender, RoutedEventArgs e)
     {
-        if (FilterListView.SelectedIndex == -1)
+        if (RecvTxtView.SelectedIndex == -1)
         {
             AppendLog("错误，请选择一个一个项目！");
             return;
         }
 
-        if (FilterListView.SelectedIndex == 0)
+        if (RecvTxtView.SelectedIndex == 0)
         {
             AppendLog("错误，已经是第一个项目！");
             return;
         }
 
-        int RecvTxtListSelectedIndex = FilterListView.SelectedIndex;
+        int RecvTxtListSelectedIndex = RecvTxtView.SelectedIndex;
         // The item is read before Move so the selection can follow it to its new position.
         PacketRecvTxtL1 itemPacketRecv = PacketGroups[Session.GroupSelectIndex].RecvTxtList[RecvTxtListSelectedIndex];
         PacketGroups[Session.GroupSelectIndex].RecvTxtList.Move(RecvTxtListSelectedIndex, RecvTxtListSelectedIndex - 1);
-        FilterListView.SelectedItem = itemPacketRecv;
-        FilterListView.ScrollIntoView(itemPacketRecv);
+        RecvTxtView.SelectedItem = itemPacketRecv;
+        RecvTxtView.ScrollIntoView(itemPacketRecv);
     }
 
     private void MoveRecvTxtDown(object sender, RoutedEventArgs e)
     {
-        if (FilterListView.SelectedIndex == -1)
+        if (RecvTxtView.SelectedIndex == -1)
         {
             AppendLog("错误，请选择一个一个项目！");
             return;
         }
 
-        if (FilterListView.SelectedIndex == FilterListView.Items.Count - 1)
+        if (RecvTxtView.SelectedIndex == RecvTxtView.Items.Count - 1)
         {
             AppendLog("错误，已经是最后一个项目！");
             return;
         }
 
-        int RecvTxtListSelectedIndex = FilterListView.SelectedIndex;
+        int RecvTxtListSelectedIndex = RecvTxtView.SelectedIndex;
         // The item is read before Move so the selection can follow it to its new position.
         PacketRecvTxtL1 itemPacketRecv = PacketGroups[Session.GroupSelectIndex].RecvTxtList[RecvTxtListSelectedIndex];
         PacketGroups[Session.GroupSelectIndex].RecvTxtList.Move(RecvTxtListSelectedIndex, RecvTxtListSelectedIndex + 1);
-        FilterListView.SelectedItem = itemPacketRecv;
-        FilterListView.ScrollIntoView(itemPacketRecv);
+        RecvTxtView.SelectedItem = itemPacketRecv;
+        RecvTxtView.ScrollIntoView(itemPacketRecv);
     }
 
     /// <summary>

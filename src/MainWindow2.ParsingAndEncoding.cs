@@ -361,7 +361,7 @@ public partial class MainWindow2 : System.Windows.Window, System.Windows.Markup.
 	private void BindHexItemLoop(object b, System.Windows.RoutedEventArgs e)
 	{
 		publicType.PacketSendL1 packetSendL = (publicType.PacketSendL1)GetDataContext(b as System.Windows.Controls.CheckBox);
-		System.Windows.Controls.TextBox textBox = ImageTreeFinder.FindNamedElement<System.Windows.Controls.TextBox>((System.Windows.Controls.ListViewItem)GetContainerFromItem(GetItemContainerGenerator(this.HexPacketList), packetSendL), Module.dl<string>(-1034301720));
+		System.Windows.Controls.TextBox textBox = ImageTreeFinder.FindNamedElement<System.Windows.Controls.TextBox>((System.Windows.Controls.ListViewItem)GetContainerFromItem(GetItemContainerGenerator(this.InitSendView), packetSendL), Module.dl<string>(-1034301720));
 		this.BindPacketSend(textBox, packetSendL);
 	}
 
@@ -369,7 +369,7 @@ public partial class MainWindow2 : System.Windows.Window, System.Windows.Markup.
 	private void BindHexItem(object b, System.Windows.RoutedEventArgs e)
 	{
 		publicType.PacketSendL1 packetSendL = (publicType.PacketSendL1)GetDataContext(b as System.Windows.Controls.CheckBox);
-		System.Windows.Controls.TextBox textBox = ImageTreeFinder.FindNamedElement<System.Windows.Controls.TextBox>((System.Windows.Controls.ListViewItem)GetContainerFromItem(GetItemContainerGenerator(this.HexPacketList), packetSendL), Module.dl<string>(-1034301720));
+		System.Windows.Controls.TextBox textBox = ImageTreeFinder.FindNamedElement<System.Windows.Controls.TextBox>((System.Windows.Controls.ListViewItem)GetContainerFromItem(GetItemContainerGenerator(this.InitSendView), packetSendL), Module.dl<string>(-1034301720));
 		this.BindPacketSend(textBox, packetSendL);
 	}
 
