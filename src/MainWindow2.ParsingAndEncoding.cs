@@ -337,7 +337,7 @@ public partial class MainWindow2 : System.Windows.Window, System.Windows.Markup.
 	/// current HexMode; the cast throws if the row's DataContext is not a PacketSendL1.
 	/// </summary>
 	[method: System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-	private void BindTxtItem(object b, System.Windows.RoutedEventArgs e)
+	private void OnCycleRowHexChecked(object b, System.Windows.RoutedEventArgs e)
 	{
 		publicType.PacketSendL1 packetSendL = (publicType.PacketSendL1)GetDataContext(b as System.Windows.Controls.CheckBox);
 		// The container is null while the row is virtualized or not yet generated, and the lookup
@@ -347,7 +347,7 @@ public partial class MainWindow2 : System.Windows.Window, System.Windows.Markup.
 	}
 
 	[method: System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-	private void RebindTxtItem(object b, System.Windows.RoutedEventArgs e)
+	private void OnCycleRowHexUnchecked(object b, System.Windows.RoutedEventArgs e)
 	{
 		publicType.PacketSendL1 packetSendL = (publicType.PacketSendL1)GetDataContext(b as System.Windows.Controls.CheckBox);
 		System.Windows.Controls.TextBox textBox = ImageTreeFinder.FindNamedElement<System.Windows.Controls.TextBox>((System.Windows.Controls.ListViewItem)GetContainerFromItem(GetItemContainerGenerator(this.CycleSendView), packetSendL), Module.dp<string>(1638145547));
@@ -355,10 +355,10 @@ public partial class MainWindow2 : System.Windows.Window, System.Windows.Markup.
 	}
 
 	/// <summary>
-	/// Same rebinding as BindHexItem, for the hex packet list.
+	/// Same rebinding as OnCycleRowHexChecked, for the init list.
 	/// </summary>
 	[method: System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-	private void BindHexItemLoop(object b, System.Windows.RoutedEventArgs e)
+	private void OnInitRowHexChecked(object b, System.Windows.RoutedEventArgs e)
 	{
 		publicType.PacketSendL1 packetSendL = (publicType.PacketSendL1)GetDataContext(b as System.Windows.Controls.CheckBox);
 		System.Windows.Controls.TextBox textBox = ImageTreeFinder.FindNamedElement<System.Windows.Controls.TextBox>((System.Windows.Controls.ListViewItem)GetContainerFromItem(GetItemContainerGenerator(this.InitSendView), packetSendL), Module.dl<string>(-1034301720));
@@ -366,7 +366,7 @@ public partial class MainWindow2 : System.Windows.Window, System.Windows.Markup.
 	}
 
 	[method: System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-	private void BindHexItem(object b, System.Windows.RoutedEventArgs e)
+	private void OnInitRowHexUnchecked(object b, System.Windows.RoutedEventArgs e)
 	{
 		publicType.PacketSendL1 packetSendL = (publicType.PacketSendL1)GetDataContext(b as System.Windows.Controls.CheckBox);
 		System.Windows.Controls.TextBox textBox = ImageTreeFinder.FindNamedElement<System.Windows.Controls.TextBox>((System.Windows.Controls.ListViewItem)GetContainerFromItem(GetItemContainerGenerator(this.InitSendView), packetSendL), Module.dl<string>(-1034301720));
@@ -383,7 +383,7 @@ public partial class MainWindow2 : System.Windows.Window, System.Windows.Markup.
 		this.BindPacketSend(this.FilterTextBox, this.Session.packet);
 	}
 
-	private void OnPacketTextChanged(object b, System.Windows.RoutedEventArgs e)
+	private void OnPacketTextBoxLoaded(object b, System.Windows.RoutedEventArgs e)
 	{
 		System.Windows.Controls.TextBox textBox = b as System.Windows.Controls.TextBox;
 		publicType.PacketSendL1 packetSendL = (publicType.PacketSendL1)GetDataContext(textBox);
