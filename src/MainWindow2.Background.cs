@@ -83,7 +83,7 @@ public partial class MainWindow2 : Window
                     CloseConsole();
                 }
             }
-            Dispatcher.Invoke(new Action(OnPortSelected));
+            Dispatcher.Invoke(new Action(RefreshPortItems));
             return;
         }
 
@@ -120,7 +120,7 @@ public partial class MainWindow2 : Window
             }
         }
 
-        Dispatcher.Invoke(new Action(OnPortSelected));
+        Dispatcher.Invoke(new Action(RefreshPortItems));
     }
 
     /// <summary>
@@ -334,8 +334,8 @@ public partial class MainWindow2 : Window
         GroupBox.DataContext = Session;
         OnGroupSelectionChanged(null, null);
         GroupBox.ItemsSource = PacketGroups;
-        StartReceiveThread();
-        new Thread(new ThreadStart(TryRefresh)).Start();
+        StartPortListLoad();
+        new Thread(new ThreadStart(TryCheckSoftUpdate)).Start();
     }
 
     /// <summary>

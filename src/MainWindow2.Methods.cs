@@ -119,10 +119,10 @@ public partial class MainWindow2 : Window
     }
 
     /// <summary>
-    /// Holds portListLock so this refresh cannot overlap with RunCycle or ParseItems, which take
-    /// the same lock.
+    /// Holds portListLock so this refresh cannot overlap with RebuildPortListLocked or
+    /// LoadPortList, which take the same lock.
     /// </summary>
-    private void CloseSession()
+    private void RefreshDevicesLocked()
     {
         object value = portListLock;
         bool lockTaken = false;
@@ -139,10 +139,10 @@ public partial class MainWindow2 : Window
     }
 
     /// <summary>
-    /// Takes the same portListLock lock as CloseSession and ParseItems, so the port list is never
-    /// rebuilt while another of them runs.
+    /// Takes the same portListLock as RefreshDevicesLocked and LoadPortList, so the port list is
+    /// never rebuilt while another of them runs.
     /// </summary>
-    private void RunCycle()
+    private void RebuildPortListLocked()
     {
         object value = portListLock;
         bool lockTaken = false;
@@ -164,7 +164,7 @@ public partial class MainWindow2 : Window
     /// the lock in the finally block.
     /// </summary>
     [MethodImpl(MethodImplOptions.NoInlining)]
-    private void ParseItems()
+    private void LoadPortList()
     {
         object value = portListLock;
         bool lockTaken = false;
@@ -268,7 +268,7 @@ public partial class MainWindow2 : Window
         Session.OpenStatus = false;
     }
 
-    private void OnPortSelected()
+    private void RefreshPortItems()
     {
         RefreshView(GetItems(PortComboBox));
     }
@@ -276,7 +276,7 @@ public partial class MainWindow2 : Window
     /// <summary>
     /// Any failure from CheckSoftUpdate is ignored, so a failed check never interrupts the caller.
     /// </summary>
-    private void TryRefresh()
+    private void TryCheckSoftUpdate()
     {
         try
         {

@@ -235,7 +235,7 @@ public partial class MainWindow2 : Window
     /// </summary>
     private void OnDeviceArrived(object b, EventArrivedEventArgs e)
     {
-        Thread thread = new Thread(new ThreadStart(CloseSession));
+        Thread thread = new Thread(new ThreadStart(RefreshDevicesLocked));
         thread.Priority = ThreadPriority.Highest;
         thread.Start();
     }
@@ -301,7 +301,7 @@ public partial class MainWindow2 : Window
 
     /// <summary>
     /// 537 is WM_DEVICECHANGE, 32768 is DBT_DEVICEARRIVAL and 3 is DBT_DEVTYP_PORT. Only port
-    /// arrivals trigger RunCycle; removals and other device types are ignored.
+    /// arrivals trigger RebuildPortListLocked; removals and other device types are ignored.
     /// </summary>
     protected IntPtr WindowProc(IntPtr hwnd, int msg, IntPtr wParam, IntPtr lParam, ref bool handled)
     {
@@ -314,7 +314,7 @@ public partial class MainWindow2 : Window
             && wParam.ToInt32() == deviceArrival
             && ((DeviceBroadcastHeader)Marshal.PtrToStructure(lParam, typeof(DeviceBroadcastHeader))).DeviceType == deviceTypePort)
         {
-            Thread thread = new Thread(new ThreadStart(RunCycle));
+            Thread thread = new Thread(new ThreadStart(RebuildPortListLocked));
             thread.Priority = ThreadPriority.Highest;
             thread.Start();
         }
@@ -323,9 +323,9 @@ public partial class MainWindow2 : Window
         return IntPtr.Zero;
     }
 
-    private void StartReceiveThread()
+    private void StartPortListLoad()
     {
-        new Thread(new ThreadStart(ParseItems)).Start();
+        new Thread(new ThreadStart(LoadPortList)).Start();
     }
 
     /// <summary>
