@@ -222,7 +222,7 @@ public partial class MainWindow2
         public uint Reserved;
     }
 
-    private struct PendingCommand
+    private struct ReceivedChunk
     {
         public double Timestamp;
 

@@ -351,12 +351,12 @@ public partial class MainWindow2 : Window
 		}
 		if (received && array != null)
 		{
-			PendingCommand item = default(PendingCommand);
+			ReceivedChunk item = default(ReceivedChunk);
 			item.Bytes = array;
 			item.Timestamp = elapsedMilliseconds;
-			lock (this.commandQueue)
+			lock (this.receiveQueue)
 			{
-				this.commandQueue.Enqueue(item);
+				this.receiveQueue.Enqueue(item);
 			}
 			lock (this.HexRecvBuffer)
 			{
@@ -417,14 +417,14 @@ public partial class MainWindow2 : Window
 			this.dataAvailable.Reset();
 			// Count is read outside the lock; only this loop dequeues, so a nonzero count cannot
 			// drop to zero before the Dequeue below.
-			while (this.commandQueue.Count != 0)
+			while (this.receiveQueue.Count != 0)
 			{
-				PendingCommand command;
-				lock (this.commandQueue)
+				ReceivedChunk chunk;
+				lock (this.receiveQueue)
 				{
-					command = this.commandQueue.Dequeue();
+					chunk = this.receiveQueue.Dequeue();
 				}
-				if (command.Bytes == null)
+				if (chunk.Bytes == null)
 				{
 					continue;
 				}
@@ -435,17 +435,17 @@ public partial class MainWindow2 : Window
 						// Passes true for the last argument when the gap since the previous chunk
 						// exceeded the previous chunk's transmit time, so this chunk arrived after
 						// an idle line.
-						this.SendBytes(command.Bytes, true, command.Timestamp > this.elapsedSeconds);
+						this.SendBytes(chunk.Bytes, true, chunk.Timestamp > this.lastChunkTransmitMs);
 					}
 				}
 				else
 				{
-					WriteConsole(TextUtil.DecodeText(command.Bytes));
+					WriteConsole(TextUtil.DecodeText(chunk.Bytes));
 				}
 				// Estimated transmit time of this chunk in ms, assuming about 10 bits on the wire
 				// per byte: 100 bytes at 9600 baud gives 1000*100/960, about 104 ms. The next
 				// chunk compares its receive gap against this value.
-				this.elapsedSeconds = (double)(1000 * command.Bytes.Length) / (double)(this.Port.BaudRate / 10);
+				this.lastChunkTransmitMs = (double)(1000 * chunk.Bytes.Length) / (double)(this.Port.BaudRate / 10);
 			}
 		}
 	}

@@ -38,7 +38,7 @@ public partial class MainWindow2 : Window
     private volatile bool IsPortClosing;
     private const int RefreshIntervalMs = 1000;
     private Timer drainTimer;
-    private double elapsedSeconds;
+    private double lastChunkTransmitMs;
     private const int InvalidHandle = -1;
     private const int StdOutputHandle = -11;
     private const uint VirtualTerminalMode = 4u;
@@ -64,7 +64,7 @@ public partial class MainWindow2 : Window
     private Stopwatch receiveWatch = new Stopwatch();
     private object txLock = new object();
     private object rxLock = new object();
-    private Queue<PendingCommand> commandQueue = new Queue<PendingCommand>();
+    private Queue<ReceivedChunk> receiveQueue = new Queue<ReceivedChunk>();
     private EventWaitHandle dataAvailable = new EventWaitHandle(false, EventResetMode.ManualReset);
     private object editorLock = new object();
     private List<publicType.PacketRecvL1Wrapper> HexRecvBuffer = new List<publicType.PacketRecvL1Wrapper>();
