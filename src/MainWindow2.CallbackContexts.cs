@@ -217,7 +217,7 @@ public partial class MainWindow2 : Window
                         string link = "";
                         if (i < links.Length)
                             link = links[i];
-                        Owner.LogView.AddImage(url, link);
+                        Owner.AdSlideshow.AddImage(url, link);
                         shown = true;
                     }
                     catch (Exception)
@@ -228,10 +228,10 @@ public partial class MainWindow2 : Window
 
             // The size is applied only if at least one image was passed to AddImage without
             // throwing and HasImages returns true.
-            if (shown && Owner.LogView.HasImages())
+            if (shown && Owner.AdSlideshow.HasImages())
             {
-                Owner.LogView.Height = Info.adheight;
-                Owner.LogView.Width = Info.adwidth;
+                Owner.AdSlideshow.Height = Info.adheight;
+                Owner.AdSlideshow.Width = Info.adwidth;
             }
         }
     }
@@ -293,8 +293,8 @@ public partial class MainWindow2 : Window
 
         internal void Send()
         {
-            if (Owner.PacketEditor != null)
-                Owner.PacketEditor.AnimateLabelText(Target, 2000u, 2u, 0u, false, "");
+            if (Owner.StatusLabel != null)
+                Owner.StatusLabel.AnimateLabelText(Target, 2000u, 2u, 0u, false, "");
         }
     }
 

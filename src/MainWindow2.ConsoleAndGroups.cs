@@ -140,8 +140,8 @@ public partial class MainWindow2 : Window
 
     private void RefreshTextBinding(object sender, RoutedEventArgs e)
     {
-        ClearTextBox(FilterTextBox);
-        UpdateBindingSource(GetBindingExpression(FilterTextBox, TextBox.TextProperty));
+        ClearTextBox(SendTextBox);
+        UpdateBindingSource(GetBindingExpression(SendTextBox, TextBox.TextProperty));
     }
 
     private void ResetAllCounters(object sender, RoutedEventArgs e)

@@ -375,12 +375,12 @@ public partial class MainWindow2 : System.Windows.Window, System.Windows.Markup.
 
 	private void RefreshPacketText(object b, System.Windows.RoutedEventArgs e)
 	{
-		this.BindPacketSend(this.FilterTextBox, this.Session.packet);
+		this.BindPacketSend(this.SendTextBox, this.Session.packet);
 	}
 
 	private void RefreshPacketTextAlt(object b, System.Windows.RoutedEventArgs e)
 	{
-		this.BindPacketSend(this.FilterTextBox, this.Session.packet);
+		this.BindPacketSend(this.SendTextBox, this.Session.packet);
 	}
 
 	private void OnPacketTextBoxLoaded(object b, System.Windows.RoutedEventArgs e)
