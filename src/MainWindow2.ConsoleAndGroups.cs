@@ -138,7 +138,7 @@ public partial class MainWindow2 : Window
         InvokeOnDispatcher(GetDispatcher(this), context.Apply);
     }
 
-    private void RefreshTextBinding(object sender, RoutedEventArgs e)
+    private void ClearSendText(object sender, RoutedEventArgs e)
     {
         ClearTextBox(SendTextBox);
         UpdateBindingSource(GetBindingExpression(SendTextBox, TextBox.TextProperty));
@@ -252,7 +252,7 @@ public partial class MainWindow2 : Window
         Session.GroupSelectIndex = GetItemCount(GetItems(GroupBox)) - 1;
     }
 
-    private void OpenGroupEditor(object sender, RoutedEventArgs e)
+    private void ExportGroups(object sender, RoutedEventArgs e)
     {
         ExportSelectionWindow exportWindow = new ExportSelectionWindow(PacketGroups);
         TextUtil.SetOwner(exportWindow, this);
