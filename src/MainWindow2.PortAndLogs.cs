@@ -13,8 +13,7 @@ public partial class MainWindow2 : Window
         SaveFileDialog dialog = new SaveFileDialog();
         dialog.FileName = "기록파일";
         dialog.Filter = "Text (*.txt)|*.txt";
-		bool? flag = dialog.ShowDialog();
-		if (flag == true)
+		if (dialog.ShowDialog() == true)
 		{
 			try
 			{
@@ -57,8 +56,7 @@ public partial class MainWindow2 : Window
 		this.FlushTextLog(null);
 		lock (this.textLogLock)
 		{
-			bool flag = this.logWriter != null;
-			if (flag)
+			if (this.logWriter != null)
 			{
 				this.logWriter.Close();
 				this.logWriter = null;
@@ -72,19 +70,16 @@ public partial class MainWindow2 : Window
 		{
 			// The writer is checked under the lock that its close takes, and the shared log text
 			// is written and cleared under it, so no text is written twice or dropped.
-			bool flag = this.logWriter != null;
-			if (flag)
+			if (this.logWriter != null)
 			{
-				bool flag3 = this.logText.Length != 0;
-				if (flag3)
+				if (this.logText.Length != 0)
 				{
 					this.logWriter.Write(this.logText.ToString());
 					this.logText.Clear();
 				}
 			}
 		}
-		bool rtlogSave = this.Session.RTLogSave;
-		if (rtlogSave)
+		if (this.Session.RTLogSave)
 		{
 			this.textLogTimer.Change(5000, 0);
 		}
@@ -93,8 +88,7 @@ public partial class MainWindow2 : Window
 	private void ToggleBinLog(object sender, RoutedEventArgs e)
 	{
 		this.Session.RTLogBinSave = !this.Session.RTLogBinSave;
-		bool rtlogBinSave = this.Session.RTLogBinSave;
-		if (rtlogBinSave)
+		if (this.Session.RTLogBinSave)
 		{
 			DateTime now = DateTime.Now;
 			string text = now.ToString("yyMMdd_HHmmss");
@@ -116,8 +110,7 @@ public partial class MainWindow2 : Window
 			this.FlushBinLog(null);
 			lock (this.binLogLock)
 			{
-				bool flag = this.binLogWriter != null;
-				if (flag)
+				if (this.binLogWriter != null)
 				{
 					this.binLogWriter.Close();
 					this.binLogWriter = null;
@@ -131,11 +124,9 @@ public partial class MainWindow2 : Window
 		lock (this.binLogLock)
 		{
 			// Checked and flushed under the lock that its close takes.
-			bool flag = this.binLogWriter != null;
-			if (flag)
+			if (this.binLogWriter != null)
 			{
-				bool flag3 = this.binLogBuffer.Count != 0;
-				if (flag3)
+				if (this.binLogBuffer.Count != 0)
 				{
 					this.binLogWriter.Write(this.binLogBuffer.ToArray());
 					this.binLogBuffer.Clear();
@@ -144,8 +135,7 @@ public partial class MainWindow2 : Window
 				this.binLogWriter.Flush();
 			}
 		}
-		bool rtlogBinSave = this.Session.RTLogBinSave;
-		if (rtlogBinSave)
+		if (this.Session.RTLogBinSave)
 		{
 			this.binLogTimer.Change(5000, 0);
 		}
@@ -155,34 +145,28 @@ public partial class MainWindow2 : Window
 	{
 		MessageDialog messageOkWindow = new MessageDialog(title, msg, true);
 		messageOkWindow.Owner = this;
-		bool? flag = messageOkWindow.ShowDialog();
 		// True only when the dialog returned true; null or false both give false.
-		bool flag2 = flag.GetValueOrDefault() == true & flag != null;
-		return flag2;
+		return messageOkWindow.ShowDialog() == true;
 	}
 
 	private void ShowPortSettings(object sender, RoutedEventArgs e)
 	{
 		SerialPortSettingsWindow serialPortSettingsWindow = new SerialPortSettingsWindow(this.Session);
 		serialPortSettingsWindow.Owner = this;
-		bool? flag = serialPortSettingsWindow.ShowDialog();
-		bool flag2 = flag.GetValueOrDefault() == true & flag != null && this.Session.OpenStatus;
-		if (flag2)
+		if (serialPortSettingsWindow.ShowDialog() == true && this.Session.OpenStatus)
 		{
 			try
 			{
 				this.Port.DataBits = this.Session.Data;
 				// Values outside 1..3 fall back to StopBits.One; this also stores the corrected
 				// value back into the session.
-				bool flag3 = (int)this.Session.Stop < 1;
-				if (flag3)
+				if ((int)this.Session.Stop < 1)
 				{
 					this.Session.Stop = StopBits.One;
 				}
 				else
 				{
-					bool flag4 = (int)this.Session.Stop > 3;
-					if (flag4)
+					if ((int)this.Session.Stop > 3)
 					{
 						this.Session.Stop = StopBits.One;
 					}
@@ -202,8 +186,7 @@ public partial class MainWindow2 : Window
 
 	private void BaudRateChanged(object sender, SelectionChangedEventArgs e)
 	{
-		bool openStatus = this.Session.OpenStatus;
-		if (openStatus)
+		if (this.Session.OpenStatus)
 		{
 			try
 			{
@@ -223,16 +206,14 @@ public partial class MainWindow2 : Window
 
 	private void OpenPort(object sender, RoutedEventArgs e)
 	{
-		bool flag = this.PortComboBox.SelectedIndex == -1;
-		if (flag)
+		if (this.PortComboBox.SelectedIndex == -1)
 		{
 			this.AppendLog("포트가 선택되지 않았어요.");
 			this.Session.OpenStatus = false;
 		}
 		else
 		{
-			bool flag2 = this.BaudComboBox.SelectedIndex == -1;
-			if (flag2)
+			if (this.BaudComboBox.SelectedIndex == -1)
 			{
 				this.AppendLog("보레이트가 선택되지 않았어요.");
 				this.Session.OpenStatus = false;
@@ -250,15 +231,13 @@ public partial class MainWindow2 : Window
 				}
 				this.Port.BaudRate = int.Parse(this.BaudComboBox.Text);
 				this.Port.DataBits = this.Session.Data;
-				bool flag3 = (int)this.Session.Stop < 1;
-				if (flag3)
+				if ((int)this.Session.Stop < 1)
 				{
 					this.Session.Stop = StopBits.One;
 				}
 				else
 				{
-					bool flag4 = (int)this.Session.Stop > 3;
-					if (flag4)
+					if ((int)this.Session.Stop > 3)
 					{
 						this.Session.Stop = StopBits.One;
 					}
@@ -277,8 +256,7 @@ public partial class MainWindow2 : Window
 				}
 				// Open failures are only logged, so IsOpen decides whether the session stays
 				// marked open.
-				bool flag5 = this.Port.IsOpen;
-				if (flag5)
+				if (this.Port.IsOpen)
 				{
 					this.PortComboBox.IsEnabled = false;
 					if (this.Session.AutoTerminal)
@@ -301,8 +279,7 @@ public partial class MainWindow2 : Window
 
 	private void StartClosingPort(object sender, RoutedEventArgs e)
 	{
-		bool isOpen = this.Port.IsOpen;
-		if (isOpen)
+		if (this.Port.IsOpen)
 		{
             Thread thread = new Thread(new ThreadStart(this.ClosePortWhenIdle));
             thread.Start();
@@ -328,8 +305,7 @@ public partial class MainWindow2 : Window
 		this.receiveWatch.Start();
 		byte[] array = null;
 		bool received;
-		bool flag = !this.Session.isHexReveive;
-		if (flag)
+		if (!this.Session.isHexReveive)
 		{
 			string str2 = this.Port.ReadExisting();
 			array = TextUtil.EncodeText(str2);
