@@ -55,7 +55,7 @@ public partial class InputDialog : Window
         this.Close();
     }
 
-    [MethodImpl(MethodImplOptions.NoInlining)] private void tvfOnPaste(object b, ExecutedRoutedEventArgs e)
+    [MethodImpl(MethodImplOptions.NoInlining)] private void OnExpressionPreviewExecuted(object b, ExecutedRoutedEventArgs e)
     {
         if (e.Command == ApplicationCommands.Paste)
         {
@@ -69,7 +69,7 @@ public partial class InputDialog : Window
         }
     }
 
-    private void tvfOnKeyDown(object b, KeyEventArgs e)
+    private void OnExpressionPreviewKeyDown(object b, KeyEventArgs e)
     {
         if (e.Key == Key.Enter)
         {
