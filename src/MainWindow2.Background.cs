@@ -344,7 +344,7 @@ public partial class MainWindow2 : Window
     /// </summary>
     private void CheckSoftUpdate()
     {
-        RowContext context = new RowContext();
+        UpdateInfoContext context = new UpdateInfoContext();
         context.Owner = this;
         string libHttpStr = HttpHelper.FetchText("https://update.example/softinfo", "");
         HttpSoftInfo httpCom = new HttpSoftInfo();

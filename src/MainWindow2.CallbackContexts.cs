@@ -163,7 +163,7 @@ public partial class MainWindow2 : Window
         }
     }
 
-    private sealed class ReplayItem
+    private sealed class PortInsertContext
     {
         public int TargetIndex;
 
@@ -184,7 +184,7 @@ public partial class MainWindow2 : Window
         }
     }
 
-    private sealed class RowContext
+    private sealed class UpdateInfoContext
     {
         public MainWindow2 Owner;
 

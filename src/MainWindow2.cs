@@ -401,7 +401,7 @@ public partial class MainWindow2 : Window
         context.Names = foundNames.ToArray();
         foreach (string description in newDescriptions)
         {
-            ReplayItem item = new ReplayItem();
+            PortInsertContext item = new PortInsertContext();
             item.Context = context;
             // The new entry goes after the last device with a smaller Num, which keeps Devices in
             // ascending order if it was already sorted. For example, with Nums 1, 3 and 8 and a
