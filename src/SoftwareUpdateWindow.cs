@@ -73,9 +73,7 @@ public partial class SoftwareUpdateWindow : Window
 	/// </summary>
 	private void OnClosing(object sender, System.ComponentModel.CancelEventArgs e)
 	{
-		bool? isChecked = this.NoticeCheckBox.IsChecked;
-		bool? flag = true;
-		if (isChecked.GetValueOrDefault() == flag.GetValueOrDefault() && isChecked != null)
+		if (this.NoticeCheckBox.IsChecked == true)
 		{
 			// Stores the upgrade version itself, so a later, different release will still be
 			// announced.
