@@ -25,15 +25,15 @@ public partial class ChartControl : Control
 				DisposeObject(backBrush);
 			}
 		}
-		if (ShowLegend)
+		if (showLeftHead)
 		{
 			DrawTextAt(b, Module.dp<string>(-1185068672), CreateFont(Module.dl<string>(1165237006), 13f, GraphicsUnit.Pixel), CreateSolidBrush(TextColor), new Point(5, TopMargin - 30));
-			if (IsAscending)
+			if (showScrollBar)
 			{
 				DrawTextAt(b, Module.dp<string>(-1516146882), CreateFont(Module.dm<string>(-159852252), 13f, GraphicsUnit.Pixel), CreateSolidBrush(TextColor), new Point(5, height - BottomMargin + FooterHeight - 11));
 			}
 		}
-		Pen gridPen = CreatePenFromColor(GridColor2);
+		Pen gridPen = CreatePenFromColor(headLineColor);
 		try
 		{
 			DrawLineCoords(b, gridPen, LeftMargin, height - BottomMargin + FooterHeight, width, height - BottomMargin + FooterHeight);
@@ -61,7 +61,7 @@ public partial class ChartControl : Control
 			for (int row = 0; row < Columns.Count; row++)
 			{
 				int rowTop = TopMargin + row * rowHeight + row * 8;
-				if (ShowLegend && ShowMarkers)
+				if (showLeftHead && showYLabels)
 				{
 					ThresholdSettings axis = Columns[row];
 					// The first step brings the label value down to the nearest multiple of Seed,
@@ -107,7 +107,7 @@ public partial class ChartControl : Control
 						// they are not drawn.
 						if (tickY >= 0 && tickY <= 100000)
 						{
-							if (!IsReadOnly)
+							if (!showGrid)
 							{
 								DrawLineCoords(b, barPen, axisX, tickY, axisX - 5, tickY);
 							}
@@ -118,7 +118,7 @@ public partial class ChartControl : Control
 				}
 				if (row < Columns.Count - 1)
 				{
-					SolidBrush separatorBrush = CreateSolidBrush(Color.FromArgb(55, (int)GridColor2.R, (int)GridColor2.G, (int)GridColor2.B));
+					SolidBrush separatorBrush = CreateSolidBrush(Color.FromArgb(55, (int)headLineColor.R, (int)headLineColor.G, (int)headLineColor.B));
 					try
 					{
 						FillRect(b, separatorBrush, new Rectangle(axisX, rowTop + rowHeight, width, 8));
@@ -132,7 +132,7 @@ public partial class ChartControl : Control
 					}
 				}
 			}
-			SolidBrush footerBrush = CreateSolidBrush(Color.FromArgb(55, (int)GridColor2.R, (int)GridColor2.G, (int)GridColor2.B));
+			SolidBrush footerBrush = CreateSolidBrush(Color.FromArgb(55, (int)headLineColor.R, (int)headLineColor.G, (int)headLineColor.B));
 			try
 			{
 				FillRect(b, footerBrush, new Rectangle(axisX, height - BottomMargin, width, FooterHeight));
@@ -146,7 +146,7 @@ public partial class ChartControl : Control
 			}
 			int footerY = height - BottomMargin + FooterHeight;
 			// Footer ticks are drawn only when AxisCount is 1.
-			if (ShowLabels && AxisCount == 1)
+			if (showXLabels && AxisCount == 1)
 			{
 				for (int tick = 0; tick < (int)CeilingValue((double)(width - LeftMargin) / (double)StepWidth); tick++)
 				{

@@ -55,11 +55,11 @@ public partial class ChartControl : Control
          {
             return Module.dl<string>(-110481839);
          }
-         if (!this.hideEmpty)
+         if (!this.isOpen)
          {
             return "";
          }
-         if (this.fixedWidth && this.AnchorValue >= this.MaxCacheSize)
+         if (this.limitCache && this.AnchorValue >= this.MaxCacheSize)
          {
             this.ClearSeriesData();
          }

@@ -81,7 +81,7 @@ public partial class ChartControl : Control
         string v = "";
         if (GripWidth == 1)
         {
-            if (!ShowTotals)
+            if (!useInputAsX)
             {
                 t = ItemIndex.ToString();
             }
@@ -103,7 +103,7 @@ public partial class ChartControl : Control
             // 12 and last is 17.
             int first = span * (ItemIndex / 2);
             int last = first + span - 1;
-            if (!ShowTotals)
+            if (!useInputAsX)
             {
                 t = first.ToString();
                 v = ConcatTwo(Module.dp<string>(38674306), last.ToString());

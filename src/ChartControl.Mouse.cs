@@ -40,9 +40,9 @@ public partial class ChartControl : Control
 		{
 			ScrollTo(AnchorPoint.X);
 		}
-		if ((IsCollapsed || IsVertical) && ActiveColumnIndex >= 0)
+		if ((allowDragX || allowDragY) && ActiveColumnIndex >= 0)
 		{
-			if (IsVertical)
+			if (allowDragY)
 			{
 				if (ActiveColumnIndex < Columns.Count)
 				{
@@ -74,7 +74,7 @@ public partial class ChartControl : Control
 					ActiveColumnIndex = -1;
 				}
 			}
-			if (IsCollapsed && PageCount > 0)
+			if (allowDragX && PageCount > 0)
 			{
 				// Dragging right lowers PendingDelta, which never goes below zero.
 				PendingDelta -= AnchorPoint.X - MouseDownPoint.X;
@@ -88,7 +88,7 @@ public partial class ChartControl : Control
 			// whole drag again.
 			MouseDownPoint = b.Location;
 		}
-		if (HasPendingDrag && AnchorValue != 0)
+		if (showValueOnHover && AnchorValue != 0)
 		{
 			area = new Rectangle(LeftMargin, TopMargin, Width - LeftMargin, Height - TopMargin - BottomMargin);
 			HasContent = area.Contains(AnchorPoint);
@@ -98,7 +98,7 @@ public partial class ChartControl : Control
 		{
 			HasContent = false;
 		}
-		if (IsLocked && AnchorValue != 0 && IsColumnDragging)
+		if (allowCut && AnchorValue != 0 && IsColumnDragging)
 		{
 			area = new Rectangle(LeftMargin, TopMargin, Width - LeftMargin, Height - TopMargin - BottomMargin);
 			if (area.Contains(AnchorPoint))
@@ -168,7 +168,7 @@ public partial class ChartControl : Control
 		if (b.Button == MouseButtons.Right)
 		{
 			area = new Rectangle(LeftMargin, TopMargin, Width - LeftMargin, Height - TopMargin - BottomMargin);
-			if (area.Contains(AnchorPoint) && IsLocked && AnchorValue != 0)
+			if (area.Contains(AnchorPoint) && allowCut && AnchorValue != 0)
 			{
 				IsColumnDragging = true;
 				ArrangeItems(false);
@@ -189,7 +189,7 @@ public partial class ChartControl : Control
 			IsPressed = false;
 			ArrangeItems(false);
 		}
-		else if (b.Button == MouseButtons.Right && IsLocked)
+		else if (b.Button == MouseButtons.Right && allowCut)
 		{
 			lock (DragSource)
 			{

@@ -48,7 +48,7 @@ public partial class ChartControl : Control
 
 		using (Pen clsPen1 = CreatePenFromColor(BarColor))
 		{
-			if (IsReadOnly)
+			if (showGrid)
 			{
 				for (int pos = 0; pos < Columns.Count; pos++)
 				{
@@ -397,7 +397,7 @@ public partial class ChartControl : Control
 			LastPosition = 0;
 			IsResizing = false;
 		}
-		else if (IsLocked && IsColumnDragging)
+		else if (allowCut && IsColumnDragging)
 		{
 			if (endX != startX)
 				using (var brush = CreateSolidBrush(cutBoxColor))

@@ -73,7 +73,7 @@ public partial class ChartControl : Control {
             Rectangle z = new Rectangle(LeftMargin, GetHeight(this) - BottomMargin, GetWidth(this) - LeftMargin, FooterHeight);//z is scroll bar
             // The time scale zooms with Ctrl over the plot area or with no modifier over the
             // scroll bar, but not while a column drag is locked.
-            if (((ctrl && rect.Contains(AnchorPoint)) || z.Contains(AnchorPoint)) && !(IsColumnDragging && IsLocked)) {
+            if (((ctrl && rect.Contains(AnchorPoint)) || z.Contains(AnchorPoint)) && !(IsColumnDragging && allowCut)) {
                 // The control is locked before the drag source, the same order as FormatRows and
                 // the reset methods.
                 lock (this) {

@@ -20,13 +20,13 @@ public partial class ChartControl : Control
 
     public List<ThresholdSettings> Columns;
 
-    private bool hideEmpty;
+    private bool isOpen;
 
     private bool isRealTime;
 
     private bool autoScrollToEnd;
 
-    private bool HasPendingDrag;
+    private bool showValueOnHover;
 
     protected int LastPosition;
 
@@ -36,33 +36,33 @@ public partial class ChartControl : Control
 
     protected bool IsResizing;
 
-    private bool IsLocked;
+    private bool allowCut;
 
     private bool autoFitX;
 
     private bool autoFitY;
 
-    private bool fixedWidth;
+    private bool limitCache;
 
     private int maxCacheSize;
 
-    private bool ShowTotals;
+    private bool useInputAsX;
 
-    private bool isPrimed;
+    private bool showTopHead;
 
-    private bool ShowLegend;
+    private bool showLeftHead;
 
-    private bool isLastColumn;
+    private bool showBottomHead;
 
-    private bool IsAscending;
+    private bool showScrollBar;
 
-    private bool ShowMarkers;
+    private bool showYLabels;
 
-    private bool ShowLabels;
+    private bool showXLabels;
 
-    private bool IsCollapsed;
+    private bool allowDragX;
 
-    private bool IsVertical;
+    private bool allowDragY;
 
     private bool allowZoomX;
 
@@ -80,7 +80,7 @@ public partial class ChartControl : Control
 
     private Color TextColor;
 
-    private Color GridColor2;
+    private Color headLineColor;
 
     private Color BarColor;
 
@@ -98,7 +98,7 @@ public partial class ChartControl : Control
 
     private Color plotForeColor;
 
-    private bool IsReadOnly;
+    private bool showGrid;
 
     private Color gridColor;
 
@@ -356,13 +356,13 @@ public partial class ChartControl : Control
     [Description("是否打开")]
     public bool IsOpen
     {
-        get { return hideEmpty; }
+        get { return isOpen; }
         set
         {
-            hideEmpty = value;
+            isOpen = value;
             // Layout is redone only when the flag is switched on. Switching it off just stores the
             // value.
-            if (hideEmpty)
+            if (isOpen)
             {
                 ArrangeItems(false);
             }
@@ -395,10 +395,10 @@ public partial class ChartControl : Control
     [Description("是否跟随鼠标显示各个通道的值")]
     public bool ShowValueOnHover
     {
-        get { return HasPendingDrag; }
+        get { return showValueOnHover; }
         set
         {
-            HasPendingDrag = value;
+            showValueOnHover = value;
         }
     }
 
@@ -407,13 +407,13 @@ public partial class ChartControl : Control
     [Description("是否允许右键截取曲线")]
     public bool AllowCut
     {
-        get { return IsLocked; }
+        get { return allowCut; }
         set
         {
-            IsLocked = value;
+            allowCut = value;
             // Turning the feature off also cancels any drag or resize in progress and resets both
             // positions to 0. This keeps a half-finished gesture from being resumed later.
-            if (!IsLocked)
+            if (!allowCut)
             {
                 // Both flags are cleared together so that no mouse handler finds only one of them
                 // set.
@@ -454,10 +454,10 @@ public partial class ChartControl : Control
     [Description("是否限制数据缓存")]
     public bool LimitCache
     {
-        get { return fixedWidth; }
+        get { return limitCache; }
         set
         {
-            fixedWidth = value;
+            limitCache = value;
         }
     }
 
@@ -482,10 +482,10 @@ public partial class ChartControl : Control
     [Description("是否使用输入数据作为横坐标")]
     public bool UseInputAsX
     {
-        get { return ShowTotals; }
+        get { return useInputAsX; }
         set
         {
-            ShowTotals = value;
+            useInputAsX = value;
         }
     }
 
@@ -494,10 +494,10 @@ public partial class ChartControl : Control
     [Description("是否显示顶部Head区域")]
     public bool ShowTopHead
     {
-        get { return isPrimed; }
+        get { return showTopHead; }
         set
         {
-            isPrimed = value;
+            showTopHead = value;
             // Each of these visibility switches re-lays out the control straight away, because
             // showing or hiding a region changes the space left for the plot.
             ArrangeItems(false);
@@ -509,10 +509,10 @@ public partial class ChartControl : Control
     [Description("是否显示左边Head区域")]
     public bool ShowLeftHead
     {
-        get { return ShowLegend; }
+        get { return showLeftHead; }
         set
         {
-            ShowLegend = value;
+            showLeftHead = value;
             ArrangeItems(false);
         }
     }
@@ -522,10 +522,10 @@ public partial class ChartControl : Control
     [Description("是否显示底部Head区域")]
     public bool ShowBottomHead
     {
-        get { return isLastColumn; }
+        get { return showBottomHead; }
         set
         {
-            isLastColumn = value;
+            showBottomHead = value;
             ArrangeItems(false);
         }
     }
@@ -535,10 +535,10 @@ public partial class ChartControl : Control
     [Description("是否显示横滚动条区域")]
     public bool ShowScrollBar
     {
-        get { return IsAscending; }
+        get { return showScrollBar; }
         set
         {
-            IsAscending = value;
+            showScrollBar = value;
             ArrangeItems(false);
         }
     }
@@ -548,10 +548,10 @@ public partial class ChartControl : Control
     [Description("是否显示纵坐标数字段")]
     public bool ShowYLabels
     {
-        get { return ShowMarkers; }
+        get { return showYLabels; }
         set
         {
-            ShowMarkers = value;
+            showYLabels = value;
             ArrangeItems(false);
         }
     }
@@ -561,10 +561,10 @@ public partial class ChartControl : Control
     [Description("是否显示横坐标数字段")]
     public bool ShowXLabels
     {
-        get { return ShowLabels; }
+        get { return showXLabels; }
         set
         {
-            ShowLabels = value;
+            showXLabels = value;
             ArrangeItems(false);
         }
     }
@@ -574,8 +574,8 @@ public partial class ChartControl : Control
     [Description("是否允许绘图区横向拖动")]
     public bool AllowDragX
     {
-        get { return IsCollapsed; }
-        set { IsCollapsed = value; }
+        get { return allowDragX; }
+        set { allowDragX = value; }
     }
 
     [Category("Customs")]
@@ -583,8 +583,8 @@ public partial class ChartControl : Control
     [Description("是否允许绘图区纵向拖动")]
     public bool AllowDragY
     {
-        get { return IsVertical; }
-        set { IsVertical = value; }
+        get { return allowDragY; }
+        set { allowDragY = value; }
     }
 
     [Category("Customs")]
@@ -664,8 +664,8 @@ public partial class ChartControl : Control
     [Description("行头线条颜色")]
     public Color HeadLineColor
     {
-        get { return GridColor2; }
-        set { GridColor2 = value; }
+        get { return headLineColor; }
+        set { headLineColor = value; }
     }
 
     [Category("Customs")]
@@ -740,10 +740,10 @@ public partial class ChartControl : Control
     [Description("显示栅格")]
     public bool ShowGrid
     {
-        get { return IsReadOnly; }
+        get { return showGrid; }
         set
         {
-            IsReadOnly = value;
+            showGrid = value;
             // Grid visibility also triggers a re-layout, unlike the colour properties, which only
             // store their value.
             ArrangeItems(false);
