@@ -82,19 +82,19 @@ public partial class ChartControl : Control
                     continue;
                 if (first)
                 {
-                    // The upper bound starts from the series Minimum and the lower from Maximum,
-                    // and later series only raise upper past a Minimum or lower lower below a
-                    // Maximum. The names are kept as the code uses them.
-                    upper = point.Minimum;
-                    lower = point.Maximum;
+                    // The upper bound starts from the series Maximum and the lower from Minimum,
+                    // and later series only raise upper past a Maximum or lower lower below a
+                    // Minimum.
+                    upper = point.Maximum;
+                    lower = point.Minimum;
                     first = false;
                 }
                 else
                 {
-                    if (upper < point.Minimum)
-                        upper = point.Minimum;
-                    if (lower > point.Maximum)
-                        lower = point.Maximum;
+                    if (upper < point.Maximum)
+                        upper = point.Maximum;
+                    if (lower > point.Minimum)
+                        lower = point.Minimum;
                 }
             }
             // An axis with no enabled series keeps its limits unchanged.

@@ -68,21 +68,21 @@ public partial class ChartControl : Control
          {
             for (int i = 0; i < this.Rows.Count; i++)
             {
-               this.Rows[i].Minimum = MaxOfValues(rows[i]);
-               this.Rows[i].Maximum = MinOfValues(rows[i]);
+               this.Rows[i].Maximum = MaxOfValues(rows[i]);
+               this.Rows[i].Minimum = MinOfValues(rows[i]);
             }
          }
          else
          {
             for (int i = 0; i < this.Rows.Count; i++)
             {
-               if (this.Rows[i].Minimum < MaxOfValues(rows[i]))
+               if (this.Rows[i].Maximum < MaxOfValues(rows[i]))
                {
-                  this.Rows[i].Minimum = MaxOfValues(rows[i]);
+                  this.Rows[i].Maximum = MaxOfValues(rows[i]);
                }
-               if (this.Rows[i].Maximum > MinOfValues(rows[i]))
+               if (this.Rows[i].Minimum > MinOfValues(rows[i]))
                {
-                  this.Rows[i].Maximum = MinOfValues(rows[i]);
+                  this.Rows[i].Minimum = MinOfValues(rows[i]);
                }
             }
          }

@@ -249,8 +249,8 @@ public class CalibrationData
     public SeriesStyle Mapping;
     public bool IsEnabled;
     public int Index;
-    public double Minimum;
     public double Maximum;
+    public double Minimum;
 }
 public enum SeriesStyle
 {
