@@ -271,7 +271,7 @@ public partial class ChartControl : Control
 	public virtual void ScrollTo(int b)
 	{
 		int offset = 0;
-		if (!IsDragStarted)
+		if (!isDraggingThumb)
 		{
 			// A click away from the thumb centres it on the cursor. During a drag, the grab point
 			// is kept under the cursor.

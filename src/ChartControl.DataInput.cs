@@ -300,7 +300,7 @@ public partial class ChartControl : Control
 
    private void RebuildPages()
    {
-      object sync = this.DragSource;
+      object sync = this.dataLock;
       bool lockTaken = false;
       try
       {

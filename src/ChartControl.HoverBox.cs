@@ -25,7 +25,7 @@ public partial class ChartControl : Control
             return;
         if (ItemX >= TrackWidth + LeftMargin)
             return;
-        if (!HasContent)
+        if (!isPointerInPlot)
             return;
         Items.Add(new ColorTag(Module.dm<string>(1772918638), false, TextColor, false));
         TextWidth = GetBytes(GetDefaultEncoding(), Items[0].Text).Length;
@@ -164,7 +164,7 @@ public partial class ChartControl : Control
     {
         int t = 0, v = 0;
         SelectionState state = new SelectionState();
-        if (HasContent && ItemX >= LeftMargin && ItemX < TrackWidth + LeftMargin)
+        if (isPointerInPlot && ItemX >= LeftMargin && ItemX < TrackWidth + LeftMargin)
         {
             state.IsSelected = true;
             state.StartPoint = new Point(ItemX, TopMargin);

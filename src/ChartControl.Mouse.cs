@@ -9,34 +9,34 @@ public partial class ChartControl : Control
 		bool changed = false;
 		Rectangle area;
 		AnchorPoint = b.Location;
-		if (GripBounds.Contains(AnchorPoint) || IsSplitterArmed)
+		if (GripBounds.Contains(AnchorPoint) || isScrollBarPressed)
 		{
-			if (!IsOverSplitter)
+			if (!isOverThumb)
 			{
-				IsOverSplitter = true;
+				isOverThumb = true;
 				changed = true;
 			}
 		}
-		else if (IsOverSplitter)
+		else if (isOverThumb)
 		{
-			IsOverSplitter = false;
+			isOverThumb = false;
 			changed = true;
 		}
 		area = new Rectangle(LeftMargin, Height - BottomMargin, Width - LeftMargin, FooterHeight);
 		if (area.Contains(AnchorPoint))
 		{
-			if (!IsMouseActive)
+			if (!isOverScrollBar)
 			{
-				IsMouseActive = true;
+				isOverScrollBar = true;
 				changed = true;
 			}
 		}
-		else if (IsMouseActive)
+		else if (isOverScrollBar)
 		{
-			IsMouseActive = false;
+			isOverScrollBar = false;
 			changed = true;
 		}
-		if (!IsArmed && IsSplitterArmed)
+		if (!isLeftHeadPressed && isScrollBarPressed)
 		{
 			ScrollTo(AnchorPoint.X);
 		}
@@ -91,14 +91,14 @@ public partial class ChartControl : Control
 		if (showValueOnHover && AnchorValue != 0)
 		{
 			area = new Rectangle(LeftMargin, TopMargin, Width - LeftMargin, Height - TopMargin - BottomMargin);
-			HasContent = area.Contains(AnchorPoint);
+			isPointerInPlot = area.Contains(AnchorPoint);
 			changed = true;
 		}
 		else
 		{
-			HasContent = false;
+			isPointerInPlot = false;
 		}
-		if (allowCut && AnchorValue != 0 && IsColumnDragging)
+		if (allowCut && AnchorValue != 0 && isCutting)
 		{
 			area = new Rectangle(LeftMargin, TopMargin, Width - LeftMargin, Height - TopMargin - BottomMargin);
 			if (area.Contains(AnchorPoint))
@@ -124,24 +124,24 @@ public partial class ChartControl : Control
 			area = new Rectangle(0, TopMargin, LeftMargin, Height - TopMargin - BottomMargin);
 			if (area.Contains(AnchorPoint))
 			{
-				IsArmed = true;
+				isLeftHeadPressed = true;
 			}
 			else
 			{
 				area = new Rectangle(LeftMargin, Height - BottomMargin, Width - LeftMargin, FooterHeight);
 				if (area.Contains(AnchorPoint))
 				{
-					if (IsOverSplitter)
+					if (isOverThumb)
 					{
-						IsDragStarted = true;
+						isDraggingThumb = true;
 						GrabOffset = AnchorPoint.X - GripBounds.X;
 					}
 					else
 					{
-						IsDragStarted = false;
+						isDraggingThumb = false;
 					}
 					ScrollTo(AnchorPoint.X);
-					IsSplitterArmed = true;
+					isScrollBarPressed = true;
 				}
 				else
 				{
@@ -170,7 +170,7 @@ public partial class ChartControl : Control
 			area = new Rectangle(LeftMargin, TopMargin, Width - LeftMargin, Height - TopMargin - BottomMargin);
 			if (area.Contains(AnchorPoint) && allowCut && AnchorValue != 0)
 			{
-				IsColumnDragging = true;
+				isCutting = true;
 				ArrangeItems(false);
 			}
 		}
@@ -181,19 +181,19 @@ public partial class ChartControl : Control
 	{
 		if (b.Button == MouseButtons.Left)
 		{
-			IsArmed = false;
-			IsSplitterArmed = false;
+			isLeftHeadPressed = false;
+			isScrollBarPressed = false;
 			ActiveColumnIndex = -1;
-			IsOverSplitter = false;
-			IsMouseActive = false;
+			isOverThumb = false;
+			isOverScrollBar = false;
 			IsPressed = false;
 			ArrangeItems(false);
 		}
 		else if (b.Button == MouseButtons.Right && allowCut)
 		{
-			lock (DragSource)
+			lock (dataLock)
 			{
-				if (CurrentPosition != LastPosition && IsColumnDragging)
+				if (CurrentPosition != LastPosition && isCutting)
 				{
 					// Order the span so LastPosition is the start, whichever way the drag went.
 					if (CurrentPosition < LastPosition)
@@ -225,8 +225,8 @@ public partial class ChartControl : Control
 			}
 			// Reset after every right release, even when nothing was reported, so the next drag
 			// starts clean.
-			IsColumnDragging = false;
-			IsResizing = false;
+			isCutting = false;
+			isCutStarted = false;
 			LastPosition = 0;
 			CurrentPosition = 0;
 		}
@@ -238,10 +238,10 @@ public partial class ChartControl : Control
 	/// </summary>
 	protected override void OnMouseLeave(EventArgs b)
 	{
-		IsOverSplitter = false;
-		IsMouseActive = false;
+		isOverThumb = false;
+		isOverScrollBar = false;
 		IsPressed = false;
-		HasContent = false;
+		isPointerInPlot = false;
 		ArrangeItems(false);
 		base.OnMouseLeave(b);
 	}

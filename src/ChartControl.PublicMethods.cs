@@ -118,11 +118,11 @@ public partial class ChartControl : Control
 	/// </summary>
 	public void ClearSeriesData()
 	{
-		// Every locking method here takes this before DragSource, the order FormatRows uses too.
+		// Every locking method here takes this before dataLock, the order FormatRows uses too.
 		// Keeping that order is what stops two of these calls from deadlocking each other.
 		lock(this)
 		{
-			lock(DragSource)
+			lock(dataLock)
 			{
 				// The series stay in Rows and keep their colour, style and axis. Only their sample
 				// lists are emptied.
@@ -160,7 +160,7 @@ public partial class ChartControl : Control
 	{
 		lock(this)
 		{
-			lock(DragSource)
+			lock(dataLock)
 			{
 				// pageSize must be back at 1 before RebuildPages runs, so the pages are rebuilt
 				// from the default size.
@@ -187,7 +187,7 @@ public partial class ChartControl : Control
 	{
 		lock(this)
 		{
-			lock(DragSource)
+			lock(dataLock)
 			{
 				Columns.ForEach(delegate(ThresholdSettings data)
 				{
@@ -208,7 +208,7 @@ public partial class ChartControl : Control
 	{
 		lock(this)
 		{
-			lock(DragSource)
+			lock(dataLock)
 			{
 				pageSize = 1;
 				GripWidth = 1;

@@ -21,7 +21,7 @@ public partial class ChartControl : Control
 		// between neighbouring bands. With no columns this divides by zero.
 		int num = (GetHeight(this) - TopMargin - BottomMargin - (Columns.Count - 1) * 8) / (Columns.Count);
 		byte a = 255, r, v, b2;
-		byte[] buffer = (frameBuffer.ToArray());
+		byte[] buffer = (watermarkBytes.ToArray());
 		Color color1 = GetBackColor(this);
 		// Each channel of the text colour is moved one step off the background, so the mark
 		// differs from the background by one level and is barely visible.
@@ -39,7 +39,7 @@ public partial class ChartControl : Control
 			b2 = (byte)(color1.B + 1);
 		int j = 0;
 		// Every byte is raised by one before decoding, and byte arithmetic wraps 255 to 0. The
-		// copy from ToArray is changed and frameBuffer is not.
+		// copy from ToArray is changed and watermarkBytes is not.
 		while (j < buffer.Length)
 			buffer[j++] += 1;
 		DrawTextRenderer(b, DecodeBytes(GetAsciiEncoding(), buffer),
@@ -107,7 +107,7 @@ public partial class ChartControl : Control
 
 		int startX = 0, endX = 0;
 		int rowCount = Rows.Count;
-		lock (DragSource)
+		lock (dataLock)
 		{
 			UpdateVisibleRange();
 			for (int i = 0; i < rowCount; i++)
@@ -123,16 +123,16 @@ public partial class ChartControl : Control
 			}
 
 			BuildItems();
-			if (IsColumnDragging)
+			if (isCutting)
 			{
 				int anchorX = AnchorPoint.X;
-				if (!IsResizing)
+				if (!isCutStarted)
 				{
 					// The pointer position is turned into a sample index and clamped to the last
 					// page, then to the AnchorX..SelectedIndex window. LastPosition is fixed only
 					// on the first pass of a drag; CurrentPosition follows the pointer.
 					LastPosition = (int)RoundValue(((double)PendingDelta + (double)anchorX - LeftMargin) / pageSize);
-					IsResizing = true;
+					isCutStarted = true;
 					if (LastPosition > PageCount - 1L)
 						LastPosition = (int)PageCount - 1;
 					if (LastPosition < AnchorX)
@@ -141,7 +141,7 @@ public partial class ChartControl : Control
 						LastPosition = SelectedIndex;
 				}
 
-				if (IsResizing)
+				if (isCutStarted)
 				{
 					CurrentPosition = (int)RoundValue(((double)PendingDelta + (double)anchorX - LeftMargin) / pageSize);
 					if (CurrentPosition > PageCount - 1L)
@@ -392,12 +392,12 @@ public partial class ChartControl : Control
 		// box is drawn.
 		if (AnchorPoint.Y <= TopMargin || AnchorPoint.Y >= GetHeight(this) - BottomMargin)
 		{
-			IsColumnDragging = false;
+			isCutting = false;
 			CurrentPosition = 0;
 			LastPosition = 0;
-			IsResizing = false;
+			isCutStarted = false;
 		}
-		else if (allowCut && IsColumnDragging)
+		else if (allowCut && isCutting)
 		{
 			if (endX != startX)
 				using (var brush = CreateSolidBrush(cutBoxColor))

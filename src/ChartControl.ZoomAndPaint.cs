@@ -72,12 +72,12 @@ public partial class ChartControl : Control {
             Rectangle rect = new Rectangle(LeftMargin, TopMargin, GetWidth(this), GetHeight(this) - TopMargin - BottomMargin);
             Rectangle z = new Rectangle(LeftMargin, GetHeight(this) - BottomMargin, GetWidth(this) - LeftMargin, FooterHeight);//z is scroll bar
             // The time scale zooms with Ctrl over the plot area or with no modifier over the
-            // scroll bar, but not while a column drag is locked.
-            if (((ctrl && rect.Contains(AnchorPoint)) || z.Contains(AnchorPoint)) && !(IsColumnDragging && allowCut)) {
-                // The control is locked before the drag source, the same order as FormatRows and
+            // scroll bar, but not while a cut is being dragged.
+            if (((ctrl && rect.Contains(AnchorPoint)) || z.Contains(AnchorPoint)) && !(isCutting && allowCut)) {
+                // The control is locked before the data lock, the same order as FormatRows and
                 // the reset methods.
                 lock (this) {
-                    lock (DragSource) {
+                    lock (dataLock) {
                         long previous = MaxValue;
                         if (GetWheelDelta(b) > 0) {
                             // Wheel-in first shrinks the grip width down to 1, then widens pages,

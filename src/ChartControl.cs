@@ -32,9 +32,9 @@ public partial class ChartControl : Control
 
     protected int CurrentPosition;
 
-    protected bool IsColumnDragging;
+    protected bool isCutting;
 
-    protected bool IsResizing;
+    protected bool isCutStarted;
 
     private bool allowCut;
 
@@ -134,19 +134,19 @@ public partial class ChartControl : Control
 
     protected bool IsPressed;
 
-    protected bool IsOverSplitter;
+    protected bool isOverThumb;
 
-    protected bool IsMouseActive;
+    protected bool isOverScrollBar;
 
-    protected bool IsDragStarted;
+    protected bool isDraggingThumb;
 
-    protected bool IsArmed;
+    protected bool isLeftHeadPressed;
 
-    protected bool IsSplitterArmed;
+    protected bool isScrollBarPressed;
 
     protected int ActiveColumnIndex;
 
-    protected bool HasContent;
+    protected bool isPointerInPlot;
 
     protected Point MouseDownPoint;
 
@@ -196,9 +196,9 @@ public partial class ChartControl : Control
 
     private const int TickSpacing = 5;
 
-    private byte[] frameBuffer;
+    private byte[] watermarkBytes;
 
-    private object DragSource;
+    private object dataLock;
 
     private bool isInitialized;
 
@@ -417,7 +417,7 @@ public partial class ChartControl : Control
             {
                 // Both flags are cleared together so that no mouse handler finds only one of them
                 // set.
-                IsColumnDragging = IsResizing = false;
+                isCutting = isCutStarted = false;
                 LastPosition =
                     CurrentPosition =
                         0;
