@@ -582,9 +582,9 @@ public partial class ChartControl : Control
     }
 
     /// <summary>
-    /// Reports a change in the visible range as two indices.
+    /// Reports the range a right-drag cut out, as its first and last index.
     /// </summary>
-    public delegate void RangeChangedHandler(ChartControl sender, int index1, int index2);
+    public delegate void RangeCutHandler(ChartControl sender, int index1, int index2);
 
     public enum AxisAlert
     {
@@ -597,5 +597,5 @@ public partial class ChartControl : Control
 
     public delegate void AxisAlertHandler(object sender, ChartControl.AxisAlert e);
 
-    public delegate void ChartPainter(object sender, ChartControl.ItemAddedEventArgs e);
+    public delegate void ItemRemovedHandler(object sender, ChartControl.ItemAddedEventArgs e);
 }

@@ -374,29 +374,29 @@ public partial class ChartControl : Control
 		}
 	}
 
-	public event ChartPainter SelectionChanged
+	public event ItemRemovedHandler ItemRemoved
 	{
 		add
 		{
-			ChartPainter current = itemRemovedHandler;
-			ChartPainter previous;
+			ItemRemovedHandler current = itemRemoved;
+			ItemRemovedHandler previous;
 			do
 			{
 				previous = current;
-				ChartPainter combined = (ChartPainter)CombineDelegates(previous, value);
-				current = Interlocked.CompareExchange<ChartPainter>(ref itemRemovedHandler, combined, previous);
+				ItemRemovedHandler combined = (ItemRemovedHandler)CombineDelegates(previous, value);
+				current = Interlocked.CompareExchange<ItemRemovedHandler>(ref itemRemoved, combined, previous);
 			}
 			while (current != previous);
 		}
 		remove
 		{
-			ChartPainter current = itemRemovedHandler;
-			ChartPainter previous;
+			ItemRemovedHandler current = itemRemoved;
+			ItemRemovedHandler previous;
 			do
 			{
 				previous = current;
-				ChartPainter reduced = (ChartPainter)RemoveDelegate(previous, value);
-				current = Interlocked.CompareExchange<ChartPainter>(ref itemRemovedHandler, reduced, previous);
+				ItemRemovedHandler reduced = (ItemRemovedHandler)RemoveDelegate(previous, value);
+				current = Interlocked.CompareExchange<ItemRemovedHandler>(ref itemRemoved, reduced, previous);
 			}
 			while (current != previous);
 		}

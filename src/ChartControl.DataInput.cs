@@ -233,18 +233,18 @@ public partial class ChartControl : Control
       }
    }
 
-   public event RangeChangedHandler Scrolled
+   public event RangeCutHandler RangeCut
    {
       add
       {
-         RangeChangedHandler current = this.scrolledHandler;
+         RangeCutHandler current = this.rangeCutHandler;
          while (true)
          {
-            RangeChangedHandler previous = current;
-            RangeChangedHandler combined = (RangeChangedHandler)CombineDelegates(previous, value);
+            RangeCutHandler previous = current;
+            RangeCutHandler combined = (RangeCutHandler)CombineDelegates(previous, value);
             // Lock-free subscribe. If another thread changed the handler between read and swap,
             // the loop retries with the newer value.
-            current = Interlocked.CompareExchange<RangeChangedHandler>(ref this.scrolledHandler, combined, previous);
+            current = Interlocked.CompareExchange<RangeCutHandler>(ref this.rangeCutHandler, combined, previous);
             if (ReferenceEquals(current, previous))
             {
                break;
@@ -253,13 +253,13 @@ public partial class ChartControl : Control
       }
       remove
       {
-         RangeChangedHandler current = this.scrolledHandler;
+         RangeCutHandler current = this.rangeCutHandler;
          while (true)
          {
-            RangeChangedHandler previous = current;
-            RangeChangedHandler remaining = (RangeChangedHandler)RemoveDelegate(previous, value);
+            RangeCutHandler previous = current;
+            RangeCutHandler remaining = (RangeCutHandler)RemoveDelegate(previous, value);
             // Same retry loop as add, so concurrent removals are not lost.
-            current = Interlocked.CompareExchange<RangeChangedHandler>(ref this.scrolledHandler, remaining, previous);
+            current = Interlocked.CompareExchange<RangeCutHandler>(ref this.rangeCutHandler, remaining, previous);
             if (ReferenceEquals(current, previous))
             {
                break;
@@ -268,12 +268,12 @@ public partial class ChartControl : Control
       }
    }
 
-   public void OnScrolled(int start, int end)
+   public void OnRangeCut(int start, int end)
    {
       // Invoking with no subscribers would throw, so a null handler is skipped.
-      if (this.scrolledHandler != null)
+      if (this.rangeCutHandler != null)
       {
-         this.scrolledHandler(this, start, end);
+         this.rangeCutHandler(this, start, end);
       }
    }
 

@@ -219,7 +219,7 @@ public partial class ChartControl : Control
 					// AnchorValue.
 					if (CurrentPosition > LastPosition && LastPosition >= 0 && CurrentPosition < AnchorValue)
 					{
-						OnScrolled(LastPosition, CurrentPosition);
+						OnRangeCut(LastPosition, CurrentPosition);
 					}
 				}
 			}

@@ -19,8 +19,8 @@ public partial class ChartControl : Control
 		{
 			// データ削除がユーザに通知する
 			ItemAddedEventArgs args = new ItemAddedEventArgs(removed.Label, removed.Tint, p_data_no);
-			if(itemRemovedHandler != null)
-				itemRemovedHandler(this, args);
+			if(itemRemoved != null)
+				itemRemoved(this, args);
 		}
 		else
 		{

@@ -204,13 +204,13 @@ public partial class ChartControl : Control
 
     private ItemAddedHandler itemAdded;
 
-    private ChartPainter itemRemovedHandler;
+    private ItemRemovedHandler itemRemoved;
 
     private ChangedHandler changedHandler;
 
     private ulong tickCount;
 
-    private RangeChangedHandler scrolledHandler;
+    private RangeCutHandler rangeCutHandler;
 
     private IContainer components;
 
@@ -219,7 +219,7 @@ public partial class ChartControl : Control
     /// snapshot and publishes it only if the field still holds that snapshot. Otherwise it retries
     /// with the value another thread stored, so concurrent adds are not lost.
     /// </summary>
-    public event AxisAlertHandler ValueChanged
+    public event AxisAlertHandler AxisAlertRaised
     {
         add
         {

@@ -67,8 +67,8 @@ namespace publicType
             waveBox.HeadLineColor = System.Drawing.Color.FromArgb(255, 100, 130, 150);
             waveBox.BackColor = System.Drawing.Color.FromArgb(255, 10, 10, 10);
 
-            waveBox.Scrolled += WaveBox1_DataTruncatedEvent;
-            waveBox.ValueChanged += WaveBox1_ErrorEvent;
+            waveBox.RangeCut += WaveBox1_DataTruncatedEvent;
+            waveBox.AxisAlertRaised += WaveBox1_ErrorEvent;
 
             Tbtn_AdaptX.IsChecked = waveBox.AutoFitX;
             Tbtn_AdaptY.IsChecked = waveBox.AutoFitY;
@@ -299,7 +299,7 @@ namespace publicType
             waveLarge.BackColor = sender.BackColor;
             // The new chart uses the same handler, so a range can be cut again from the enlarged
             // view.
-            waveLarge.Scrolled += WaveBox1_DataTruncatedEvent;
+            waveLarge.RangeCut += WaveBox1_DataTruncatedEvent;
             //裁剪数据
             List<List<double>> showdata = new List<List<double>>();
             foreach (CalibrationData show in sender.Rows)

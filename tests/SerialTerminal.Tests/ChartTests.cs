@@ -157,7 +157,7 @@ public class ChartTests
             chart.AddSeries("b", Color.Blue, SeriesStyle.Line, true, 0);
             chart.AddSeries("c", Color.Green, SeriesStyle.Line, true, 0);
             var reported = new List<ChartControl.ItemAddedEventArgs>();
-            chart.SelectionChanged += (sender, e) => reported.Add(e);
+            chart.ItemRemoved += (sender, e) => reported.Add(e);
 
             chart.RemoveSeries(0);
             chart.RemoveSeries(1);
