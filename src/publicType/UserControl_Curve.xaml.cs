@@ -187,8 +187,7 @@ namespace publicType
         {
             // Shares one lock with RefreshCurve and RefreshCurveFifo so the pending rows and
             // labels are never cleared while a producer is appending to them.
-            Timer parsedState = TimerDataIn;
-            lock (parsedState)
+            lock (TimerDataIn)
             {
                 // Pushes the pending rows to the chart only when at least one sample is waiting
                 // and updates are not paused.
@@ -387,7 +386,7 @@ namespace publicType
                     }
                 }
             }
-            waveBox.SetSeriesVisible(memberData.IndexOf(listMember), checkBox.IsChecked == true ? true : false);
+            waveBox.SetSeriesVisible(memberData.IndexOf(listMember), checkBox.IsChecked == true);
             AdaptYRefresh();
         }
 
@@ -616,8 +615,7 @@ namespace publicType
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void RefreshCurve(List<double> singledatalist)
         {
-            Timer parsedState = TimerDataIn;
-            lock (parsedState)
+            lock (TimerDataIn)
             {
                 // A sample whose length does not match the series count is dropped silently,
                 // because each element is appended by index to its own series row. Checked under
@@ -718,8 +716,7 @@ namespace publicType
             }
             // Same lock as the timer flush, so one block of samples is appended as a whole; the
             // series count is checked under it, as the curve clear takes it too.
-            Timer parsedState = TimerDataIn;
-            lock (parsedState)
+            lock (TimerDataIn)
             {
                 if (mutidatalist.Count != waveBox.Rows.Count)
                 {
@@ -880,7 +877,7 @@ namespace publicType
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void Tbtn_RTSave_Click(object sender, RoutedEventArgs e)
         {
-            RTSaveEnable = Tbtn_RTSave.IsChecked == true ? true : false;
+            RTSaveEnable = Tbtn_RTSave.IsChecked == true;
             {
                 if (RTSaveEnable)
                 {
