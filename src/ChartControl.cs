@@ -258,11 +258,10 @@ public partial class ChartControl : Control
     /// </summary>
     private void OnTimerTick(object state)
     {
-        ChartControl owner = this;
         bool lockTaken = false;
         try
         {
-            EnterLock(owner, ref lockTaken);
+            EnterLock(this, ref lockTaken);
             // The copy is made under the lock so readers holding the same lock never see it change
             // halfway through.
             lastTickCount = tickCount;
@@ -271,7 +270,7 @@ public partial class ChartControl : Control
         {
             if (lockTaken)
             {
-                ExitLock(owner);
+                ExitLock(this);
             }
         }
     }
@@ -765,13 +764,12 @@ public partial class ChartControl : Control
     /// </summary>
     protected override void OnResize(EventArgs e)
     {
-        ChartControl owner = this;
         bool lockTaken = false;
         try
         {
             // This takes the same lock on this that OnTimerTick uses, so the width update and the
             // timer callback never overlap.
-            EnterLock(owner, ref lockTaken);
+            EnterLock(this, ref lockTaken);
             // The track spans the control width minus the left margin. For example, a width of 400
             // with LeftMargin 50 gives a TrackWidth of 350. If the margin is wider than the
             // control, the result is negative.
@@ -781,7 +779,7 @@ public partial class ChartControl : Control
         {
             if (lockTaken)
             {
-                ExitLock(owner);
+                ExitLock(this);
             }
         }
 
