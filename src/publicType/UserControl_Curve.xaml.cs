@@ -625,11 +625,11 @@ namespace publicType
                     return;
                 }
                 string label = DateTime.Now.ToString(Module.dp<string>(-1832341741)) + Module.dm<string>(319507448) + DateTime.Now.Millisecond.ToString(Module.dl<string>(114347112));
-                for (int levelParam = 0; levelParam < singledatalist.Count; levelParam++)
+                for (int series = 0; series < singledatalist.Count; series++)
                 {
                     // Each element goes into the row of the series at the same index, so list
                     // order must match the order in which series were added.
-                    DataByte[levelParam].Add(singledatalist[levelParam]);
+                    DataByte[series].Add(singledatalist[series]);
                 }
                 IndexStr.Add(label);
 
@@ -638,9 +638,9 @@ namespace publicType
                     lock (lockerLogSave)
                     {
                         LogBuffer += Module.dn<string>(401611076) + label + Module.dn<string>(-909875440);
-                        for (int levelParam = 0; levelParam < singledatalist.Count; levelParam++)
+                        for (int series = 0; series < singledatalist.Count; series++)
                         {
-                            LogBuffer += singledatalist[levelParam].ToString() + Module.dm<string>(1999758874);
+                            LogBuffer += singledatalist[series].ToString() + Module.dm<string>(1999758874);
                         }
                         // Removes the trailing separator after the last value of the line.
                         LogBuffer = LogBuffer.Remove(LogBuffer.Length - 1);
@@ -729,9 +729,9 @@ namespace publicType
 
                 label = dateTime.ToString(Module.dl<string>(776517584)) + Module.dn<string>(901350346) + DateTime.Now.Millisecond.ToString(Module.dq<string>(-1936185322));
 
-                for (int levelParam = 0; levelParam < indexLen; levelParam++)
+                for (int series = 0; series < indexLen; series++)
                 {
-                    DataByte[levelParam].AddRange(mutidatalist[levelParam]);
+                    DataByte[series].AddRange(mutidatalist[series]);
                 }
 
                 //采用共轴数据输出label
