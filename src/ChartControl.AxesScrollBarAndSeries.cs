@@ -118,7 +118,7 @@ public partial class ChartControl : Control
 				}
 				if (row < Columns.Count - 1)
 				{
-					SolidBrush separatorBrush = CreateSolidBrush(Color.FromArgb(55, (int)headLineColor.R, (int)headLineColor.G, (int)headLineColor.B));
+					SolidBrush separatorBrush = CreateSolidBrush(Color.FromArgb(55, headLineColor.R, headLineColor.G, headLineColor.B));
 					try
 					{
 						FillRect(b, separatorBrush, new Rectangle(axisX, rowTop + rowHeight, width, 8));
@@ -132,7 +132,7 @@ public partial class ChartControl : Control
 					}
 				}
 			}
-			SolidBrush footerBrush = CreateSolidBrush(Color.FromArgb(55, (int)headLineColor.R, (int)headLineColor.G, (int)headLineColor.B));
+			SolidBrush footerBrush = CreateSolidBrush(Color.FromArgb(55, headLineColor.R, headLineColor.G, headLineColor.B));
 			try
 			{
 				FillRect(b, footerBrush, new Rectangle(axisX, height - BottomMargin, width, FooterHeight));

@@ -21,7 +21,7 @@ public partial class ChartControl : Control
 		// between neighbouring bands. With no columns this divides by zero.
 		int num = (GetHeight(this) - TopMargin - BottomMargin - (Columns.Count - 1) * 8) / (Columns.Count);
 		byte a = 255, r, v, b2;
-		byte[] buffer = (watermarkBytes.ToArray());
+		byte[] buffer = watermarkBytes.ToArray();
 		Color color1 = GetBackColor(this);
 		// Each channel of the text colour is moved one step off the background, so the mark
 		// differs from the background by one level and is barely visible.
