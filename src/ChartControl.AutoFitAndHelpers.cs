@@ -16,14 +16,14 @@ public partial class ChartControl : Control
     /// </summary>
     private void RecalculateLayout(bool grow = false)
     {
-        List<CalibrationData> pointList = this.Rows;
+        List<CalibrationData> rows = this.Rows;
         bool lockTaken = false;
         try
         {
             // The Rows list is the lock object, so no other holder of this lock can change it
             // while the layout is rebuilt. lockTaken makes sure the finally block only releases
             // the lock when it was really taken.
-            Monitor.Enter((object)pointList, ref lockTaken);
+            Monitor.Enter(rows, ref lockTaken);
             // When there are more samples than track columns, several samples share a column and
             // one sample is drawn per page step. Example: 1000 samples on a 300-wide track give
             // GripWidth ceil(1000/300) = 4.
@@ -60,7 +60,7 @@ public partial class ChartControl : Control
         finally
         {
             if (lockTaken)
-                Monitor.Exit((object)pointList);
+                Monitor.Exit(rows);
         }
     }
 
