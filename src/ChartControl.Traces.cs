@@ -90,12 +90,12 @@ public partial class ChartControl : Control
 							step = column.Seed;
 							using (Pen gridPen = CreatePenFromColor(gridColor))
 							{
-								int num3 = (int)(pos1 + (long)CeilingValue(
+								int gridY = (int)(pos1 + (long)CeilingValue(
 									((double)column.UpperLimit - value) / (column.UpperLimit - column.LowerLimit) * (num - 1)));
 								// Rows outside this range are skipped, so a huge offset from a
 								// narrow limit range is never drawn.
-								if (num3 >= 0 && num3 <= 100000)
-									DrawLineCoords(b, gridPen, LeftMargin, num3, GetWidth(this), num3);
+								if (gridY >= 0 && gridY <= 100000)
+									DrawLineCoords(b, gridPen, LeftMargin, gridY, GetWidth(this), gridY);
 							}
 						}
 
@@ -356,8 +356,8 @@ public partial class ChartControl : Control
 					segments.Add(new List<Point>());
 			}
 
-			int num7 = isRealTime ? row.Tint.A : num6;
-			using (Pen clsPen2 = CreatePen(Color.FromArgb(num7,
+			int alpha = isRealTime ? row.Tint.A : num6;
+			using (Pen clsPen2 = CreatePen(Color.FromArgb(alpha,
 				row.Tint.R, row.Tint.G, row.Tint.B), 1f))
 			{
 				// Polylines with one point or none are skipped, because a line needs two points.
