@@ -20,49 +20,49 @@ public partial class ChartControl : Control
 
     public List<ThresholdSettings> Columns;
 
-    private bool hideEmpty;
+    private bool isOpen;
 
     private bool isRealTime;
 
     private bool autoScrollToEnd;
 
-    private bool HasPendingDrag;
+    private bool showValueOnHover;
 
     protected int LastPosition;
 
     protected int CurrentPosition;
 
-    protected bool IsColumnDragging;
+    protected bool isCutting;
 
-    protected bool IsResizing;
+    protected bool isCutStarted;
 
-    private bool IsLocked;
+    private bool allowCut;
 
     private bool autoFitX;
 
     private bool autoFitY;
 
-    private bool fixedWidth;
+    private bool limitCache;
 
     private int maxCacheSize;
 
-    private bool ShowTotals;
+    private bool useInputAsX;
 
-    private bool isPrimed;
+    private bool showTopHead;
 
-    private bool ShowLegend;
+    private bool showLeftHead;
 
-    private bool isLastColumn;
+    private bool showBottomHead;
 
-    private bool IsAscending;
+    private bool showScrollBar;
 
-    private bool ShowMarkers;
+    private bool showYLabels;
 
-    private bool ShowLabels;
+    private bool showXLabels;
 
-    private bool IsCollapsed;
+    private bool allowDragX;
 
-    private bool IsVertical;
+    private bool allowDragY;
 
     private bool allowZoomX;
 
@@ -80,7 +80,7 @@ public partial class ChartControl : Control
 
     private Color TextColor;
 
-    private Color GridColor2;
+    private Color headLineColor;
 
     private Color BarColor;
 
@@ -98,7 +98,7 @@ public partial class ChartControl : Control
 
     private Color plotForeColor;
 
-    private bool IsReadOnly;
+    private bool showGrid;
 
     private Color gridColor;
 
@@ -134,19 +134,19 @@ public partial class ChartControl : Control
 
     protected bool IsPressed;
 
-    protected bool IsOverSplitter;
+    protected bool isOverThumb;
 
-    protected bool IsMouseActive;
+    protected bool isOverScrollBar;
 
-    protected bool IsDragStarted;
+    protected bool isDraggingThumb;
 
-    protected bool IsArmed;
+    protected bool isLeftHeadPressed;
 
-    protected bool IsSplitterArmed;
+    protected bool isScrollBarPressed;
 
     protected int ActiveColumnIndex;
 
-    protected bool HasContent;
+    protected bool isPointerInPlot;
 
     protected Point MouseDownPoint;
 
@@ -196,21 +196,21 @@ public partial class ChartControl : Control
 
     private const int TickSpacing = 5;
 
-    private byte[] frameBuffer;
+    private byte[] watermarkBytes;
 
-    private object DragSource;
+    private object dataLock;
 
     private bool isInitialized;
 
     private ItemAddedHandler itemAdded;
 
-    private ChartPainter itemRemovedHandler;
+    private ItemRemovedHandler itemRemoved;
 
     private ChangedHandler changedHandler;
 
     private ulong tickCount;
 
-    private RangeChangedHandler scrolledHandler;
+    private RangeCutHandler rangeCutHandler;
 
     private IContainer components;
 
@@ -219,7 +219,7 @@ public partial class ChartControl : Control
     /// snapshot and publishes it only if the field still holds that snapshot. Otherwise it retries
     /// with the value another thread stored, so concurrent adds are not lost.
     /// </summary>
-    public event AxisAlertHandler ValueChanged
+    public event AxisAlertHandler AxisAlertRaised
     {
         add
         {
@@ -258,11 +258,10 @@ public partial class ChartControl : Control
     /// </summary>
     private void OnTimerTick(object state)
     {
-        ChartControl owner = this;
         bool lockTaken = false;
         try
         {
-            EnterLock(owner, ref lockTaken);
+            EnterLock(this, ref lockTaken);
             // The copy is made under the lock so readers holding the same lock never see it change
             // halfway through.
             lastTickCount = tickCount;
@@ -271,7 +270,7 @@ public partial class ChartControl : Control
         {
             if (lockTaken)
             {
-                ExitLock(owner);
+                ExitLock(this);
             }
         }
     }
@@ -356,13 +355,13 @@ public partial class ChartControl : Control
     [Description("是否打开")]
     public bool IsOpen
     {
-        get { return hideEmpty; }
+        get { return isOpen; }
         set
         {
-            hideEmpty = value;
+            isOpen = value;
             // Layout is redone only when the flag is switched on. Switching it off just stores the
             // value.
-            if (hideEmpty)
+            if (isOpen)
             {
                 ArrangeItems(false);
             }
@@ -395,10 +394,10 @@ public partial class ChartControl : Control
     [Description("是否跟随鼠标显示各个通道的值")]
     public bool ShowValueOnHover
     {
-        get { return HasPendingDrag; }
+        get { return showValueOnHover; }
         set
         {
-            HasPendingDrag = value;
+            showValueOnHover = value;
         }
     }
 
@@ -407,17 +406,17 @@ public partial class ChartControl : Control
     [Description("是否允许右键截取曲线")]
     public bool AllowCut
     {
-        get { return IsLocked; }
+        get { return allowCut; }
         set
         {
-            IsLocked = value;
+            allowCut = value;
             // Turning the feature off also cancels any drag or resize in progress and resets both
             // positions to 0. This keeps a half-finished gesture from being resumed later.
-            if (!IsLocked)
+            if (!allowCut)
             {
                 // Both flags are cleared together so that no mouse handler finds only one of them
                 // set.
-                IsColumnDragging = IsResizing = false;
+                isCutting = isCutStarted = false;
                 LastPosition =
                     CurrentPosition =
                         0;
@@ -454,10 +453,10 @@ public partial class ChartControl : Control
     [Description("是否限制数据缓存")]
     public bool LimitCache
     {
-        get { return fixedWidth; }
+        get { return limitCache; }
         set
         {
-            fixedWidth = value;
+            limitCache = value;
         }
     }
 
@@ -482,10 +481,10 @@ public partial class ChartControl : Control
     [Description("是否使用输入数据作为横坐标")]
     public bool UseInputAsX
     {
-        get { return ShowTotals; }
+        get { return useInputAsX; }
         set
         {
-            ShowTotals = value;
+            useInputAsX = value;
         }
     }
 
@@ -494,10 +493,10 @@ public partial class ChartControl : Control
     [Description("是否显示顶部Head区域")]
     public bool ShowTopHead
     {
-        get { return isPrimed; }
+        get { return showTopHead; }
         set
         {
-            isPrimed = value;
+            showTopHead = value;
             // Each of these visibility switches re-lays out the control straight away, because
             // showing or hiding a region changes the space left for the plot.
             ArrangeItems(false);
@@ -509,10 +508,10 @@ public partial class ChartControl : Control
     [Description("是否显示左边Head区域")]
     public bool ShowLeftHead
     {
-        get { return ShowLegend; }
+        get { return showLeftHead; }
         set
         {
-            ShowLegend = value;
+            showLeftHead = value;
             ArrangeItems(false);
         }
     }
@@ -522,10 +521,10 @@ public partial class ChartControl : Control
     [Description("是否显示底部Head区域")]
     public bool ShowBottomHead
     {
-        get { return isLastColumn; }
+        get { return showBottomHead; }
         set
         {
-            isLastColumn = value;
+            showBottomHead = value;
             ArrangeItems(false);
         }
     }
@@ -535,10 +534,10 @@ public partial class ChartControl : Control
     [Description("是否显示横滚动条区域")]
     public bool ShowScrollBar
     {
-        get { return IsAscending; }
+        get { return showScrollBar; }
         set
         {
-            IsAscending = value;
+            showScrollBar = value;
             ArrangeItems(false);
         }
     }
@@ -548,10 +547,10 @@ public partial class ChartControl : Control
     [Description("是否显示纵坐标数字段")]
     public bool ShowYLabels
     {
-        get { return ShowMarkers; }
+        get { return showYLabels; }
         set
         {
-            ShowMarkers = value;
+            showYLabels = value;
             ArrangeItems(false);
         }
     }
@@ -561,10 +560,10 @@ public partial class ChartControl : Control
     [Description("是否显示横坐标数字段")]
     public bool ShowXLabels
     {
-        get { return ShowLabels; }
+        get { return showXLabels; }
         set
         {
-            ShowLabels = value;
+            showXLabels = value;
             ArrangeItems(false);
         }
     }
@@ -574,8 +573,8 @@ public partial class ChartControl : Control
     [Description("是否允许绘图区横向拖动")]
     public bool AllowDragX
     {
-        get { return IsCollapsed; }
-        set { IsCollapsed = value; }
+        get { return allowDragX; }
+        set { allowDragX = value; }
     }
 
     [Category("Customs")]
@@ -583,8 +582,8 @@ public partial class ChartControl : Control
     [Description("是否允许绘图区纵向拖动")]
     public bool AllowDragY
     {
-        get { return IsVertical; }
-        set { IsVertical = value; }
+        get { return allowDragY; }
+        set { allowDragY = value; }
     }
 
     [Category("Customs")]
@@ -664,8 +663,8 @@ public partial class ChartControl : Control
     [Description("行头线条颜色")]
     public Color HeadLineColor
     {
-        get { return GridColor2; }
-        set { GridColor2 = value; }
+        get { return headLineColor; }
+        set { headLineColor = value; }
     }
 
     [Category("Customs")]
@@ -740,10 +739,10 @@ public partial class ChartControl : Control
     [Description("显示栅格")]
     public bool ShowGrid
     {
-        get { return IsReadOnly; }
+        get { return showGrid; }
         set
         {
-            IsReadOnly = value;
+            showGrid = value;
             // Grid visibility also triggers a re-layout, unlike the colour properties, which only
             // store their value.
             ArrangeItems(false);
@@ -765,13 +764,12 @@ public partial class ChartControl : Control
     /// </summary>
     protected override void OnResize(EventArgs e)
     {
-        ChartControl owner = this;
         bool lockTaken = false;
         try
         {
             // This takes the same lock on this that OnTimerTick uses, so the width update and the
             // timer callback never overlap.
-            EnterLock(owner, ref lockTaken);
+            EnterLock(this, ref lockTaken);
             // The track spans the control width minus the left margin. For example, a width of 400
             // with LeftMargin 50 gives a TrackWidth of 350. If the margin is wider than the
             // control, the result is negative.
@@ -781,7 +779,7 @@ public partial class ChartControl : Control
         {
             if (lockTaken)
             {
-                ExitLock(owner);
+                ExitLock(this);
             }
         }
 

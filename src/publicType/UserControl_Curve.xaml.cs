@@ -67,8 +67,8 @@ namespace publicType
             waveBox.HeadLineColor = System.Drawing.Color.FromArgb(255, 100, 130, 150);
             waveBox.BackColor = System.Drawing.Color.FromArgb(255, 10, 10, 10);
 
-            waveBox.Scrolled += WaveBox1_DataTruncatedEvent;
-            waveBox.ValueChanged += WaveBox1_ErrorEvent;
+            waveBox.RangeCut += WaveBox1_DataTruncatedEvent;
+            waveBox.AxisAlertRaised += WaveBox1_ErrorEvent;
 
             Tbtn_AdaptX.IsChecked = waveBox.AutoFitX;
             Tbtn_AdaptY.IsChecked = waveBox.AutoFitY;
@@ -187,8 +187,7 @@ namespace publicType
         {
             // Shares one lock with RefreshCurve and RefreshCurveFifo so the pending rows and
             // labels are never cleared while a producer is appending to them.
-            Timer parsedState = TimerDataIn;
-            lock (parsedState)
+            lock (TimerDataIn)
             {
                 // Pushes the pending rows to the chart only when at least one sample is waiting
                 // and updates are not paused.
@@ -299,7 +298,7 @@ namespace publicType
             waveLarge.BackColor = sender.BackColor;
             // The new chart uses the same handler, so a range can be cut again from the enlarged
             // view.
-            waveLarge.Scrolled += WaveBox1_DataTruncatedEvent;
+            waveLarge.RangeCut += WaveBox1_DataTruncatedEvent;
             //裁剪数据
             List<List<double>> showdata = new List<List<double>>();
             foreach (CalibrationData show in sender.Rows)
@@ -387,7 +386,7 @@ namespace publicType
                     }
                 }
             }
-            waveBox.SetSeriesVisible(memberData.IndexOf(listMember), checkBox.IsChecked == true ? true : false);
+            waveBox.SetSeriesVisible(memberData.IndexOf(listMember), checkBox.IsChecked == true);
             AdaptYRefresh();
         }
 
@@ -616,8 +615,7 @@ namespace publicType
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void RefreshCurve(List<double> singledatalist)
         {
-            Timer parsedState = TimerDataIn;
-            lock (parsedState)
+            lock (TimerDataIn)
             {
                 // A sample whose length does not match the series count is dropped silently,
                 // because each element is appended by index to its own series row. Checked under
@@ -627,11 +625,11 @@ namespace publicType
                     return;
                 }
                 string label = DateTime.Now.ToString(Module.dp<string>(-1832341741)) + Module.dm<string>(319507448) + DateTime.Now.Millisecond.ToString(Module.dl<string>(114347112));
-                for (int levelParam = 0; levelParam < singledatalist.Count; levelParam++)
+                for (int series = 0; series < singledatalist.Count; series++)
                 {
                     // Each element goes into the row of the series at the same index, so list
                     // order must match the order in which series were added.
-                    DataByte[levelParam].Add(singledatalist[levelParam]);
+                    DataByte[series].Add(singledatalist[series]);
                 }
                 IndexStr.Add(label);
 
@@ -640,9 +638,9 @@ namespace publicType
                     lock (lockerLogSave)
                     {
                         LogBuffer += Module.dn<string>(401611076) + label + Module.dn<string>(-909875440);
-                        for (int levelParam = 0; levelParam < singledatalist.Count; levelParam++)
+                        for (int series = 0; series < singledatalist.Count; series++)
                         {
-                            LogBuffer += singledatalist[levelParam].ToString() + Module.dm<string>(1999758874);
+                            LogBuffer += singledatalist[series].ToString() + Module.dm<string>(1999758874);
                         }
                         // Removes the trailing separator after the last value of the line.
                         LogBuffer = LogBuffer.Remove(LogBuffer.Length - 1);
@@ -718,8 +716,7 @@ namespace publicType
             }
             // Same lock as the timer flush, so one block of samples is appended as a whole; the
             // series count is checked under it, as the curve clear takes it too.
-            Timer parsedState = TimerDataIn;
-            lock (parsedState)
+            lock (TimerDataIn)
             {
                 if (mutidatalist.Count != waveBox.Rows.Count)
                 {
@@ -732,9 +729,9 @@ namespace publicType
 
                 label = dateTime.ToString(Module.dl<string>(776517584)) + Module.dn<string>(901350346) + DateTime.Now.Millisecond.ToString(Module.dq<string>(-1936185322));
 
-                for (int levelParam = 0; levelParam < indexLen; levelParam++)
+                for (int series = 0; series < indexLen; series++)
                 {
-                    DataByte[levelParam].AddRange(mutidatalist[levelParam]);
+                    DataByte[series].AddRange(mutidatalist[series]);
                 }
 
                 //采用共轴数据输出label
@@ -880,7 +877,7 @@ namespace publicType
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void Tbtn_RTSave_Click(object sender, RoutedEventArgs e)
         {
-            RTSaveEnable = Tbtn_RTSave.IsChecked == true ? true : false;
+            RTSaveEnable = Tbtn_RTSave.IsChecked == true;
             {
                 if (RTSaveEnable)
                 {

@@ -25,7 +25,7 @@ public partial class ChartControl : Control
             return;
         if (ItemX >= TrackWidth + LeftMargin)
             return;
-        if (!HasContent)
+        if (!isPointerInPlot)
             return;
         Items.Add(new ColorTag(Module.dm<string>(1772918638), false, TextColor, false));
         TextWidth = GetBytes(GetDefaultEncoding(), Items[0].Text).Length;
@@ -81,7 +81,7 @@ public partial class ChartControl : Control
         string v = "";
         if (GripWidth == 1)
         {
-            if (!ShowTotals)
+            if (!useInputAsX)
             {
                 t = ItemIndex.ToString();
             }
@@ -103,7 +103,7 @@ public partial class ChartControl : Control
             // 12 and last is 17.
             int first = span * (ItemIndex / 2);
             int last = first + span - 1;
-            if (!ShowTotals)
+            if (!useInputAsX)
             {
                 t = first.ToString();
                 v = ConcatTwo(Module.dp<string>(38674306), last.ToString());
@@ -164,7 +164,7 @@ public partial class ChartControl : Control
     {
         int t = 0, v = 0;
         SelectionState state = new SelectionState();
-        if (HasContent && ItemX >= LeftMargin && ItemX < TrackWidth + LeftMargin)
+        if (isPointerInPlot && ItemX >= LeftMargin && ItemX < TrackWidth + LeftMargin)
         {
             state.IsSelected = true;
             state.StartPoint = new Point(ItemX, TopMargin);

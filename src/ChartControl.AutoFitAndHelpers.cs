@@ -16,14 +16,14 @@ public partial class ChartControl : Control
     /// </summary>
     private void RecalculateLayout(bool grow = false)
     {
-        List<CalibrationData> pointList = this.Rows;
+        List<CalibrationData> rows = this.Rows;
         bool lockTaken = false;
         try
         {
             // The Rows list is the lock object, so no other holder of this lock can change it
             // while the layout is rebuilt. lockTaken makes sure the finally block only releases
             // the lock when it was really taken.
-            Monitor.Enter((object)pointList, ref lockTaken);
+            Monitor.Enter(rows, ref lockTaken);
             // When there are more samples than track columns, several samples share a column and
             // one sample is drawn per page step. Example: 1000 samples on a 300-wide track give
             // GripWidth ceil(1000/300) = 4.
@@ -60,7 +60,7 @@ public partial class ChartControl : Control
         finally
         {
             if (lockTaken)
-                Monitor.Exit((object)pointList);
+                Monitor.Exit(rows);
         }
     }
 
@@ -82,19 +82,19 @@ public partial class ChartControl : Control
                     continue;
                 if (first)
                 {
-                    // The upper bound starts from the series Minimum and the lower from Maximum,
-                    // and later series only raise upper past a Minimum or lower lower below a
-                    // Maximum. The names are kept as the code uses them.
-                    upper = point.Minimum;
-                    lower = point.Maximum;
+                    // The upper bound starts from the series Maximum and the lower from Minimum,
+                    // and later series only raise upper past a Maximum or lower lower below a
+                    // Minimum.
+                    upper = point.Maximum;
+                    lower = point.Minimum;
                     first = false;
                 }
                 else
                 {
-                    if (upper < point.Minimum)
-                        upper = point.Minimum;
-                    if (lower > point.Maximum)
-                        lower = point.Maximum;
+                    if (upper < point.Maximum)
+                        upper = point.Maximum;
+                    if (lower > point.Minimum)
+                        lower = point.Minimum;
                 }
             }
             // An axis with no enabled series keeps its limits unchanged.
@@ -582,9 +582,9 @@ public partial class ChartControl : Control
     }
 
     /// <summary>
-    /// Reports a change in the visible range as two indices.
+    /// Reports the range a right-drag cut out, as its first and last index.
     /// </summary>
-    public delegate void RangeChangedHandler(ChartControl sender, int index1, int index2);
+    public delegate void RangeCutHandler(ChartControl sender, int index1, int index2);
 
     public enum AxisAlert
     {
@@ -597,5 +597,5 @@ public partial class ChartControl : Control
 
     public delegate void AxisAlertHandler(object sender, ChartControl.AxisAlert e);
 
-    public delegate void ChartPainter(object sender, ChartControl.ItemAddedEventArgs e);
+    public delegate void ItemRemovedHandler(object sender, ChartControl.ItemAddedEventArgs e);
 }

@@ -9,40 +9,40 @@ public partial class ChartControl : Control
 		bool changed = false;
 		Rectangle area;
 		AnchorPoint = b.Location;
-		if (GripBounds.Contains(AnchorPoint) || IsSplitterArmed)
+		if (GripBounds.Contains(AnchorPoint) || isScrollBarPressed)
 		{
-			if (!IsOverSplitter)
+			if (!isOverThumb)
 			{
-				IsOverSplitter = true;
+				isOverThumb = true;
 				changed = true;
 			}
 		}
-		else if (IsOverSplitter)
+		else if (isOverThumb)
 		{
-			IsOverSplitter = false;
+			isOverThumb = false;
 			changed = true;
 		}
 		area = new Rectangle(LeftMargin, Height - BottomMargin, Width - LeftMargin, FooterHeight);
 		if (area.Contains(AnchorPoint))
 		{
-			if (!IsMouseActive)
+			if (!isOverScrollBar)
 			{
-				IsMouseActive = true;
+				isOverScrollBar = true;
 				changed = true;
 			}
 		}
-		else if (IsMouseActive)
+		else if (isOverScrollBar)
 		{
-			IsMouseActive = false;
+			isOverScrollBar = false;
 			changed = true;
 		}
-		if (!IsArmed && IsSplitterArmed)
+		if (!isLeftHeadPressed && isScrollBarPressed)
 		{
 			ScrollTo(AnchorPoint.X);
 		}
-		if ((IsCollapsed || IsVertical) && ActiveColumnIndex >= 0)
+		if ((allowDragX || allowDragY) && ActiveColumnIndex >= 0)
 		{
-			if (IsVertical)
+			if (allowDragY)
 			{
 				if (ActiveColumnIndex < Columns.Count)
 				{
@@ -74,7 +74,7 @@ public partial class ChartControl : Control
 					ActiveColumnIndex = -1;
 				}
 			}
-			if (IsCollapsed && PageCount > 0)
+			if (allowDragX && PageCount > 0)
 			{
 				// Dragging right lowers PendingDelta, which never goes below zero.
 				PendingDelta -= AnchorPoint.X - MouseDownPoint.X;
@@ -88,17 +88,17 @@ public partial class ChartControl : Control
 			// whole drag again.
 			MouseDownPoint = b.Location;
 		}
-		if (HasPendingDrag && AnchorValue != 0)
+		if (showValueOnHover && AnchorValue != 0)
 		{
 			area = new Rectangle(LeftMargin, TopMargin, Width - LeftMargin, Height - TopMargin - BottomMargin);
-			HasContent = area.Contains(AnchorPoint);
+			isPointerInPlot = area.Contains(AnchorPoint);
 			changed = true;
 		}
 		else
 		{
-			HasContent = false;
+			isPointerInPlot = false;
 		}
-		if (IsLocked && AnchorValue != 0 && IsColumnDragging)
+		if (allowCut && AnchorValue != 0 && isCutting)
 		{
 			area = new Rectangle(LeftMargin, TopMargin, Width - LeftMargin, Height - TopMargin - BottomMargin);
 			if (area.Contains(AnchorPoint))
@@ -124,24 +124,24 @@ public partial class ChartControl : Control
 			area = new Rectangle(0, TopMargin, LeftMargin, Height - TopMargin - BottomMargin);
 			if (area.Contains(AnchorPoint))
 			{
-				IsArmed = true;
+				isLeftHeadPressed = true;
 			}
 			else
 			{
 				area = new Rectangle(LeftMargin, Height - BottomMargin, Width - LeftMargin, FooterHeight);
 				if (area.Contains(AnchorPoint))
 				{
-					if (IsOverSplitter)
+					if (isOverThumb)
 					{
-						IsDragStarted = true;
+						isDraggingThumb = true;
 						GrabOffset = AnchorPoint.X - GripBounds.X;
 					}
 					else
 					{
-						IsDragStarted = false;
+						isDraggingThumb = false;
 					}
 					ScrollTo(AnchorPoint.X);
-					IsSplitterArmed = true;
+					isScrollBarPressed = true;
 				}
 				else
 				{
@@ -168,9 +168,9 @@ public partial class ChartControl : Control
 		if (b.Button == MouseButtons.Right)
 		{
 			area = new Rectangle(LeftMargin, TopMargin, Width - LeftMargin, Height - TopMargin - BottomMargin);
-			if (area.Contains(AnchorPoint) && IsLocked && AnchorValue != 0)
+			if (area.Contains(AnchorPoint) && allowCut && AnchorValue != 0)
 			{
-				IsColumnDragging = true;
+				isCutting = true;
 				ArrangeItems(false);
 			}
 		}
@@ -181,19 +181,19 @@ public partial class ChartControl : Control
 	{
 		if (b.Button == MouseButtons.Left)
 		{
-			IsArmed = false;
-			IsSplitterArmed = false;
+			isLeftHeadPressed = false;
+			isScrollBarPressed = false;
 			ActiveColumnIndex = -1;
-			IsOverSplitter = false;
-			IsMouseActive = false;
+			isOverThumb = false;
+			isOverScrollBar = false;
 			IsPressed = false;
 			ArrangeItems(false);
 		}
-		else if (b.Button == MouseButtons.Right && IsLocked)
+		else if (b.Button == MouseButtons.Right && allowCut)
 		{
-			lock (DragSource)
+			lock (dataLock)
 			{
-				if (CurrentPosition != LastPosition && IsColumnDragging)
+				if (CurrentPosition != LastPosition && isCutting)
 				{
 					// Order the span so LastPosition is the start, whichever way the drag went.
 					if (CurrentPosition < LastPosition)
@@ -219,14 +219,14 @@ public partial class ChartControl : Control
 					// AnchorValue.
 					if (CurrentPosition > LastPosition && LastPosition >= 0 && CurrentPosition < AnchorValue)
 					{
-						OnScrolled(LastPosition, CurrentPosition);
+						OnRangeCut(LastPosition, CurrentPosition);
 					}
 				}
 			}
 			// Reset after every right release, even when nothing was reported, so the next drag
 			// starts clean.
-			IsColumnDragging = false;
-			IsResizing = false;
+			isCutting = false;
+			isCutStarted = false;
 			LastPosition = 0;
 			CurrentPosition = 0;
 		}
@@ -238,10 +238,10 @@ public partial class ChartControl : Control
 	/// </summary>
 	protected override void OnMouseLeave(EventArgs b)
 	{
-		IsOverSplitter = false;
-		IsMouseActive = false;
+		isOverThumb = false;
+		isOverScrollBar = false;
 		IsPressed = false;
-		HasContent = false;
+		isPointerInPlot = false;
 		ArrangeItems(false);
 		base.OnMouseLeave(b);
 	}
