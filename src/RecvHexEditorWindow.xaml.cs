@@ -326,18 +326,18 @@ public partial class RecvHexEditorWindow : Window
     void BindField(RecvHexFieldContentL2 field)
     {
         this.FillIndexCombos(this.recvPacket.hexFieldContent);
-        this.FillByteCombo();
+        this.FillCrcWidthCombo();
 
         this.DetailGrid.DataContext = field;
         this.TypeComboBox.DataContext = field;
         this.NameTextBox.DataContext = field;
         this.ExtraPanel.DataContext = field;
-        this.ReverseCheckBox.DataContext = field;
-        this.ByteCheckBox.DataContext = field;
-        this.NamePanel.DataContext = field;
+        this.BigEndianCheckBox.DataContext = field;
+        this.ShowCurveCheckBox.DataContext = field;
+        this.ByteCountPanel.DataContext = field;
         this.LengthComboBox.DataContext = field;
-        this.CheckGrid.DataContext = field;
-        this.CheckTextBox.DataContext = field;
+        this.IndicateGrid.DataContext = field;
+        this.IndicateTextBox.DataContext = field;
 
         if (field == null)
         {
@@ -366,35 +366,35 @@ public partial class RecvHexEditorWindow : Window
 
         this.ValueNameList.DataContext = this.valueNames;
         this.FifoList.DataContext = this.fifoItems;
-        this.CustomPanel.DataContext = field;
-        this.ConvertComboBox.DataContext = field;
-        this.ByteComboBox.DataContext = field;
-        this.ValueTextBox.DataContext = field;
-        this.CustomTextBox.DataContext = field;
-        this.DataTextBox.DataContext = field;
-        this.ExprTextBox.DataContext = field;
-        this.RequiredCheckBox.DataContext = field;
-        this.EnabledCheckBox.DataContext = field;
+        this.CheckPanel.DataContext = field;
+        this.CheckTypeComboBox.DataContext = field;
+        this.CrcWidthComboBox.DataContext = field;
+        this.PolyTextBox.DataContext = field;
+        this.CheckByteCountTextBox.DataContext = field;
+        this.InitTextBox.DataContext = field;
+        this.XorOutTextBox.DataContext = field;
+        this.RefInCheckBox.DataContext = field;
+        this.RefOutCheckBox.DataContext = field;
 
         if (field != null)
         {
-            this.MsgLenComboBox.DataContext = field.MsgLen;
-            this.CheckComboBox.DataContext = field.MsgLen;
+            this.RangeStartComboBox.DataContext = field.MsgLen;
+            this.RangeEndComboBox.DataContext = field.MsgLen;
             if (field.MsgLen != null)
             {
-                this.StatusLabel.Content = Module.dn<string>(1137781954);
-                this.MsgLenComboBox.DataContext = field.MsgLen;
-                this.CheckComboBox.DataContext = field.MsgLen;
+                this.RangeLabel.Content = Module.dn<string>(1137781954);
+                this.RangeStartComboBox.DataContext = field.MsgLen;
+                this.RangeEndComboBox.DataContext = field.MsgLen;
             }
             else if (field.Check != null)
             {
-                this.StatusLabel.Content = Module.dl<string>(144558982);
-                this.MsgLenComboBox.DataContext = field.Check;
-                this.CheckComboBox.DataContext = field.Check;
+                this.RangeLabel.Content = Module.dl<string>(144558982);
+                this.RangeStartComboBox.DataContext = field.Check;
+                this.RangeEndComboBox.DataContext = field.Check;
             }
         }
 
-        this.LengthGrid.DataContext = field;
+        this.RangeGrid.DataContext = field;
     }
 
     public void FillIndexCombos(NotifyingObservableCollection<RecvHexFieldContentL2> fields)
@@ -403,37 +403,37 @@ public partial class RecvHexEditorWindow : Window
 
         int count = fields.Count;
 
-        this.MsgLenComboBox.Items.Clear();
+        this.RangeStartComboBox.Items.Clear();
 
-        this.CheckComboBox.Items.Clear();
+        this.RangeEndComboBox.Items.Clear();
 
         i = 0;
         while (true)
         {
             if (i >= count) { break; }
-            this.MsgLenComboBox.Items.Add(i);
-            this.CheckComboBox.Items.Add(i);
+            this.RangeStartComboBox.Items.Add(i);
+            this.RangeEndComboBox.Items.Add(i);
             i++;
         }
     }
 
-    public void FillByteCombo()
+    public void FillCrcWidthCombo()
     {
-        this.ByteComboBox.Items.Clear();
-        this.ByteComboBox.Items.Add((byte)4);
-        this.ByteComboBox.Items.Add((byte)5);
-        this.ByteComboBox.Items.Add((byte)6);
-        this.ByteComboBox.Items.Add((byte)7);
-        this.ByteComboBox.Items.Add((byte)8);
-        this.ByteComboBox.Items.Add((byte)16);
-        this.ByteComboBox.Items.Add((byte)32);
+        this.CrcWidthComboBox.Items.Clear();
+        this.CrcWidthComboBox.Items.Add((byte)4);
+        this.CrcWidthComboBox.Items.Add((byte)5);
+        this.CrcWidthComboBox.Items.Add((byte)6);
+        this.CrcWidthComboBox.Items.Add((byte)7);
+        this.CrcWidthComboBox.Items.Add((byte)8);
+        this.CrcWidthComboBox.Items.Add((byte)16);
+        this.CrcWidthComboBox.Items.Add((byte)32);
     }
 
     public void ShowStatus(string message)
     {
         this.Dispatcher.Invoke(new Action(() =>
         {
-            if (this.PacketSender != null) this.PacketSender.AnimateLabelText(message, 2000u, 2u, 0u, false, "");
+            if (this.StatusLabel != null) this.StatusLabel.AnimateLabelText(message, 2000u, 2u, 0u, false, "");
         }));
     }
 
