@@ -75,7 +75,7 @@ public partial class ExpressionDialog : Window
 	private void OnShowResultClick(object sender, RoutedEventArgs e)
 	{
 		Window window = null;
-		bool flag = false;
+		bool found = false;
 		// Only one ResultWindow is kept: an open one is restored and brought forward rather than
 		// opening a second.
 		foreach (object obj in Application.Current.Windows)
@@ -86,11 +86,11 @@ public partial class ExpressionDialog : Window
 				window = window2;
 				window.WindowState = WindowState.Normal;
 				window.Activate();
-				flag = true;
+				found = true;
 				break;
 			}
 		}
-		if (!flag)
+		if (!found)
 		{
 			this.resultWindow = new ResultWindow();
 			ResultWindow newResultWindow = this.resultWindow;

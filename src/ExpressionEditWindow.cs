@@ -25,11 +25,11 @@ public partial class ExpressionEditWindow : System.Windows.Window
     // 快捷短语（备忘录）
     private ResultWindow childWindow;
 
-        public ExpressionEditWindow(publicType.RecvContentDataConvertL3 packetL)
+        public ExpressionEditWindow(publicType.RecvContentDataConvertL3 dataConvert)
             : base()
         {
             InitializeComponent();
-            convertData = packetL;
+            convertData = dataConvert;
         // 写入正在编写的表达式
         SetText(ExpressionBox, convertData.Expression);
     }
@@ -113,7 +113,7 @@ public partial class ExpressionEditWindow : System.Windows.Window
         private void OpenButtonClick(object sender, RoutedEventArgs e)
         {
             Window window = default(Window);
-            bool flag = false;
+            bool found = false;
             IEnumerator enumerator = GetWindowEnumerator(GetWindows(GetCurrentApp()));
             IDisposable disposable;
             try
@@ -127,7 +127,7 @@ public partial class ExpressionEditWindow : System.Windows.Window
                         SetWindowState(window, WindowState.Normal);
                         ActivateWindow(window);
                         // 成功操作
-                        flag = true;
+                        found = true;
                         break;
                     }
                 }
@@ -140,7 +140,7 @@ public partial class ExpressionEditWindow : System.Windows.Window
                     DisposeEnumerator(disposable);
                 }
             }
-            if (!flag)
+            if (!found)
             {
                 childWindow = new ResultWindow();
                 SetOwner(childWindow, this);

@@ -36,21 +36,21 @@ public partial class PacketReceiveLogWindow : Window {
         }));
     }
 
-    private void NewPacketRecvL1_Loaded(object sender, RoutedEventArgs e) {
+    private void myWindow_Loaded(object sender, RoutedEventArgs e) {
         AppendLog("#{#[]#}#");
         AppendLog("#{#[#{#");
         AppendLog("");
         // Timestamp is built from two separate Now reads, so the milliseconds can belong to a
         // later second than the rest.
-        string ss = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "." + DateTime.Now.Millisecond.ToString("d3") + "|comreg|";
-        ss = ss + "PacketRecv1 触发警告，命令ID 出现频率超过设定次数。";
-        AppendLog(ss);
+        string line = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "." + DateTime.Now.Millisecond.ToString("d3") + "|comreg|";
+        line = line + "PacketRecv1 触发警告，命令ID 出现频率超过设定次数。";
+        AppendLog(line);
     }
 
-    public void SetStatusText(string txtsc) {
+    public void SetStatusText(string text) {
         // 使用 Dispatcher 执行 UI 更新
         this.Dispatcher.BeginInvoke(new Action(() => {
-            statusText.Text = txtsc;
+            statusText.Text = text;
         }));
     }
 }

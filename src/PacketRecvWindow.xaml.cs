@@ -132,9 +132,9 @@ public partial class PacketRecvWindow : Window
 		// the UI thread.
 		Dispatcher.Invoke(delegate
 		{
-			if (packetSender != null)
+			if (StatusLabel != null)
 			{
-				packetSender.AnimateLabelText(text, 2000u, 2u, 0u, false, "");
+				StatusLabel.AnimateLabelText(text, 2000u, 2u, 0u, false, "");
 			}
 		});
 	}

@@ -15,18 +15,18 @@ public partial class PacketRecvWindow2 : Window
     private publicType.PacketRecvL1 packetRecv;
 
 
-    public PacketRecvWindow2(publicType.PacketRecvL1 packetL)
+    public PacketRecvWindow2(publicType.PacketRecvL1 packet)
         : base()
     {
 
         this.InitializeComponent();
-        packetRecv = packetL;
+        packetRecv = packet;
 
     }
 
     // 初始化 详细信息
     [MethodImpl(MethodImplOptions.NoInlining)]
-    private void OldSpecInit(object sender, RoutedEventArgs ee)
+    private void OnWindowLoaded(object sender, RoutedEventArgs e)
     {
 
         string strMsg;
@@ -64,21 +64,21 @@ public partial class PacketRecvWindow2 : Window
         }
     }
     // 设置查询日志的信息
-    public void AppendLog(string txt3rd)
+    public void AppendLog(string text)
     {
         // 4rd 的线程访问不到日志控件的值
         AppendLogState state = new AppendLogState();
         state.Owner = this;
-        state.text = txt3rd;
+        state.text = text;
         InvokeOnUi(GetDispatcher(this), new Action(state.AppendAndScroll));
     }
 
     // 设置状态文字
-    public void SetStatusText(string txtVerNavigationIDL4)
+    public void SetStatusText(string text)
     {
         StatusTextState state = new StatusTextState();
         state.Owner = this;
-        state.text = txtVerNavigationIDL4;
+        state.text = text;
         Dispatcher dsp = GetDispatcher(this);
         InvokeOnUi(dsp, new Action(state.SetTextOnUi));
     }
