@@ -93,10 +93,9 @@ public partial class ExpressionDialog : Window
 		if (!found)
 		{
 			this.resultWindow = new ResultWindow();
-			ResultWindow newResultWindow = this.resultWindow;
-			if (newResultWindow != null)
+			if (this.resultWindow != null)
 			{
-				newResultWindow.Owner = this;
+				this.resultWindow.Owner = this;
 			}
 			this.resultWindow.Show();
 		}

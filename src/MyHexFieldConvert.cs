@@ -28,7 +28,6 @@ public class ByteArrayValueConverter : IMultiValueConverter {
             // Zero padding to at least 8 bytes lets ToUInt64 read any width up to 8; e.g. bytes 34
             // 12 give 0x1234.
             ulong ecvNumber = BitConverter.ToUInt64(b.Concat(new byte[8]).ToArray(), 0);
-            string valueName = "";
             foreach (ValueNameClass nameClass in passData) {
                 ulong valueCode = nameClass.Value;
                 // A listed value is masked to the field width before comparing, so 0x1FF matches
@@ -54,8 +53,7 @@ public class ByteArrayValueConverter : IMultiValueConverter {
                 }
                 // First match in list order wins; with no match the result is "-".
                 if (valueCode == ecvNumber) {
-                    valueName = nameClass.Name;
-                    return valueName;
+                    return nameClass.Name;
                 }
             }
             return "-";

@@ -13,12 +13,11 @@ public partial class PacketReceiveLogWindow : Window {
     /// skipped.
     /// </summary>
     private void myWindow_Closed(object sender, EventArgs e) {
-        Window OwnerWindow = default;
         if (MyPacketRecvL1 != null) {
             MyPacketRecvL1.LostCheck = false;
         }
         // Brings the owner back to the front so focus does not fall to another application.
-        OwnerWindow = this.Owner;
+        Window OwnerWindow = this.Owner;
         if (OwnerWindow != null) {
             OwnerWindow.Activate();
         }

@@ -46,16 +46,15 @@ public class ReceivedDataConverter : System.Windows.Data.IMultiValueConverter
                 buff = buff.Reverse().ToArray();
             }
 
-            byte[] fullData = buff;
             int index = 0;
             byte high = 0;
             byte low = 0;
 
             // Each byte contributes two decimal digits, high nibble first. For example, bytes 0x12
             // 0x34 give 1234. Nibbles above 9 are clamped to 9, so 0xAB reads as 99.
-            while (index < fullData.Length)
+            while (index < buff.Length)
             {
-                byte ld = fullData[index];
+                byte ld = buff[index];
 
                 // This multiply adds a factor of ten per byte on top of the two below. The first
                 // byte is unaffected because the result starts at 0, but for 0x12 0x34 it gives

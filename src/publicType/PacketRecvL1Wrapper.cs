@@ -63,11 +63,9 @@ namespace publicType
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void TimOutCallback(object state)
         {
-            Timer t = TimOut;
-
             // A partial frame left after one second of silence is dropped, so it cannot join
             // later input.
-            lock (t)
+            lock (TimOut)
             {
                 TimOut.Change(-1, 0);
                 ByteBuf.Clear();
@@ -77,9 +75,7 @@ namespace publicType
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void DataIn(byte[] data)
         {
-            Timer t = TimOut;
-
-            lock (t)
+            lock (TimOut)
             {
                 ByteBuf.AddRange(data);
 

@@ -45,11 +45,9 @@ namespace publicType
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void TimOutCallback(object state)
         {
-            Timer t = TimOut;
-
             // The callback and DataIn take the same timer lock, so the buffer and the field values
             // are never touched by both at once.
-            lock (t)
+            lock (TimOut)
             {
                 //有首无尾的匹配模式
                 if (Head != "" && Tail == "" && packetRecv.ParseMode != ParseTxtModeType.ModeSplit && StringBuf.Length > 0)
@@ -99,9 +97,7 @@ namespace publicType
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void DataIn(string str)
         {
-            Timer t = TimOut;
-
-            lock (t)
+            lock (TimOut)
             {
                 StringBuf.Append(str);
 

@@ -316,8 +316,7 @@ namespace publicType
                 // Measures the time since the previous write and adds it to the running total,
                 // then restarts the clock for the next write.
                 swRefresh.Stop();
-                long num = swRefresh.ElapsedMilliseconds;
-                timespan = timespan + num;
+                timespan += swRefresh.ElapsedMilliseconds;
                 this.timespan1 = this.timespan;
                 swRefresh.Reset();
                 swRefresh.Start();
