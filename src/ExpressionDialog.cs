@@ -26,7 +26,7 @@ public partial class ExpressionDialog : Window
 		if (expErrType == publicType.ExpErrType.Success || expErrType == publicType.ExpErrType.ErrNull)
 		{
 			this.fieldContent.Expression = this.ExpressionTextBox.Text;
-			this.DialogResult = new bool?(true);
+			this.DialogResult = true;
 			this.Close();
 			return;
 		}

@@ -158,31 +158,31 @@ public class BytesToValueConverter : System.Windows.Data.IMultiValueConverter
                         common_value = (sbyte)data[0];
                         break;
                     case DataTypeKind.Byte:
-                        common_value = (byte)data[0];
+                        common_value = data[0];
                         break;
                     case DataTypeKind.Int16:
-                        common_value = (Int16)BitConverter.ToInt16(data, 0);
+                        common_value = BitConverter.ToInt16(data, 0);
                         break;
                     case DataTypeKind.UInt16:
-                        common_value = (UInt16)BitConverter.ToUInt16(data, 0);
+                        common_value = BitConverter.ToUInt16(data, 0);
                         break;
                     case DataTypeKind.Int32:
-                        common_value = (Int32)BitConverter.ToInt32(data, 0);
+                        common_value = BitConverter.ToInt32(data, 0);
                         break;
                     case DataTypeKind.UInt32:
-                        common_value = (UInt32)BitConverter.ToUInt32(data, 0);
+                        common_value = BitConverter.ToUInt32(data, 0);
                         break;
                     case DataTypeKind.Int64:
-                        common_value = (Int64)BitConverter.ToInt64(data, 0);
+                        common_value = BitConverter.ToInt64(data, 0);
                         break;
                     case DataTypeKind.UInt64:
-                        common_value = (UInt64)BitConverter.ToUInt64(data, 0);
+                        common_value = BitConverter.ToUInt64(data, 0);
                         break;
                     case DataTypeKind.Float:
-                        common_value = (float)BitConverter.ToSingle(data, 0);
+                        common_value = BitConverter.ToSingle(data, 0);
                         break;
                     case DataTypeKind.Double:
-                        common_value = (double)BitConverter.ToDouble(data, 0);
+                        common_value = BitConverter.ToDouble(data, 0);
                         break;
                 }
             }
