@@ -43,7 +43,7 @@ public class BitItemsConverter : System.Windows.Data.IMultiValueConverter
         {
             Environment.NewLine
         }, StringSplitOptions.None);
-        int idx = 0; // byte index
+        int byteIndex = 0;
 
         // Same reversal rule as the per-byte list.
         if (isBuff == true && isSep == false)
@@ -53,13 +53,13 @@ public class BitItemsConverter : System.Windows.Data.IMultiValueConverter
 
         while (true)
         {
-            if (idx >= buff.Length)
+            if (byteIndex >= buff.Length)
                 break;
 
-            int idxa = 0;
+            int bitIndex = 0;
             while (true)
             {
-                if (idxa >= 8)
+                if (bitIndex >= 8)
                     break;
 
                 // For example, at byte 1, bit 2 the mask is 0x80>>2 = 0x20 and the label is line
@@ -67,15 +67,15 @@ public class BitItemsConverter : System.Windows.Data.IMultiValueConverter
                 // follows the final byte.
                 resultList.Add(new BitItem
                 {
-                    Show = (buff[idx] & (byte)(0x80 >> idxa)) != 0,
-                    Separate = idxa == 7 && idx != buff.Length - 1,
-                    Text = idx * 8 + idxa < foramtList.Length ? foramtList[idx * 8 + idxa].Trim() : ""
+                    Show = (buff[byteIndex] & (byte)(0x80 >> bitIndex)) != 0,
+                    Separate = bitIndex == 7 && byteIndex != buff.Length - 1,
+                    Text = byteIndex * 8 + bitIndex < foramtList.Length ? foramtList[byteIndex * 8 + bitIndex].Trim() : ""
                 });
 
-                idxa++;
+                bitIndex++;
             }
 
-            idx++;
+            byteIndex++;
         }
 
         return resultList;

@@ -19,16 +19,16 @@ public class ByteArrayValueConverter : IMultiValueConverter {
         if (isLittleEndian && isBigEndian) {
             b = b.Reverse().ToArray();
         }
-        NotifyingObservableCollection<ValueNameClass> passData = value[4] as NotifyingObservableCollection<ValueNameClass>;
-        if (passData != null) {
+        NotifyingObservableCollection<ValueNameClass> valueNames = value[4] as NotifyingObservableCollection<ValueNameClass>;
+        if (valueNames != null) {
             // A 3-byte field gets one zero byte appended so it compares as a 4-byte value.
             if (bitWidth == 3) {
                 b = b.Concat(new byte[1]).ToArray();
             }
             // Zero padding to at least 8 bytes lets ToUInt64 read any width up to 8; e.g. bytes 34
             // 12 give 0x1234.
-            ulong ecvNumber = BitConverter.ToUInt64(b.Concat(new byte[8]).ToArray(), 0);
-            foreach (ValueNameClass nameClass in passData) {
+            ulong receivedValue = BitConverter.ToUInt64(b.Concat(new byte[8]).ToArray(), 0);
+            foreach (ValueNameClass nameClass in valueNames) {
                 ulong valueCode = nameClass.Value;
                 // A listed value is masked to the field width before comparing, so 0x1FF matches
                 // byte 0xFF in a 1-byte field.
@@ -52,7 +52,7 @@ public class ByteArrayValueConverter : IMultiValueConverter {
                     return "";
                 }
                 // First match in list order wins; with no match the result is "-".
-                if (valueCode == ecvNumber) {
+                if (valueCode == receivedValue) {
                     return nameClass.Name;
                 }
             }

@@ -293,24 +293,24 @@ public class LinesToItemsConverter : System.Windows.Data.IMultiValueConverter
 
             // Lines are split on Environment.NewLine only. Text that uses bare "\n" line breaks
             // stays a single line.
-            string[] buffer = text.Split(new string[] { Environment.NewLine }, StringSplitOptions.None);
+            string[] labels = text.Split(new string[] { Environment.NewLine }, StringSplitOptions.None);
 
             List<TextLineItem> data_list = new List<TextLineItem>();
 
-            int end = 0;
+            int byteIndex = 0;
             while (true)
             {
                 // There is one item per byte, whatever the number of label lines. Bytes with no
                 // matching line get an empty label, and extra lines are ignored.
-                if (end >= data.Length) break;
+                if (byteIndex >= data.Length) break;
 
                 data_list.Add(new TextLineItem()
                 {
-                    Show = data[end] != 0,
-                    Text = end < buffer.Length ? buffer[end].Trim() : ""
+                    Show = data[byteIndex] != 0,
+                    Text = byteIndex < labels.Length ? labels[byteIndex].Trim() : ""
                 });
 
-                end++;
+                byteIndex++;
             }
 
             return data_list;
@@ -370,35 +370,35 @@ public class BitsToItemsConverter : System.Windows.Data.IMultiValueConverter
                 data = data.Reverse().ToArray();
             }
 
-            string[] buffer = text.Split(new string[] { Environment.NewLine }, StringSplitOptions.None);
+            string[] labels = text.Split(new string[] { Environment.NewLine }, StringSplitOptions.None);
 
             List<BitItem> data_list = new List<BitItem>();
 
-            int end = 0;
+            int byteIndex = 0;
             while (true)
             {
-                if (end >= data.Length) break;
+                if (byteIndex >= data.Length) break;
 
-                int byte_index = 0;
+                int bitIndex = 0;
                 // Bits are taken most significant first. In byte 0, line 0 labels mask 0x80 and
                 // line 7 labels mask 0x01.
                 while (true)
                 {
-                    if (byte_index >= 8) break;
+                    if (bitIndex >= 8) break;
 
                     // Separate marks the last bit of every byte except the final byte. The view
                     // can use it to draw a divider between bytes.
                     data_list.Add(new BitItem()
                     {
-                        Show = (data[end] & (byte)(0x80 >> byte_index)) != 0,
-                        Separate = byte_index == 7 && end != data.Length - 1,
-                        Text = end * 8 + byte_index < buffer.Length ? buffer[end * 8 + byte_index].Trim() : ""
+                        Show = (data[byteIndex] & (byte)(0x80 >> bitIndex)) != 0,
+                        Separate = bitIndex == 7 && byteIndex != data.Length - 1,
+                        Text = byteIndex * 8 + bitIndex < labels.Length ? labels[byteIndex * 8 + bitIndex].Trim() : ""
                     });
 
-                    byte_index++;
+                    bitIndex++;
                 }
 
-                end++;
+                byteIndex++;
             }
 
             return data_list;

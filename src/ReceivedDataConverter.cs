@@ -215,11 +215,11 @@ public class ReceivedDataConverter : System.Windows.Data.IMultiValueConverter
             }
         }
 
-        var property = (string)value[5];
+        var formula = (string)value[5];
 
         // A formula that is empty once the pattern's matches are removed counts as no formula, and
         // the raw value is shown with the default format.
-        if ("" == System.Text.RegularExpressions.Regex.Replace(property, Module.dm<string>(502655273), "")) // no equation
+        if ("" == System.Text.RegularExpressions.Regex.Replace(formula, Module.dm<string>(502655273), "")) // no equation
         {
             return resultData.ToString(Module.dq<string>(177266544));
         }
@@ -228,7 +228,7 @@ public class ReceivedDataConverter : System.Windows.Data.IMultiValueConverter
         {
             // The raw value is exposed to the expression under a named parameter. Any parse error,
             // non-numeric result or exception falls back to the raw value.
-            var ncalc = new Expression(property, EvaluateOptions.IgnoreCase);
+            var ncalc = new Expression(formula, EvaluateOptions.IgnoreCase);
             ncalc.Parameters[Module.dp<string>(-1356441694)] = resultData;
 
             if (ncalc.HasErrors())

@@ -146,8 +146,8 @@ namespace publicType
                     if (UcCurveList.Count == 0)
                     {
                         //生成曲线名称列表
-                        List<NameAndCurveNameList> lis = new List<NameAndCurveNameList>();
-                        NameAndCurveNameList nac = new NameAndCurveNameList();
+                        List<NameAndCurveNameList> curveTabs = new List<NameAndCurveNameList>();
+                        NameAndCurveNameList packetTab = new NameAndCurveNameList();
                         foreach (RecvHexFieldContentL2 recvHex in hexFieldContent)
                         {
                             if (recvHex.DataConvert == null)
@@ -178,7 +178,7 @@ namespace publicType
                                 {
                                     continue; //无子名称
                                 }
-                                lis.Add(new NameAndCurveNameList() //创建多个曲线
+                                curveTabs.Add(new NameAndCurveNameList() //创建多个曲线
                                 {
                                     Name = this.PacketName + "-" + recvHex.DataConvert.Name,
                                     FieldNameList = recvHex.DataConvert.FifoList.Select(item => item.name).ToList(),
@@ -198,7 +198,7 @@ namespace publicType
                             }
                             else
                             {
-                                nac.FieldNameList.Add(recvHex.DataConvert.Name);
+                                packetTab.FieldNameList.Add(recvHex.DataConvert.Name);
                                 if (recvHex.DataConvert.Line == null)
                                 {
                                     // Same as for Fifo entries: the default LineProperty is
@@ -206,18 +206,18 @@ namespace publicType
                                     // instance.
                                     recvHex.DataConvert.Line = new LineProperty();
                                 }
-                                nac.PropertyList.Add(recvHex.DataConvert.Line);
+                                packetTab.PropertyList.Add(recvHex.DataConvert.Line);
                             }
                         }
 
                         // All plain numeric fields share one tab named after the packet. It is
                         // inserted first so it appears before the Fifo tabs.
-                        if (nac.FieldNameList.Count != 0)
+                        if (packetTab.FieldNameList.Count != 0)
                         {
-                            nac.Name = this.PacketName; //创建一个曲线
-                            lis.Insert(0, nac); //插入到第一个
+                            packetTab.Name = this.PacketName; //创建一个曲线
+                            curveTabs.Insert(0, packetTab); //插入到第一个
                         }
-                        if (lis.Count == 0)
+                        if (curveTabs.Count == 0)
                         {
                             TextUtil.ShowModalDialog("提示", "没有可显示的曲线", null);
                             // Returning here skips MutateVerbose, so OpenCurve stays false and the
@@ -256,7 +256,7 @@ namespace publicType
 
                         // Each UserControl_Curve gets this packet as its data source. UcCurveList
                         // is the record used later to close the tabs.
-                        foreach (NameAndCurveNameList newCurve in lis)
+                        foreach (NameAndCurveNameList newCurve in curveTabs)
                         {
                             //生成Uc
                             UserControl_Curve uc = new UserControl_Curve(this, newCurve.FieldNameList, newCurve.PropertyList);

@@ -207,25 +207,25 @@ namespace publicType
         private byte[] CheckBytes(byte[] buf, int i)
         {
             var item = Fields[i];
-            byte[] datap = new byte[] { };
+            byte[] checkedData = new byte[] { };
 
             for (int o = item.Check.RangStart; o <= item.Check.RangEnd; o++)
             {
                 if (o < Fields.Length)
                 {
-                    datap = datap.Concat(buf.Skip(Off[o]).Take(Len[o])).ToArray();
+                    checkedData = checkedData.Concat(buf.Skip(Off[o]).Take(Len[o])).ToArray();
                 }
             }
 
-            uint res = System.Convert.ToUInt32(CrcCalculator.ComputeChecksum(datap, item.Check));
-            byte[] p = new byte[Len[i]];
+            uint checksum = System.Convert.ToUInt32(CrcCalculator.ComputeChecksum(checkedData, item.Check));
+            byte[] checkBytes = new byte[Len[i]];
 
-            for (int o = 0; o < p.Length; o++)
+            for (int o = 0; o < checkBytes.Length; o++)
             {
-                p[o] = (byte)(res >> (8 * o));
+                checkBytes[o] = (byte)(checksum >> (8 * o));
             }
 
-            return item.HasBigEndian && item.IsBigEndian ? p.Reverse().ToArray() : p;
+            return item.HasBigEndian && item.IsBigEndian ? checkBytes.Reverse().ToArray() : checkBytes;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -247,23 +247,23 @@ namespace publicType
 						}
 						else
 						{
-							WindowTabCurve mainWindow = null;
+							WindowTabCurve windowCurve = null;
 							TabablzControl tcControl = null;
 							// An already open curve window is reused, so tabs from several packets
 							// collect in one window. A new window is created only if none exists.
-							foreach (Window mainTmp in Application.Current.Windows)
+							foreach (Window window in Application.Current.Windows)
 							{
-								if (mainTmp.GetType() == typeof(WindowTabCurve))
+								if (window.GetType() == typeof(WindowTabCurve))
 								{
-									mainWindow = (WindowTabCurve)mainTmp;
-									tcControl = ImageTreeFinder.FindFirstDescendant<TabablzControl>(mainWindow);
+									windowCurve = (WindowTabCurve)window;
+									tcControl = ImageTreeFinder.FindFirstDescendant<TabablzControl>(windowCurve);
 									break;
 								}
 							}
-							if (mainWindow == null)
+							if (windowCurve == null)
 							{
-								mainWindow = new WindowTabCurve();
-								tcControl = mainWindow.Tab_Main;
+								windowCurve = new WindowTabCurve();
+								tcControl = windowCurve.Tab_Main;
 							}
 							if (tcControl == null)
 							{
@@ -288,8 +288,8 @@ namespace publicType
 								}
 							}
 
-							mainWindow.Show();
-							mainWindow.Activate();
+							windowCurve.Show();
+							windowCurve.Activate();
 						}
 					}
 				}
@@ -304,10 +304,10 @@ namespace publicType
 						// the list during the loop.
 						for (int i = UcCurveList.Count - 1; i >= 0; i = Math.Min(i, UcCurveList.Count) - 1)
 						{
-							TabItem closeTabItem1 = UcCurveList[i].Parent as TabItem;
-							if (closeTabItem1 != null)
+							TabItem closeTabItem = UcCurveList[i].Parent as TabItem;
+							if (closeTabItem != null)
 							{
-								TabablzControl.CloseItem(closeTabItem1);
+								TabablzControl.CloseItem(closeTabItem);
 							}
 						}
 						UcCurveList.Clear();

@@ -209,13 +209,13 @@ namespace publicType
                         if (datas.Length != packetRecv.TxtFieldContent.Count)
                             continue;
 
-                        List<string> str1 = new List<string>();
+                        List<string> values = new List<string>();
                         bool pass = true;
 
-                        for (int on = 0; on < packetRecv.TxtFieldContent.Count; on++)
+                        for (int index = 0; index < packetRecv.TxtFieldContent.Count; index++)
                         {
-                            var item = packetRecv.TxtFieldContent[on];
-                            string data = datas[on];
+                            var item = packetRecv.TxtFieldContent[index];
+                            string data = datas[index];
 
                             if (item.Convert)
                             {
@@ -227,12 +227,12 @@ namespace publicType
                                     break;
                                 }
 
-                                str1.Add(m.Groups[1].Value);
+                                values.Add(m.Groups[1].Value);
                             }
                             else
                             {
                                 // Fields without conversion keep the raw text, trimmed.
-                                str1.Add(data.Trim());
+                                values.Add(data.Trim());
                             }
                         }
 
@@ -243,7 +243,7 @@ namespace publicType
 
                         foreach (var item in packetRecv.TxtFieldContent)
                         {
-                            item.StrData = str1[i++];
+                            item.StrData = values[i++];
 
                             //计算数值
                             CalcNumber(item);
@@ -253,7 +253,7 @@ namespace publicType
                     }
                     else if (packetRecv.ParseMode == ParseTxtModeType.ModeMatch) //匹配模式
                     {
-                        List<string> str2 = new List<string>();
+                        List<string> values = new List<string>();
                         bool pass = true;
 
                         //字段匹配
@@ -267,7 +267,7 @@ namespace publicType
                                 break;
                             }
 
-                            str2.Add(m.Groups[1].Value);
+                            values.Add(m.Groups[1].Value);
                         }
 
                         if (!pass)
@@ -277,7 +277,7 @@ namespace publicType
 
                         foreach (var item in packetRecv.TxtFieldContent)
                         {
-                            item.StrData = str2[c++];
+                            item.StrData = values[c++];
 
                             CalcNumber(item);
                         }
