@@ -81,29 +81,29 @@ DataTypeToBoolConverter : IValueConverter
 {
     public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
     {
-        int startBit = 0;
+        int rule = 0;
         if (value == null) return false;
         if (parameter == null) return false;
 
-        // A parameter that does not parse leaves startBit at 0, which matches no case and falls
+        // A parameter that does not parse leaves rule at 0, which matches no case and falls
         // through to false.
-        Int32.TryParse(parameter.ToString(), out startBit);
+        Int32.TryParse(parameter.ToString(), out rule);
         var data = (RecvDataConvertTypeDef)value;
 
         // The parameter picks the rule: 1 is always off, 2 is always on, and the rest test the
         // data type. Keep this mapping identical to DataTypeToVisibilityConverter.
-        if (startBit == 1) return false;
-        if (startBit == 2) return true;
-        if (startBit == 3) return data == RecvDataConvertTypeDef.Int || data == RecvDataConvertTypeDef.UInt || data == RecvDataConvertTypeDef.Float ||
+        if (rule == 1) return false;
+        if (rule == 2) return true;
+        if (rule == 3) return data == RecvDataConvertTypeDef.Int || data == RecvDataConvertTypeDef.UInt || data == RecvDataConvertTypeDef.Float ||
             data == RecvDataConvertTypeDef.Double || data == RecvDataConvertTypeDef.BCD || data == RecvDataConvertTypeDef.Fifo;
-        if (startBit == 4) return data == RecvDataConvertTypeDef.ByteIndicator;
-        if (startBit == 5) return data == RecvDataConvertTypeDef.BitIndicator;
+        if (rule == 4) return data == RecvDataConvertTypeDef.ByteIndicator;
+        if (rule == 5) return data == RecvDataConvertTypeDef.BitIndicator;
         // Case 6 tests the raw enum value 0, not a named member.
-        if (startBit == 6) return (int)data == 0;
-        if (startBit == 7) return data == RecvDataConvertTypeDef.Enum;
-        if (startBit == 8) return data == RecvDataConvertTypeDef.Int || data == RecvDataConvertTypeDef.UInt || data == RecvDataConvertTypeDef.Float ||
+        if (rule == 6) return (int)data == 0;
+        if (rule == 7) return data == RecvDataConvertTypeDef.Enum;
+        if (rule == 8) return data == RecvDataConvertTypeDef.Int || data == RecvDataConvertTypeDef.UInt || data == RecvDataConvertTypeDef.Float ||
             data == RecvDataConvertTypeDef.Double || data == RecvDataConvertTypeDef.BCD;
-        if (startBit == 9) return data == RecvDataConvertTypeDef.Fifo;
+        if (rule == 9) return data == RecvDataConvertTypeDef.Fifo;
 
         return false;
     }
@@ -118,26 +118,26 @@ DataTypeToVisibilityConverter : IValueConverter
 {
     public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
     {
-        int startBit = 0; 
+        int rule = 0; 
         if (value == null) return Visibility.Collapsed;
         if (parameter == null) return Visibility.Collapsed;
 
-        Int32.TryParse(parameter.ToString(), out startBit);
+        Int32.TryParse(parameter.ToString(), out rule);
         var data = (RecvDataConvertTypeDef)value;
         
         // Same parameter numbering as DataTypeToBoolConverter, returning Visible where that
         // converter returns true.
-        if (startBit == 1) return Visibility.Collapsed;
-        if (startBit == 2) return Visibility.Visible;
-        if (startBit == 3) return data == RecvDataConvertTypeDef.Int || data == RecvDataConvertTypeDef.UInt || data == RecvDataConvertTypeDef.Float ||
+        if (rule == 1) return Visibility.Collapsed;
+        if (rule == 2) return Visibility.Visible;
+        if (rule == 3) return data == RecvDataConvertTypeDef.Int || data == RecvDataConvertTypeDef.UInt || data == RecvDataConvertTypeDef.Float ||
             data == RecvDataConvertTypeDef.Double || data == RecvDataConvertTypeDef.BCD || data == RecvDataConvertTypeDef.Fifo ? Visibility.Visible : Visibility.Collapsed;
-        if (startBit == 4) return data == RecvDataConvertTypeDef.ByteIndicator ? Visibility.Visible : Visibility.Collapsed;
-        if (startBit == 5) return data == RecvDataConvertTypeDef.BitIndicator ? Visibility.Visible : Visibility.Collapsed;
-        if (startBit == 6) return (int)data == 0 ? Visibility.Visible : Visibility.Collapsed;
-        if (startBit == 7) return data == RecvDataConvertTypeDef.Enum ? Visibility.Visible : Visibility.Collapsed;
-        if (startBit == 8) return data == RecvDataConvertTypeDef.Int || data == RecvDataConvertTypeDef.UInt || data == RecvDataConvertTypeDef.Float ||
+        if (rule == 4) return data == RecvDataConvertTypeDef.ByteIndicator ? Visibility.Visible : Visibility.Collapsed;
+        if (rule == 5) return data == RecvDataConvertTypeDef.BitIndicator ? Visibility.Visible : Visibility.Collapsed;
+        if (rule == 6) return (int)data == 0 ? Visibility.Visible : Visibility.Collapsed;
+        if (rule == 7) return data == RecvDataConvertTypeDef.Enum ? Visibility.Visible : Visibility.Collapsed;
+        if (rule == 8) return data == RecvDataConvertTypeDef.Int || data == RecvDataConvertTypeDef.UInt || data == RecvDataConvertTypeDef.Float ||
             data == RecvDataConvertTypeDef.Double || data == RecvDataConvertTypeDef.BCD ? Visibility.Visible : Visibility.Collapsed;
-        if (startBit == 9) return data == RecvDataConvertTypeDef.Fifo ? Visibility.Visible : Visibility.Collapsed;
+        if (rule == 9) return data == RecvDataConvertTypeDef.Fifo ? Visibility.Visible : Visibility.Collapsed;
 
         return Visibility.Collapsed;
     }
