@@ -81,19 +81,19 @@ namespace publicType
             get { return _Number; }
             set
             {
-                // timespan1 is copied from the StrData timer on each StrData assignment and is not
+                // numberElapsedMs is copied from the StrData timer on each StrData assignment and is not
                 // measured here. Number therefore publishes in step with StrData and needs StrData
                 // to be set before it.
                 if (TextUtil.RefreshMode == RefreshSet.Delay)
                 {
                     // Once the threshold is reached, the Hard variant notifies even when the value
                     // is unchanged, so the view refreshes at least once per threshold window.
-                    // Resetting timespan1 to 0 allows at most one notification until StrData is
+                    // Resetting numberElapsedMs to 0 allows at most one notification until StrData is
                     // assigned again.
-                    if (timespan1 >= TextUtil.RefreshInterval)
+                    if (numberElapsedMs >= TextUtil.RefreshInterval)
                     {
                         this.MutateVerboseHard(ref _Number, value, RaisePropertyChanged());
-                        timespan1 = 0;
+                        numberElapsedMs = 0;
                         return;
                     }
                     // Below the threshold the field is updated silently, so bindings show a stale
@@ -119,8 +119,8 @@ namespace publicType
         /// Both accumulators start at the threshold, so the first assignment in Delay mode
         /// publishes at once.
         /// </summary>
-        double timespan = TextUtil.RefreshInterval;
-        double timespan1 = TextUtil.RefreshInterval;
+        double elapsedMs = TextUtil.RefreshInterval;
+        double numberElapsedMs = TextUtil.RefreshInterval;
         [Newtonsoft.Json.JsonIgnore]
         public String StrData
         {
@@ -132,13 +132,13 @@ namespace publicType
                 // every 30 ms: the totals are 30, 60, 90 and then 120. Only the fourth assignment
                 // notifies, and the total then restarts from 0.
                 swRefresh.Stop();
-                timespan += swRefresh.ElapsedMilliseconds;
-                timespan1 = timespan;
+                elapsedMs += swRefresh.ElapsedMilliseconds;
+                numberElapsedMs = elapsedMs;
                 swRefresh.Reset();
                 swRefresh.Start();
                 if (TextUtil.RefreshMode == RefreshSet.Delay)
                 {
-                    if (timespan < TextUtil.RefreshInterval)
+                    if (elapsedMs < TextUtil.RefreshInterval)
                     {
                         _StrData = value;
                         return;
@@ -146,7 +146,7 @@ namespace publicType
                     // Notify unconditionally so a repeated identical line still counts as a
                     // refresh and resets the window.
                     this.MutateVerboseHard(ref _StrData, value, RaisePropertyChanged());
-                    timespan = 0;
+                    elapsedMs = 0;
                     return;
                 }
                 if (TextUtil.RefreshMode == RefreshSet.Limit)

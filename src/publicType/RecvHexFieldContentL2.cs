@@ -254,7 +254,7 @@ namespace publicType
         {
             get { return _Number; }
             // Auto publishes every value. Delay publishes only once the time gathered by HexData
-            // reaches RefreshThreshold. Any other mode stores the value without notifying the
+            // reaches RefreshInterval. Any other mode stores the value without notifying the
             // view.
             set
             {
@@ -264,12 +264,12 @@ namespace publicType
                 }
                 else if (TextUtil.RefreshMode == RefreshSet.Delay)
                 {
-                    if (this.timespan1 >= TextUtil.RefreshInterval)
+                    if (this.numberElapsedMs >= TextUtil.RefreshInterval)
                     {
                         this.MutateVerboseHard(ref _Number, value, RaisePropertyChanged());
-                        // Resets its own counter only; timespan1 is refilled from timespan on the
+                        // Resets its own counter only; numberElapsedMs is refilled from elapsedMs on the
                         // next HexData write.
-                        this.timespan1 = 0.0;
+                        this.numberElapsedMs = 0.0;
                     }
                     else
                     {
@@ -286,11 +286,11 @@ namespace publicType
         private Stopwatch swRefresh = new Stopwatch();
 
         /// <summary>
-        /// timespan gathers milliseconds between HexData writes until a Delay refresh fires;
-        /// timespan1 is the copy that Number checks.
+        /// elapsedMs gathers milliseconds between HexData writes until a Delay refresh fires;
+        /// numberElapsedMs is the copy that Number checks.
         /// </summary>
-        private double timespan = 0.0;
-        private double timespan1 = 0.0;
+        private double elapsedMs = 0.0;
+        private double numberElapsedMs = 0.0;
 
         private byte[] _HexData = new byte[0];
         public byte[] HexData
@@ -316,8 +316,8 @@ namespace publicType
                 // Measures the time since the previous write and adds it to the running total,
                 // then restarts the clock for the next write.
                 swRefresh.Stop();
-                timespan += swRefresh.ElapsedMilliseconds;
-                this.timespan1 = this.timespan;
+                elapsedMs += swRefresh.ElapsedMilliseconds;
+                this.numberElapsedMs = this.elapsedMs;
                 swRefresh.Reset();
                 swRefresh.Start();
 
@@ -330,10 +330,10 @@ namespace publicType
                     // For example, with a 100 ms threshold and writes every 30 ms, the view is
                     // notified on the fourth write, when the total reaches 120 ms, and the total
                     // then goes back to 0.
-                    if (this.timespan >= TextUtil.RefreshInterval)
+                    if (this.elapsedMs >= TextUtil.RefreshInterval)
                     {
                         this.MutateVerboseHard(ref _HexData, value, RaisePropertyChanged());
-                        this.timespan = 0.0;
+                        this.elapsedMs = 0.0;
                     }
                     else
                     {
