@@ -123,10 +123,9 @@ public partial class RecvHexEditorWindow : Window
     void Window_Closed(object sender, EventArgs e)
     {
         Window owner = this.Owner;
-        while (owner != null)
+        if (owner != null)
         {
             owner.Activate();
-            break;
         }
     }
 

@@ -19,9 +19,7 @@ namespace publicType
 			set
 			{
                 // Setting the same value raises no property-changed notification.
-                if (this.MutateVerbose(ref _Value, value, RaisePropertyChanged()))
-				{             
-				}
+                this.MutateVerbose(ref _Value, value, RaisePropertyChanged());
 			}
 		}
 		private string _Name = "";
@@ -34,9 +32,7 @@ namespace publicType
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			set
 			{
-                if (this.MutateVerbose(ref _Name, value, RaisePropertyChanged()))
-				{         		            
-				}
+                this.MutateVerbose(ref _Name, value, RaisePropertyChanged());
 			}
 		}
 
