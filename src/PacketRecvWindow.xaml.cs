@@ -48,13 +48,13 @@ public partial class PacketRecvWindow : Window
 		Keyboard.ClearFocus();
 	}
 
-	private void Button_AddHexTxtTypeL2_Click(object sender, RoutedEventArgs e)
+	private void Button_AddTxtTypeL2_Click(object sender, RoutedEventArgs e)
 	{
-		RecvTxtFieldContentL2 recvTxtFieldContentL = new RecvTxtFieldContentL2();
-		((PacketRecvTxtL1)DataContext).TxtFieldContent.Add(recvTxtFieldContentL);
+		RecvTxtFieldContentL2 field = new RecvTxtFieldContentL2();
+		((PacketRecvTxtL1)DataContext).TxtFieldContent.Add(field);
 		PacketListView.Items.Refresh();
-		PacketListView.SelectedItem = recvTxtFieldContentL;
-		PacketListView.ScrollIntoView(recvTxtFieldContentL);
+		PacketListView.SelectedItem = field;
+		PacketListView.ScrollIntoView(field);
 	}
 
 	private void Button_CopyTxtTypeL2_Click(object sender, RoutedEventArgs e)
@@ -67,11 +67,11 @@ public partial class PacketRecvWindow : Window
 		}
 		// A JSON round trip makes a deep copy, so editing the new field never changes the one it
 		// was copied from.
-		RecvTxtFieldContentL2 recvTxtFieldContentL = (RecvTxtFieldContentL2)JsonConvert.DeserializeObject(JsonConvert.SerializeObject(((PacketRecvTxtL1)DataContext).TxtFieldContent[selectedIndex]), typeof(RecvTxtFieldContentL2));
-		((PacketRecvTxtL1)DataContext).TxtFieldContent.Add(recvTxtFieldContentL);
+		RecvTxtFieldContentL2 field = (RecvTxtFieldContentL2)JsonConvert.DeserializeObject(JsonConvert.SerializeObject(((PacketRecvTxtL1)DataContext).TxtFieldContent[selectedIndex]), typeof(RecvTxtFieldContentL2));
+		((PacketRecvTxtL1)DataContext).TxtFieldContent.Add(field);
 		PacketListView.Items.Refresh();
-		PacketListView.SelectedItem = recvTxtFieldContentL;
-		PacketListView.ScrollIntoView(recvTxtFieldContentL);
+		PacketListView.SelectedItem = field;
+		PacketListView.ScrollIntoView(field);
 	}
 
 	private void Button_DelTxtTypeL2_Click(object sender, RoutedEventArgs e)
@@ -84,7 +84,7 @@ public partial class PacketRecvWindow : Window
 		PacketListView.Items.Refresh();
 	}
 
-	private void Button_TopTxtTypeL2_Click(object sender, RoutedEventArgs e)
+	private void Button_UpTxtTypeL2_Click(object sender, RoutedEventArgs e)
 	{
 		if (PacketListView.SelectedIndex == -1)
 		{
@@ -105,7 +105,7 @@ public partial class PacketRecvWindow : Window
 		PacketListView.ScrollIntoView(item);
 	}
 
-	private void Button_BotTxtTypeL2_Click(object sender, RoutedEventArgs e)
+	private void Button_DownTxtTypeL2_Click(object sender, RoutedEventArgs e)
 	{
 		if (PacketListView.SelectedIndex == -1)
 		{
