@@ -63,11 +63,9 @@ namespace publicType
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void TimOutCallback(object state)
         {
-            Timer t = TimOut;
-
             // A partial frame left after one second of silence is dropped, so it cannot join
             // later input.
-            lock (t)
+            lock (TimOut)
             {
                 TimOut.Change(-1, 0);
                 ByteBuf.Clear();
@@ -77,9 +75,7 @@ namespace publicType
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void DataIn(byte[] data)
         {
-            Timer t = TimOut;
-
-            lock (t)
+            lock (TimOut)
             {
                 ByteBuf.AddRange(data);
 
@@ -211,25 +207,25 @@ namespace publicType
         private byte[] CheckBytes(byte[] buf, int i)
         {
             var item = Fields[i];
-            byte[] datap = new byte[] { };
+            byte[] checkedData = new byte[] { };
 
             for (int o = item.Check.RangStart; o <= item.Check.RangEnd; o++)
             {
                 if (o < Fields.Length)
                 {
-                    datap = datap.Concat(buf.Skip(Off[o]).Take(Len[o])).ToArray();
+                    checkedData = checkedData.Concat(buf.Skip(Off[o]).Take(Len[o])).ToArray();
                 }
             }
 
-            uint res = System.Convert.ToUInt32(CrcCalculator.ComputeChecksum(datap, item.Check));
-            byte[] p = new byte[Len[i]];
+            uint checksum = System.Convert.ToUInt32(CrcCalculator.ComputeChecksum(checkedData, item.Check));
+            byte[] checkBytes = new byte[Len[i]];
 
-            for (int o = 0; o < p.Length; o++)
+            for (int o = 0; o < checkBytes.Length; o++)
             {
-                p[o] = (byte)(res >> (8 * o));
+                checkBytes[o] = (byte)(checksum >> (8 * o));
             }
 
-            return item.HasBigEndian && item.IsBigEndian ? p.Reverse().ToArray() : p;
+            return item.HasBigEndian && item.IsBigEndian ? checkBytes.Reverse().ToArray() : checkBytes;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -45,11 +45,9 @@ namespace publicType
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void TimOutCallback(object state)
         {
-            Timer t = TimOut;
-
             // The callback and DataIn take the same timer lock, so the buffer and the field values
             // are never touched by both at once.
-            lock (t)
+            lock (TimOut)
             {
                 //有首无尾的匹配模式
                 if (Head != "" && Tail == "" && packetRecv.ParseMode != ParseTxtModeType.ModeSplit && StringBuf.Length > 0)
@@ -99,9 +97,7 @@ namespace publicType
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void DataIn(string str)
         {
-            Timer t = TimOut;
-
-            lock (t)
+            lock (TimOut)
             {
                 StringBuf.Append(str);
 
@@ -213,13 +209,13 @@ namespace publicType
                         if (datas.Length != packetRecv.TxtFieldContent.Count)
                             continue;
 
-                        List<string> str1 = new List<string>();
+                        List<string> values = new List<string>();
                         bool pass = true;
 
-                        for (int on = 0; on < packetRecv.TxtFieldContent.Count; on++)
+                        for (int index = 0; index < packetRecv.TxtFieldContent.Count; index++)
                         {
-                            var item = packetRecv.TxtFieldContent[on];
-                            string data = datas[on];
+                            var item = packetRecv.TxtFieldContent[index];
+                            string data = datas[index];
 
                             if (item.Convert)
                             {
@@ -231,12 +227,12 @@ namespace publicType
                                     break;
                                 }
 
-                                str1.Add(m.Groups[1].Value);
+                                values.Add(m.Groups[1].Value);
                             }
                             else
                             {
                                 // Fields without conversion keep the raw text, trimmed.
-                                str1.Add(data.Trim());
+                                values.Add(data.Trim());
                             }
                         }
 
@@ -247,7 +243,7 @@ namespace publicType
 
                         foreach (var item in packetRecv.TxtFieldContent)
                         {
-                            item.StrData = str1[i++];
+                            item.StrData = values[i++];
 
                             //计算数值
                             CalcNumber(item);
@@ -257,7 +253,7 @@ namespace publicType
                     }
                     else if (packetRecv.ParseMode == ParseTxtModeType.ModeMatch) //匹配模式
                     {
-                        List<string> str2 = new List<string>();
+                        List<string> values = new List<string>();
                         bool pass = true;
 
                         //字段匹配
@@ -271,7 +267,7 @@ namespace publicType
                                 break;
                             }
 
-                            str2.Add(m.Groups[1].Value);
+                            values.Add(m.Groups[1].Value);
                         }
 
                         if (!pass)
@@ -281,7 +277,7 @@ namespace publicType
 
                         foreach (var item in packetRecv.TxtFieldContent)
                         {
-                            item.StrData = str2[c++];
+                            item.StrData = values[c++];
 
                             CalcNumber(item);
                         }
