@@ -1,6 +1,6 @@
 /// <summary>
 /// The texts SerialPortSettingsWindow reads. Its resource file is not in the tree; the texts are
-/// those the other copy of the dialog (D65418EE1D7EAA1CAB12C4D0B208B5DBF5E440E8.tmp.cs) shows in
+/// those the other copy of the dialog (SerialPortSettingsWindow.xaml.cs) shows in
 /// the same places.
 /// </summary>
 internal static class Strings
