@@ -78,7 +78,7 @@ public partial class MainWindow : Window, IComponentConnector, IStyleConnector
 			return;
 		case 18:
 			ExitMenuItem = (MenuItem)target;
-			AddMenuClickHandler(ExitMenuItem, new RoutedEventHandler(RestoreOverlayWindow));
+			AddMenuClickHandler(ExitMenuItem, new RoutedEventHandler(ShowAboutWindow));
 			return;
 		case 19:
 			PortComboBox = (ComboBox)target;
@@ -125,7 +125,7 @@ public partial class MainWindow : Window, IComponentConnector, IStyleConnector
 			return;
 		case 32:
 			HexCheckBox = (CheckBox)target;
-			AddCheckedHandler(HexCheckBox, new RoutedEventHandler(OnStopCycleClick));
+			AddCheckedHandler(HexCheckBox, new RoutedEventHandler(OnLeaveConsoleClick));
 			return;
 		case 33:
 			TimestampCheckBox = (CheckBox)target;
@@ -196,7 +196,7 @@ public partial class MainWindow : Window, IComponentConnector, IStyleConnector
 			return;
 		case 52:
 			LoadPresetButton = (Button)target;
-			AddClickHandler(LoadPresetButton, new RoutedEventHandler(OnEditGroupsClick));
+			AddClickHandler(LoadPresetButton, new RoutedEventHandler(OnExportGroupsClick));
 			return;
 		case 53:
 			MainTabs = (TabControl)target;
@@ -223,7 +223,7 @@ public partial class MainWindow : Window, IComponentConnector, IStyleConnector
 			return;
 		case 59:
 			HelpButton = (Button)target;
-			AddClickHandler(HelpButton, new RoutedEventHandler(EditInitSend));
+			AddClickHandler(HelpButton, new RoutedEventHandler(DuplicateInitSend));
 			return;
 		case 60:
 			PresetGridA = (Grid)target;
@@ -287,7 +287,7 @@ public partial class MainWindow : Window, IComponentConnector, IStyleConnector
 			return;
 		case 82:
 			PastePresetButton = (Button)target;
-			AddClickHandler(PastePresetButton, new RoutedEventHandler(EditCycleSend));
+			AddClickHandler(PastePresetButton, new RoutedEventHandler(DuplicateCycleSend));
 			return;
 		case 83:
 			HistoryGridA = (Grid)target;
@@ -339,7 +339,7 @@ public partial class MainWindow : Window, IComponentConnector, IStyleConnector
 			return;
 		case 102:
 			CopyHistoryButton = (Button)target;
-			AddClickHandler(CopyHistoryButton, new RoutedEventHandler(EditRecvHex));
+			AddClickHandler(CopyHistoryButton, new RoutedEventHandler(DuplicateRecvHex));
 			return;
 		case 103:
 			LogGridA = (Grid)target;
@@ -382,7 +382,7 @@ public partial class MainWindow : Window, IComponentConnector, IStyleConnector
 			return;
 		case 117:
 			ExportLogButton = (Button)target;
-			AddClickHandler(ExportLogButton, new RoutedEventHandler(LoadTxtPacketsFromJson));
+			AddClickHandler(ExportLogButton, new RoutedEventHandler(DuplicateTxtPacket));
 			return;
 		case 118:
 			FilterGridA = (Grid)target;

@@ -121,7 +121,7 @@ public partial class MainWindow : Window
     }
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 
-    private void EditInitSend(object b, System.Windows.RoutedEventArgs e)
+    private void DuplicateInitSend(object b, System.Windows.RoutedEventArgs e)
     {
         publicType.PacketSendL1 packetSend;
         int index = GetSelectedIndex(InitSendListView);
@@ -217,7 +217,7 @@ public partial class MainWindow : Window
         ScrollToItem(CycleSendListView, item);
     }
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-    private void EditCycleSend(object b, System.Windows.RoutedEventArgs e)
+    private void DuplicateCycleSend(object b, System.Windows.RoutedEventArgs e)
     {
         publicType.PacketSendL1 packetSend;
         int index = GetSelectedIndex(CycleSendListView);
@@ -308,7 +308,7 @@ public partial class MainWindow : Window
         ScrollToItem(HexRecvListView, packetRecv);
     }
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-    private void EditRecvHex(object b, System.Windows.RoutedEventArgs e)
+    private void DuplicateRecvHex(object b, System.Windows.RoutedEventArgs e)
     {
         publicType.PacketRecvL1 packetRecv;
         int index = GetSelectedIndex(HexRecvListView);

@@ -266,7 +266,7 @@ public partial class MainWindow : Window
         { }
     }
 
-    private void RestoreOverlayWindow(object sender, RoutedEventArgs e)
+    private void ShowAboutWindow(object sender, RoutedEventArgs e)
     {
         bool found = false;
         foreach (Window window in Application.Current.Windows)

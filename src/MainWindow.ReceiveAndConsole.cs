@@ -196,7 +196,7 @@ public partial class MainWindow : Window
 
     #region 控制台控制
 
-    private void OnStopCycleClick(object sender, RoutedEventArgs e)
+    private void OnLeaveConsoleClick(object sender, RoutedEventArgs e)
     {
         if (IsConsoleAttached)
         {
@@ -455,7 +455,7 @@ public partial class MainWindow : Window
     }
 
 
-    private void OnEditGroupsClick(object sender, RoutedEventArgs e)
+    private void OnExportGroupsClick(object sender, RoutedEventArgs e)
     {
         PacketSelectionWindow Window = new PacketSelectionWindow(packetGroups);
         Window.Owner = this;

@@ -24,7 +24,7 @@ public partial class MainWindow : System.Windows.Window {
         FilterList.SelectedItem = packet;
         FilterList.ScrollIntoView(packet);
     }
-    private void LoadTxtPacketsFromJson(object sender, System.Windows.RoutedEventArgs e) {
+    private void DuplicateTxtPacket(object sender, System.Windows.RoutedEventArgs e) {
         int index = FilterList.SelectedIndex;
         if (index == -1) {
             AppendLog(Module.dq<string>(-988828779));
