@@ -94,7 +94,7 @@ public partial class MainWindow : Window, IComponentConnector, IStyleConnector
 		case 22:
 			AutoScrollCheckBox = (CheckBox)target;
 			AddCheckedHandler(AutoScrollCheckBox, new RoutedEventHandler(TogglePortConnection));
-			AddUncheckedHandler(AutoScrollCheckBox, new RoutedEventHandler(RefreshPorts));
+			AddUncheckedHandler(AutoScrollCheckBox, new RoutedEventHandler(ClosePortConnection));
 			return;
 		case 23:
 			PacketViewerControl = (OverlayHost)target;

@@ -383,9 +383,9 @@ public partial class MainWindow : Window
         // up first.
         OnGroupChanged(null, null);
         GroupComboBox.ItemsSource = packetGroups;
-        StartWorkerThread();
-        // The port refresh runs on its own thread so that loading does not block the UI.
-        Thread off = new Thread(SafeRefreshPorts);
-        off.Start();
+        StartPortListThread();
+        // The update check runs on its own thread so that loading does not block the UI.
+        Thread updateThread = new Thread(TryApplyServerInfo);
+        updateThread.Start();
     }
 }

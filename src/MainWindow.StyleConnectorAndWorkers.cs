@@ -196,9 +196,9 @@ public partial class MainWindow : System.Windows.Window, System.Windows.Markup.I
 		}
 	};
 
-	private void CloseSerialPort()
+	private void SyncPortEntriesLocked()
 	{
-		object obj = ReceiveLock;
+		object obj = PortListLock;
 		bool flag = false;
 		try
 		{
@@ -214,9 +214,9 @@ public partial class MainWindow : System.Windows.Window, System.Windows.Markup.I
 		}
 	}
 
-	private void CloseSerialPortSecondary()
+	private void RebuildPortListLocked()
 	{
-		object obj = ReceiveLock;
+		object obj = PortListLock;
 		bool flag = false;
 		try
 		{
@@ -233,9 +233,9 @@ public partial class MainWindow : System.Windows.Window, System.Windows.Markup.I
 	}
 
 	[MethodImpl(MethodImplOptions.NoInlining)]
-	private void LoadParsedEntries()
+	private void LoadPortList()
 	{
-		object obj = ReceiveLock;
+		object obj = PortListLock;
 		bool flag = false;
 		try
 		{
@@ -325,7 +325,7 @@ public partial class MainWindow : System.Windows.Window, System.Windows.Markup.I
 		ApplyPortSelection(PortComboBox.ItemsSource);
 	}
 
-	private void SafeRefreshPorts()
+	private void TryApplyServerInfo()
 	{
 		try
 		{
@@ -375,7 +375,7 @@ public partial class MainWindow : System.Windows.Window, System.Windows.Markup.I
 		}
 	}
 
-	private void ReadLoop()
+	private void ClosePortWhenIdle()
 	{
 		try
 		{

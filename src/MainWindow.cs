@@ -54,7 +54,7 @@ public partial class MainWindow : Window, System.Windows.Markup.IComponentConnec
 
 	private const int MaxRetries = 8;
 
-	private object ReceiveLock = new object();
+	private object PortListLock = new object();
 
 	public Timer PollTimer;
 
@@ -538,12 +538,12 @@ public partial class MainWindow : Window, System.Windows.Markup.IComponentConnec
 	private List<PacketRecvTxtL1Wrapper> TextPacketQueue = new List<PacketRecvTxtL1Wrapper>();
 
 	/// <summary>
-	/// Runs on a WMI thread, so the port is closed on a separate highest-priority thread rather
-	/// than in the event callback itself.
+	/// Runs on a WMI thread, so the port list is synced on a separate highest-priority thread
+	/// rather than in the event callback itself.
 	/// </summary>
 	private void OnWmiEventArrived(object sender, EventArrivedEventArgs e)
 	{
-		Thread thread = new Thread(CloseSerialPort);
+		Thread thread = new Thread(SyncPortEntriesLocked);
 		thread.Priority = ThreadPriority.Highest;
 		thread.Start();
 	}
@@ -626,7 +626,7 @@ public partial class MainWindow : Window, System.Windows.Markup.IComponentConnec
 		if (msg == deviceChangeMessage && wParam.ToInt32() == deviceArrival && ((UIntTriple)Marshal.PtrToStructure(lParam, typeof(UIntTriple))).Minor == portDeviceType)
 		{
 			// The work is moved off the UI thread so the message hook returns at once.
-			Thread thread = new Thread(CloseSerialPortSecondary);
+			Thread thread = new Thread(RebuildPortListLocked);
 			thread.Priority = ThreadPriority.Highest;
 			thread.Start();
 		}
@@ -635,8 +635,8 @@ public partial class MainWindow : Window, System.Windows.Markup.IComponentConnec
 		return IntPtr.Zero;
 	}
 
-	private void StartWorkerThread()
+	private void StartPortListThread()
 	{
-		new Thread(LoadParsedEntries).Start();
+		new Thread(LoadPortList).Start();
 	}
 }

@@ -405,13 +405,13 @@ namespace RenteVia
             }
         }
 
-        private void RefreshPorts(object sender, RoutedEventArgs e)
+        private void ClosePortConnection(object sender, RoutedEventArgs e)
         {
-            // While the port is open, the read loop is started on a new thread before the port
-            // list is unlocked.
+            // While the port is open, it is closed on a new thread, once no receive is running,
+            // before the port list is unlocked.
             if (serialPort.IsOpen)
             {
-                Thread thread = CreateThread(new ThreadStart(ReadLoop));
+                Thread thread = CreateThread(new ThreadStart(ClosePortWhenIdle));
                 thread.Start();
             }
 
