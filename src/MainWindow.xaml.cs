@@ -13,7 +13,7 @@ public partial class MainWindow : Window
     publicType.RecvContentDataConvertL3 mRecvContentDataConvertL3;
 
     // 结果窗口
-    ResultWindow mBodyEditor;
+    ResultWindow mResultWindow;
 
     public MainWindow(publicType.RecvContentDataConvertL3 recvContentDataConvertL3)
     {
@@ -99,8 +99,8 @@ public partial class MainWindow : Window
             // Enter drops keyboard focus from the box and clears the focused element of its focus
             // scope.
             var textBox = (TextBox)sender;
-            var predicate = FocusManager.GetFocusScope(textBox);
-            FocusManager.SetFocusedElement(predicate, null);
+            var focusScope = FocusManager.GetFocusScope(textBox);
+            FocusManager.SetFocusedElement(focusScope, null);
             Keyboard.ClearFocus();
         }
     }
@@ -136,11 +136,11 @@ public partial class MainWindow : Window
 
         // Only one ResultWindow exists across the application, even one opened from another
         // dialog.
-        mBodyEditor = new ResultWindow();
+        mResultWindow = new ResultWindow();
 
         // 设置窗口位置
-        mBodyEditor.Owner = this;
+        mResultWindow.Owner = this;
         // As an owned window it stays above this dialog and closes with it.
-        mBodyEditor.Show();
+        mResultWindow.Show();
     }
 }
