@@ -182,7 +182,7 @@ public partial class MainWindow : Window
 		ShowControlPanel(publicType.ControlPannel.Basic);
 	}
 
-	private void UpdateSendState(publicType.PacketSendL1 pktSendL1)
+	private void SendTriggeredPacket(publicType.PacketSendL1 pktSendL1)
 	{
 		if (pktSendL1 != null)
 		{

@@ -68,8 +68,8 @@ public partial class MainWindow : Window
             data.Weight = ms;
             data.Buffer = txmessage;
             // The block is queued before the parsers run so display order follows arrival order.
-            // DataReadyEvent at the end wakes ProcessSendQueue.
-            PendingCommands.Enqueue(data);
+            // DataReadyEvent at the end wakes ProcessReceiveQueue.
+            ReceivedBlocks.Enqueue(data);
 
             // The list is locked because other threads may add or remove wrappers while this
             // handler, which runs on a port worker thread, walks it.
@@ -140,7 +140,7 @@ public partial class MainWindow : Window
         }
     }
 
-    private void ProcessSendQueue()
+    private void ProcessReceiveQueue()
     {
         MeasuredBlock transReceivedata = default(MeasuredBlock);
         while (true)
@@ -150,9 +150,9 @@ public partial class MainWindow : Window
             // again, so nothing is left waiting.
             DataReadyEvent.Reset();
 
-            while (PendingCommands.Count != 0)
+            while (ReceivedBlocks.Count != 0)
             {
-                transReceivedata = PendingCommands.Dequeue();
+                transReceivedata = ReceivedBlocks.Dequeue();
                 // Default MeasuredBlock values have a null Buffer and are skipped.
                 if (transReceivedata.Buffer == null)
                 {
@@ -175,7 +175,7 @@ public partial class MainWindow : Window
                         // The last argument is true when the gap before this block was longer than
                         // the previous block's transmit time, so a pause on the line is passed on
                         // as a boundary.
-                        QueueReceivedBytes(transReceivedata.Buffer, true, transReceivedata.Weight > ElapsedSeconds);
+                        QueueReceivedBytes(transReceivedata.Buffer, true, transReceivedata.Weight > LastBlockWireMs);
                     }
                     finally
                     {
@@ -187,7 +187,7 @@ public partial class MainWindow : Window
                 // 8 data, stop), so baud/10 is bytes per second. Example: 115200 baud gives 11520
                 // bytes/s, so 64 bytes take about 5.56 ms. The next block compares its receive gap
                 // against this value.
-                ElapsedSeconds = (double)(1000 * transReceivedata.Buffer.Length) / (double)(serialPort.BaudRate / 10);
+                LastBlockWireMs = (double)(1000 * transReceivedata.Buffer.Length) / (double)(serialPort.BaudRate / 10);
             }
         }
     }

@@ -90,13 +90,13 @@ public partial class MainWindow : Window, System.Windows.Markup.IComponentConnec
 
 	private Stopwatch stopwatch = new Stopwatch();
 
-	private double ElapsedSeconds;
+	private double LastBlockWireMs;
 
 	private object UiLock = new object();
 
 	private object TimerLock = new object();
 
-	private Queue<MeasuredBlock> PendingCommands = new Queue<MeasuredBlock>();
+	private Queue<MeasuredBlock> ReceivedBlocks = new Queue<MeasuredBlock>();
 
 	private EventWaitHandle DataReadyEvent = new EventWaitHandle(false, EventResetMode.ManualReset);
 
@@ -423,9 +423,9 @@ public partial class MainWindow : Window, System.Windows.Markup.IComponentConnec
 		PortComboBox.DataContext = State;
 		PortComboBox.ItemsSource = PacketList;
 		serialPort.DataReceived += OnSerialDataReceived;
-		// The send-queue worker is started before any timer runs, so queued sends have a consumer
-		// from the start.
-		new Thread(ProcessSendQueue).Start();
+		// The receive-queue worker is started before any timer runs, so queued blocks have a
+		// consumer from the start.
+		new Thread(ProcessReceiveQueue).Start();
 		// Timers are built disarmed (due time -1) and parked with Change(-1, 0) so none fires
 		// until a send mode or log explicitly re-arms it.
 		StatusTimer = new Timer(RunCycleSend, null, -1, 1000);
