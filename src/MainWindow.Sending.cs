@@ -124,7 +124,7 @@ public partial class MainWindow : System.Windows.Window, System.Windows.Markup.I
 
 	private void StopCycleSendTimer(object sender, System.Windows.RoutedEventArgs e)
 	{
-		StatusTimer.Change(-1, -1);
+		CycleSendTimer.Change(-1, -1);
 	}
 
 	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -132,22 +132,22 @@ public partial class MainWindow : System.Windows.Window, System.Windows.Markup.I
 	{
 		// A text frame with no data is still sendable when it has a line-ending tail, so only an
 		// empty text with TailType 0 is rejected.
-		StatusTimer.Change(-1, -1);
+		CycleSendTimer.Change(-1, -1);
 		if (!State.CycleSend) { return; }
 		if (!serialPort.IsOpen) { AppendLog(Module.dm<string>(-763258666)); State.CycleSend = false; }
 		else if (State.packet.HexByteData.Length == 0 && State.packet.HexMode) { AppendLog(Module.dp<string>(-426796824)); State.CycleSend = false; }
 		else if (State.packet.TxtData == "" && State.packet.TailType == 0 && !State.packet.HexMode) { AppendLog(Module.dp<string>(-426796824)); State.CycleSend = false; }
 		else
 		{
-			SendPacket(serialPort, State.packet, StatusTimer, State.packet.Delay);
+			SendPacket(serialPort, State.packet, CycleSendTimer, State.packet.Delay);
 		}
 	}
 
 	private void OnComboSendClick(object sender, System.Windows.RoutedEventArgs e)
 	{
-		// A RetryCount past the end, which a shorter list can cause, stops the run and resets the
+		// A ComboIndex past the end, which a shorter list can cause, stops the run and resets the
 		// index rather than indexing out of range.
-		if (RetryCount >= packetGroups[State.GroupSelectIndex].CycleSendList.Count)
+		if (ComboIndex >= packetGroups[State.GroupSelectIndex].CycleSendList.Count)
 		{
 			StopComboSend(null, null);
 			return;
@@ -164,7 +164,7 @@ public partial class MainWindow : System.Windows.Window, System.Windows.Markup.I
 
 	private void StopComboSend(object sender, System.Windows.RoutedEventArgs e)
 	{
-		ClockTimer.Change(-1, -1); RetryCount = 0;
+		ComboSendTimer.Change(-1, -1); ComboIndex = 0;
 	}
 
 	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -172,32 +172,32 @@ public partial class MainWindow : System.Windows.Window, System.Windows.Markup.I
 	{
 		// The one-shot timer is disarmed on entry; it is re-armed only by WriteFrame after a
 		// successful write with a positive delay.
-		ClockTimer.Change(-1, -1);
+		ComboSendTimer.Change(-1, -1);
 		if (!State.CycleComboSend) { return; }
 		if (!serialPort.IsOpen) { AppendLog(Module.dq<string>(1470092535)); State.CycleComboSend = false; return; }
 		int scanned = 0;
-		// Walks forward from RetryCount to the next checked entry, wrapping to 0 at the end of the
+		// Walks forward from ComboIndex to the next checked entry, wrapping to 0 at the end of the
 		// list. Each wrap counts as one finished cycle when CycleLimit is set; e.g. with
 		// CycleTimes 3 the third wrap stops sending.
 		while (true)
 		{
-			if (RetryCount >= packetGroups[State.GroupSelectIndex].CycleSendList.Count)
+			if (ComboIndex >= packetGroups[State.GroupSelectIndex].CycleSendList.Count)
 			{
-				RetryCount = 0;
+				ComboIndex = 0;
 				if (State.CycleLimit)
 				{
 					State.CycleRemainTimes--;
 					if (State.CycleRemainTimes <= 0) { State.CycleComboSend = false; return; }
 				}
 			}
-			if (packetGroups[State.GroupSelectIndex].CycleSendList[RetryCount].Checked) { break; }
+			if (packetGroups[State.GroupSelectIndex].CycleSendList[ComboIndex].Checked) { break; }
 			scanned++;
 			// Guards against an endless loop when no entry is checked: after one full pass without
 			// a checked entry the combo send stops.
 			if (scanned >= packetGroups[State.GroupSelectIndex].CycleSendList.Count) { AppendLog(Module.dn<string>(132300783)); State.CycleComboSend = false; return; }
-			RetryCount++;
+			ComboIndex++;
 		}
-		var p = packetGroups[State.GroupSelectIndex].CycleSendList[RetryCount];
+		var p = packetGroups[State.GroupSelectIndex].CycleSendList[ComboIndex];
 
 		if (p.HexMode)
 		{
@@ -208,9 +208,9 @@ public partial class MainWindow : System.Windows.Window, System.Windows.Markup.I
 			if (p.TxtData == "" && p.TailType == 0) { State.CycleComboSend = false; return; }
 		}
 
-		SendPacket(serialPort, p, ClockTimer, p.Delay);
+		SendPacket(serialPort, p, ComboSendTimer, p.Delay);
 		// Advanced after sending so the next timer tick starts scanning at the following entry.
-		RetryCount++;
+		ComboIndex++;
 	}
 
 	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]

@@ -40,13 +40,13 @@ public partial class MainWindow : Window, System.Windows.Markup.IComponentConnec
 
 	public SerialPort serialPort = new SerialPort();
 
-	private Timer StatusTimer;
+	private Timer CycleSendTimer;
 
-	private Timer ClockTimer;
+	private Timer ComboSendTimer;
 
 	public static List<ComDeviceInfo> PacketList;
 
-	private int RetryCount;
+	private int ComboIndex;
 
 	private int ErrorCount;
 
@@ -428,10 +428,10 @@ public partial class MainWindow : Window, System.Windows.Markup.IComponentConnec
 		new Thread(ProcessReceiveQueue).Start();
 		// Timers are built disarmed (due time -1) and parked with Change(-1, 0) so none fires
 		// until a send mode or log explicitly re-arms it.
-		StatusTimer = new Timer(RunCycleSend, null, -1, 1000);
-		StatusTimer.Change(-1, 0);
-		ClockTimer = new Timer(RunComboSend, null, -1, 1000);
-		ClockTimer.Change(-1, 0);
+		CycleSendTimer = new Timer(RunCycleSend, null, -1, 1000);
+		CycleSendTimer.Change(-1, 0);
+		ComboSendTimer = new Timer(RunComboSend, null, -1, 1000);
+		ComboSendTimer.Change(-1, 0);
 		HeartbeatTimer = new Timer(DrainSerialPort, null, -1, 1000);
 		HeartbeatTimer.Change(-1, 0);
 		DebounceTimer = new Timer(CloseRealTimeLog, null, -1, 100);
