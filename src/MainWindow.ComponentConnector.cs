@@ -51,10 +51,10 @@ public partial class MainWindow : Window, IComponentConnector, IStyleConnector
 			AddMenuClickHandler(AsciiMenuItem, new RoutedEventHandler(RefreshEncodingMenus));
 			return;
 		case 12:
-			EncodingMenuItem = (MenuItem)target;
-			AddMenuCheckedHandler(EncodingMenuItem, new RoutedEventHandler(SetEncodingFromMenu));
-			AddMenuUncheckedHandler(EncodingMenuItem, new RoutedEventHandler(OnMenuPlaceholder));
-			AddMenuClickHandler(EncodingMenuItem, new RoutedEventHandler(RefreshEncodingMenus));
+			Utf8MenuItem = (MenuItem)target;
+			AddMenuCheckedHandler(Utf8MenuItem, new RoutedEventHandler(SetEncodingFromMenu));
+			AddMenuUncheckedHandler(Utf8MenuItem, new RoutedEventHandler(OnMenuPlaceholder));
+			AddMenuClickHandler(Utf8MenuItem, new RoutedEventHandler(RefreshEncodingMenus));
 			return;
 		case 13:
 			ClearMenuItem = (MenuItem)target;

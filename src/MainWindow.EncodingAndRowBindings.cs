@@ -27,7 +27,7 @@ public partial class MainWindow : Window
 		}
 		else if (radioButton.Header as string == "GB2312")
 		{
-			SetIsChecked(MenuItem_utf8, false);
+			SetIsChecked(Utf8MenuItem, false);
 			SetIsChecked(ClearMenuItem, false);
 			State.EncodeSel = publicType.EncodeSet.GB2312;
 
@@ -36,7 +36,7 @@ public partial class MainWindow : Window
 		}
 		else if (radioButton.Header as string == "ASCII")
 		{
-			SetIsChecked(MenuItem_utf8, false);
+			SetIsChecked(Utf8MenuItem, false);
 			SetIsChecked(AsciiMenuItem, false);
 			State.EncodeSel = publicType.EncodeSet.ASCII;
 
@@ -63,9 +63,9 @@ public partial class MainWindow : Window
 		}
 		else if (radioButton.Header as string == "UTF-8")
 		{
-			if (!MenuItem_utf8.IsChecked)
+			if (!Utf8MenuItem.IsChecked)
 			{
-				SetIsChecked(MenuItem_utf8, true);
+				SetIsChecked(Utf8MenuItem, true);
 			}
 		}
 		else if (radioButton.Header as string == "ASCII")

@@ -142,7 +142,7 @@ public partial class MainWindow : Window, System.Windows.Markup.IComponentConnec
 
 	internal MenuItem TimestampMenuItem;
 
-	internal MenuItem OptionMenuItem;
+	internal MenuItem CheckMenuItem;
 
 	internal MenuItem EchoMenuItem;
 
