@@ -208,7 +208,7 @@ public partial class MainWindow : Window
     private void OnConsoleClick(object sender, RoutedEventArgs e)
     {
         ConsoleThreadContext context = new ConsoleThreadContext();
-        context.Owner = this;
+        context.Terminal = this;
 
         // A second click while attached does nothing, so neither a second console nor a second key
         // thread is created.
@@ -289,7 +289,7 @@ public partial class MainWindow : Window
 
             SetCycleUi(true);
             context.KeyInfo = default(ConsoleKeyInfo);
-            new Thread(new ThreadStart(context.Run)).Start();
+            new Thread(new ThreadStart(context.RunInputLoop)).Start();
         }
         catch
         {
