@@ -245,18 +245,18 @@ public partial class MainWindow : Window
 
                 SetWindowPos(cmdWindow, 0, cmdWindow_X, cmdWindow_Y, 0, 0, 1);
 
-                IntPtr hOut = GetStdHandle(-11);
+                IntPtr hOut = GetStdHandle(StdOutputHandleId);
                 GetConsoleMode(hOut, out var mode);
                 // 0x0004 turns on virtual-terminal processing so escape sequences in device output
                 // are rendered by the console.
-                mode |= 0x0004;
+                mode |= EnableVirtualTerminalProcessing;
                 SetConsoleMode(hOut, mode);
                 // Ctrl+C then reaches the key-reading thread as input instead of ending the
                 // process.
                 Console.TreatControlCAsInput = true;
             }
 
-            ShowWindow(cmdWindow, 1);
+            ShowWindow(cmdWindow, ShowNormal);
 
             // Cyclic sending, hex receive and hex parsing are turned off because console mode
             // shows received bytes only as text.

@@ -104,7 +104,7 @@ public partial class MainWindow : Window, System.Windows.Markup.IComponentConnec
 
 	private const int StdOutputHandleId = -11;
 
-	private const uint EnableEchoMode = 4u;
+	private const uint EnableVirtualTerminalProcessing = 4u;
 
 	private const int StdInputHandleId = -10;
 
