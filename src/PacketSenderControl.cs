@@ -83,8 +83,7 @@ public class PacketSenderControl : UserControl, IComponentConnector
 
     private void SendTimer_Elapsed(object b, EventArgs e)
     {
-        Dispatcher dispatcher = this.Dispatcher;
-        dispatcher.Invoke((Action)delegate
+        this.Dispatcher.Invoke((Action)delegate
         {
             BindingExpression val = this.IntervalSlider.GetBindingExpression(Slider.ValueProperty);
             if (val != null)
@@ -111,14 +110,12 @@ public class PacketSenderControl : UserControl, IComponentConnector
 
     private void DecreaseButton_Click(object b, RoutedEventArgs e)
     {
-        Slider r1 = this.IntervalSlider;
-        r1.Value -= this.IntervalSlider.TickFrequency;
+        this.IntervalSlider.Value -= this.IntervalSlider.TickFrequency;
     }
 
     private void IncreaseButton_Click(object b, RoutedEventArgs e)
     {
-        Slider r3 = this.IntervalSlider;
-        r3.Value += this.IntervalSlider.TickFrequency;
+        this.IntervalSlider.Value += this.IntervalSlider.TickFrequency;
     }
 
     private void PacketSenderControl_Loaded(object b, RoutedEventArgs e)
