@@ -50,8 +50,8 @@ public partial class MainWindow : Window
             // Hex reception is not touched by this timer. In text mode every arrival pushes the
             // one-shot timer back to 1000 ms, so DrainSerialPort runs only after a second with no
             // text.
-            HeartbeatTimer.Change(-1, -1);
-            HeartbeatTimer.Change(1000, -1);
+            DrainTimer.Change(-1, -1);
+            DrainTimer.Change(1000, -1);
             // ReadExisting can return an empty string when the event fires with no usable
             // characters; such events are then not counted or queued.
             hasText = !(rxmessage_string == "");
@@ -126,7 +126,7 @@ public partial class MainWindow : Window
     {
         // Stops the one-shot timer first so it does not fire again while the buffer is being
         // discarded.
-        HeartbeatTimer.Change(-1, -1);
+        DrainTimer.Change(-1, -1);
         try
         {
             if (serialPort.IsOpen)

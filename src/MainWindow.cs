@@ -86,7 +86,7 @@ public partial class MainWindow : Window, System.Windows.Markup.IComponentConnec
 
 	private const int IntervalMs = 1000;
 
-	private Timer HeartbeatTimer;
+	private Timer DrainTimer;
 
 	private Stopwatch stopwatch = new Stopwatch();
 
@@ -432,8 +432,8 @@ public partial class MainWindow : Window, System.Windows.Markup.IComponentConnec
 		CycleSendTimer.Change(-1, 0);
 		ComboSendTimer = new Timer(RunComboSend, null, -1, 1000);
 		ComboSendTimer.Change(-1, 0);
-		HeartbeatTimer = new Timer(DrainSerialPort, null, -1, 1000);
-		HeartbeatTimer.Change(-1, 0);
+		DrainTimer = new Timer(DrainSerialPort, null, -1, 1000);
+		DrainTimer.Change(-1, 0);
 		DebounceTimer = new Timer(CloseRealTimeLog, null, -1, 100);
 		DebounceTimer.Change(-1, 0);
 		FlushTimer = new Timer(FlushBinaryLog, null, -1, 100);
