@@ -58,7 +58,7 @@ public partial class MainWindow : Window, System.Windows.Markup.IComponentConnec
 
 	public Timer PollTimer;
 
-	private Timer DebounceTimer;
+	private Timer RealTimeLogTimer;
 
 	private StreamWriter LogWriter;
 
@@ -434,8 +434,8 @@ public partial class MainWindow : Window, System.Windows.Markup.IComponentConnec
 		ComboSendTimer.Change(-1, 0);
 		DrainTimer = new Timer(DrainSerialPort, null, -1, 1000);
 		DrainTimer.Change(-1, 0);
-		DebounceTimer = new Timer(CloseRealTimeLog, null, -1, 100);
-		DebounceTimer.Change(-1, 0);
+		RealTimeLogTimer = new Timer(FlushRealTimeLog, null, -1, 100);
+		RealTimeLogTimer.Change(-1, 0);
 		FlushTimer = new Timer(FlushBinaryLog, null, -1, 100);
 		FlushTimer.Change(-1, 0);
 		// This timer is left running at a 10 ms period, so pending received text is flushed

@@ -152,24 +152,24 @@ namespace RenteVia
                     Directory.CreateDirectory(text);
                 }
 
-                // Arms the flush timer as a one-shot; CloseRealTimeLog re-arms it on each tick for
+                // Arms the flush timer as a one-shot; FlushRealTimeLog re-arms it on each tick for
                 // as long as RTLogSave stays set.
-                ChangeTimer(DebounceTimer, 5000, 0);
+                ChangeTimer(RealTimeLogTimer, 5000, 0);
                 DateTime now = DateTime.Now;
                 string text2 = now.ToString(Module.dn<string>(848063893));
                 LogWriter = new StreamWriter(string.Concat(text, Module.dm<string>(-679279458), text2, Module.dr<string>(-2091244994)));
-                // With AutoFlush set, every write from CloseRealTimeLog goes straight to disk, so
+                // With AutoFlush set, every write from FlushRealTimeLog goes straight to disk, so
                 // the text log needs no explicit Flush.
                 LogWriter.AutoFlush = true;
                 return;
             }
 
             // The pending buffer is written before the timer is stopped and the writer closed, so
-            // text still queued reaches the file. CloseRealTimeLog does not re-arm here because
+            // text still queued reaches the file. FlushRealTimeLog does not re-arm here because
             // RTLogSave was already cleared above; a timed pass already running is kept off the
             // closed writer by BufferLock.
-            CloseRealTimeLog(null);
-            ChangeTimer(DebounceTimer, -1, 0);
+            FlushRealTimeLog(null);
+            ChangeTimer(RealTimeLogTimer, -1, 0);
             lock (BufferLock)
             {
                 LogWriter.Close();
@@ -177,7 +177,7 @@ namespace RenteVia
             }
         }
 
-        private void CloseRealTimeLog(object o)
+        private void FlushRealTimeLog(object o)
         {
             // BufferLock keeps producers from adding to LogBuffer while it is written and cleared,
             // so no text falls between Write and Clear; the writer is closed under it too.
@@ -195,7 +195,7 @@ namespace RenteVia
 
             if (State.RTLogSave)
             {
-                ChangeTimer(DebounceTimer, 5000, 0);
+                ChangeTimer(RealTimeLogTimer, 5000, 0);
             }
         }
 
