@@ -77,7 +77,7 @@ public partial class MainWindow : Window
 		}
 	}
 
-	private void BindPacketToReceiveAll(object sender, RoutedEventArgs e)
+	private void BindPacketToCycleSendAll(object sender, RoutedEventArgs e)
 	{
 		CheckBox checkbox = sender as CheckBox;
 		publicType.PacketSendL1 pktSendL1 = (publicType.PacketSendL1)checkbox.DataContext;
@@ -90,7 +90,7 @@ public partial class MainWindow : Window
 		BindPacketTextBox(textBoxExtern, pktSendL1);
 	}
 
-	private void BindPacketToReceiveRow(object sender, RoutedEventArgs e)
+	private void BindPacketToCycleSendRow(object sender, RoutedEventArgs e)
 	{
 		CheckBox checkbox = sender as CheckBox;
 		publicType.PacketSendL1 pktSendL1 = (publicType.PacketSendL1)checkbox.DataContext;

@@ -59,8 +59,8 @@ public partial class MainWindow : System.Windows.Window, System.Windows.Markup.I
 			((CheckBox)target).Unchecked += new RoutedEventHandler(BindPacketToSendAll);
 			return;
 		case 92:
-			((CheckBox)target).Checked += new RoutedEventHandler(BindPacketToReceiveAll);
-			((CheckBox)target).Unchecked += new RoutedEventHandler(BindPacketToReceiveRow);
+			((CheckBox)target).Checked += new RoutedEventHandler(BindPacketToCycleSendAll);
+			((CheckBox)target).Unchecked += new RoutedEventHandler(BindPacketToCycleSendRow);
 			return;
 		case 70:
 		case 93:
