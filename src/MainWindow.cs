@@ -40,13 +40,13 @@ public partial class MainWindow : Window, System.Windows.Markup.IComponentConnec
 
 	public SerialPort serialPort = new SerialPort();
 
-	private Timer StatusTimer;
+	private Timer CycleSendTimer;
 
-	private Timer ClockTimer;
+	private Timer ComboSendTimer;
 
 	public static List<ComDeviceInfo> PacketList;
 
-	private int RetryCount;
+	private int ComboIndex;
 
 	private int ErrorCount;
 
@@ -54,11 +54,11 @@ public partial class MainWindow : Window, System.Windows.Markup.IComponentConnec
 
 	private const int MaxRetries = 8;
 
-	private object ReceiveLock = new object();
+	private object PortListLock = new object();
 
 	public Timer PollTimer;
 
-	private Timer DebounceTimer;
+	private Timer RealTimeLogTimer;
 
 	private StreamWriter LogWriter;
 
@@ -86,17 +86,17 @@ public partial class MainWindow : Window, System.Windows.Markup.IComponentConnec
 
 	private const int IntervalMs = 1000;
 
-	private Timer HeartbeatTimer;
+	private Timer DrainTimer;
 
 	private Stopwatch stopwatch = new Stopwatch();
 
-	private double ElapsedSeconds;
+	private double LastBlockWireMs;
 
 	private object UiLock = new object();
 
 	private object TimerLock = new object();
 
-	private Queue<MeasuredBlock> PendingCommands = new Queue<MeasuredBlock>();
+	private Queue<MeasuredBlock> ReceivedBlocks = new Queue<MeasuredBlock>();
 
 	private EventWaitHandle DataReadyEvent = new EventWaitHandle(false, EventResetMode.ManualReset);
 
@@ -104,7 +104,7 @@ public partial class MainWindow : Window, System.Windows.Markup.IComponentConnec
 
 	private const int StdOutputHandleId = -11;
 
-	private const uint EnableEchoMode = 4u;
+	private const uint EnableVirtualTerminalProcessing = 4u;
 
 	private const int StdInputHandleId = -10;
 
@@ -142,7 +142,7 @@ public partial class MainWindow : Window, System.Windows.Markup.IComponentConnec
 
 	internal MenuItem TimestampMenuItem;
 
-	internal MenuItem OptionMenuItem;
+	internal MenuItem CheckMenuItem;
 
 	internal MenuItem EchoMenuItem;
 
@@ -423,19 +423,19 @@ public partial class MainWindow : Window, System.Windows.Markup.IComponentConnec
 		PortComboBox.DataContext = State;
 		PortComboBox.ItemsSource = PacketList;
 		serialPort.DataReceived += OnSerialDataReceived;
-		// The send-queue worker is started before any timer runs, so queued sends have a consumer
-		// from the start.
-		new Thread(ProcessSendQueue).Start();
+		// The receive-queue worker is started before any timer runs, so queued blocks have a
+		// consumer from the start.
+		new Thread(ProcessReceiveQueue).Start();
 		// Timers are built disarmed (due time -1) and parked with Change(-1, 0) so none fires
 		// until a send mode or log explicitly re-arms it.
-		StatusTimer = new Timer(RunCycleSend, null, -1, 1000);
-		StatusTimer.Change(-1, 0);
-		ClockTimer = new Timer(RunComboSend, null, -1, 1000);
-		ClockTimer.Change(-1, 0);
-		HeartbeatTimer = new Timer(DrainSerialPort, null, -1, 1000);
-		HeartbeatTimer.Change(-1, 0);
-		DebounceTimer = new Timer(CloseRealTimeLog, null, -1, 100);
-		DebounceTimer.Change(-1, 0);
+		CycleSendTimer = new Timer(RunCycleSend, null, -1, 1000);
+		CycleSendTimer.Change(-1, 0);
+		ComboSendTimer = new Timer(RunComboSend, null, -1, 1000);
+		ComboSendTimer.Change(-1, 0);
+		DrainTimer = new Timer(DrainSerialPort, null, -1, 1000);
+		DrainTimer.Change(-1, 0);
+		RealTimeLogTimer = new Timer(FlushRealTimeLog, null, -1, 100);
+		RealTimeLogTimer.Change(-1, 0);
 		FlushTimer = new Timer(FlushBinaryLog, null, -1, 100);
 		FlushTimer.Change(-1, 0);
 		// This timer is left running at a 10 ms period, so pending received text is flushed
@@ -538,12 +538,12 @@ public partial class MainWindow : Window, System.Windows.Markup.IComponentConnec
 	private List<PacketRecvTxtL1Wrapper> TextPacketQueue = new List<PacketRecvTxtL1Wrapper>();
 
 	/// <summary>
-	/// Runs on a WMI thread, so the port is closed on a separate highest-priority thread rather
-	/// than in the event callback itself.
+	/// Runs on a WMI thread, so the port list is synced on a separate highest-priority thread
+	/// rather than in the event callback itself.
 	/// </summary>
 	private void OnWmiEventArrived(object sender, EventArrivedEventArgs e)
 	{
-		Thread thread = new Thread(CloseSerialPort);
+		Thread thread = new Thread(SyncPortEntriesLocked);
 		thread.Priority = ThreadPriority.Highest;
 		thread.Start();
 	}
@@ -626,7 +626,7 @@ public partial class MainWindow : Window, System.Windows.Markup.IComponentConnec
 		if (msg == deviceChangeMessage && wParam.ToInt32() == deviceArrival && ((UIntTriple)Marshal.PtrToStructure(lParam, typeof(UIntTriple))).Minor == portDeviceType)
 		{
 			// The work is moved off the UI thread so the message hook returns at once.
-			Thread thread = new Thread(CloseSerialPortSecondary);
+			Thread thread = new Thread(RebuildPortListLocked);
 			thread.Priority = ThreadPriority.Highest;
 			thread.Start();
 		}
@@ -635,8 +635,8 @@ public partial class MainWindow : Window, System.Windows.Markup.IComponentConnec
 		return IntPtr.Zero;
 	}
 
-	private void StartWorkerThread()
+	private void StartPortListThread()
 	{
-		new Thread(LoadParsedEntries).Start();
+		new Thread(LoadPortList).Start();
 	}
 }

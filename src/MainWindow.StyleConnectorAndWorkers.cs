@@ -59,8 +59,8 @@ public partial class MainWindow : System.Windows.Window, System.Windows.Markup.I
 			((CheckBox)target).Unchecked += new RoutedEventHandler(BindPacketToSendAll);
 			return;
 		case 92:
-			((CheckBox)target).Checked += new RoutedEventHandler(BindPacketToReceiveAll);
-			((CheckBox)target).Unchecked += new RoutedEventHandler(BindPacketToReceiveRow);
+			((CheckBox)target).Checked += new RoutedEventHandler(BindPacketToCycleSendAll);
+			((CheckBox)target).Unchecked += new RoutedEventHandler(BindPacketToCycleSendRow);
 			return;
 		case 70:
 		case 93:
@@ -196,9 +196,9 @@ public partial class MainWindow : System.Windows.Window, System.Windows.Markup.I
 		}
 	};
 
-	private void CloseSerialPort()
+	private void SyncPortEntriesLocked()
 	{
-		object obj = ReceiveLock;
+		object obj = PortListLock;
 		bool flag = false;
 		try
 		{
@@ -214,9 +214,9 @@ public partial class MainWindow : System.Windows.Window, System.Windows.Markup.I
 		}
 	}
 
-	private void CloseSerialPortSecondary()
+	private void RebuildPortListLocked()
 	{
-		object obj = ReceiveLock;
+		object obj = PortListLock;
 		bool flag = false;
 		try
 		{
@@ -233,9 +233,9 @@ public partial class MainWindow : System.Windows.Window, System.Windows.Markup.I
 	}
 
 	[MethodImpl(MethodImplOptions.NoInlining)]
-	private void LoadParsedEntries()
+	private void LoadPortList()
 	{
-		object obj = ReceiveLock;
+		object obj = PortListLock;
 		bool flag = false;
 		try
 		{
@@ -325,7 +325,7 @@ public partial class MainWindow : System.Windows.Window, System.Windows.Markup.I
 		ApplyPortSelection(PortComboBox.ItemsSource);
 	}
 
-	private void SafeRefreshPorts()
+	private void TryApplyServerInfo()
 	{
 		try
 		{
@@ -375,7 +375,7 @@ public partial class MainWindow : System.Windows.Window, System.Windows.Markup.I
 		}
 	}
 
-	private void ReadLoop()
+	private void ClosePortWhenIdle()
 	{
 		try
 		{

@@ -50,8 +50,8 @@ public partial class MainWindow : Window
             // Hex reception is not touched by this timer. In text mode every arrival pushes the
             // one-shot timer back to 1000 ms, so DrainSerialPort runs only after a second with no
             // text.
-            HeartbeatTimer.Change(-1, -1);
-            HeartbeatTimer.Change(1000, -1);
+            DrainTimer.Change(-1, -1);
+            DrainTimer.Change(1000, -1);
             // ReadExisting can return an empty string when the event fires with no usable
             // characters; such events are then not counted or queued.
             hasText = !(rxmessage_string == "");
@@ -68,8 +68,8 @@ public partial class MainWindow : Window
             data.Weight = ms;
             data.Buffer = txmessage;
             // The block is queued before the parsers run so display order follows arrival order.
-            // DataReadyEvent at the end wakes ProcessSendQueue.
-            PendingCommands.Enqueue(data);
+            // DataReadyEvent at the end wakes ProcessReceiveQueue.
+            ReceivedBlocks.Enqueue(data);
 
             // The list is locked because other threads may add or remove wrappers while this
             // handler, which runs on a port worker thread, walks it.
@@ -126,7 +126,7 @@ public partial class MainWindow : Window
     {
         // Stops the one-shot timer first so it does not fire again while the buffer is being
         // discarded.
-        HeartbeatTimer.Change(-1, -1);
+        DrainTimer.Change(-1, -1);
         try
         {
             if (serialPort.IsOpen)
@@ -140,7 +140,7 @@ public partial class MainWindow : Window
         }
     }
 
-    private void ProcessSendQueue()
+    private void ProcessReceiveQueue()
     {
         MeasuredBlock transReceivedata = default(MeasuredBlock);
         while (true)
@@ -150,9 +150,9 @@ public partial class MainWindow : Window
             // again, so nothing is left waiting.
             DataReadyEvent.Reset();
 
-            while (PendingCommands.Count != 0)
+            while (ReceivedBlocks.Count != 0)
             {
-                transReceivedata = PendingCommands.Dequeue();
+                transReceivedata = ReceivedBlocks.Dequeue();
                 // Default MeasuredBlock values have a null Buffer and are skipped.
                 if (transReceivedata.Buffer == null)
                 {
@@ -175,7 +175,7 @@ public partial class MainWindow : Window
                         // The last argument is true when the gap before this block was longer than
                         // the previous block's transmit time, so a pause on the line is passed on
                         // as a boundary.
-                        QueueReceivedBytes(transReceivedata.Buffer, true, transReceivedata.Weight > ElapsedSeconds);
+                        QueueReceivedBytes(transReceivedata.Buffer, true, transReceivedata.Weight > LastBlockWireMs);
                     }
                     finally
                     {
@@ -187,7 +187,7 @@ public partial class MainWindow : Window
                 // 8 data, stop), so baud/10 is bytes per second. Example: 115200 baud gives 11520
                 // bytes/s, so 64 bytes take about 5.56 ms. The next block compares its receive gap
                 // against this value.
-                ElapsedSeconds = (double)(1000 * transReceivedata.Buffer.Length) / (double)(serialPort.BaudRate / 10);
+                LastBlockWireMs = (double)(1000 * transReceivedata.Buffer.Length) / (double)(serialPort.BaudRate / 10);
             }
         }
     }
@@ -196,7 +196,7 @@ public partial class MainWindow : Window
 
     #region 控制台控制
 
-    private void OnStopCycleClick(object sender, RoutedEventArgs e)
+    private void OnLeaveConsoleClick(object sender, RoutedEventArgs e)
     {
         if (IsConsoleAttached)
         {
@@ -208,7 +208,7 @@ public partial class MainWindow : Window
     private void OnConsoleClick(object sender, RoutedEventArgs e)
     {
         ConsoleThreadContext context = new ConsoleThreadContext();
-        context.Owner = this;
+        context.Terminal = this;
 
         // A second click while attached does nothing, so neither a second console nor a second key
         // thread is created.
@@ -245,18 +245,18 @@ public partial class MainWindow : Window
 
                 SetWindowPos(cmdWindow, 0, cmdWindow_X, cmdWindow_Y, 0, 0, 1);
 
-                IntPtr hOut = GetStdHandle(-11);
+                IntPtr hOut = GetStdHandle(StdOutputHandleId);
                 GetConsoleMode(hOut, out var mode);
                 // 0x0004 turns on virtual-terminal processing so escape sequences in device output
                 // are rendered by the console.
-                mode |= 0x0004;
+                mode |= EnableVirtualTerminalProcessing;
                 SetConsoleMode(hOut, mode);
                 // Ctrl+C then reaches the key-reading thread as input instead of ending the
                 // process.
                 Console.TreatControlCAsInput = true;
             }
 
-            ShowWindow(cmdWindow, 1);
+            ShowWindow(cmdWindow, ShowNormal);
 
             // Cyclic sending, hex receive and hex parsing are turned off because console mode
             // shows received bytes only as text.
@@ -289,7 +289,7 @@ public partial class MainWindow : Window
 
             SetCycleUi(true);
             context.KeyInfo = default(ConsoleKeyInfo);
-            new Thread(new ThreadStart(context.Run)).Start();
+            new Thread(new ThreadStart(context.RunInputLoop)).Start();
         }
         catch
         {
@@ -455,7 +455,7 @@ public partial class MainWindow : Window
     }
 
 
-    private void OnEditGroupsClick(object sender, RoutedEventArgs e)
+    private void OnExportGroupsClick(object sender, RoutedEventArgs e)
     {
         PacketSelectionWindow Window = new PacketSelectionWindow(packetGroups);
         Window.Owner = this;

@@ -27,7 +27,7 @@ public partial class MainWindow : Window
 		}
 		else if (radioButton.Header as string == "GB2312")
 		{
-			SetIsChecked(MenuItem_utf8, false);
+			SetIsChecked(Utf8MenuItem, false);
 			SetIsChecked(ClearMenuItem, false);
 			State.EncodeSel = publicType.EncodeSet.GB2312;
 
@@ -36,7 +36,7 @@ public partial class MainWindow : Window
 		}
 		else if (radioButton.Header as string == "ASCII")
 		{
-			SetIsChecked(MenuItem_utf8, false);
+			SetIsChecked(Utf8MenuItem, false);
 			SetIsChecked(AsciiMenuItem, false);
 			State.EncodeSel = publicType.EncodeSet.ASCII;
 
@@ -63,9 +63,9 @@ public partial class MainWindow : Window
 		}
 		else if (radioButton.Header as string == "UTF-8")
 		{
-			if (!MenuItem_utf8.IsChecked)
+			if (!Utf8MenuItem.IsChecked)
 			{
-				SetIsChecked(MenuItem_utf8, true);
+				SetIsChecked(Utf8MenuItem, true);
 			}
 		}
 		else if (radioButton.Header as string == "ASCII")
@@ -77,7 +77,7 @@ public partial class MainWindow : Window
 		}
 	}
 
-	private void BindPacketToReceiveAll(object sender, RoutedEventArgs e)
+	private void BindPacketToCycleSendAll(object sender, RoutedEventArgs e)
 	{
 		CheckBox checkbox = sender as CheckBox;
 		publicType.PacketSendL1 pktSendL1 = (publicType.PacketSendL1)checkbox.DataContext;
@@ -90,7 +90,7 @@ public partial class MainWindow : Window
 		BindPacketTextBox(textBoxExtern, pktSendL1);
 	}
 
-	private void BindPacketToReceiveRow(object sender, RoutedEventArgs e)
+	private void BindPacketToCycleSendRow(object sender, RoutedEventArgs e)
 	{
 		CheckBox checkbox = sender as CheckBox;
 		publicType.PacketSendL1 pktSendL1 = (publicType.PacketSendL1)checkbox.DataContext;
@@ -182,7 +182,7 @@ public partial class MainWindow : Window
 		ShowControlPanel(publicType.ControlPannel.Basic);
 	}
 
-	private void UpdateSendState(publicType.PacketSendL1 pktSendL1)
+	private void SendTriggeredPacket(publicType.PacketSendL1 pktSendL1)
 	{
 		if (pktSendL1 != null)
 		{
