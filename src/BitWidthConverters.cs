@@ -18,33 +18,33 @@ public class NumberFormatMultiConverter : IMultiValueConverter
     [MethodImpl(MethodImplOptions.NoInlining)]
     public object Convert(object[] value, Type targetType, object parameter, CultureInfo culture)
     {
-        byte totalBytesTo____22_6_2=0;
-        uint bytesBitsOne_step_6=0;
-        byte isDoubleSpaceInsert_2_0=0;
+        byte width=0;
+        uint bits=0;
+        byte lowByte=0;
         string returnModeValue = "";
         if (value[0] != DependencyProperty.UnsetValue && value[1] != DependencyProperty.UnsetValue)
         {
             // Unboxing casts require the bound values to be exactly byte and uint; an int or other
             // boxed type throws InvalidCastException.
-            totalBytesTo____22_6_2 = (byte)value[0];
-            bytesBitsOne_step_6 = (uint)value[1];
+            width = (byte)value[0];
+            bits = (uint)value[1];
 
             // Widths 4 through 8 all print as two hex digits from the low byte; 16 and 32 print
             // four and eight digits. Any other width yields an empty string.
-            if (totalBytesTo____22_6_2 >= 4 && totalBytesTo____22_6_2 <= 8)
+            if (width >= 4 && width <= 8)
             {
                 // Truncates to the low byte, so 0x1234 at width 8 shows as "0x34".
-                isDoubleSpaceInsert_2_0 = (byte)bytesBitsOne_step_6;
-                returnModeValue = string.Format("0x{0:X2}", isDoubleSpaceInsert_2_0);
+                lowByte = (byte)bits;
+                returnModeValue = string.Format("0x{0:X2}", lowByte);
             }
-            else if (totalBytesTo____22_6_2 == 16)
+            else if (width == 16)
             {
 
-                returnModeValue = string.Format("0x{0:X4}", (ushort)bytesBitsOne_step_6);
+                returnModeValue = string.Format("0x{0:X4}", (ushort)bits);
             }
-            else if (totalBytesTo____22_6_2 == 32)
+            else if (width == 32)
             {
-                returnModeValue = string.Format("0x{0:X8}", bytesBitsOne_step_6);
+                returnModeValue = string.Format("0x{0:X8}", bits);
             }
 
             return returnModeValue;
@@ -57,7 +57,7 @@ public class NumberFormatMultiConverter : IMultiValueConverter
     [MethodImpl(MethodImplOptions.NoInlining)]
     public object[] ConvertBack(object value, Type[] targetType, object parameter, CultureInfo culture)
     {
-        string binaryStr = null;
+        string hexText = null;
         uint returnValue = 0;
 
         // The string cast throws if the target pushes back a non-string value.
@@ -65,13 +65,13 @@ public class NumberFormatMultiConverter : IMultiValueConverter
         {
 
             // Strips a leading "0b" or "0x"; the rest is parsed as hex.
-            binaryStr = Regex.Replace((string)value, "^0[bx]", "");
-            if (binaryStr.Length > 8)
+            hexText = Regex.Replace((string)value, "^0[bx]", "");
+            if (hexText.Length > 8)
             {
 
                 // Keeps the first eight hex digits so the result fits in 32 bits; "0x123456789"
                 // parses as 0x12345678.
-                binaryStr = binaryStr.Substring(0, 8);
+                hexText = hexText.Substring(0, 8);
             }
         }
 
@@ -80,7 +80,7 @@ public class NumberFormatMultiConverter : IMultiValueConverter
         // back, so the register value is kept.
         try
         {
-            returnValue = System.Convert.ToUInt32(binaryStr, 16);
+            returnValue = System.Convert.ToUInt32(hexText, 16);
             // Only the value slot is written back; the bit width source is left unchanged.
             return new object[] { Binding.DoNothing, returnValue };
         }
@@ -122,23 +122,23 @@ public class BitFlagLabelConverter : IMultiValueConverter
     [MethodImpl(MethodImplOptions.NoInlining)]
     public object Convert(object[] value, Type targetType, object parameter, CultureInfo culture)
     {
-        byte totalBytesTo____22_6_2 = 0;
-        uint bytesBitsOne_step_6 = 0;
+        byte width = 0;
+        uint bits = 0;
         string returnValue = "";
 
 
         if (value[0] != DependencyProperty.UnsetValue && value[1] != DependencyProperty.UnsetValue)
         {
-            totalBytesTo____22_6_2 = (byte)value[0];
-            bytesBitsOne_step_6 = (uint)value[1];
-            returnValue = "Size: " + totalBytesTo____22_6_2.ToString();
+            width = (byte)value[0];
+            bits = (uint)value[1];
+            returnValue = "Size: " + width.ToString();
 
             // Lists set bits from the highest down, e.g. width 8 with 0x05 gives "Size: 8, Bit2,
             // Bit0".
             for (int i = 31; i >= 0; i--)
             {
 
-                if ((bytesBitsOne_step_6 & (1L<<i)) != 0)
+                if ((bits & (1L<<i)) != 0)
                 {
                     returnValue = returnValue + ", ";
                     if (i == 0)
