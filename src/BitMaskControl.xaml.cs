@@ -16,32 +16,32 @@ public partial class BitMaskControl : System.Windows.Controls.UserControl
         for (var i = 0; i < byteCount * 8; i++)
         { //생성할 CheckBox의 갯수
           //checkbox 생성
-            var l1 = new CheckBox();
+            var checkBox = new CheckBox();
             // Boxes are added highest bit first, so with byteCount 2 the panel holds bits 15 down
             // to 0; Tag keeps that bit index for the mask math.
-            l1.Content = (byteCount * 8 - 1 - i).ToString();
-            l1.Tag = byteCount * 8 - 1 - i; 
-            l1.Padding = new Thickness(0, 2, 6, 2);
-            l1.VerticalContentAlignment = VerticalAlignment.Center;
-            l1.Width = 36;
+            checkBox.Content = (byteCount * 8 - 1 - i).ToString();
+            checkBox.Tag = byteCount * 8 - 1 - i; 
+            checkBox.Padding = new Thickness(0, 2, 6, 2);
+            checkBox.VerticalContentAlignment = VerticalAlignment.Center;
+            checkBox.Width = 36;
             
-            l1.Style = this.Resources["myradio"] as Style;
-            CheckBoxPanel.Children.Add(l1);
-            l1.Click += new RoutedEventHandler(BtCheckBox_Click);
+            checkBox.Style = this.Resources["myradio"] as Style;
+            CheckBoxPanel.Children.Add(checkBox);
+            checkBox.Click += new RoutedEventHandler(BtCheckBox_Click);
         }
         byteLength = byteCount;
     }
 
     private void BtCheckBox_Click(object sender, RoutedEventArgs e)
     {
-        CheckBox test = sender as CheckBox;
+        CheckBox clicked = sender as CheckBox;
         UInt64 val=0;
         foreach (CheckBox item in CheckBoxPanel.Children)
         {
             // Checking one box clears every other box, so at most one bit stays set.
-            if(test != null && test.IsChecked == true)//체크박스 클릭시 체크하면 모든 UI에 체크 박스 해제 및 해당 bit값 저장(1개만 갖고 있어야하니 이렇게 구현)
+            if(clicked != null && clicked.IsChecked == true)//체크박스 클릭시 체크하면 모든 UI에 체크 박스 해제 및 해당 bit값 저장(1개만 갖고 있어야하니 이렇게 구현)
             {
-                if(item != test)//체크박스 해제
+                if(item != clicked)//체크박스 해제
                 item.IsChecked = false;
             }
             val |= ((bool)item.IsChecked ? 1 : 0) == 1 ? (UInt64)((UInt64)1 << (int)item.Tag) : 0;//체크박스의 tag값에 따라 val의 bit값 넣음                       
@@ -86,15 +86,15 @@ public partial class BitMaskControl : System.Windows.Controls.UserControl
         {
             // The text is rewritten through the dispatcher from another thread rather than inside
             // this TextChanged handler.
-            Thread thr1 = new Thread(new ThreadStart(() =>
+            Thread thread = new Thread(new ThreadStart(() =>
             {                                        
-                this.Dispatcher.Invoke(thr_aa);
+                this.Dispatcher.Invoke(RewriteText);
             }
             ));
-            thr1.Start();                
+            thread.Start();                
         }
     }
-    void thr_aa()
+    void RewriteText()
     {
         
         BtCheckBox_Click(null,null);
