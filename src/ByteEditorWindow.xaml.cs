@@ -19,23 +19,23 @@ public partial class ByteEditorWindow : System.Windows.Window
 
         CurrentCheck = Check;
 
-        FormatPanel.DataContext = CurrentCheck;
-        FormatCombo.DataContext = CurrentCheck;
-        FormatCombo.ItemsSource = Enum.GetValues(typeof(publicType.CheckTypeDef)).Cast<publicType.CheckTypeDef>().Distinct();
+        CheckTypePanel.DataContext = CurrentCheck;
+        CheckTypeCombo.DataContext = CurrentCheck;
+        CheckTypeCombo.ItemsSource = Enum.GetValues(typeof(publicType.CheckTypeDef)).Cast<publicType.CheckTypeDef>().Distinct();
         OptionsPanel.DataContext = CurrentCheck;
 
-        PopulateByteValues();
+        PopulateWidths();
     }
 
-    public void PopulateByteValues()
+    public void PopulateWidths()
     {
-        (ByteValueCombo.Items).Add(((byte)4));
-        (ByteValueCombo.Items).Add(((byte)5));
-        (ByteValueCombo.Items).Add(((byte)6));
-        (ByteValueCombo.Items).Add(((byte)7));
-        (ByteValueCombo.Items).Add(((byte)8));
-        (ByteValueCombo.Items).Add(((byte)16));
-        (ByteValueCombo.Items).Add(((byte)32));
+        (WidthCombo.Items).Add(((byte)4));
+        (WidthCombo.Items).Add(((byte)5));
+        (WidthCombo.Items).Add(((byte)6));
+        (WidthCombo.Items).Add(((byte)7));
+        (WidthCombo.Items).Add(((byte)8));
+        (WidthCombo.Items).Add(((byte)16));
+        (WidthCombo.Items).Add(((byte)32));
     }
     #endregion
 
@@ -47,7 +47,7 @@ public partial class ByteEditorWindow : System.Windows.Window
     /// 选择脚本文件
     /// </summary>
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-    private void ButtonSelectSFArguemnt_Click(object sender, RoutedEventArgs e)
+    private void BrowseButton_Click(object sender, RoutedEventArgs e)
     {
         System.IO.BinaryReader Reader=null;
 
@@ -100,7 +100,7 @@ public partial class ByteEditorWindow : System.Windows.Window
     }
 
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-    private void UsePaste_NoNumber(object sender, ExecutedRoutedEventArgs e)
+    private void Paste_Filter(object sender, ExecutedRoutedEventArgs e)
     {
         if (e.Command == ApplicationCommands.Paste)
         {
@@ -116,7 +116,7 @@ public partial class ByteEditorWindow : System.Windows.Window
         }
     }
 
-    private void b_SF_TGTPassword_OnPreviewKeyDown(object sender, KeyEventArgs e)
+    private void HexBox_PreviewKeyDown(object sender, KeyEventArgs e)
     {
         if (e.Key == Key.Return)
         {
@@ -127,7 +127,7 @@ public partial class ByteEditorWindow : System.Windows.Window
         }
     }
 
-    private void b_Confirma_Change_Click(object sender, RoutedEventArgs e)
+    private void ClearButton_Click(object sender, RoutedEventArgs e)
     {
         InputBox.Clear();
         FileNameBox.Clear();
@@ -147,7 +147,7 @@ public partial class ByteEditorWindow : System.Windows.Window
 
         // When the check box is ticked, the bytes last read from the chosen file are used in place
         // of the typed hex.
-        if (InvertCheck.IsChecked == false)
+        if (FileCheck.IsChecked == false)
         {
             if (InputBox.Text == "")
                 return;
@@ -161,7 +161,7 @@ public partial class ByteEditorWindow : System.Windows.Window
                 FileContent += Module.dp<string>(-1043064274);
 
             // The box is rewritten only after an edit. Setting Text fires
-            // Entry_Address_TextChanged, which sets IsContentChanged back to true, so resetting
+            // InputBox_TextChanged, which sets IsContentChanged back to true, so resetting
             // the flag has to come after the assignment.
             if (IsContentChanged)
             {
@@ -209,7 +209,7 @@ public partial class ByteEditorWindow : System.Windows.Window
         ResultBox.Text = content;
     }
 
-    private void Entry_Address_TextChanged(object sender, TextChangedEventArgs e)
+    private void InputBox_TextChanged(object sender, TextChangedEventArgs e)
     {
         // Any edit makes the shown result stale and marks the text for reformatting on the next
         // run.
@@ -217,7 +217,7 @@ public partial class ByteEditorWindow : System.Windows.Window
         IsContentChanged = true;
     }
 
-    private void InvertCheck_Click(object sender, RoutedEventArgs e)
+    private void FileCheck_Click(object sender, RoutedEventArgs e)
     {
         ResultBox.Clear();
     }
