@@ -29,13 +29,13 @@ public partial class ByteEditorWindow : System.Windows.Window
 
     public void PopulateWidths()
     {
-        (WidthCombo.Items).Add(((byte)4));
-        (WidthCombo.Items).Add(((byte)5));
-        (WidthCombo.Items).Add(((byte)6));
-        (WidthCombo.Items).Add(((byte)7));
-        (WidthCombo.Items).Add(((byte)8));
-        (WidthCombo.Items).Add(((byte)16));
-        (WidthCombo.Items).Add(((byte)32));
+        WidthCombo.Items.Add((byte)4);
+        WidthCombo.Items.Add((byte)5);
+        WidthCombo.Items.Add((byte)6);
+        WidthCombo.Items.Add((byte)7);
+        WidthCombo.Items.Add((byte)8);
+        WidthCombo.Items.Add((byte)16);
+        WidthCombo.Items.Add((byte)32);
     }
     #endregion
 
