@@ -152,27 +152,27 @@ public partial class ByteEditorWindow : System.Windows.Window
             if (InputBox.Text == "")
                 return;
 
-            FileContent = Regex.Replace(InputBox.Text, Module.dn<string>(1268627243), "");
+            HexText = Regex.Replace(InputBox.Text, Module.dn<string>(1268627243), "");
 
             // Each pair of hex digits becomes one byte, so an odd-length string gets one more
             // character appended. That keeps the two-character Substring at the last index from
             // running past the end.
-            if ((FileContent.Length % 2) == 1)
-                FileContent += Module.dp<string>(-1043064274);
+            if ((HexText.Length % 2) == 1)
+                HexText += Module.dp<string>(-1043064274);
 
             // The box is rewritten only after an edit. Setting Text fires
             // InputBox_TextChanged, which sets IsContentChanged back to true, so resetting
             // the flag has to come after the assignment.
             if (IsContentChanged)
             {
-                InputBox.Text = Regex.Replace(FileContent, Module.dn<string>(-514105405), Module.dl<string>(-1258615931));
+                InputBox.Text = Regex.Replace(HexText, Module.dn<string>(-514105405), Module.dl<string>(-1258615931));
                 IsContentChanged = false;
             }
 
             List_mem_write.Clear();
-            for (int i = 0; i < FileContent.Length; i += 2)
+            for (int i = 0; i < HexText.Length; i += 2)
             {
-                string p = FileContent.Substring(i, 2);
+                string p = HexText.Substring(i, 2);
                 // A character that is not hex leaves the result empty.
                 try
                 {
@@ -223,7 +223,7 @@ public partial class ByteEditorWindow : System.Windows.Window
     }
 
     private string FilePath { get; set; } = "";
-    private string FileContent = "";
+    private string HexText = "";
     private List<byte> List_mem_write = new List<byte>();
     #endregion
 
