@@ -20,7 +20,7 @@ public partial class ContentCheckWindow : Window
     /// Checksum settings handed in by the caller; bound as DataContext and passed to
     /// CrcCalculator.ComputeChecksum on every OK click.
     /// </summary>
-    publicType.ContentCheckL3 f1;
+    publicType.ContentCheckL3 check;
 
     /// <summary>
     /// Whole content of the last loaded .bin file; used instead of the typed text when the File box
@@ -39,13 +39,13 @@ public partial class ContentCheckWindow : Window
     /// </summary>
     List<byte> SendDataBuffList = new List<byte>();
 
-    public ContentCheckWindow(publicType.ContentCheckL3 f)
+    public ContentCheckWindow(publicType.ContentCheckL3 check)
     {
         InitializeComponent();
-        this.f1 = f;
+        this.check = check;
 
-        firstComboBox.DataContext = f1;
-        firstPanel.DataContext = f1;
+        firstComboBox.DataContext = check;
+        firstPanel.DataContext = check;
 
         PopulateSecondComboBox();
     }
@@ -172,7 +172,7 @@ public partial class ContentCheckWindow : Window
         uint checkDataByte = 0;
         string str16 = "";
 
-        if (caseSensitiveCheckBox.IsChecked == false)
+        if (fileCheckBox.IsChecked == false)
         {
             if (sourceTextBox.Text == "")
                 return;
@@ -218,22 +218,22 @@ public partial class ContentCheckWindow : Window
             return;
 
         // Result is kept in 32 bits and then cut down to CheckByteCnt bytes for display.
-        checkDataByte = Convert.ToUInt32(CrcCalculator.ComputeChecksum(textBoxData, f1));
+        checkDataByte = Convert.ToUInt32(CrcCalculator.ComputeChecksum(textBoxData, check));
 
         //校验和
-        if (f1.CheckByteCnt == 1)
+        if (check.CheckByteCnt == 1)
         {
             // Width follows the byte count: 1 gives two digits, 0x1234 with CheckByteCnt 1 shows
             // "34".
             str16 = String.Format("{0:X2}", (byte)checkDataByte);
         }
         //16校验和
-        else if (f1.CheckByteCnt == 2)
+        else if (check.CheckByteCnt == 2)
         {
             str16 = String.Format("{0:X4}", (ushort)checkDataByte);
         }
         //四字节校验
-        else if (f1.CheckByteCnt == 4)
+        else if (check.CheckByteCnt == 4)
         {
             str16 = String.Format("{0:X8}", checkDataByte);
         }
@@ -246,13 +246,13 @@ public partial class ContentCheckWindow : Window
         outputTextBox.Text = str16;
     }
 
-    private void Append02EnChecker_TextChanged(object sender, TextChangedEventArgs e)
+    private void sourceTextBox_TextChanged(object sender, TextChangedEventArgs e)
     {
         outputTextBox.Clear();
         ChangeSendText = true;
     }
 
-    private void HexText_Checked(object sender, RoutedEventArgs e)
+    private void fileCheckBox_Click(object sender, RoutedEventArgs e)
     {
         outputTextBox.Clear();
     }
