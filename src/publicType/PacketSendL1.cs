@@ -175,7 +175,7 @@ namespace publicType
             // The 100 ms period given at creation is not used after this.
             timerIntTwink.Change(-1, 0);
 
-            hexFieldContent.ItemPropertyChanged += ListItemPrpwetyChanged;
+            hexFieldContent.ItemPropertyChanged += ListItemPropertyChanged;
         }
 
 
@@ -202,7 +202,7 @@ namespace publicType
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void ListItemPrpwetyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
+        private void ListItemPropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
             // A change to a check field's RangStart alone does not recompute the packet.
             if (((HexFieldContentL2)sender).HexType == HexFieldTypeDef.Check)
@@ -384,11 +384,11 @@ namespace publicType
                             }
                         }
 
-                        byte[] time_block1 = new byte[item.CntLimit];
+                        byte[] lengthBytes = new byte[item.CntLimit];
 
                         for (int i = 0; i < item.CntLimit; i++)
                         {
-                            time_block1[i] = (byte)((msg_len & (0xFFUL << (8 * i))) >> (8 * i));
+                            lengthBytes[i] = (byte)((msg_len & (0xFFUL << (8 * i))) >> (8 * i));
                         }
 
                         // 变换大小端
@@ -399,14 +399,14 @@ namespace publicType
                                 // Unlike the queued recompute, this writes into the existing
                                 // HexData array in place. That array needs at least CntLimit
                                 // bytes.
-                                item.HexData[i] = time_block1[item.CntLimit - i - 1];
+                                item.HexData[i] = lengthBytes[item.CntLimit - i - 1];
                             }
                         }
                         else
                         {
                             for (int i = 0; i < item.CntLimit; i++)
                             {
-                                item.HexData[i] = time_block1[i];
+                                item.HexData[i] = lengthBytes[i];
                             }
                         }
                     }
@@ -459,11 +459,11 @@ namespace publicType
                             // fit in a uint.
                             uint checksum = Convert.ToUInt32(CrcCalculator.ComputeChecksum(datap, item.Check));
 
-                            byte[] time_block2 = new byte[item.CntLimit];
+                            byte[] checkBytes = new byte[item.CntLimit];
 
                             for (int i = 0; i < item.CntLimit; i++)
                             {
-                                time_block2[i] = (byte)((checksum & (0xFFu << (8 * i))) >> (8 * i));
+                                checkBytes[i] = (byte)((checksum & (0xFFu << (8 * i))) >> (8 * i));
                             }
 
                             // 变换大小端
@@ -471,14 +471,14 @@ namespace publicType
                             {
                                 for (int i = 0; i < item.CntLimit; i++)
                                 {
-                                    item.HexData[i] = time_block2[item.CntLimit - i - 1];
+                                    item.HexData[i] = checkBytes[item.CntLimit - i - 1];
                                 }
                             }
                             else
                             {
                                 for (int i = 0; i < item.CntLimit; i++)
                                 {
-                                    item.HexData[i] = time_block2[i];
+                                    item.HexData[i] = checkBytes[i];
                                 }
                             }
                         }
@@ -493,7 +493,7 @@ namespace publicType
             }
 
             // 标记必须变化的 条目也变化
-            Boolean cw = false;
+            Boolean rebuildControls = false;
 
             // A Reset has no OldItems, so it always triggers a rebuild. For Remove and Move, only
             // items carrying a selected CreateControl force a rebuild.
@@ -501,7 +501,7 @@ namespace publicType
             {
                 if (args.OldItems == null)
                 {
-                    cw = true;
+                    rebuildControls = true;
                 }
                 else
                 {
@@ -509,7 +509,7 @@ namespace publicType
                     {
                         if (mod.CreateControl != null && mod.CreateControl.SelectItem != default)
                         {
-                            cw = true;
+                            rebuildControls = true;
                             break;
                         }
                     }
@@ -525,14 +525,14 @@ namespace publicType
                     {
                         if (mod.CreateControl != null && mod.CreateControl.SelectItem != default)
                         {
-                            cw = true;
+                            rebuildControls = true;
                             break;
                         }
                     }
                 }
             }
 
-            if (cw == true)
+            if (rebuildControls == true)
             {
                 ControlCreateEvent?.Invoke();
             }
