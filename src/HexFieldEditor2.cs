@@ -13,14 +13,14 @@ public partial class HexFieldEditor2 : UserControl
 
     public PacketSendL1 Packet;
     private HexFieldContentL2 hexFieldContentL2;
-    private int touchable = 1;
+    private int byteCount = 1;
 
-    public HexFieldEditor2(HexFieldContentL2 hexFieldContentL2, int touchable = 1)
+    public HexFieldEditor2(HexFieldContentL2 hexFieldContentL2, int byteCount = 1)
     {
         InitializeComponent();
 
         this.hexFieldContentL2 = hexFieldContentL2;
-        this.touchable = touchable;
+        this.byteCount = byteCount;
     }
 
     private void OnSwitchClick(object b, RoutedEventArgs e)
@@ -84,11 +84,11 @@ public partial class SelectionEditor : UserControl
 {
     public delegate void SelectionHandler(PacketSendL1 packet);
     public PacketSendL1 Packet;
-    private int touchable = 1;
-    public SelectionEditor(int touchable = 1)
+    private int byteCount = 1;
+    public SelectionEditor(int byteCount = 1)
     {
         InitializeComponent();
-        this.touchable = touchable;
+        this.byteCount = byteCount;
     }
 
     private void OnValueButtonClick(object b, RoutedEventArgs e)
