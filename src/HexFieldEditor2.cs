@@ -23,7 +23,7 @@ public partial class HexFieldEditor2 : UserControl
         this.byteCount = byteCount;
     }
 
-    private void OnSwitchClick(object b, RoutedEventArgs e)
+    private void OnSwitchClick(object sender, RoutedEventArgs e)
     {
         if (hexFieldContentL2 == null || hexFieldContentL2.CreateControl == null || hexFieldContentL2.CreateControl.Switch == null) return;
 
@@ -45,7 +45,7 @@ public partial class HexFieldEditor2 : UserControl
         // 更新來源資料
         hexFieldContentL2.HexData = hexFieldContentL2.HasBigEndian && hexFieldContentL2.IsBigEndian ? bytes.ToArray() : bytes.ToArray().Reverse().ToArray();
 
-        if (PacketSent != null && b != null)
+        if (PacketSent != null && sender != null)
         {
             PacketSent(Packet);
         }
@@ -91,7 +91,7 @@ public partial class SelectionEditor : UserControl
         this.byteCount = byteCount;
     }
 
-    private void OnValueButtonClick(object b, RoutedEventArgs e)
+    private void OnValueButtonClick(object sender, RoutedEventArgs e)
     {
         if (!(GetOriginalSource(e) is Button button))
         {
@@ -99,7 +99,7 @@ public partial class SelectionEditor : UserControl
         }
         if (GetDataContext(button) is ValueNameClass selectedItem)
         {
-            SetSelectedItem((Selector)b, selectedItem);
+            SetSelectedItem((Selector)sender, selectedItem);
             if (Selected != null)
             {
                 Selected(Packet);

@@ -30,16 +30,16 @@ public partial class PacketSenderControl : UserControl
 
 	public event PacketSenderControl.PacketSentHandler PacketSent;
 
-	private void CommandBox_PreviewKeyDown(object b, KeyEventArgs e)
+	private void CommandBox_PreviewKeyDown(object sender, KeyEventArgs e)
 	{
 		if (e.Key == Key.Return)
 		{
-			FocusManager.SetFocusedElement(FocusManager.GetFocusScope((TextBox)b), null);
+			FocusManager.SetFocusedElement(FocusManager.GetFocusScope((TextBox)sender), null);
 			Keyboard.ClearFocus();
 		}
 	}
 
-	private void Thumb_MouseEnter(object b, MouseEventArgs e)
+	private void Thumb_MouseEnter(object sender, MouseEventArgs e)
 	{
 		// Pressing elsewhere and sliding onto the thumb starts a drag by raising a synthetic
 		// left-button press, only when nothing holds mouse capture.
@@ -48,11 +48,11 @@ public partial class PacketSenderControl : UserControl
 			this.ValueSlider.Focus();
 			MouseButtonEventArgs mouseButtonEventArgs = new MouseButtonEventArgs(e.MouseDevice, e.Timestamp, MouseButton.Left);
 			mouseButtonEventArgs.RoutedEvent = UIElement.MouseLeftButtonDownEvent;
-			(b as Thumb).RaiseEvent(mouseButtonEventArgs);
+			(sender as Thumb).RaiseEvent(mouseButtonEventArgs);
 		}
 	}
 
-	private void ValueSlider_ValueChanged(object b, RoutedPropertyChangedEventArgs<double> e)
+	private void ValueSlider_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
 	{
 		// Changes made before Loaded, such as the initial binding, do not start a commit.
 		if (this.isLoaded)
@@ -61,7 +61,7 @@ public partial class PacketSenderControl : UserControl
 		}
 	}
 
-	private void UpdateTimer_Elapsed(object b, EventArgs e)
+	private void UpdateTimer_Elapsed(object sender, EventArgs e)
 	{
 		// Elapsed fires on a thread-pool thread, so the commit is marshalled to the UI thread
 		// before touching the slider or binding.
@@ -83,27 +83,27 @@ public partial class PacketSenderControl : UserControl
 		}
 	}
 
-	private void Thumb_DragStarted(object b, DragStartedEventArgs e)
+	private void Thumb_DragStarted(object sender, DragStartedEventArgs e)
 	{
 		this.isDragging = true;
 	}
 
-	private void Thumb_DragCompleted(object b, DragCompletedEventArgs e)
+	private void Thumb_DragCompleted(object sender, DragCompletedEventArgs e)
 	{
 		this.isDragging = false;
 	}
 
-	private void DecreaseButton_Click(object b, RoutedEventArgs e)
+	private void DecreaseButton_Click(object sender, RoutedEventArgs e)
 	{
 		this.ValueSlider.Value -= this.ValueSlider.TickFrequency;
 	}
 
-	private void IncreaseButton_Click(object b, RoutedEventArgs e)
+	private void IncreaseButton_Click(object sender, RoutedEventArgs e)
 	{
 		this.ValueSlider.Value += this.ValueSlider.TickFrequency;
 	}
 
-	private void PacketSenderControl_Loaded(object b, RoutedEventArgs e)
+	private void PacketSenderControl_Loaded(object sender, RoutedEventArgs e)
 	{
 		this.isLoaded = true;
 	}
