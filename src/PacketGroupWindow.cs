@@ -26,11 +26,11 @@ public partial class PacketGroupWindow : Window {
     /// <summary>
     /// A focused item becomes the selected one, so the list selection follows keyboard focus.
     /// </summary>
-    private void ComboBoxItem_GotFocus(object sender, RoutedEventArgs e) {
+    private void ListBoxItem_GotFocus(object sender, RoutedEventArgs e) {
         ((ListBoxItem)sender).IsSelected = true;
     }
 
-    private void Button_Click(object sender, RoutedEventArgs e) {
+    private void ConfirmButton_Click(object sender, RoutedEventArgs e) {
         // Setting DialogResult only works when the window was opened with ShowDialog; it also
         // closes the window.
         this.DialogResult = true;

@@ -44,7 +44,7 @@ public partial class PacketNameEditWindow : Window {
     /// Uses PreviewKeyDown so Return is caught before the TextBox handles it; Handled stops further
     /// processing.
     /// </summary>
-    private void tbInput_KeyDown(object sender, KeyEventArgs e) {
+    private void packetNameBox_PreviewKeyDown(object sender, KeyEventArgs e) {
         if (e.Key == Key.Return) {
             // 模拟点击"确定"按钮
             OkButton_Click(null, null);

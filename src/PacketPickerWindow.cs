@@ -4,13 +4,13 @@ using System.Windows.Controls;
 
 public partial class PacketPickerWindow : Window
 {
-    System.Collections.ObjectModel.ObservableCollection<publicType.PacketGroupL0> lv;
+    System.Collections.ObjectModel.ObservableCollection<publicType.PacketGroupL0> groups;
     public PacketPickerWindow(System.Collections.ObjectModel.ObservableCollection<publicType.PacketGroupL0> source)
     {
         InitializeComponent();
 
-        lv = source;
-        packetList.DataContext = lv;
+        groups = source;
+        packetList.DataContext = groups;
     }
 
     private void Window_Closed(object sender, EventArgs e)
@@ -24,7 +24,7 @@ public partial class PacketPickerWindow : Window
     /// <summary>
     /// Selecting the row when any child gets focus keeps the highlight on the row being used.
     /// </summary>
-    private void CompleteListBox_GotFocus(object sender, RoutedEventArgs e)
+    private void ListBoxItem_GotFocus(object sender, RoutedEventArgs e)
     {
         var listBoxItem = (ListBoxItem)sender;
         listBoxItem.IsSelected = true;
@@ -34,7 +34,7 @@ public partial class PacketPickerWindow : Window
     /// Setting DialogResult only works when the window was opened with ShowDialog, as its caller
     /// does; it also closes the window.
     /// </summary>
-    private void Button1_Click(object sender, RoutedEventArgs e)
+    private void OkButton_Click(object sender, RoutedEventArgs e)
     {
         DialogResult = true;
         this.Close();

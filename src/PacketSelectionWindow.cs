@@ -39,7 +39,7 @@ public partial class PacketSelectionWindow : Window
     /// Handles Click, so it runs on both check and uncheck and copies the header state to every
     /// row. Rows with no generated container are skipped and keep their state.
     /// </summary>
-    private void checkBoxAll_Checked(object sender, RoutedEventArgs e)
+    private void selectAllCheckBox_Click(object sender, RoutedEventArgs e)
     {
         if (packetGroupL0s == null)
         {
@@ -59,7 +59,7 @@ public partial class PacketSelectionWindow : Window
     /// <summary>
     /// Any row cleared means not everything is selected, so the header box is cleared too.
     /// </summary>
-    private void checkBoxAll_Unchecked(object sender, RoutedEventArgs e)
+    private void itemCheckBox_Unchecked(object sender, RoutedEventArgs e)
     {
         selectAllCheckBox.IsChecked = false;
     }
@@ -68,7 +68,7 @@ public partial class PacketSelectionWindow : Window
     /// Checks the header box only when every row is checked. A row without a container stops the
     /// scan, so the header stays as it was.
     /// </summary>
-    private void checkBoxAll_Intermediate(object sender, RoutedEventArgs e)
+    private void itemCheckBox_Checked(object sender, RoutedEventArgs e)
     {
         if (packetGroupL0s == null)
         {

@@ -29,7 +29,7 @@ public partial class PacketSendWindow : Window {
     }
 
     // 处理文本框键盘事件
-    private void tbInput_KeyDown(object sender, KeyEventArgs e) {
+    private void packetNameBox_PreviewKeyDown(object sender, KeyEventArgs e) {
         // Return confirms and closes; marking it handled keeps the key from reaching the TextBox.
         if (e.Key == Key.Return) {
             // 模拟点击"确定"按钮
