@@ -119,17 +119,17 @@ public partial class PacketSelectionWindow : Window
         }
         string text = JsonConvert.SerializeObject(exp);
 
-        var i = new Microsoft.Win32.SaveFileDialog();
-        i.FileName = Module.dp<string>(1689984914);
-        i.Filter = Module.dr<string>(-10817386);
-        var res = i.ShowDialog();
+        var dialog = new Microsoft.Win32.SaveFileDialog();
+        dialog.FileName = Module.dp<string>(1689984914);
+        dialog.Filter = Module.dr<string>(-10817386);
+        var res = dialog.ShowDialog();
         if (res ==
             true)
         {
             // A failed write closes the file, says why and keeps the window open.
             try
             {
-                using (var si = System.IO.File.CreateText(i.FileName))
+                using (var si = System.IO.File.CreateText(dialog.FileName))
                 {
                     si.Write(text);
                     si.Flush();
