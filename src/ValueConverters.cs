@@ -8,10 +8,10 @@ public class MathExpressionConverter : System.Windows.Data.IMultiValueConverter
 	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 	public object Convert(object[] value, System.Type targetType, object parameter, System.Globalization.CultureInfo culture)
 	{
-		bool flag = (bool)value[0];
+		bool enabled = (bool)value[0];
 		string text = (string)value[1];
-		string text2 = (string)value[2];
-		if (!flag)
+		string formula = (string)value[2];
+		if (!enabled)
 		{
 			return "";
 		}
@@ -24,32 +24,32 @@ public class MathExpressionConverter : System.Windows.Data.IMultiValueConverter
 			return "";
 		}
 		text = TrimText(text);
-		double num4 = 0.0;
+		double number = 0.0;
 		try
 		{
-			num4 = ParseDouble(text);
+			number = ParseDouble(text);
 		}
 		catch
 		{
 			return "";
 		}
-		if (!IsBlank(text2))
+		if (!IsBlank(formula))
 		{
 			try
 			{
-				Expression expression = CreateExpression(text2, EvaluateOptions.IgnoreCase);
-				GetParameters(expression)["x"] = num4;
+				Expression expression = CreateExpression(formula, EvaluateOptions.IgnoreCase);
+				GetParameters(expression)["x"] = number;
 				if (!ExpressionHasErrors(expression))
 				{
 					object obj = EvaluateExpression(expression);
 					if (TextUtil.IsNumericType(obj))
 					{
-						double num5 = ToDouble(obj);
-						if (double.IsInfinity(num5) || double.IsNaN(num5))
+						double result = ToDouble(obj);
+						if (double.IsInfinity(result) || double.IsNaN(result))
 						{
-							num5 = 0.0;
+							result = 0.0;
 						}
-						return num5.ToString("F10");
+						return result.ToString("F10");
 					}
 				}
 			}
@@ -57,7 +57,7 @@ public class MathExpressionConverter : System.Windows.Data.IMultiValueConverter
 			{
 			}
 		}
-		return num4.ToString("F10");
+		return number.ToString("F10");
 	}
 
 	public object[] ConvertBack(object value, System.Type[] targetType, object parameter, System.Globalization.CultureInfo culture)
@@ -121,29 +121,29 @@ public class IntegerFormatConverter : System.Windows.Data.IMultiValueConverter
 	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 	public object Convert(object[] value, System.Type targetType, object parameter, System.Globalization.CultureInfo culture)
 	{
-		int num;
-		ulong obj;
+		int byteCount;
+		ulong bits;
 		try
 		{
-			num = (int)value[0];
-			obj = (ulong)value[1];
+			byteCount = (int)value[0];
+			bits = (ulong)value[1];
 		}
 		catch
 		{
 			return "";
 		}
-		switch (num)
+		switch (byteCount)
 		{
 		case 1:
-			return FormatValue("{0:X2}", (byte)obj);
+			return FormatValue("{0:X2}", (byte)bits);
 		case 2:
-			return FormatValue("{0:X4}", (ushort)obj);
+			return FormatValue("{0:X4}", (ushort)bits);
 		case 3:
-			return FormatValue("{0:X6}", (uint)obj & 16777215U);
+			return FormatValue("{0:X6}", (uint)bits & 16777215U);
 		case 4:
-			return FormatValue("{0:X8}", (uint)obj);
+			return FormatValue("{0:X8}", (uint)bits);
 		case 8:
-			return FormatValue("{0:X16}", obj);
+			return FormatValue("{0:X16}", bits);
 		default:
 			return "";
 		}
@@ -152,7 +152,7 @@ public class IntegerFormatConverter : System.Windows.Data.IMultiValueConverter
 	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 	public object[] ConvertBack(object value, System.Type[] targetType, object parameter, System.Globalization.CultureInfo culture)
 	{
-		ulong num2 = 0UL;
+		ulong result = 0UL;
 		string original = ReplacePattern((string)value, "[^0-9a-fA-F]", "");
 		original = ReplacePattern(original, "[^0-9a-fA-F]", "");
 		if (GetLength(original) > 16)
@@ -161,7 +161,7 @@ public class IntegerFormatConverter : System.Windows.Data.IMultiValueConverter
 		}
 		try
 		{
-			num2 = ParseUInt64Base(original, 16);
+			result = ParseUInt64Base(original, 16);
 		}
 		catch
 		{
@@ -169,7 +169,7 @@ public class IntegerFormatConverter : System.Windows.Data.IMultiValueConverter
 		return new object[]
 		{
 			System.Windows.Data.Binding.DoNothing,
-			num2
+			result
 		};
 	}
 
