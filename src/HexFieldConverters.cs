@@ -255,28 +255,27 @@ public class BcdConverter : IValueConverter
 
 
         result = 0;
-        byte[] str = bytes;
         int cnt = 0;
 
-        while (cnt < str.Length)
+        while (cnt < bytes.Length)
         {
-            byte strb  = str[cnt];
+            byte packed = bytes[cnt];
             result *= 10; //BCD10
-            byte decb = (byte)(strb >> 4);
+            byte high = (byte)(packed >> 4);
             // A nibble above 9 is not a decimal digit and is read as 9.
-            if (decb > (byte)9)
+            if (high > (byte)9)
             {
-                decb = (byte)9;
+                high = (byte)9;
             }
 
             // The low nibble is clamped the same way.
-            byte sbb = (byte)(strb & 0x0F);
-            if (sbb > (byte)9)
+            byte low = (byte)(packed & 0x0F);
+            if (low > (byte)9)
             {
-                sbb = (byte)9;
+                low = (byte)9;
             }
 
-            result = 10 * (result + decb) + sbb;
+            result = 10 * (result + high) + low;
 
             cnt++;
         }
