@@ -263,16 +263,16 @@ public class BcdConverter : IValueConverter
             result *= 10; //BCD10
             byte high = (byte)(packed >> 4);
             // A nibble above 9 is not a decimal digit and is read as 9.
-            if (high > (byte)9)
+            if (high > 9)
             {
-                high = (byte)9;
+                high = 9;
             }
 
             // The low nibble is clamped the same way.
             byte low = (byte)(packed & 0x0F);
-            if (low > (byte)9)
+            if (low > 9)
             {
-                low = (byte)9;
+                low = 9;
             }
 
             result = 10 * (result + high) + low;
