@@ -159,17 +159,9 @@ namespace publicType
 
         public PacketSendL1()
         {
-            while (true)
-            {
-                hexFieldContent.CollectionChanged += HexListChanged;
-                break;
-            }
+            hexFieldContent.CollectionChanged += HexListChanged;
 
-            while (true)
-            {
-                timerIntTwink = new Timer(timerIntTwinkCallback, null, -1, 100);
-                break;
-            }
+            timerIntTwink = new Timer(timerIntTwinkCallback, null, -1, 100);
 
             // Passing -1 as the due time stops the timer, so it stays idle until Shine arms it.
             // The 100 ms period given at creation is not used after this.
@@ -189,12 +181,8 @@ namespace publicType
         private void timerIntTwinkCallback(object state)
         {
             Shine = false;
-            while (true)
-            {
-                // Stop the timer again after each shot so the flash never repeats on its own.
-                timerIntTwink.Change(-1, 0);
-                break;
-            }
+            // Stop the timer again after each shot so the flash never repeats on its own.
+            timerIntTwink.Change(-1, 0);
         }
 
         /// <summary>
