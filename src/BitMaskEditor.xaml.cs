@@ -41,7 +41,7 @@ public partial class BitMaskEditor : UserControl
         }
     }
 
-    private void KeyDown(object sender, KeyEventArgs e)
+    private void ValueBox_KeyDown(object sender, KeyEventArgs e)
     {
         if(e.Key == Key.Enter)
         {
@@ -94,7 +94,7 @@ public partial class BitMaskEditor : UserControl
         }
     }
 
-    private void TextBox_Lost(object sender, RoutedEventArgs e)
+    private void ValueBox_LostFocus(object sender, RoutedEventArgs e)
     {
         if(string.Compare(this.ValueBox.Text, this._lastData) != 0)
         {
