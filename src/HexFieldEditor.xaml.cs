@@ -75,25 +75,25 @@ public partial class HexFieldEditor : Window
     {
         var fieldType = (HexFieldTypeDef)(sender as Button).Tag;
 
-        var msg = new HexFieldContentL2();
-        msg.HexType = fieldType;
+        var field = new HexFieldContentL2();
+        field.HexType = fieldType;
 
-        if (msg.IsOnlyOne)
+        if (field.IsOnlyOne)
         {
             foreach (var item in this.sendPacket.hexFieldContent)
             {
                 if (item.HexType == fieldType)
                 {
-                    this.ShowStatus(msg.FieldName + ": only one per packet");
+                    this.ShowStatus(field.FieldName + ": only one per packet");
                     return;
                 }
             }
         }
 
-        this.sendPacket.hexFieldContent.Add(msg);
+        this.sendPacket.hexFieldContent.Add(field);
 
-        this.HexFieldList.SelectedItem = msg;
-        this.HexFieldList.ScrollIntoView(msg);
+        this.HexFieldList.SelectedItem = field;
+        this.HexFieldList.ScrollIntoView(field);
     }
 
     void DeleteField_Click(object sender, RoutedEventArgs e)
@@ -107,11 +107,11 @@ public partial class HexFieldEditor : Window
         var index = this.HexFieldList.SelectedIndex;
         if (index < 1) return;
 
-        var msg = this.sendPacket.hexFieldContent[index];
+        var field = this.sendPacket.hexFieldContent[index];
         this.sendPacket.hexFieldContent.Move(index, index - 1);
 
-        this.HexFieldList.SelectedItem = msg;
-        this.HexFieldList.ScrollIntoView(msg);
+        this.HexFieldList.SelectedItem = field;
+        this.HexFieldList.ScrollIntoView(field);
     }
 
     void MoveDown_Click(object sender, RoutedEventArgs e)
@@ -119,11 +119,11 @@ public partial class HexFieldEditor : Window
         var index = this.HexFieldList.SelectedIndex;
         if (index == -1 || index >= this.sendPacket.hexFieldContent.Count - 1) return;
 
-        var msg = this.sendPacket.hexFieldContent[index];
+        var field = this.sendPacket.hexFieldContent[index];
         this.sendPacket.hexFieldContent.Move(index, index + 1);
 
-        this.HexFieldList.SelectedItem = msg;
-        this.HexFieldList.ScrollIntoView(msg);
+        this.HexFieldList.SelectedItem = field;
+        this.HexFieldList.ScrollIntoView(field);
     }
 
     void HexFieldContent_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
