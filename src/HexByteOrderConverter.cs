@@ -22,7 +22,7 @@ public class HexByteOrderConverter : IMultiValueConverter
 			IsBigEndian = (bool)value[1];
 			hasBigEndian = (bool)value[2];
 			// Example: {01,02,03} with IsBigEndian false shows as {03,02,01}.
-			return (!(IsBigEndian && hasBigEndian)) ? ((object)Enumerable.ToArray(Enumerable.Reverse(bytes))) : ((object)bytes);
+			return (!(IsBigEndian && hasBigEndian)) ? bytes.Reverse().ToArray() : bytes;
 		}
 		return null;
 	}
