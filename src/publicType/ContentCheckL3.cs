@@ -39,7 +39,7 @@ namespace publicType
         do
         {
           comparand = hhandle;
-          ContentCheckL3.CheckCntChangedHandle checkCntChangedHandle = (ContentCheckL3.CheckCntChangedHandle) Delegate.Combine((Delegate) comparand, (Delegate) value);
+          ContentCheckL3.CheckCntChangedHandle checkCntChangedHandle = (ContentCheckL3.CheckCntChangedHandle) Delegate.Combine(comparand, value);
           hhandle = System.Threading.Interlocked.CompareExchange<ContentCheckL3.CheckCntChangedHandle>(ref this._CheckCntChanged, checkCntChangedHandle, comparand);
         }
         while (hhandle != comparand);
@@ -51,7 +51,7 @@ namespace publicType
         do
         {
           comparand = hhandle;
-          ContentCheckL3.CheckCntChangedHandle checkCntChangedHandle = (ContentCheckL3.CheckCntChangedHandle) Delegate.Remove((Delegate) comparand, (Delegate) value);
+          ContentCheckL3.CheckCntChangedHandle checkCntChangedHandle = (ContentCheckL3.CheckCntChangedHandle) Delegate.Remove(comparand, value);
           hhandle = System.Threading.Interlocked.CompareExchange<ContentCheckL3.CheckCntChangedHandle>(ref this._CheckCntChanged, checkCntChangedHandle, comparand);
         }
         while (hhandle != comparand);
@@ -67,7 +67,7 @@ namespace publicType
         do
         {
           comparand = hhandle;
-          ContentCheckL3.CheckChangedHandle checkChangedHandle = (ContentCheckL3.CheckChangedHandle) Delegate.Combine((Delegate) comparand, (Delegate) value);
+          ContentCheckL3.CheckChangedHandle checkChangedHandle = (ContentCheckL3.CheckChangedHandle) Delegate.Combine(comparand, value);
           hhandle = System.Threading.Interlocked.CompareExchange<ContentCheckL3.CheckChangedHandle>(ref this._CheckChanged, checkChangedHandle, comparand);
         }
         while (hhandle != comparand);
@@ -79,7 +79,7 @@ namespace publicType
         do
         {
           comparand = hhandle;
-          ContentCheckL3.CheckChangedHandle checkChangedHandle = (ContentCheckL3.CheckChangedHandle) Delegate.Remove((Delegate) comparand, (Delegate) value);
+          ContentCheckL3.CheckChangedHandle checkChangedHandle = (ContentCheckL3.CheckChangedHandle) Delegate.Remove(comparand, value);
           hhandle = System.Threading.Interlocked.CompareExchange<ContentCheckL3.CheckChangedHandle>(ref this._CheckChanged, checkChangedHandle, comparand);
         }
         while (hhandle != comparand);
@@ -204,12 +204,12 @@ namespace publicType
           this._CrcParam.WidthChangedEvent += new ContentCrcParamSetL4.WidthChangedHandle(this.judgecnt);
           // Changes to the other CRC parameters are passed on to listeners as a general check
           // change.
-          this._CrcParam.OtherChangedEvent += new ContentCrcParamSetL4.OtherChangedHandle((Action) (() =>
+          this._CrcParam.OtherChangedEvent += new ContentCrcParamSetL4.OtherChangedHandle(() =>
           {
             if (this._CheckChanged == null)
               return;
             this._CheckChanged();
-          }));
+          });
         }
         else
           this.judgecnt();
@@ -229,7 +229,7 @@ namespace publicType
           case CheckTypeDef.SUM:
           case CheckTypeDef.XOR:
           case CheckTypeDef.SUM16:
-            this.CrcParam = (ContentCrcParamSetL4) null;
+            this.CrcParam = null;
             break;
           // The preset CRC parameter sets follow. Width sets the check byte count through
           // judgecnt, and Init and XorOut are given within that width.
@@ -389,11 +389,11 @@ namespace publicType
       {
         byte width = this._CrcParam.Width;
         // Widths of 4 or less skip the lookup and always yield 1 byte.
-        if ((uint) width > 4U)
+        if (width > 4)
         {
-          if ((int) width == 16)
+          if (width == 16)
             this.CheckByteCnt = 2;
-          else if ((int) width == 32)
+          else if (width == 32)
             this.CheckByteCnt = 4;
           else
             this.CheckByteCnt = 1;
