@@ -18,10 +18,9 @@ internal static class CrcCalculator
    public static byte ComputeSum8 (byte[] data, bool cycleCarry = false, bool onesComplement = false, bool twosComplement = false)
    {
       uint sum = 0u;
-      byte[] bytes = data;
-      for (int index = 0; index < bytes.Length; index++)
+      for (int index = 0; index < data.Length; index++)
       {
-         byte value = bytes[index];
+         byte value = data[index];
          sum += value;
 
          // Carry folding adds the overflow back into the low byte. For example, 0xFF + 0x02 =
@@ -73,10 +72,9 @@ internal static class CrcCalculator
       }
       else
       {
-         byte[] bytes = data;
-         for (int index = 0; index < bytes.Length; index++)
+         for (int index = 0; index < data.Length; index++)
          {
-            byte value = bytes[index];
+            byte value = data[index];
             sum += value;
 
             if (cycleCarry)
@@ -102,10 +100,9 @@ internal static class CrcCalculator
    public static byte ComputeXorChecksum (byte[] data)
    {
       byte result = 0;
-      byte[] bytes = data;
-      for (int index = 0; index < bytes.Length; index++)
+      for (int index = 0; index < data.Length; index++)
       {
-         byte value = bytes[index];
+         byte value = data[index];
          result ^= value;
       }
 
