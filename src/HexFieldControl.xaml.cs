@@ -33,7 +33,7 @@ public partial class HexFieldControl : UserControl {
             return;
         }
 
-        List<byte> ByteLits = new List<byte>();
+        List<byte> bytes = new List<byte>();
         byte On = HexField.CreateControl.Switch.On;
         byte Off = HexField.CreateControl.Switch.Off;
         for (var i = 0; i < HexMessageBox.Items.Count; i++) {
@@ -42,12 +42,12 @@ public partial class HexFieldControl : UserControl {
             if (box == null) {
                 continue;
             }
-            ByteLits.Add(box.IsChecked == true ? On : Off);
+            bytes.Add(box.IsChecked == true ? On : Off);
         }
 
         // Boxes are in display order; without big-endian both set, the list is reversed before
         // being stored.
-        HexField.HexData = HexField.HasBigEndian && HexField.IsBigEndian? ByteLits.ToArray() : ByteLits.ToArray().Reverse().ToArray();
+        HexField.HexData = HexField.HasBigEndian && HexField.IsBigEndian? bytes.ToArray() : bytes.ToArray().Reverse().ToArray();
         
 
         // A null sender skips the event, so calling this handler directly only updates the bytes.
