@@ -302,27 +302,27 @@ public class BcdConverter : IValueConverter
             value = 0;
         }
 
-        UInt64 ttl = System.Convert.ToUInt64(value);
+        UInt64 number = System.Convert.ToUInt64(value);
 
         // Each byte holds two decimal digits, so CntLimit 3 allows at most 999999. Larger edits
         // are clamped to that.
         UInt64 maxValue = (UInt64)Math.Pow(10, model.CntLimit * 2) - 1;
-        if (ttl > maxValue)
+        if (number > maxValue)
         {
-            ttl = maxValue;
+            number = maxValue;
         }
 
-        byte[] restr = new byte[model.CntLimit];
+        byte[] packed = new byte[model.CntLimit];
         int cnt = model.CntLimit - 1;
 
         while (cnt >= 0)
         {
             // Takes the lowest two decimal digits per byte and fills from the last byte backwards.
             // 1234 with CntLimit 2 packs as 12 34.
-            byte remainder = (byte)(ttl % 100);
-            ttl /= 100;
+            byte remainder = (byte)(number % 100);
+            number /= 100;
 
-            restr[cnt] = (byte)(((remainder / 10) << 4) | (remainder % 10));
+            packed[cnt] = (byte)(((remainder / 10) << 4) | (remainder % 10));
             cnt--;
         }
 
@@ -330,10 +330,10 @@ public class BcdConverter : IValueConverter
         // unless the field is big-endian.
         if (model.HasBigEndian == false || model.IsBigEndian == false)
         {
-            restr = restr.Reverse().ToArray();
+            packed = packed.Reverse().ToArray();
         }
 
-        return restr;
+        return packed;
 
 
 
