@@ -47,18 +47,18 @@ public partial class ContentCheckWindow : Window
         firstComboBox.DataContext = check;
         firstPanel.DataContext = check;
 
-        PopulateSecondComboBox();
+        PopulateWidths();
     }
 
-    public void PopulateSecondComboBox()
+    public void PopulateWidths()
     {
-        secondComboBox.Items.Add((byte)4);
-        secondComboBox.Items.Add((byte)5);
-        secondComboBox.Items.Add((byte)6);
-        secondComboBox.Items.Add((byte)7);
-        secondComboBox.Items.Add((byte)8);
-        secondComboBox.Items.Add((byte)16);
-        secondComboBox.Items.Add((byte)32);
+        widthComboBox.Items.Add((byte)4);
+        widthComboBox.Items.Add((byte)5);
+        widthComboBox.Items.Add((byte)6);
+        widthComboBox.Items.Add((byte)7);
+        widthComboBox.Items.Add((byte)8);
+        widthComboBox.Items.Add((byte)16);
+        widthComboBox.Items.Add((byte)32);
     }
 
     private void BrowseBtn_Click(object sender, RoutedEventArgs e)
