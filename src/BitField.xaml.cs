@@ -13,16 +13,16 @@ public partial class BitmaskEditor : UserControl
     private int bitfieldInternalWidth = 1;
 
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-    public BitmaskEditor(int Width = 1)
+    public BitmaskEditor(int byteCount = 1)
     {
         InitializeComponent();
-        for (int i = 0; i < Width * 8; i++)
+        for (int i = 0; i < byteCount * 8; i++)
         {
             CheckBox checkBox = new CheckBox();
-            checkBox.Content = (Width * 8 - 1 - i).ToString(Module.dm<string>(941178674));
+            checkBox.Content = (byteCount * 8 - 1 - i).ToString(Module.dm<string>(941178674));
             // The tag holds the bit index, so the first box is the highest bit; width 2 gives tags
             // 15 down to 0.
-            checkBox.Tag = (Width * 8 - 1 - i);
+            checkBox.Tag = (byteCount * 8 - 1 - i);
             checkBox.Padding = new Thickness(0, 2, 6, 2);
             checkBox.VerticalContentAlignment = VerticalAlignment.Center;
             checkBox.Width = 36;
@@ -30,7 +30,7 @@ public partial class BitmaskEditor : UserControl
             BitPanel.Children.Add(checkBox);
             checkBox.Click += CheckBox_Changed;
         }
-        bitfieldInternalWidth = Width;
+        bitfieldInternalWidth = byteCount;
     }
 
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
