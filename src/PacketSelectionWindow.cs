@@ -129,11 +129,11 @@ public partial class PacketSelectionWindow : Window
             // A failed write closes the file, says why and keeps the window open.
             try
             {
-                using (var si = System.IO.File.CreateText(dialog.FileName))
+                using (var writer = System.IO.File.CreateText(dialog.FileName))
                 {
-                    si.Write(text);
-                    si.Flush();
-                    si.Close();
+                    writer.Write(text);
+                    writer.Flush();
+                    writer.Close();
                 }
             }
             catch (Exception ex)
