@@ -236,7 +236,7 @@ namespace publicType
           case CheckTypeDef.CRC8:
             this.CrcParam = new ContentCrcParamSetL4()
             {
-              Width = (byte) 8,
+              Width = 8,
               Poly = 7U,
               Init = 0U,
               XorOut = 0U,
@@ -247,7 +247,7 @@ namespace publicType
           case CheckTypeDef.CRC8_ITU:
             this.CrcParam = new ContentCrcParamSetL4()
             {
-              Width = (byte) 8,
+              Width = 8,
               Poly = 7U,
               Init = 0U,
               XorOut = 85U,
@@ -258,9 +258,9 @@ namespace publicType
           case CheckTypeDef.CRC8_ROHC:
             this.CrcParam = new ContentCrcParamSetL4()
             {
-              Width = (byte) 8,
+              Width = 8,
               Poly = 7U,
-              Init = (uint) byte.MaxValue,
+              Init = byte.MaxValue,
               XorOut = 0U,
               RefIn = true,
               RefOut = true
@@ -269,7 +269,7 @@ namespace publicType
           case CheckTypeDef.CRC8_MAXIM:
             this.CrcParam = new ContentCrcParamSetL4()
             {
-              Width = (byte) 8,
+              Width = 8,
               Poly = 49U,
               Init = 0U,
               XorOut = 0U,
@@ -280,7 +280,7 @@ namespace publicType
           case CheckTypeDef.CRC16_MAXIM:
             this.CrcParam = new ContentCrcParamSetL4()
             {
-              Width = (byte) 16,
+              Width = 16,
               Poly = 32773U,
               Init = 0U,
               XorOut = 65535U,
@@ -291,10 +291,10 @@ namespace publicType
           case CheckTypeDef.CRC16_USB:
             this.CrcParam = new ContentCrcParamSetL4()
             {
-              Width = (byte) 16,
+              Width = 16,
               Poly = 32773U,
-              Init = (uint) ushort.MaxValue,
-              XorOut = (uint) ushort.MaxValue,
+              Init = ushort.MaxValue,
+              XorOut = ushort.MaxValue,
               RefIn = true,
               RefOut = true
             };
@@ -302,9 +302,9 @@ namespace publicType
           case CheckTypeDef.CRC16_MODBUS:
             this.CrcParam = new ContentCrcParamSetL4()
             {
-              Width = (byte) 16,
+              Width = 16,
               Poly = 32773U,
-              Init = (uint) ushort.MaxValue,
+              Init = ushort.MaxValue,
               XorOut = 0U,
               RefIn = true,
               RefOut = true
@@ -313,7 +313,7 @@ namespace publicType
           case CheckTypeDef.CRC16_CCITT:
             this.CrcParam = new ContentCrcParamSetL4()
             {
-              Width = (byte) 16,
+              Width = 16,
               Poly = 4129U,
               Init = 0U,
               XorOut = 0U,
@@ -324,7 +324,7 @@ namespace publicType
           case CheckTypeDef.CRC16_XMODEM:
             this.CrcParam = new ContentCrcParamSetL4()
             {
-              Width = (byte) 16,
+              Width = 16,
               Poly = 4129U,
               Init = 0U,
               XorOut = 0U,
@@ -335,7 +335,7 @@ namespace publicType
           case CheckTypeDef.CRC32:
             this.CrcParam = new ContentCrcParamSetL4()
             {
-              Width = (byte) 32,
+              Width = 32,
               Poly = 79764919U,
               Init = uint.MaxValue,
               XorOut = uint.MaxValue,
@@ -350,7 +350,7 @@ namespace publicType
             {
               this.CrcParam = new ContentCrcParamSetL4()
               {
-                Width = (byte) 8,
+                Width = 8,
                 Poly = 7U,
                 Init = 0U,
                 XorOut = 0U,
