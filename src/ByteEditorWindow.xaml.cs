@@ -19,23 +19,23 @@ public partial class ByteEditorWindow : System.Windows.Window
 
         CurrentCheck = Check;
 
-        FormatPanel.DataContext = CurrentCheck;
-        FormatCombo.DataContext = CurrentCheck;
-        FormatCombo.ItemsSource = Enum.GetValues(typeof(publicType.CheckTypeDef)).Cast<publicType.CheckTypeDef>().Distinct();
+        CheckTypePanel.DataContext = CurrentCheck;
+        CheckTypeCombo.DataContext = CurrentCheck;
+        CheckTypeCombo.ItemsSource = Enum.GetValues(typeof(publicType.CheckTypeDef)).Cast<publicType.CheckTypeDef>().Distinct();
         OptionsPanel.DataContext = CurrentCheck;
 
-        PopulateByteValues();
+        PopulateWidths();
     }
 
-    public void PopulateByteValues()
+    public void PopulateWidths()
     {
-        (ByteValueCombo.Items).Add(((byte)4));
-        (ByteValueCombo.Items).Add(((byte)5));
-        (ByteValueCombo.Items).Add(((byte)6));
-        (ByteValueCombo.Items).Add(((byte)7));
-        (ByteValueCombo.Items).Add(((byte)8));
-        (ByteValueCombo.Items).Add(((byte)16));
-        (ByteValueCombo.Items).Add(((byte)32));
+        WidthCombo.Items.Add((byte)4);
+        WidthCombo.Items.Add((byte)5);
+        WidthCombo.Items.Add((byte)6);
+        WidthCombo.Items.Add((byte)7);
+        WidthCombo.Items.Add((byte)8);
+        WidthCombo.Items.Add((byte)16);
+        WidthCombo.Items.Add((byte)32);
     }
     #endregion
 
@@ -47,7 +47,7 @@ public partial class ByteEditorWindow : System.Windows.Window
     /// 选择脚本文件
     /// </summary>
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-    private void ButtonSelectSFArguemnt_Click(object sender, RoutedEventArgs e)
+    private void BrowseButton_Click(object sender, RoutedEventArgs e)
     {
         System.IO.BinaryReader Reader=null;
 
@@ -100,7 +100,7 @@ public partial class ByteEditorWindow : System.Windows.Window
     }
 
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-    private void UsePaste_NoNumber(object sender, ExecutedRoutedEventArgs e)
+    private void Paste_Filter(object sender, ExecutedRoutedEventArgs e)
     {
         if (e.Command == ApplicationCommands.Paste)
         {
@@ -116,7 +116,7 @@ public partial class ByteEditorWindow : System.Windows.Window
         }
     }
 
-    private void b_SF_TGTPassword_OnPreviewKeyDown(object sender, KeyEventArgs e)
+    private void HexBox_PreviewKeyDown(object sender, KeyEventArgs e)
     {
         if (e.Key == Key.Return)
         {
@@ -127,7 +127,7 @@ public partial class ByteEditorWindow : System.Windows.Window
         }
     }
 
-    private void b_Confirma_Change_Click(object sender, RoutedEventArgs e)
+    private void ClearButton_Click(object sender, RoutedEventArgs e)
     {
         InputBox.Clear();
         FileNameBox.Clear();
@@ -147,32 +147,32 @@ public partial class ByteEditorWindow : System.Windows.Window
 
         // When the check box is ticked, the bytes last read from the chosen file are used in place
         // of the typed hex.
-        if (InvertCheck.IsChecked == false)
+        if (FileCheck.IsChecked == false)
         {
             if (InputBox.Text == "")
                 return;
 
-            FileContent = Regex.Replace(InputBox.Text, Module.dn<string>(1268627243), "");
+            HexText = Regex.Replace(InputBox.Text, Module.dn<string>(1268627243), "");
 
             // Each pair of hex digits becomes one byte, so an odd-length string gets one more
             // character appended. That keeps the two-character Substring at the last index from
             // running past the end.
-            if ((FileContent.Length % 2) == 1)
-                FileContent += Module.dp<string>(-1043064274);
+            if ((HexText.Length % 2) == 1)
+                HexText += Module.dp<string>(-1043064274);
 
             // The box is rewritten only after an edit. Setting Text fires
-            // Entry_Address_TextChanged, which sets IsContentChanged back to true, so resetting
+            // InputBox_TextChanged, which sets IsContentChanged back to true, so resetting
             // the flag has to come after the assignment.
             if (IsContentChanged)
             {
-                InputBox.Text = Regex.Replace(FileContent, Module.dn<string>(-514105405), Module.dl<string>(-1258615931));
+                InputBox.Text = Regex.Replace(HexText, Module.dn<string>(-514105405), Module.dl<string>(-1258615931));
                 IsContentChanged = false;
             }
 
             List_mem_write.Clear();
-            for (int i = 0; i < FileContent.Length; i += 2)
+            for (int i = 0; i < HexText.Length; i += 2)
             {
-                string p = FileContent.Substring(i, 2);
+                string p = HexText.Substring(i, 2);
                 // A character that is not hex leaves the result empty.
                 try
                 {
@@ -209,7 +209,7 @@ public partial class ByteEditorWindow : System.Windows.Window
         ResultBox.Text = content;
     }
 
-    private void Entry_Address_TextChanged(object sender, TextChangedEventArgs e)
+    private void InputBox_TextChanged(object sender, TextChangedEventArgs e)
     {
         // Any edit makes the shown result stale and marks the text for reformatting on the next
         // run.
@@ -217,13 +217,13 @@ public partial class ByteEditorWindow : System.Windows.Window
         IsContentChanged = true;
     }
 
-    private void InvertCheck_Click(object sender, RoutedEventArgs e)
+    private void FileCheck_Click(object sender, RoutedEventArgs e)
     {
         ResultBox.Clear();
     }
 
     private string FilePath { get; set; } = "";
-    private string FileContent = "";
+    private string HexText = "";
     private List<byte> List_mem_write = new List<byte>();
     #endregion
 

@@ -39,7 +39,7 @@ public partial class PacketSelectionWindow : Window
     /// Handles Click, so it runs on both check and uncheck and copies the header state to every
     /// row. Rows with no generated container are skipped and keep their state.
     /// </summary>
-    private void checkBoxAll_Checked(object sender, RoutedEventArgs e)
+    private void selectAllCheckBox_Click(object sender, RoutedEventArgs e)
     {
         if (packetGroupL0s == null)
         {
@@ -59,7 +59,7 @@ public partial class PacketSelectionWindow : Window
     /// <summary>
     /// Any row cleared means not everything is selected, so the header box is cleared too.
     /// </summary>
-    private void checkBoxAll_Unchecked(object sender, RoutedEventArgs e)
+    private void itemCheckBox_Unchecked(object sender, RoutedEventArgs e)
     {
         selectAllCheckBox.IsChecked = false;
     }
@@ -68,7 +68,7 @@ public partial class PacketSelectionWindow : Window
     /// Checks the header box only when every row is checked. A row without a container stops the
     /// scan, so the header stays as it was.
     /// </summary>
-    private void checkBoxAll_Intermediate(object sender, RoutedEventArgs e)
+    private void itemCheckBox_Checked(object sender, RoutedEventArgs e)
     {
         if (packetGroupL0s == null)
         {
@@ -119,21 +119,21 @@ public partial class PacketSelectionWindow : Window
         }
         string text = JsonConvert.SerializeObject(exp);
 
-        var i = new Microsoft.Win32.SaveFileDialog();
-        i.FileName = Module.dp<string>(1689984914);
-        i.Filter = Module.dr<string>(-10817386);
-        var res = i.ShowDialog();
+        var dialog = new Microsoft.Win32.SaveFileDialog();
+        dialog.FileName = Module.dp<string>(1689984914);
+        dialog.Filter = Module.dr<string>(-10817386);
+        var res = dialog.ShowDialog();
         if (res ==
             true)
         {
             // A failed write closes the file, says why and keeps the window open.
             try
             {
-                using (var si = System.IO.File.CreateText(i.FileName))
+                using (var writer = System.IO.File.CreateText(dialog.FileName))
                 {
-                    si.Write(text);
-                    si.Flush();
-                    si.Close();
+                    writer.Write(text);
+                    writer.Flush();
+                    writer.Close();
                 }
             }
             catch (Exception ex)
