@@ -331,9 +331,9 @@ public partial class MainWindow2 : Window
         }
         // The data context and the selection state are set before ItemsSource, so the group list
         // binds against a prepared session.
-        GroupBox.DataContext = Session;
+        GroupComboBox.DataContext = Session;
         OnGroupSelectionChanged(null, null);
-        GroupBox.ItemsSource = PacketGroups;
+        GroupComboBox.ItemsSource = PacketGroups;
         StartPortListLoad();
         new Thread(new ThreadStart(TryCheckSoftUpdate)).Start();
     }

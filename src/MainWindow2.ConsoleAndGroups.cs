@@ -249,7 +249,7 @@ public partial class MainWindow2 : Window
             PacketGroups.Add(group);
         }
         // Selects the last item, which is the last imported group when at least one was added.
-        Session.GroupSelectIndex = GetItemCount(GetItems(GroupBox)) - 1;
+        Session.GroupSelectIndex = GetItemCount(GetItems(GroupComboBox)) - 1;
     }
 
     private void ExportGroups(object sender, RoutedEventArgs e)
@@ -263,12 +263,12 @@ public partial class MainWindow2 : Window
     {
         PacketGroupL0 group = new PacketGroupL0();
         PacketGroups.Add(group);
-        SetSelectedItem(GroupBox, group);
+        SetSelectedItem(GroupComboBox, group);
     }
 
     private void DuplicateSelectedGroup(object sender, RoutedEventArgs e)
     {
-        int index = GetSelectedIndex(GroupBox);
+        int index = GetSelectedIndex(GroupComboBox);
         if (index == -1)
         {
             AppendLog(Module.dn<string>(1275296121));
@@ -280,12 +280,12 @@ public partial class MainWindow2 : Window
         copy.GroupName = TextUtil.ConcatStrings(copy.GroupName, Module.dn<string>(877808731));
         // The copy is placed right after the original and selected.
         PacketGroups.Insert(index + 1, copy);
-        SetSelectedItem(GroupBox, copy);
+        SetSelectedItem(GroupComboBox, copy);
     }
 
     private void RemoveSelectedGroup(object sender, RoutedEventArgs e)
     {
-        int index = GetSelectedIndex(GroupBox);
+        int index = GetSelectedIndex(GroupComboBox);
         if (index == -1)
         {
             AppendLog(Module.dp<string>(2095946726));
@@ -296,7 +296,7 @@ public partial class MainWindow2 : Window
 
     private void OnGroupSelectionChanged(object sender, SelectionChangedEventArgs e)
     {
-        int index = GetSelectedIndex(GroupBox);
+        int index = GetSelectedIndex(GroupComboBox);
         if (index == -1)
         {
             SetIsEnabled(PacketTabs, false);
@@ -359,7 +359,7 @@ public partial class MainWindow2 : Window
 
     private void EditSelectedGroup(object sender, RoutedEventArgs e)
     {
-        if (GetSelectedIndex(GroupBox) == -1)
+        if (GetSelectedIndex(GroupComboBox) == -1)
         {
             AppendLog(Module.dm<string>(-1403724253));
             return;

@@ -115,7 +115,7 @@ public partial class MainWindow2 : Window
     public MainWindow2()
     {
         InitializeComponent();
-        Session.connection = this;
+        Session.mainWindow = this;
         PortComboBox.DataContext = Session;
         PortComboBox.ItemsSource = Devices;
         this.Port.DataReceived += new SerialDataReceivedEventHandler(this.OnSerialDataReceived);

@@ -13,7 +13,7 @@ using publicType;
 /// </summary>
 public class SerialPortSettings : NotifyingObject
 {
-    public MainWindow2 connection;
+    public MainWindow2 mainWindow;
 
     private bool cycleLimit;
     private int cycleRemainTimes;
@@ -132,12 +132,12 @@ public class SerialPortSettings : NotifyingObject
             // Before the main window exists, only the refresh mode and HideLogShow change and the
             // timer keeps its period. With refresh on, the timer uses TextUtil.RefreshInterval.
             // With refresh off, it restarts at once with a 10 ms period.
-            if (connection != null && connection.RenderTimer != null)
+            if (mainWindow != null && mainWindow.RenderTimer != null)
             {
                 if (value != 0)
-                    ChangeTimerPeriod(connection.RenderTimer, 0, TextUtil.RefreshInterval);
+                    ChangeTimerPeriod(mainWindow.RenderTimer, 0, TextUtil.RefreshInterval);
                 else
-                    ChangeTimerPeriod(connection.RenderTimer, 0, 10);
+                    ChangeTimerPeriod(mainWindow.RenderTimer, 0, 10);
             }
         }
     }

@@ -13,13 +13,13 @@ public partial class SerialPortSettingsWindow : Window
 	/// Never reassigned, so every change made in the dialog is written straight into the caller's
 	/// object.
 	/// </summary>
-	private SerialPortSettings connection;
+	private SerialPortSettings settings;
 	private List<int> dataBitsList = new List<int> { 5, 6, 7, 8 };
 	/// <summary>
 	/// Each entry's index is what StopBitsComboBox returns as SelectedValue, and that value is cast
 	/// to StopBits when reading and writing the setting.
 	/// </summary>
-	private ObservableCollection<NamedOption> _otherBaudList = new ObservableCollection<NamedOption>
+	private ObservableCollection<NamedOption> _stopBitsList = new ObservableCollection<NamedOption>
 	{
 		new NamedOption
 		{
@@ -38,23 +38,23 @@ public partial class SerialPortSettingsWindow : Window
 		}
 	};
 
-	public SerialPortSettingsWindow(SerialPortSettings connection)
+	public SerialPortSettingsWindow(SerialPortSettings settings)
 	{
 		InitializeComponent();
-		this.connection = connection;
+		this.settings = settings;
 		DataBitsComboBox.ItemsSource = dataBitsList;
-		DataBitsComboBox.SelectedItem = this.connection.Data;
-		StopBitsComboBox.ItemsSource = _otherBaudList;
-		StopBitsComboBox.SelectedValue = (int)this.connection.Stop;
-		ParityComboBox.SelectedItem = this.connection.Parity;
-		RtsCheckBox.IsChecked = this.connection.RtsEnabled;
-		DtrCheckBox.IsChecked = this.connection.DtrEnabled;
+		DataBitsComboBox.SelectedItem = this.settings.Data;
+		StopBitsComboBox.ItemsSource = _stopBitsList;
+		StopBitsComboBox.SelectedValue = (int)this.settings.Stop;
+		ParityComboBox.SelectedItem = this.settings.Parity;
+		RtsCheckBox.IsChecked = this.settings.RtsEnabled;
+		DtrCheckBox.IsChecked = this.settings.DtrEnabled;
 	}
 
 	private void BtnOk_Click(object sender, RoutedEventArgs e)
 	{
 		int result;
-		int baud = this.connection.Baud;
+		int baud = this.settings.Baud;
 		// Non-digits are stripped before parsing, so "9,600" becomes 9600. Empty input leaves
 		// CustomBaud unchanged.
 		string text = Regex.Replace(CustomBaudBox.Text, "[^0-9]+", "");
@@ -72,24 +72,24 @@ public partial class SerialPortSettingsWindow : Window
 				ShowMessageBox(Strings.warning, Strings.ReOpenToApplyMassage);
 				return;
 			}
-			this.connection.CustomBaud = result;
+			this.settings.CustomBaud = result;
 		}
 		// Compare before assigning below. Once the fields are overwritten, this test could never
 		// be true. A new custom baud has already moved Baud.
-		if (this.connection.Baud != baud
-			|| this.connection.Data != (int)DataBitsComboBox.SelectedItem
-			|| this.connection.Stop != (StopBits)StopBitsComboBox.SelectedValue
-			|| this.connection.Parity != (Parity)ParityComboBox.SelectedItem
-			|| this.connection.RtsEnabled != RtsCheckBox.IsChecked.Value
-			|| this.connection.DtrEnabled != DtrCheckBox.IsChecked.Value)
+		if (this.settings.Baud != baud
+			|| this.settings.Data != (int)DataBitsComboBox.SelectedItem
+			|| this.settings.Stop != (StopBits)StopBitsComboBox.SelectedValue
+			|| this.settings.Parity != (Parity)ParityComboBox.SelectedItem
+			|| this.settings.RtsEnabled != RtsCheckBox.IsChecked.Value
+			|| this.settings.DtrEnabled != DtrCheckBox.IsChecked.Value)
 		{
 			DialogResult = true;
 		}
-		this.connection.Data = (int)DataBitsComboBox.SelectedItem;
-		this.connection.Stop = (StopBits)StopBitsComboBox.SelectedValue;
-		this.connection.Parity = (Parity)ParityComboBox.SelectedItem;
-		this.connection.RtsEnabled = RtsCheckBox.IsChecked.Value;
-		this.connection.DtrEnabled = DtrCheckBox.IsChecked.Value;
+		this.settings.Data = (int)DataBitsComboBox.SelectedItem;
+		this.settings.Stop = (StopBits)StopBitsComboBox.SelectedValue;
+		this.settings.Parity = (Parity)ParityComboBox.SelectedItem;
+		this.settings.RtsEnabled = RtsCheckBox.IsChecked.Value;
+		this.settings.DtrEnabled = DtrCheckBox.IsChecked.Value;
 		Close();
 	}
 
