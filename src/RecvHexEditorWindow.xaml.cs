@@ -152,17 +152,17 @@ public partial class RecvHexEditorWindow : Window
         var fieldType =
             (RecvHexFieldTypeDef)(sender as Button).Tag;
 
-        var msg = new RecvHexFieldContentL2();
+        var field = new RecvHexFieldContentL2();
 
-        msg.HexType = fieldType;
+        field.HexType = fieldType;
 
-        if (msg.IsOnlyOne)
+        if (field.IsOnlyOne)
         {
             foreach (var item in this.recvPacket.hexFieldContent)
             {
                 if (item.HexType == fieldType)
                 {
-                    this.ShowStatus(msg.FieldName + Module.dq<string>(-1724840870));
+                    this.ShowStatus(field.FieldName + Module.dq<string>(-1724840870));
                     return;
                 }
             }
@@ -173,19 +173,19 @@ public partial class RecvHexEditorWindow : Window
         for (int i = 0; i < this.recvPacket.hexFieldContent.Count; i++)
         {
             var existing = this.recvPacket.hexFieldContent[i];
-            if (msg.FieldWeight < existing.FieldWeight)
+            if (field.FieldWeight < existing.FieldWeight)
             {
-                this.recvPacket.hexFieldContent.Insert(i, msg);
+                this.recvPacket.hexFieldContent.Insert(i, field);
                 append = false;
                 break;
 
             }
         }
-        if (append) this.recvPacket.hexFieldContent.Add(msg);
+        if (append) this.recvPacket.hexFieldContent.Add(field);
 
         this.HexFieldList.Items.Refresh();
-        this.HexFieldList.SelectedItem = msg;
-        this.HexFieldList.ScrollIntoView(msg);
+        this.HexFieldList.SelectedItem = field;
+        this.HexFieldList.ScrollIntoView(field);
     }
 
     void CopyField_Click(object sender, RoutedEventArgs e)
@@ -198,15 +198,15 @@ public partial class RecvHexEditorWindow : Window
             return;
         }
 
-        var msg = JsonConvert.DeserializeObject<RecvHexFieldContentL2>(JsonConvert.SerializeObject(this.recvPacket.hexFieldContent[index]));
+        var field = JsonConvert.DeserializeObject<RecvHexFieldContentL2>(JsonConvert.SerializeObject(this.recvPacket.hexFieldContent[index]));
 
-        if (msg.IsOnlyOne)
+        if (field.IsOnlyOne)
         {
             foreach (var item in this.recvPacket.hexFieldContent)
             {
-                if (item.HexType == msg.HexType)
+                if (item.HexType == field.HexType)
                 {
-                    this.ShowStatus(msg.FieldName + Module.dq<string>(-1724840870));
+                    this.ShowStatus(field.FieldName + Module.dq<string>(-1724840870));
                     return;
                 }
             }
@@ -217,19 +217,19 @@ public partial class RecvHexEditorWindow : Window
         for (int i = 0; i < this.recvPacket.hexFieldContent.Count; i++)
         {
             var existing = this.recvPacket.hexFieldContent[i];
-            if (msg.FieldWeight < existing.FieldWeight)
+            if (field.FieldWeight < existing.FieldWeight)
             {
-                this.recvPacket.hexFieldContent.Insert(i, msg);
+                this.recvPacket.hexFieldContent.Insert(i, field);
                 append = false;
                 break;
 
             }
         }
-        if (append) this.recvPacket.hexFieldContent.Add(msg);
+        if (append) this.recvPacket.hexFieldContent.Add(field);
 
         this.HexFieldList.Items.Refresh();
-        this.HexFieldList.SelectedItem = msg;
-        this.HexFieldList.ScrollIntoView(msg);
+        this.HexFieldList.SelectedItem = field;
+        this.HexFieldList.ScrollIntoView(field);
     }
 
     void DeleteField_Click(object sender, RoutedEventArgs e)
@@ -265,13 +265,13 @@ public partial class RecvHexEditorWindow : Window
             return;
         }
 
-        var msg = this.recvPacket.hexFieldContent[index];
+        var field = this.recvPacket.hexFieldContent[index];
 
         this.recvPacket.hexFieldContent.Move(index, index - 1);
 
         this.HexFieldList.Items.Refresh();
-        this.HexFieldList.SelectedItem = msg;
-        this.HexFieldList.ScrollIntoView(msg);
+        this.HexFieldList.SelectedItem = field;
+        this.HexFieldList.ScrollIntoView(field);
     }
 
     void MoveDown_Click(object sender, RoutedEventArgs e)
@@ -300,12 +300,12 @@ public partial class RecvHexEditorWindow : Window
             return;
         }
 
-        var msg = this.recvPacket.hexFieldContent[index];
+        var field = this.recvPacket.hexFieldContent[index];
         this.recvPacket.hexFieldContent.Move(index, index + 1);
 
         this.HexFieldList.Items.Refresh();
-        this.HexFieldList.SelectedItem = msg;
-        this.HexFieldList.ScrollIntoView(msg);
+        this.HexFieldList.SelectedItem = field;
+        this.HexFieldList.ScrollIntoView(field);
     }
 
     void HexFieldList_SelectionChanged(object sender, SelectionChangedEventArgs e)

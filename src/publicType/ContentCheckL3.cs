@@ -96,7 +96,7 @@ namespace publicType
       [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] set
       {
         // CheckCntChangedEvent is raised after every assignment, even when the value is unchanged,
-        // since judgecnt reassigns the count on each recalculation.
+        // since UpdateCheckByteCnt reassigns the count on each recalculation.
         this.MutateVerbose<int>(ref this._CheckByteCnt, value, this.RaisePropertyChanged());
         if (this._CheckCntChanged == null)
           return;
@@ -200,8 +200,8 @@ namespace publicType
         {
           // The count is recalculated at once for the new width. After that, the WidthChangedEvent
           // subscription keeps it in step with later width edits.
-          this.judgecnt();
-          this._CrcParam.WidthChangedEvent += new ContentCrcParamSetL4.WidthChangedHandle(this.judgecnt);
+          this.UpdateCheckByteCnt();
+          this._CrcParam.WidthChangedEvent += new ContentCrcParamSetL4.WidthChangedHandle(this.UpdateCheckByteCnt);
           // Changes to the other CRC parameters are passed on to listeners as a general check
           // change.
           this._CrcParam.OtherChangedEvent += new ContentCrcParamSetL4.OtherChangedHandle(() =>
@@ -212,7 +212,7 @@ namespace publicType
           });
         }
         else
-          this.judgecnt();
+          this.UpdateCheckByteCnt();
       }
     }
 
@@ -223,7 +223,7 @@ namespace publicType
       {
         this.MutateVerbose<CheckTypeDef>(ref this._SelectItem, value, this.RaisePropertyChanged());
         // CrcParam is assigned after _SelectItem has been stored. This order matters because
-        // judgecnt, run from the CrcParam setter, reads _SelectItem to tell SUM16 from SUM or XOR.
+        // UpdateCheckByteCnt, run from the CrcParam setter, reads _SelectItem to tell SUM16 from SUM or XOR.
         switch (value)
         {
           case CheckTypeDef.SUM:
@@ -232,7 +232,7 @@ namespace publicType
             this.CrcParam = null;
             break;
           // The preset CRC parameter sets follow. Width sets the check byte count through
-          // judgecnt, and Init and XorOut are given within that width.
+          // UpdateCheckByteCnt, and Init and XorOut are given within that width.
           case CheckTypeDef.CRC8:
             this.CrcParam = new ContentCrcParamSetL4()
             {
@@ -376,7 +376,7 @@ namespace publicType
     /// and SUM or XOR give 1. With a CRC, width 16 gives 2, width 32 gives 4, and every other width
     /// gives 1. So a width of 24 or 12 still yields a single byte.
     /// </summary>
-    private void judgecnt()
+    private void UpdateCheckByteCnt()
     {
       if (this._CrcParam == null)
       {
